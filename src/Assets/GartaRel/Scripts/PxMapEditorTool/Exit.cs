@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Exit : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

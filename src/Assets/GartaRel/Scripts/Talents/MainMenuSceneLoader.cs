@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MainMenuSceneLoader : MonoBehaviour
+{
+	private void Awake()
+    {
+	}
+}

@@ -1,0 +1,14 @@
+using JALMEFEN.Input;
+using TalvoNo;
+using UnityEngine;
+
+public class ImpactSimulator : MonoBehaviour
+{
+    public TalentActionHandler talentActionHandler;
+
+    private PXSpacialOrientation Input => PXInputManager.Input;
+
+    private void Update()
+    {
+    }
+}

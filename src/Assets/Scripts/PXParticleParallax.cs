@@ -1,0 +1,15 @@
+using Cinemachine;
+using UnityEngine;
+
+public class PXParticleParallax : MonoBehaviour
+{
+    private void Start()
+    {
+        
+    }
+
+    private void Update()
+    {
+        
+    }
+}

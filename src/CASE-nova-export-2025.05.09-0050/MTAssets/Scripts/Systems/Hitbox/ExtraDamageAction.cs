@@ -1,0 +1,7 @@
+namespace JALMEFEN.HitboxSystem
+{
+    internal class ExtraDamageAction : DamageAction
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AlmeTro.Currency
+{
+    public class GlassMouseEffect : MonoBehaviour
+    {
+        public float discountPercentage;
+    }
+}

@@ -1,0 +1,10 @@
+namespace GartaRel.Skills
+{
+    /// <summary>
+    /// This specifies when a Skill activates as a pickup.
+    /// </summary>
+    public enum SkillPickupTime
+    {
+        Location, Aura
+    }
+}

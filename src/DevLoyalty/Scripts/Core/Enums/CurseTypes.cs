@@ -1,0 +1,7 @@
+namespace GartaRel
+{
+    public enum CurseTypes
+    {
+        None, Blazing, Healer, Regenerator, HealCutter
+    }
+}

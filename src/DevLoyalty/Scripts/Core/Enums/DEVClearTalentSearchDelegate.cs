@@ -1,0 +1,4 @@
+namespace GartaRel
+{
+    public delegate void DEVClearTalentSearchDelegate();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace AlmeTro
+{
+    public enum DiceType { Reroll, Banish }
+}

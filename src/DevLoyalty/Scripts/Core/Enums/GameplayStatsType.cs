@@ -1,0 +1,7 @@
+namespace GartaRel
+{
+    public enum GameplayStatsType
+    {
+        Damage, Healing, Protection
+    }
+}

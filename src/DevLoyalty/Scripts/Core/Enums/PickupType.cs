@@ -1,0 +1,7 @@
+namespace GartaRel
+{
+    public enum PickupType
+    {
+        PhysicalPower, MagicPower, Armor, MagicArmor, Health
+    }
+}

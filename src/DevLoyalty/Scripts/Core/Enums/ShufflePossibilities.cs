@@ -1,0 +1,7 @@
+namespace GartaRel
+{
+    public enum ShufflePossibilities
+    {
+        None, WeaponUpgrade, NewWeapon, RelicUpgrade, NewRelic, Fusion,FusionUpgrade, Flask, Loyalties
+    }
+}

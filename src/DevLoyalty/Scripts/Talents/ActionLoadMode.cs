@@ -1,0 +1,8 @@
+namespace TalvoNo
+{
+    public enum ActionLoadMode
+    {
+        AtStartOfInit,
+        AtEndOfInit
+    }
+}

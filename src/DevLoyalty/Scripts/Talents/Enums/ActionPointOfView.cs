@@ -1,0 +1,7 @@
+namespace TalvoNo
+{
+    public enum ActionPointOfView
+    {
+        Caster,Target
+    }
+}

@@ -1,0 +1,13 @@
+namespace TalvoNo
+{
+    public enum Constellation
+    {
+        Agony,
+        Destruction,
+        Harmony,
+        Lust,
+        Reason,
+        Serenity,
+        Any
+    }
+}

@@ -1,0 +1,11 @@
+namespace TalvoNo
+{
+    public enum LifeCycleHook
+    {
+        OnPublish,
+        OnPostPublish,
+        OnPreExecute,
+        OnComplete,
+        OnCancel
+    }
+}

@@ -1,0 +1,10 @@
+namespace TalvoNo
+{
+    public enum RacialTrait
+    {
+        Human,
+        Elf,
+        Vampire,
+        Demon
+    }
+}

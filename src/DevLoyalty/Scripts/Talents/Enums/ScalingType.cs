@@ -1,0 +1,10 @@
+namespace TalvoNo
+{
+    public enum ScalingType
+    {
+        Static,
+        Rarity,
+        Level,
+        Stacks
+    }
+}

@@ -1,0 +1,10 @@
+namespace TalvoNo
+{
+    public enum Signal
+    {
+        GreaterThan,
+        LessThan,
+        GreaterOrEqualTo,
+        LessOrEqualTo
+    }
+}

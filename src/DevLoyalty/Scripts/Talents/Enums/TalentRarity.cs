@@ -1,0 +1,7 @@
+namespace TalvoNo
+{
+    public enum TalentRarity 
+    { 
+        Common, Uncommon, Rare, Epic, Legendary, DontApply
+    }
+}

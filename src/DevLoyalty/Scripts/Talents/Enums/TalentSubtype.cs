@@ -1,0 +1,7 @@
+namespace TalvoNo
+{
+    public enum TalentSubtype
+    {
+        DontApply, Loyalty, Cursed, Smith, Templar, Priest, Elementalist,Necromancer, Paladin, Bloodmancer, Engineer, Alchemist
+    }
+}

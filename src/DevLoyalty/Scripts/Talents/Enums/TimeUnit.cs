@@ -1,0 +1,8 @@
+namespace TalvoNo
+{
+    public enum TimeUnit
+    {
+        Seconds = 1,
+        Minutes = 60
+    }
+}

@@ -1,0 +1,27 @@
+namespace TalvoNo
+{
+    public enum TriggerType
+    {
+        OnStart  ,
+        OnHit      ,
+        OnAttack   ,
+        OnDeath    ,
+        OnTakeDamage,
+        OnEachFrame,
+        OnDash,
+        OnImpact,
+        OnEnter,
+        OnClear,
+        OnInterval,
+        OnGift,
+        OnPickUpXp,
+        OnAddFollower,
+        OnEcho,
+        OnReceiveHealing,
+        OnDealHealing,
+        OnShell,
+        OnShellEnd,
+        OnRemoveFollower
+        
+    }
+}

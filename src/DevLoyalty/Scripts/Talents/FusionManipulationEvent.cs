@@ -1,0 +1,8 @@
+using Sirenix.OdinInspector;
+using Sirenix.Utilities;
+using UnityEngine;
+
+namespace TalvoNo
+{
+    public delegate void FusionManipulationEvent(Talent talent);
+}

@@ -1,0 +1,6 @@
+namespace TalvoNo
+{
+
+    public delegate void TalentManipulationEvent();
+
+}

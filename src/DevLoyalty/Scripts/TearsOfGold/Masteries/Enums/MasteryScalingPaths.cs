@@ -1,0 +1,7 @@
+namespace GartaRel.Masteries
+{
+    public enum MasteryScalingPaths
+    {
+        Faith, Occultism, Perseverance
+    }
+}

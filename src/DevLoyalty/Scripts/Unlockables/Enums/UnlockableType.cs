@@ -1,0 +1,7 @@
+namespace GartaRel
+{
+    public enum UnlockableType
+    {
+        Heroes,Weapons, Relics, Maps, General, Hidden
+    }
+}

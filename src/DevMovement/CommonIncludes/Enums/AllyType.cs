@@ -1,0 +1,6 @@
+namespace GartaRel {
+    public enum AllyType
+    {
+        Champion, Summon, Sentry
+    }
+}

@@ -1,0 +1,4 @@
+namespace AlmeTro.Chamber
+{
+    public delegate void IntChamberProgressEventHandler(int value);
+}

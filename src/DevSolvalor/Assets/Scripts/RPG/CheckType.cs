@@ -1,0 +1,4 @@
+namespace AlmeTro.RPG
+{
+    public enum CheckType { Lost, Current }
+}

@@ -1,0 +1,4 @@
+namespace AlmeTro.RPG
+{
+    public delegate void SimpleHealthEventHandler();
+}

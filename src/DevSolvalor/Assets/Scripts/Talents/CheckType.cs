@@ -1,0 +1,7 @@
+namespace AlmeTro.Talents
+{
+    public enum CheckType
+    {
+        OnCombat, OutOfCombat, OutCombatTimer, InCombatTimer
+    }
+}

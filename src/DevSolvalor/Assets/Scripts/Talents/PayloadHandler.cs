@@ -1,0 +1,6 @@
+using TalvoNo;
+
+namespace AlmeTro.Talents
+{
+    public delegate void PayloadHandler(Payload payload);
+}

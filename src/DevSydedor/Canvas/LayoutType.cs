@@ -1,0 +1,14 @@
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace JALMEFEN.UI.Layout
+{
+    #region Enums
+
+    public enum LayoutType
+    {
+        Vertical, Horizontal, Grid
+    }
+
+    #endregion
+}

@@ -1,0 +1,12 @@
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace JALMEFEN.Utility
+{
+    public enum ScaleType
+    {
+        Simple,Percentage
+    }
+    
+   
+}

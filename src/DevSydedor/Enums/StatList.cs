@@ -1,0 +1,10 @@
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace JALMEFEN.Utility
+{
+    public enum StatList
+    {
+        HP,Damage
+    }
+}

@@ -1,0 +1,12 @@
+namespace PXWorld
+{
+    public enum ExitType
+    {
+        None,
+        SameBiome,
+        Underground,
+        NextBiome,
+        Vendor,
+        Boss
+    }
+}

@@ -1,0 +1,10 @@
+namespace PXWorld
+{
+    public enum RoomType
+    {
+        Biome,
+        Underground,
+        Boss,
+        Vendor
+    }
+}

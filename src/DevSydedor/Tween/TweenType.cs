@@ -1,0 +1,14 @@
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace PXTween
+{
+    #region Enums
+
+        public enum TweenType
+        {
+            Scale, Move
+        }
+
+        #endregion
+}

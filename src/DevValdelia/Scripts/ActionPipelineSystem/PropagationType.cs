@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace JALMEFEN.ActionPipelineSystem
+{
+    public enum PropagationType
+    {
+        None, Replica, Bridge
+    }
+}

@@ -1,0 +1,4 @@
+namespace JALMEFEN.Animation
+{
+    public delegate void AnimationProxyDelegate();
+}

@@ -1,0 +1,7 @@
+namespace JALMEFEN.HitboxSystem
+{
+    public enum HitboxDetectionType
+    {
+        OnEnter, OnStay
+    }
+}

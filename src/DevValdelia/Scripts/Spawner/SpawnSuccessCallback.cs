@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace PXSpawnSystem
+{
+    public delegate void SpawnSuccessCallback(GameObject mob, Vector2 position);
+
+}

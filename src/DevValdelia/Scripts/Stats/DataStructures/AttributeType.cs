@@ -1,0 +1,13 @@
+using JALMEFEN.ActionPipelineSystem;
+using JALMEFEN.PlayerSystem;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace JALMEFEN.Stats
+{
+    // It helps us identify how a value should be calculated.
+    public enum AttributeType
+    {
+        Simple, Percentage, BasePercentage, FlatPercentage
+    }   
+}

@@ -1,0 +1,14 @@
+using System;
+using JALMEFEN.ActionPipelineSystem;
+using JALMEFEN.PlayerSystem;
+using Sirenix.OdinInspector;
+using Unity.Mathematics;
+using UnityEngine;
+
+namespace JALMEFEN.Stats
+{
+    public enum StatTypes
+    {
+        Float, Boolean, Int, String
+    }
+}

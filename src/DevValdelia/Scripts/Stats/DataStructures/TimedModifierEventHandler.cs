@@ -1,0 +1,4 @@
+namespace JALMEFEN.Stats
+{
+    public delegate void TimedModifierEventHandler();
+}

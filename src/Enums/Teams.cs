@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SensorToolkit.Example
+{
+    public enum Teams
+    {
+        Yellow, Magenta, None
+    }
+}

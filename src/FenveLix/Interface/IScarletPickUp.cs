@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GartaRel
+{
+    public interface IScarletPickUp
+    {
+        void PickUp();
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlmeTro.RPG
+{
+    public enum LuckChange
+    {
+        DropRate, CollectRate
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Layer : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

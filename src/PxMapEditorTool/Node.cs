@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Node : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace JALMEFEN.Stats
+{
+    /// <summary>
+    /// Base class that contains common properties on a stat.
+    /// </summary>
+    public class Stat
+    {
+        public string name;
+
+        protected List<AttributeModifier> modifiers = new List<AttributeModifier>();
+
+        public override string ToString()
+        {
+            return "Stat" + name;
+        }
+
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GartaRel
+{
+  public class PickupOptimizerApplier : MonoBehaviour
+  {
+    
+  }
+}

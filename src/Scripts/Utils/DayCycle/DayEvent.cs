@@ -1,0 +1,11 @@
+using System;
+using UnityEngine.Events;
+
+namespace JALMEFEN.DayCycle.DayCycle
+{
+	[Serializable]
+	public class DayEvent : UnityEvent<int>
+	{
+    
+	}
+}

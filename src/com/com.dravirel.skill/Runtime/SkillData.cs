@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace JALMEFEN.Skills
+{
+    public abstract class SkillData : ScriptableObject
+    {
+        public abstract SkillInstance Init(Skill parent);
+    }
+}
