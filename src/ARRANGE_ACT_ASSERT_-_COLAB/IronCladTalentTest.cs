@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Cinemachine.Examples;
 using MEC;
 using JALMEFEN.HitboxSystem;
 using TalvoNo;

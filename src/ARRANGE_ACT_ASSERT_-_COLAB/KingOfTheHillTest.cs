@@ -4,7 +4,6 @@ using TalvoNo;
 using AlmeTro.RPG;
 using UnityEngine;
 using PXTestingSuit;
-using PXTooltips;
 using Random = UnityEngine.Random;
 
 namespace Tests

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MEC;
 using MoreMountains.Tools;
-using PXLoot;
 using TalvoNo;
 using PXTestingSuit;
 using AlmeTro.RPG;

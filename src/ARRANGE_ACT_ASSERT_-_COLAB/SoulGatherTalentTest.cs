@@ -1,6 +1,5 @@
 using MEC;
 using TalvoNo;
-using PXTooltips;
 using AlmeTro.RPG;
 using UnityEngine;
 using PXTestingSuit;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;
+using GartaRel;
 
 public class MaterialChanger : MonoBehaviour
 {

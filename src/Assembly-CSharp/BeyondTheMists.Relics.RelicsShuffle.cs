@@ -44,7 +44,7 @@ namespace BeyondTheMists.Relics
 
             _full = false;
             foreach (var relic in heroesRelics.Where(relic => relic != null && !Hero.Instance.TalentProxy.HasTalent(relic.id) &&
-                                                              relic.possibleHeroes ==Unit.RPGClass.Common ||
+                                                              relic.possibleHeroes ==PossibleHeroes.All ||
                         relic.possibleHeroes.ToString().Equals(Hero.Instance.gameObject.name))) {
                 possibleRelics.Add(relic);
             }

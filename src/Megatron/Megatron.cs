@@ -104,7 +104,7 @@ public class Megatron : MonoBehaviour {
     }
 
     public void RemoveAllTalentsFromPlayer() {
-        TOSTalentProxy proxy = RPG.Hero.Instance.TalentProxy;
+        TOSTalentProxy proxy = AlmeTro.RPG.Hero.Instance.TalentProxy;
         List<Talent> tempList = new List<Talent>();
         proxy.talents.ForEach(t => tempList.Add(t));
         tempList.ForEach(t => {
@@ -119,8 +119,8 @@ public class Megatron : MonoBehaviour {
     }
 
     public void DisableHealthRegen() {
-        RPG.Hero.Instance.Stats.GetFloatStat("HPRegen").minValue = 0f;
-        RPG.Hero.Instance.Stats.GetFloatStat("HPRegen").maxValue = 0f;
+        AlmeTro.RPG.Hero.Instance.Stats.GetFloatStat("HPRegen").minValue = 0f;
+        AlmeTro.RPG.Hero.Instance.Stats.GetFloatStat("HPRegen").maxValue = 0f;
     }
 
     public GameObject CreateDummy() {
@@ -129,9 +129,9 @@ public class Megatron : MonoBehaviour {
         float randomPhi = UnityEngine.Random.Range(0f, 2 * Mathf.PI);
         float randomTheta = UnityEngine.Random.Range(0f, 2 * Mathf.PI);
         Vector3 position = new Vector3(
-            RPG.Hero.Instance.transform.position.x +
+            AlmeTro.RPG.Hero.Instance.transform.position.x +
             (maxRadius + (minRadius * Mathf.Cos(randomPhi))) * Mathf.Cos(randomTheta), 
-            RPG.Hero.Instance.transform.position.y + 
+            AlmeTro.RPG.Hero.Instance.transform.position.y + 
             (maxRadius + (minRadius * Mathf.Cos(randomPhi))) * Mathf.Sin(randomTheta), 
             0
         );
@@ -181,7 +181,7 @@ public class Megatron : MonoBehaviour {
         Time.timeScale = 1f;
     }
     
-    public void EmulateKillAction(GameObject owner, GameObject target, Hitbox hitbox) {
+    public void EmulateKillAction(GameObject owner, GameObject target, Hitbox hitbox = null) {
         TOSTalentProxy oProxy = owner.GetComponent<TOSTalentProxy>();
         TOSTalentProxy tProxy = target.GetComponent<TOSTalentProxy>();
         Health tHealth = target.GetComponent<Health>();

@@ -23,12 +23,12 @@ namespace PXTestingSuit
         public List<MegatronTestResult> Results { get; protected set; } = new List<MegatronTestResult>();
         public TalentProxy PlayerProxy {
 			get {
-				return RPG.Hero.Instance.TalentProxy;
+				return AlmeTro.RPG.Hero.Instance.TalentProxy;
 			}
 		}
 		public Hurtbox PlayerHurtbox {
 			get {
-				return RPG.Hero.Instance.Hurtbox;
+				return AlmeTro.RPG.Hero.Instance.Hurtbox;
 			}
 		}
 		public bool Done { get; private set; }

@@ -1,5 +1,4 @@
 using JALMEFEN.Stats;
-using AlmeTro.CATACOMBS;
 using AlmeTro.RPG;
 using UnityEngine;
 

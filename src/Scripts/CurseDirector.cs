@@ -2,7 +2,6 @@ using Lean.Pool;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using Dravirel.Helpers;
-using AlmeTro.Room;
 using AlmeTro.RPG;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -5,7 +5,6 @@ using Lean.Pool;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using Dravirel.Helpers;
-using AlmeTro.Room;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
 using UnityEngine;

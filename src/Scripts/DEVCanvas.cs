@@ -6,12 +6,8 @@ using JALMEFEN.Stats;
 using TalvoNo;
 using Dravirel.Helpers;
 using TMPro;
-using AlmeTro.PersistentManagers;
-using AlmeTro.ProductionManagers;
 using AlmeTro.RPG;
-using AlmeTro.UI.Talents;
 using UnityEngine;
-using TalentManager = AlmeTro.CATACOMBS.TalentManager;
 
 namespace GartaRel
 {

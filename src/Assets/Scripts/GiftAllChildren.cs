@@ -1,6 +1,5 @@
 using System;
 using JALMEFEN.ActionPipelineSystem;
-using PX.Extensions;
 using TalvoNo;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Cinemachine;
 using UnityEngine;
 
 public class PXParticleParallax : MonoBehaviour

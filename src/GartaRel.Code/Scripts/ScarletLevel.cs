@@ -1,6 +1,5 @@
 using System.Collections;
 using MoreMountains.Feedbacks;
-using PX.ControllerKeyboardInput;
 using JALMEFEN.Input;
 using JALMEFEN.Settings;
 using JALMEFEN.UI;

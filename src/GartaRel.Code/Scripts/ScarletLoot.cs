@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lean.Pool;
 using Dravirel.Helpers;
-using PX.AudioSystem;
 using JALMEFEN.DayCycle.Time;
 using JALMEFEN.Math;
 using AlmeTro.RPG;

@@ -6,7 +6,6 @@ using AlmeTro.Talents;
 using JALMEFEN.HitboxSystem;
 using UnityEngine;
 using UnityEngine.Events;
-using Dravirel.IO;
 using AlmeTro;
 using TalvoNo;
 using Lean.Pool;
@@ -68,7 +67,7 @@ namespace GartaRel
 
         void OnHit(Payload payload)
         {
-            if (!(payload.action is DamageAction a) || payload.hook != Hook.OnDisburse || a.caster.alias != "vampiricleap")
+            if (!(payload.action is DamageAction a) || payload.hook != LifeCycleHook.OnComplete || a.caster.alias != "vampiricleap")
                 return;
 
             _hasHit = true;

@@ -1,7 +1,5 @@
 using System.Collections;
-using PX.Extensions;
 using JALMEFEN.HitboxSystem;
-using TalvoNo.Effects;
 using UnityEngine;
 
 

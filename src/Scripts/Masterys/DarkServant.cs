@@ -13,7 +13,6 @@ using GartaRel.Talents;
 using JALMEFEN.Utility;
 using JALMEFEN.Input;
 using JALMEFEN.Math;
-using PX.WorldMatrix;
 using Dravirel.Helpers;
 using com.ootii.Messages;
 using Unity.Mathematics;

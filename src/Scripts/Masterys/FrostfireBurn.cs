@@ -82,7 +82,7 @@ namespace GartaRel.Masteries
                 return;
             
             // Check if player's hook
-            if (payload.hook != TriggerHook.Internal) 
+            if (payload.hook != LifeCycleHook.OnComplete) 
                 return;
             
             // Check if player's payload

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using PXSpacialOrientation = JALMEFEN.SpacialOrientation.SpacialOrientation;
 using UnityEngine;
 using JALMEFEN.SpacialOrientation;
 using JALMEFEN.Input;

@@ -5,7 +5,6 @@ using SensorToolkit;
 using AlmeTro.RPG;
 using UnityEngine;
 using Drawing;
-using PXSpacialOrientation = JALMEFEN.SpacialOrientation.SpacialOrientation;
 
 namespace AlmeTro.Movement
 {

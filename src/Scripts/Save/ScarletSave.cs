@@ -3,10 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using PX.Data.Records;
 using TalvoNo;
 using GartaRel.Familiars;
-using AlmeTro.Dialog;
 using AlmeTro.RPG;
 using UnityEngine;
 using ExistingStats = AlmeTro.RPG.TOSRpg.ExistingStats;

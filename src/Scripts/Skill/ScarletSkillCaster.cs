@@ -1,7 +1,5 @@
 using System;
-using PX.Data.Records.Equip;
 using JALMEFEN.Skills;
-using TOS_DS;
 using UnityEngine;
 
 namespace GartaRel

@@ -1,7 +1,5 @@
 #region
 
-using AI.Enemy;
-using PX.Data.Records;
 using AlmeTro.Talents;
 using UnityEngine;
 

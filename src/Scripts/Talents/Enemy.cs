@@ -4,7 +4,6 @@ using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using Dravirel.Helpers;
-using Sirenix.Serialization;
 using AlmeTro.RPG;
 using UnityEngine;
 using UnityEngine.UI;

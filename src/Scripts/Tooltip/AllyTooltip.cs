@@ -55,7 +55,7 @@ namespace JALMEFEN.UI.Tooltip
             if (!stats)
                 return;
             hpText.text = string.Format("{0}/{1}", health.Attribute.Current, health.Attribute.Max);
-            attackText.text = stats.GetFloatStat(ally.damageType == HitType.Physical ? "PhysicalPower" : "MagicPower")
+            attackText.text = stats.GetFloatStat(ally.damageType == JALMEFEN.Skills.HitboxType.Physical ? "PhysicalPower" : "MagicPower")
                 .Current.ToString(CultureInfo.CurrentCulture);
             armorText.text =
                 stats.GetFloatStat("Armor").Current.ToString(CultureInfo.CurrentCulture);
@@ -63,7 +63,7 @@ namespace JALMEFEN.UI.Tooltip
                 stats.GetFloatStat("MagicArmor").Current.ToString(CultureInfo.CurrentCulture);
             moveSpeedText.text =
                 stats.GetFloatStat("MoveSpeed").Current.ToString(CultureInfo.CurrentCulture);
-            damagePowerIcon.sprite = ally.damageType == HitType.Physical ? physicalPower : magicalPower;
+            damagePowerIcon.sprite = ally.damageType == JALMEFEN.Skills.HitboxType.Physical ? physicalPower : magicalPower;
         }
     }
 }

@@ -1,4 +1,3 @@
-using JALMEFEN.DialogueSystem;
 using TMPro;
 
 namespace JALMEFEN.UI.Tooltip
@@ -8,5 +7,16 @@ namespace JALMEFEN.UI.Tooltip
         public TextMeshProUGUI description;
         public string[] mapsId = new string[5];
         public string[] mapsDescription = new string[5];
+
+        public override void ReceiveData<T>(T data)
+        {
+            if (data is not int index || index < 0 || index >= mapsDescription.Length)
+            {
+                TooltipManager.Instance.Close();
+                return;
+            }
+
+            description.text = Language.Intl.Get(mapsId[index], mapsDescription[index]);
+        }
     }
 }

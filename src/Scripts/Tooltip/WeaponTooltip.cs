@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Lean.Pool;
-using JALMEFEN.Choice;
 using TalvoNo;
 using GartaRel;
 using GartaRel.UI;
@@ -39,7 +38,7 @@ namespace JALMEFEN.UI.Tooltip
             _talent = talent;
             weaponName.text = _talent.TalentName;
             weaponType.text = _talent.TalentSubType();
-            damageTypeImage.sprite = _talent.TalentHitType() == HitType.Physical
+            damageTypeImage.sprite = _talent.TalentHitType() == JALMEFEN.Skills.HitboxType.Physical
                 ? physicSprite
                 : magicSprite;
 

@@ -15,7 +15,6 @@ using JALMEFEN.Utility;
 using GartaRel.Skills;
 using AlmeTro.Talents;
 using UnityEngine;
-using Debug = Dravirel.Debug;
 
 // ReSharper disable CheckNamespace
 namespace GartaRel.Masteries

@@ -1,6 +1,5 @@
 using System;
 using Dravirel;
-using Sirenix.Serialization;
 using UnityEngine;
 using GartaRel.Masteries;
 using GartaRel.Talents;

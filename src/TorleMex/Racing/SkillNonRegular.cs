@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.ootii.Messages;
 using Dravirel.Helpers;
-using PX;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.Audio;
 using JALMEFEN.Input;
@@ -10,7 +9,6 @@ using JALMEFEN.Language;
 using JALMEFEN.Math;
 using JALMEFEN.Skills;
 using JALMEFEN.SpacialOrientation;
-using PX.Utils;
 using TalvoNo;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -586,7 +584,7 @@ namespace AlmeTro.RPG
             if (skill == null)
                 return;
 
-            skill.Launch(targetTransform.position, spawnOrigin: targetTransform.position, usesCDR: true);
+            skill.Launch(targetTransform.position, position: targetTransform.position, ignoreCooldown: true);
         }
 
         public void CastDeathRoutine(Transform deathTransform)
@@ -622,8 +620,8 @@ namespace AlmeTro.RPG
 
             skill.Launch(direction,
                 angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                caster: OtherCasterTransform != null ? OtherCasterTransform : OwnerProxy.transform,
-                usesCDR: usesCDR);
+                t: OtherCasterTransform != null ? OtherCasterTransform : OwnerProxy.transform,
+                ignoreCooldown: usesCDR);
         }
         
         public void CastOwnerHero()
@@ -635,8 +633,8 @@ namespace AlmeTro.RPG
 
             skill.Launch(direction,
                 angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                caster: Hero.Instance.transform,
-                usesCDR: usesCDR);
+                t: Hero.Instance.transform,
+                ignoreCooldown: usesCDR);
         }
 
         public void CastFacing()
@@ -648,13 +646,13 @@ namespace AlmeTro.RPG
 
             skill.Launch(direction,
                 angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                caster: OwnerProxy.transform,
-                usesCDR: usesCDR);
+                t: OwnerProxy.transform,
+                ignoreCooldown: usesCDR);
         }
 
         public void CastDeath(Transform deathTransform)
         {
-            skill.Launch(deathTransform.position, spawnOrigin: deathTransform.position, usesCDR: usesCDR);
+            skill.Launch(deathTransform.position, position: deathTransform.position, ignoreCooldown: usesCDR);
         }
 
         public void CastTarget()
@@ -675,7 +673,7 @@ namespace AlmeTro.RPG
                             PXMath.AngleFromCoordinate(normalised.x,
                                 normalised.y);
 
-                        skill.Launch(normalised, lookAngle, caster: OtherCasterTransform, usesCDR: usesCDR);
+                        skill.Launch(normalised, lookAngle, t: OtherCasterTransform, ignoreCooldown: usesCDR);
                     }
                     else
                     {
@@ -687,7 +685,7 @@ namespace AlmeTro.RPG
                             PXMath.AngleFromCoordinate(normalised.x,
                                 normalised.y);
 
-                        skill.Launch(normalised, lookAngle, caster: OwnerProxy.transform, usesCDR: usesCDR);
+                        skill.Launch(normalised, lookAngle, t: OwnerProxy.transform, ignoreCooldown: usesCDR);
                     }
                 }
                 else
@@ -698,8 +696,8 @@ namespace AlmeTro.RPG
 
                         skill.Launch(direction,
                             angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                            caster: OtherCasterTransform,
-                            usesCDR: usesCDR);
+                            t: OtherCasterTransform,
+                            ignoreCooldown: usesCDR);
                     }
                     else
                     {
@@ -707,8 +705,8 @@ namespace AlmeTro.RPG
 
                         skill.Launch(direction,
                             angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                            caster: OwnerProxy.transform,
-                            usesCDR: usesCDR);
+                            t: OwnerProxy.transform,
+                            ignoreCooldown: usesCDR);
                     }
                 }
             }
@@ -724,7 +722,7 @@ namespace AlmeTro.RPG
                         PXMath.AngleFromCoordinate(normalised.x,
                             normalised.y);
 
-                    skill.Launch(normalised, lookAngle, caster: OtherCasterTransform, usesCDR: usesCDR);
+                    skill.Launch(normalised, lookAngle, t: OtherCasterTransform, ignoreCooldown: usesCDR);
 
                 }
                 else if (OtherCasterTransform != null && TargetSystem.Instance != null &&
@@ -734,15 +732,15 @@ namespace AlmeTro.RPG
 
                     skill.Launch(direction,
                         angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                        caster: OtherCasterTransform,
-                        usesCDR: usesCDR);
+                        t: OtherCasterTransform,
+                        ignoreCooldown: usesCDR);
                 }
                 else if (SpacialOrientation.Instance.controllable)
                 {
                     skill.Launch(SpacialOrientation.Instance.currentThetaPoint,
                         SpacialOrientation.Instance.currentTheta,
-                        caster: OwnerProxy.transform,
-                        usesCDR: usesCDR);
+                        t: OwnerProxy.transform,
+                        ignoreCooldown: usesCDR);
                 }
                 else
                 {
@@ -750,8 +748,8 @@ namespace AlmeTro.RPG
 
                     skill.Launch(direction,
                         angle: ScarletController.Instance.IsFacingRight ? 0 : 180,
-                        caster: OwnerProxy.transform,
-                        usesCDR: usesCDR);
+                        t: OwnerProxy.transform,
+                        ignoreCooldown: usesCDR);
                 }
             }
         }
@@ -785,7 +783,7 @@ namespace AlmeTro.RPG
                     return;
 
                 skill.Launch(TargetSystem.Instance.target.transform.position,
-                    spawnOrigin: TargetSystem.Instance.target.transform.position, usesCDR: usesCDR);
+                    position: TargetSystem.Instance.target.transform.position, ignoreCooldown: usesCDR);
             }
             else
             {
@@ -793,13 +791,13 @@ namespace AlmeTro.RPG
                 {
                     if (PXInputManager.PlayerInput.currentControlScheme != scheme)
                         skill.Launch(AOETargetSensor.Instance.GetMobPosition(),
-                            spawnOrigin: AOETargetSensor.Instance.GetMobPosition(), usesCDR: usesCDR);
+                            position: AOETargetSensor.Instance.GetMobPosition(), ignoreCooldown: usesCDR);
                     else
-                        skill.Launch(GetMousePositionOnWorld(), spawnOrigin: GetMousePositionOnWorld(), usesCDR: usesCDR);
+                        skill.Launch(GetMousePositionOnWorld(), position: GetMousePositionOnWorld(), ignoreCooldown: usesCDR);
                 }
                 else
                 {
-                    skill.Launch(GetMousePositionOnWorld(), spawnOrigin: GetMousePositionOnWorld(), usesCDR: usesCDR);
+                    skill.Launch(GetMousePositionOnWorld(), position: GetMousePositionOnWorld(), ignoreCooldown: usesCDR);
                 }
             }
         }
@@ -811,11 +809,11 @@ namespace AlmeTro.RPG
 
             if (isLyahPassive)
             {
-                skill.Launch(PXMath.RandomRadiusPoint(10f), caster: OwnerProxy.transform, usesCDR: true);
+                skill.Launch(PXMath.RandomRadiusPoint(10f), t: OwnerProxy.transform, ignoreCooldown: true);
             }
             else
             {
-                skill.Launch(PXMath.RandomRadiusPoint(10f), 0, OwnerProxy.transform, usesCDR: usesCDR);
+                skill.Launch(PXMath.RandomRadiusPoint(10f), 0, OwnerProxy.transform, ignoreCooldown: usesCDR);
             }
         }
 

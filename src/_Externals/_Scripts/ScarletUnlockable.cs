@@ -1,10 +1,9 @@
 using HeathenEngineering.SteamworksIntegration;
-using GartaRel.Dialogue;
 using AlmeTro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static JALMEFEN.Language;
+using JALMEFEN.Language;
 using Notion = com.ootii.Messages;
 
 namespace GartaRel

@@ -88,7 +88,7 @@ namespace JALMEFEN.Stats {
             this._base = value;
         }
 
-        public FloatStat(string name, float baseValue, float minValue, float maxValue) {
+        public FloatStat(string name, float baseValue, float minValue = 0f, float maxValue = float.MaxValue) {
             this.name = name;
             this._base = baseValue;
             this.minValue = minValue;

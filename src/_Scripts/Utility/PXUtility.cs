@@ -163,11 +163,13 @@ namespace JALMEFEN.Utility {
 			{ 5, "V" }
 		};
 
-		public static string FloatToRpgString(float value) {
+		public static string FloatToRpgString(this int value) => FloatToRpgString((float)value);
+
+		public static string FloatToRpgString(this float value) {
 			return (value >= 1000000f ? ((value / 1000000f).ToString("0.#", CultureInfo.CurrentCulture) + "M") : (value >= 1000f ? ((value / 1000f).ToString("0.#", CultureInfo.CurrentCulture) + "K") : value.ToString("0.#", CultureInfo.CurrentCulture)));
 		}
 
-		public static string SecondsToClockString(float s, bool force = false) {
+		public static string SecondsToClockString(this float s, bool force = false) {
 			int hours = (int)(s / 3600f);
 			int minutes = (int)((s % 3600f) / 60);
 			int seconds = (int)(s % 60);

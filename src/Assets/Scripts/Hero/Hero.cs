@@ -1,5 +1,4 @@
 using Dravirel.Helpers;
-using Cinemachine;
 using com.ootii.Messages;
 using MoreMountains.Feedbacks;
 using JALMEFEN.Stats;
@@ -14,7 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.Talents;
 using AlmeTro.UI;
-using static TOSRpg;
+using static AlmeTro.RPG.TOSRpg;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,10 +1,7 @@
 using Drawing;
-using PX.Extensions;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Input;
-using PX.Movement;
 using TalvoNo;
-using TalvoNo.Effects;
 using AlmeTro.Chamber;
 using UnityEngine;
 

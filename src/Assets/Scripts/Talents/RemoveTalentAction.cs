@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using JALMEFEN.ActionPipelineSystem;
-using PX.Collectors;
-using PX.Events;
 using JALMEFEN.HitboxSystem;
 using TalvoNo;
 using AlmeTro.ActionPipelineActions;

@@ -3,7 +3,6 @@ using JALMEFEN.HitboxSystem;
 using TalvoNo;
 using UnityEngine;
 using AlmeTro.Responses;
-using AlmeTro.Talents.VFX;
 
 namespace AlmeTro.RPG
 {

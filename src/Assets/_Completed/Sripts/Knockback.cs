@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace AlmeTro.RPG
 {
-    public delegate void KnockbackEventHandler(Vector2 direction);
-
     public class Knockback : MonoBehaviour
     {
         float speed = 300;

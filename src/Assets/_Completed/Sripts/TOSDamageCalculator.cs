@@ -3,7 +3,6 @@ using Dravirel.Helpers;
 using JALMEFEN.HitboxSystem;
 using System;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 namespace AlmeTro.RPG
 {

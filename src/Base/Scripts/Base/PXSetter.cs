@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using JALMEFEN.Audio;
 using JALMEFEN.UI;
 using Dravirel.UI.Structures;
-using Tessera;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

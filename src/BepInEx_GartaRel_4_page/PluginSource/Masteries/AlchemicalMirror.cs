@@ -94,7 +94,7 @@ namespace GartaRel.Masteries
             
             if (charges == 0)
             {
-                _heroProxy.RemoveTalentFromProxyLists(id: "alchemicalmirrorbuffviewer");
+                _heroProxy.RemoveTalentFromProxyLists("alchemicalmirrorbuffviewer", 0, true);
             }
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using JALMEFEN.Audio;
 using JALMEFEN.Input;
-using JALMEFEN.Space;
-using JALMEFEN.SpaceTime;
 using MoreMountains.Feedbacks;
 using JALMEFEN.Utility;
 using AlmeTro;

@@ -14,7 +14,7 @@ namespace JALMEFEN.UI
         private Tween _mainTween;
         private Tween _bgTween;
         
-        public void Init(float startProgress)
+        public void Init(float startProgress = 0f)
         {
             mainProgressBar.fillAmount = startProgress;
             if (bgProgressBar != null)
@@ -27,7 +27,7 @@ namespace JALMEFEN.UI
         {
             normalized = Mathf.Clamp(normalized, 0, 1);
 
-            if (Math.Abs(_lastBuffer - normalized) > 0.01f)
+            if (System.Math.Abs(_lastBuffer - normalized) > 0.01f)
             {
                 var decreasing = _lastBuffer > normalized;
                 _lastBuffer = normalized;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using ootii.Messaging;
 using JALMEFEN.Audio;
 using JALMEFEN.Input;
 using JALMEFEN.Settings;

@@ -56,7 +56,7 @@ namespace JALMEFEN.UI
             current = target;
             current.Open();
 
-            if (GameManager.Instance != null) GameManager.Instance.StartFreeze();
+            if (GameManager.Instance != null) GameManager.Instance.StartFreeze(-1);
             OnOpenUI?.Invoke();
 
             if (!target.HasTab) return;

@@ -1,4 +1,3 @@
-using PX.ItemSystem;
 using UnityEngine;
 
 namespace AlmeTro.Currency

@@ -3,6 +3,7 @@ namespace TalvoNo
     public enum ActionLoadMode
     {
         AtStartOfInit,
-        AtEndOfInit
+        AtEndOfInit,
+        Normal = AtStartOfInit
     }
 }

@@ -1,6 +1,6 @@
 namespace GartaRel {
     public enum AllyType
     {
-        Champion, Summon, Sentry
+        Champion, Summon, Sentry, Minion = Summon, Sentries = Sentry
     }
 }

@@ -1,14 +1,7 @@
 using UnityEngine;
-using JALMEFEN.WeaponNamespace;
 using DG.Tweening;
-using PXActionPipeline;
 using PXSpawnSystem;
-using PXFeedback;
-using JALMEFEN.EnemyManager;
 using JALMEFEN.HitboxSystem;
-using JALMEFEN.PlayerSystem;
-using PXUtility;
-using JALMEFEN.Mechanics;
 
 //Namespace for ActionPipelineFramework
 namespace JALMEFEN.ActionPipelineSystem

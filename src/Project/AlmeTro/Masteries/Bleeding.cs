@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using com.ootii.Messages;
-using PixelCrushers.DialogueSystem;
 using Dravirel.Helpers;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
@@ -18,6 +17,7 @@ using AlmeTro.Talents;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using ActionPipelineActions = AlmeTro.ActionPipelineActions;
 
 namespace GartaRel.Masteries
 {
@@ -96,7 +96,7 @@ namespace GartaRel.Masteries
         private void OnBlacksmithWeaponHit(Payload payload)
         {
             DamageAction dataCast = payload.action as DamageAction;
-            if (dataCast == null || payload.hook != TriggerHook.StartPreAction || !payload.isEmitter) return;
+            if (dataCast == null || payload.hook != LifeCycleHook.OnPreExecute || !payload.isEmitter) return;
             if (dataCast.caster.faction != HitboxFaction.Smith && dataCast.caster.secondaryFaction != HitboxFaction.Smith) return;
 
             _receiverCache = dataCast.target.Owner.GetComponent<TOSTalentProxy>();

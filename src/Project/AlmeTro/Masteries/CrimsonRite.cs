@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Globalization;
 using com.ootii.Messages;
-using PixelCrushers.DialogueSystem;
 using Dravirel.Helpers;
 using JALMEFEN.ActionPipelineSystem;
-using PX.CombatPositions;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Language;
 using JALMEFEN.Stats;
@@ -89,7 +87,7 @@ namespace GartaRel.Masteries
         private void OnBloodmancerWeaponAttack(Payload payload)
         {
             DamageAction dataCast = payload.action as DamageAction;
-            if (dataCast == null || payload.hook != TriggerHook.StartPreAction) return;
+            if (dataCast == null || payload.hook != LifeCycleHook.OnPreExecute) return;
             if (dataCast.caster.faction != HitboxFaction.Bloodmancer && dataCast.caster.secondaryFaction != HitboxFaction.Bloodmancer) return;
             if (!payload.isEmitter) return;
 
@@ -126,7 +124,7 @@ namespace GartaRel.Masteries
                 if (action != null)
                 {
                     extra.Setup(ID, 0, action.caster._damageActionHandler, action.target.damageHandler,
-                        physical, _hitbox, action.target);
+                        physical, _hitbox, action.target, false);
                     extra.caster.element = HitboxElement.Magical;
                     ActionPipeline.Instance.DeclareMessage(extra);
                 }

@@ -1,10 +1,8 @@
 using DG.Tweening;
 using Lean.Pool;
 using JALMEFEN.Audio;
-using PX.ResourceSystem;
 using JALMEFEN.Skills;
 using Dravirel.Helpers;
-using Dravirel.Localization;
 using AlmeTro.RPG;
 using UnityEngine;
 

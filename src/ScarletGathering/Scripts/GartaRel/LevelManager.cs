@@ -1,9 +1,6 @@
 using System;
 using DebuggingEssentials;
-using PX.Localization;
 using JALMEFEN.Stats;
-using Dravirel.Localization;
-using UI.Screens;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Lean.Pool;
 using Dravirel.Helpers;
 using AlmeTro.RPG;
-using AlmeTro.VFX;
 using UnityEngine;
 
 namespace GartaRel

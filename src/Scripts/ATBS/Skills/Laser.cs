@@ -57,7 +57,7 @@ namespace JALMEFEN.Skills
             
             _sensor.Pulse();
 
-            var finalPosition = _sensor.ObstructedBy != null ? _sensor.ObstructionRayHit.point : _parent.position + _direction * _range;
+            var finalPosition = _sensor.ObstructedBy != null ? (Vector3)_sensor.ObstructionRayHit.point : _parent.position + _direction * _range;
             _line.SetPosition(1, finalPosition);
             _vfx.transform.position = finalPosition;
             _line.SetPosition(0, _parent.position);

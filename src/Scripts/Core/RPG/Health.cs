@@ -13,6 +13,7 @@ using Dravirel.Helpers;
 using AlmeTro.ActionPipelineActions;
 using AlmeTro.Responses;
 using AlmeTro.Talents;
+using GartaRel;
 using UnityEngine;
 using Vector2 = UnityEngine.Vector2;
 
@@ -123,7 +124,7 @@ namespace AlmeTro.RPG
             Add(Hero.Instance.Stats.GetFloatStat("HPRegen").Current, false, false, false);
         }
         
-        public void DirectDamage(float damage, bool showMeter)
+        public void DirectDamage(float damage, bool showMeter = true)
         {
             if (damage >= Attribute.Current)
             {

@@ -1,4 +1,3 @@
-using NTC.OverlapChecker;
 using SensorToolkit;
 using Sirenix.OdinInspector;
 using AlmeTro.RPG;

@@ -1,5 +1,4 @@
 using Lean.Pool;
-using PX.Tools.Time;
 using Dravirel.Helpers;
 using AlmeTro;
 using AlmeTro.RPG;

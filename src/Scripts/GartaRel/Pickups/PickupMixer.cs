@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Lean.Pool;
-using NTC.OverlapChecker;
 using SensorToolkit;
 using Sirenix.OdinInspector;
 using AlmeTro.RPG;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Lean.Pool;
-using NTC.OverlapChecker;
 using Dravirel.Helpers;
 using SensorToolkit;
 using Sirenix.OdinInspector;

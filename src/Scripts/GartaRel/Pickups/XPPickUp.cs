@@ -4,13 +4,9 @@ using DG.Tweening;
 using Lean.Pool;
 using MoreMountains.Feedbacks;
 using Dravirel.Helpers;
-using Dravirel.Localization;
 using GartaRel.Allies.Mission;
 using AlmeTro;
-using AlmeTro.Core.V2.Core;
-using AlmeTro.Quests;
 using AlmeTro.RPG;
-using AlmeTro.RPG.Attributes;
 using UnityEngine;
 
 namespace GartaRel

@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using Lean.Pool;
-using PX.Languages;
 using JALMEFEN.UI;
 using Dravirel.Helpers;
 using GartaRel;
 using TMPro;
 using UnityEngine;
 using GartaRel.UI;
-using Painters;
-using Dravirel.Mathematics;
 using JALMEFEN.Settings;
-using TalvoNo.Progression;
 using AlmeTro.Talents;
 using Random = Unity.Mathematics.Random;
 

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Lean.Pool;
 using JALMEFEN.Stats;
 using Dravirel.Helpers;
-using Sirenix.Serialization;
 using AlmeTro.FX;
 using AlmeTro.Talents;
 using UnityEngine;
-using PX.StatusEffectSystem;
 using TalvoNo;
 using AlmeTro.ActionPipelineActions;
 

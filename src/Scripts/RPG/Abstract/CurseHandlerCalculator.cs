@@ -3,7 +3,6 @@ using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using GartaRel;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using AlmeTro.Chamber;
 using AlmeTro.Talents;
 using UnityEngine;

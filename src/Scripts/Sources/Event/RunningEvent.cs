@@ -1,6 +1,5 @@
 using TALSAREL;
 using AlmeTro;
-using AlmeTro.Helpers;
 using Unity.Mathematics;
 using Lean.Pool;
 using JALMEFEN.Math;
@@ -22,7 +21,7 @@ namespace GartaRel
         public int mobAmount = 15;
         public int mobGridDistance = 2;
 
-        private static Vector3 Position => RPG.Hero.Instance.transform.position;
+        private static Vector3 Position => AlmeTro.RPG.Hero.Instance.transform.position;
 
         public void Start()
         {
@@ -45,7 +44,7 @@ namespace GartaRel
             
             Invoke(nameof(DoEvent), normalDelay * 60);
 
-            if (RPG.Hero.Instance == null)
+            if (AlmeTro.RPG.Hero.Instance == null)
                 return;
 
             var heroPos = Position + PXMath.RandomTorusPoint(50f, 60f);
@@ -88,7 +87,7 @@ namespace GartaRel
         public void Spawn(Vector3 v, Vector3 sum)
         {
             var enemy = LeanPool.Spawn(mobPrefab, v, quaternion.identity);
-            enemy.SetTarget(RPG.Hero.Instance.transform.position + sum);
+            enemy.SetTarget(AlmeTro.RPG.Hero.Instance.transform.position + sum);
         }
     }
 }

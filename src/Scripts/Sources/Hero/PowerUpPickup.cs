@@ -19,7 +19,7 @@ namespace GartaRel
 
         private bool _picked;
 
-        private Vector3 HeroPos => RPG.Hero.Instance.transform.position;
+        private Vector3 HeroPos => AlmeTro.RPG.Hero.Instance.transform.position;
         private Vector3 Pos => transform.position;
 
         private void OnEnable()
@@ -42,8 +42,8 @@ namespace GartaRel
             if (feedback != null)
                 feedback.PlayFeedbacks();
 
-            RPG.Hero.Instance.powerPickups[(int)type]++;
-            RPG.Hero.Instance.CheckPowerUps();
+            AlmeTro.RPG.Hero.Instance.powerPickups[(int)type]++;
+            AlmeTro.RPG.Hero.Instance.CheckPowerUps();
 
             var delta = (Pos - HeroPos).normalized;
 

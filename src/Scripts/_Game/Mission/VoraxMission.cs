@@ -1,7 +1,6 @@
 using System.Globalization;
 using JALMEFEN.Language;
 using TALSAREL.Instances;
-using PXMonsters.TimesTopia;
 using GartaRel.Allies.Mission;
 using AlmeTro.RPG;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using PX.AI;
 using TALSAREL.Instances;
 using UnityEngine;
 

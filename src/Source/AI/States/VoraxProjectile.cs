@@ -1,5 +1,4 @@
 using System.Collections;
-using PX.AI;
 using JALMEFEN.Skills;
 using UnityEngine;
 

@@ -36,10 +36,10 @@ namespace JALMEFEN.Skills.Instances
 
                 var direction = PXMath.EulerAngleDecomposition(angle + angleOffset) * _data.spawnRadius;
 
-                var projectile = Launch(pos + direction, Vector2.zero, _data.duration, 1, 0);
+                var projectile = Launch(pos + direction, Vector2.zero, _data.duration, 1, 0, false, 0, 1);
                 var sensor = projectile.gameObject.AddComponent<RangeSensor2D>();
                 sensor.SensorRange = _data.detectRange;
-                sensor.DetectsOnLayers = LayerMask.GetMask(Skill.type == SkillType.Player ? "Enemy" : "Ally");
+                sensor.DetectsOnLayers = LayerMask.GetMask(Skill.type == HitType.Enemy ? "Enemy" : "Ally");
                 sensor.SensorUpdateMode = RangeSensor2D.UpdateMode.Manual;
 
                 var info = new GuideInfo(projectile, sensor);

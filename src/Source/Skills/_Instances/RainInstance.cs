@@ -52,7 +52,7 @@ namespace JALMEFEN.Skills.Instances
             var offset = PXMath.EulerAngleDecomposition(_data.angle + angle + 180) * _data.distance;
 
             Launch(pos - offset * ((_data.amount - 1) / 2f) + offset * i, velocity, _data.duration,
-                _data.maxCollisions, 0, _data.boomerang, _data.backSpeed);
+                _data.maxCollisions, 0, _data.boomerang, _data.backSpeed, 1);
         }
     }
 }

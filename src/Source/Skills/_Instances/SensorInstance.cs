@@ -48,7 +48,7 @@ namespace JALMEFEN.Skills.Instances
             _sensor = Instantiate(go, Skill.owner.transform).GetComponent<RangeSensor2D>();
 
             _sensor.SensorRange = _data.range;
-            _sensor.DetectsOnLayers = LayerMask.GetMask(Skill.type == SkillType.Player ? "Enemy" : "Ally");
+            _sensor.DetectsOnLayers = LayerMask.GetMask(Skill.type == HitType.Enemy ? "Enemy" : "Ally");
         }
 
         public override void Cast(Skill skillRefresher = null)

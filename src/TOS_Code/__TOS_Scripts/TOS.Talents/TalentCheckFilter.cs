@@ -4,7 +4,7 @@ using System.Linq;
 using TalvoNo;
 using UnityEngine;
 using ActionPipelineActions = AlmeTro.ActionPipelineActions;
-using TalentCheckType = AlmeTro.Items.TalentCheckType;
+using TalentCheckType = AlmeTro.Talents.TalentCheckType;
 
 namespace AlmeTro.Talents
 {

@@ -5,8 +5,6 @@ using Lean.Pool;
 using MoreMountains.Feedbacks;
 using Dravirel.Helpers;
 using JALMEFEN.ActionPipelineSystem;
-using PX.Attributes;
-using PX.Collections.Currency;
 using JALMEFEN.Language;
 using JALMEFEN.Skills;
 using GartaRel;

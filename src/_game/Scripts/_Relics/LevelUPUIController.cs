@@ -12,7 +12,6 @@ using AlmeTro;
 using AlmeTro.RPG;
 using TalvoNo;
 using UnityEngine;
-using XftWeapon;
 using TMPro;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.UI;

@@ -4,7 +4,6 @@ using MoreMountains.Feedbacks;
 using Dravirel.Helpers;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Math;
-using JALMEFEN.Patterns;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -105,7 +105,7 @@ namespace GartaRel.UI.Controllers
             weaponIcon.sprite = weapon.icon;
             weaponName.text = weapon.TalentName;
             weaponType.text = weapon.TalentSubType();
-            weaponDamageType.sprite = weapon.TalentHitType() == HitType.Physical
+            weaponDamageType.sprite = weapon.TalentHitType() == JALMEFEN.Skills.HitboxType.Physical
                 ? physicTypeBg
                 : magicTypeBg;
             weaponDescription.text = weapon.ToString();
@@ -121,7 +121,7 @@ namespace GartaRel.UI.Controllers
             ultimate.SetSelected(true);
             UltimateSelected(data);
 
-            ScarletSave.Instance.RegisterTalent(data.GetState(), false);
+            ScarletSave.Instance.RegisterTalent(data.GetState(), false, true);
         }
 
         void InitPassive()
@@ -248,7 +248,7 @@ namespace GartaRel.UI.Controllers
             coin -= price;
             AudioManager.Play(talent.talentLevel == 4 ? "talent-upgrade-max" : "talent-upgrade", "ui");
 
-            ScarletSave.Instance.RegisterTalent(talent.GetState(), false);
+            ScarletSave.Instance.RegisterTalent(talent.GetState(), false, true);
 
             Set(CurrentHero);
         }

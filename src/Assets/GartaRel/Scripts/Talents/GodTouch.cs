@@ -25,7 +25,7 @@ public class GodTouch : MonoBehaviour
 
         if (_sensor2D.DetectedObjects.Count <= 0)
         {
-            Hero.Instance.TalentProxy.RemoveTalentFromProxyLists("godtouchgift", hasPriority: true);
+            Hero.Instance.TalentProxy.RemoveTalentFromProxyLists("godtouchgift", 0, true);
             return;
         }
 
@@ -51,5 +51,5 @@ public class GodTouch : MonoBehaviour
     }
 
     private void OnDisable() =>
-        Hero.Instance.TalentProxy.RemoveTalentFromProxyLists("godtouchgift", hasPriority: true);
+        Hero.Instance.TalentProxy.RemoveTalentFromProxyLists("godtouchgift", 0, true);
 }

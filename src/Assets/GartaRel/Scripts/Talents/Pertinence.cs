@@ -6,7 +6,6 @@ using TalvoNo;
 using AlmeTro.RPG;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static UnityEngine.Rendering.DebugUI;
 
 public class Pertinence : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using PX;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

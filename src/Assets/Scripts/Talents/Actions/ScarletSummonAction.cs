@@ -1,16 +1,12 @@
 using System;
 using System.Linq;
-using PX;
-using PX.Helpers;
 using JALMEFEN.Math;
 using JALMEFEN.Skills;
 using JALMEFEN.Stats;
 using TalvoNo;
 using GartaRel;
-using GartaRel.CoreSystems;
 using GartaRel.Masteries;
 using GartaRel.Relics;
-using GartaRel.Shuffling;
 using AlmeTro.RPG;
 using Unity.Mathematics;
 using UnityEngine;

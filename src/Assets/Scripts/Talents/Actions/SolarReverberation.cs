@@ -1,15 +1,10 @@
-using pooling;
 using JALMEFEN.Skills;
 using GartaRel.Masteries;
 using AlmeTro.RPG;
-using AlmeTro.RPG.Events;
 using UnityEngine;
 using JALMEFEN.DayCycle.Time;
-using PX;
 using JALMEFEN.HitboxSystem;
 using AlmeTro.Talents;
-using PX.MapSectors;
-using GartaRel.CoreSystems;
 
 namespace Game.Scripts.Talents.Actions
 {

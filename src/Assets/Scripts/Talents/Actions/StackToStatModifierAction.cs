@@ -4,7 +4,6 @@ using JALMEFEN.Stats;
 using TalvoNo;
 using GartaRel.Masteries;
 using AlmeTro.RPG;
-using AlmeTro.RPG.Events;
 using Action = TalvoNo.Action;
 
 namespace Game.Scripts.Talents.Actions

@@ -1,8 +1,5 @@
 using System;
 using com.ootii.Messages;
-using PX;
-using PX.Economy.Rewards;
-using PX.Loot;
 using TalvoNo;
 using UnityEngine;
 using Action = TalvoNo.Action;

@@ -1,10 +1,8 @@
 using System;
-using PX;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using TalvoNo;
-using AlmeTro.Actions;
 using AlmeTro.RPG;
 using UnityEngine;
 using Action = TalvoNo.Action;

@@ -2,14 +2,12 @@ using System;
 using System.Linq;
 using com.ootii.Messages;
 using GartaRel;
-using GartaRel.CoreSystems;
 using AlmeTro.RPG;
 using Unity.Mathematics;
 using UnityEngine;
 using TalvoNo;
 using JALMEFEN.Stats;
 using JALMEFEN.Math;
-using PX.Helpers;
 using Action = TalvoNo.Action;
 
 namespace Game.Scripts.Talents.Actions

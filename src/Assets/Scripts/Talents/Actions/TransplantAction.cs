@@ -3,8 +3,6 @@ using System.Linq;
 using JALMEFEN.ActionPipelineSystem;
 using TalvoNo;
 using GartaRel;
-using GartaRel.CoreSystems;
-using GartaRel.Relics.Talents;
 using AlmeTro.RPG;
 using UnityEngine;
 using Action = TalvoNo.Action;

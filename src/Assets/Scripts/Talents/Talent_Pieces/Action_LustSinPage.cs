@@ -3,7 +3,6 @@ using JALMEFEN.Stats;
 using TalvoNo;
 using AlmeTro.RPG;
 using AlmeTro.ActionPipelineActions;
-using AlmeTro.RPG.UI;
 using UnityEngine;
 
 using Hero = AlmeTro.RPG.Hero;

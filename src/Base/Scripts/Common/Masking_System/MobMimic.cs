@@ -1,4 +1,3 @@
-using Common.Pool_System;
 using Dravirel.Helpers;
 using AlmeTro.Talents;
 using UnityEngine;

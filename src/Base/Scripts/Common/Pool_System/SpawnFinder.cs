@@ -6,7 +6,6 @@ using JALMEFEN.Math;
 using PXSpawnSystem;
 using Dravirel.Helpers;
 using SensorToolkit;
-using Tessera;
 using UnityEngine;
 
 namespace PXSpawnSystem

@@ -2,14 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GDK.Animation;
 using Lean.Pool;
-using NodeCanvas.Tasks.Actions;
 using PXSpawnSystem;
 using Dravirel.Helpers;
 using AlmeTro.Talents;
 using UnityEngine;
-using Logger = Dravirel.Logs.Logger;
 using Sequence = DG.Tweening.Sequence;
 
 namespace PXSpawnSystem

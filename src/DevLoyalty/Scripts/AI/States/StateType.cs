@@ -1,8 +1,5 @@
-using Pathfinding;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using JALMEFEN.WeaponNamespace;
-using PXUtility;
 
 namespace TALSAREL
 {

@@ -1,5 +1,4 @@
 using System;
-using JALMEFEN.PlayerSystem;
 using UnityEngine;
 
 namespace JALMEFEN.DayCycle.DayCycle

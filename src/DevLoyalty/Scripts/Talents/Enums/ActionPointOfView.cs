@@ -2,6 +2,6 @@ namespace TalvoNo
 {
     public enum ActionPointOfView
     {
-        Caster,Target
+        Caster,Target, Self = Caster
     }
 }

@@ -6,6 +6,7 @@ namespace TalvoNo
         OnPostPublish,
         OnPreExecute,
         OnComplete,
-        OnCancel
+        OnCancel,
+        OnEffect = OnComplete
     }
 }

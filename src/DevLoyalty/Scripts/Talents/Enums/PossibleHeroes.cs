@@ -12,6 +12,7 @@ namespace TalvoNo
         Lyah,
         None
         ,
-        Maeve
+        Maeve,
+        Unspecified = None
     }
 }

@@ -2,6 +2,6 @@ namespace TalvoNo
 {
     public enum TalentRarity 
     { 
-        Common, Uncommon, Rare, Epic, Legendary, DontApply
+        Common, Uncommon, Rare, Epic, Legendary, DontApply, None = DontApply
     }
 }

@@ -3,6 +3,7 @@ namespace TalvoNo
     public enum TriggerType
     {
         OnStart  ,
+        None = OnStart,
         OnHit      ,
         OnAttack   ,
         OnDeath    ,

@@ -5,6 +5,6 @@ namespace AlmeTro.RPG
     /// </summary>
     public enum XpModifierType
     {
-        Rate, Add
+        Rate, Add, Multiply = Rate
     }
 }

@@ -1,17 +1,8 @@
 using System;
 using UnityEngine;
-using JALMEFEN.WeaponNamespace;
 using Sirenix.OdinInspector;
 using DG.Tweening;
-using PXUtility;
-using JALMEFEN.FeedbackNamespace;
-using PXFeedback;
-using JALMEFEN.EnemyManager;
 using PXForce;
-using JALMEFEN.PlayerSystem;
-using JALMEFEN.SkillNamespace;
-using GartaRel.Feedback;
-using GartaRel.Player;
 using GartaRel.Talents;
 using UnityEngine.UI;
 

@@ -7,7 +7,7 @@ namespace JALMEFEN.HitboxSystem
     /// </summary>
     public enum HitboxElement
     {
-        None, Blood, Dark, Fire, Ice, Nature, Sacred, Physical, Magical, Faith, Perseverance, Occultism
+        None, Blood, Dark, Fire, Ice, Nature, Sacred, Physical, Magical, Faith, Perseverance, Occultism, Base = None
     }
 
     #endregion

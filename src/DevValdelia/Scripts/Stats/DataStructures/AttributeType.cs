@@ -1,5 +1,4 @@
 using JALMEFEN.ActionPipelineSystem;
-using JALMEFEN.PlayerSystem;
 using Sirenix.OdinInspector;
 using UnityEngine;
 
@@ -8,6 +7,6 @@ namespace JALMEFEN.Stats
     // It helps us identify how a value should be calculated.
     public enum AttributeType
     {
-        Simple, Percentage, BasePercentage, FlatPercentage
+        Simple, Percentage, BasePercentage, FlatPercentage, Flat = Simple
     }   
 }

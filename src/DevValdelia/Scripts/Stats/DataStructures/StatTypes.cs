@@ -1,6 +1,5 @@
 using System;
 using JALMEFEN.ActionPipelineSystem;
-using JALMEFEN.PlayerSystem;
 using Sirenix.OdinInspector;
 using Unity.Mathematics;
 using UnityEngine;

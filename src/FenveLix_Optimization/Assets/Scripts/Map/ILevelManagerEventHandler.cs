@@ -1,10 +1,6 @@
 using UnityEngine;
 using TalvoNo;
 using PXWorld;
-using PXFeedback;
-using JALMEFEN.PlayerSystem;
-using GartaRel.Player;
-using JALMEFEN.FeedbackNamespace;
 using GartaRel.Talents;
 
 namespace GartaRel

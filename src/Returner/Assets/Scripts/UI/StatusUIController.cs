@@ -191,18 +191,18 @@ namespace GartaRel.UI
             var health = ally.health;
             weaponNameTMP.text = JALMEFEN.Language.Intl.Get(ally.weapon.id, ally.weapon.fallback);
             hpTMP.text = $"{health.Attribute.Current}/{health.Attribute.Max}";
-            attackTMP.text = stats.GetFloatStat(ally.damageType == Damage.DamageType.Physical ? "PhysicalPower" : "MagicPower")
+            attackTMP.text = stats.GetFloatStat(ally.damageType == JALMEFEN.Skills.HitboxType.Physical ? "PhysicalPower" : "MagicPower")
                 .Current.ToString(CultureInfo.CurrentCulture);
             armorTMP.text = stats.GetFloatStat("Armor").Current.ToString(CultureInfo.CurrentCulture);
             magicArmorTMP.text = stats.GetFloatStat("MagicArmor").Current.ToString(CultureInfo.CurrentCulture);
             moveSpeedTMP.text = stats.GetFloatStat("MoveSpeed").Current.ToString(CultureInfo.CurrentCulture);
-            attackNameTMP.key = ally.damageType == Damage.DamageType.Physical
+            attackNameTMP.key = ally.damageType == JALMEFEN.Skills.HitboxType.Physical
                 ? "physical-power"
                 : "magic-power";
-            attackNameTMP.fallback = ally.damageType == Damage.DamageType.Physical
+            attackNameTMP.fallback = ally.damageType == JALMEFEN.Skills.HitboxType.Physical
                 ? "Physical Power"
                 : "Magic Power";
-            damagePowerIcon.sprite = ally.damageType == Damage.DamageType.Physical ? physicalPower : magicalPower;
+            damagePowerIcon.sprite = ally.damageType == JALMEFEN.Skills.HitboxType.Physical ? physicalPower : magicalPower;
         }
 
         private void InitArmory()

@@ -1,5 +1,4 @@
 using System;
-using DefaultNamespace;
 using JALMEFEN.Input;
 using JALMEFEN.Math;
 using UnityEngine;

@@ -10,11 +10,11 @@ namespace JALMEFEN.Stats
         public int sk;
         public AttributeType type;
 
-        public AttributeModifier(float value, string source, int sk, AttributeType type)
+        public AttributeModifier(float value, string source, int layer = 0, AttributeType type = AttributeType.Simple)
         {
             this.value = value;
             this.source = source;
-            this.sk = sk;
+            this.sk = layer;
             this.type = type;
         }
     }

@@ -1,6 +1,6 @@
-using I2.Loc;
 using TMPro;
 using UnityEngine;
+using AlmeTro;
 
 namespace GartaRel
 {

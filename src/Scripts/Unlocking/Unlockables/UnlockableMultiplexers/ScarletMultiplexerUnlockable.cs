@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using com.ootii.Messages;
-using PXUnlock;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

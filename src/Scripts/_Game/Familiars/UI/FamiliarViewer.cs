@@ -1,5 +1,4 @@
 using System;
-using PXCore.Events;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using GartaRel;
 using AlmeTro.RPG;
-using TOS.SkillSystem;
 using UnityEngine;
 using TalvoNo;
 

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using PX;
 using JALMEFEN.Language;
 using JALMEFEN.Utility;
 using TMPro;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using DG.Tweening;
 using Lean.Pool;
-using PX;
 using JALMEFEN.Audio;
 using JALMEFEN.UI;
 using JALMEFEN.Utility;

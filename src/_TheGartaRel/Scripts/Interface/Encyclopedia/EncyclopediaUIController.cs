@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using DG.Tweening;
-using PX;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Input;
 using JALMEFEN.Language;
@@ -218,10 +217,10 @@ namespace GartaRel.UI
             weaponNameTmp.text = talent.TalentName;
             weaponTypeTmp.text = talent.TalentSubType();
             weaponDescriptionTmp.text = talent.ToString();
-            weaponDamageTypeTmp.text = (talent.TalentHitType() == TalvoNo.TalentHitType.Physic)
+            weaponDamageTypeTmp.text = (talent.TalentHitType() == JALMEFEN.Skills.HitboxType.Physical)
                 ? Intl.Get("physical-damage", "Physical Damage")
                 : Intl.Get("magic-damage", "Magic Damage");
-            weaponDamageTypeIcon.sprite = (talent.TalentHitType() == TalvoNo.TalentHitType.Physic)
+            weaponDamageTypeIcon.sprite = (talent.TalentHitType() == JALMEFEN.Skills.HitboxType.Physical)
                 ? physicTypeBg
                 : magicTypeBg;
 
@@ -362,7 +361,7 @@ namespace GartaRel.UI
 
             if (hitbox != null)
             {
-                powerIcon.sprite = hitbox.element == ElementalType.Physic ? physicalSprite : magicSprite;
+                powerIcon.sprite = hitbox.element == HitboxElement.Physical ? physicalSprite : magicSprite;
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using PX;
 using JALMEFEN.UI;
 using AlmeTro.Talents;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Globalization;
 using JALMEFEN.UI;
 using JALMEFEN.UI.Tooltip;
 using AlmeTro.RPG;
-using AlmeTro.RPG.Abstracts;
 using TMPro;
 using UnityEngine;
 using static AlmeTro.RPG.TOSRpg;

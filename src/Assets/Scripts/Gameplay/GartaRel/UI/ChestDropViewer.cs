@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JALMEFEN.UI;
 using AlmeTro;
-using AlmeTro.Core;
 using AlmeTro.Currency;
 using AlmeTro.RPG;
 using TalvoNo;
@@ -104,7 +103,7 @@ namespace GartaRel.Talents
                     case TalentType.Weapon:
                     case TalentType.Fusion:
                         weaponLevel.gameObject.SetActive(true);
-                        bg.sprite = talent.TalentHitType() == HitType.Physic ? physicTypeBg : magicTypeBg;
+                        bg.sprite = talent.TalentHitType() == JALMEFEN.Skills.HitboxType.Physical ? physicTypeBg : magicTypeBg;
                         weaponLevel.sprite = levels[talent.talentLevel + (isNew ? 0 : 1)];
                         break;
                     case TalentType.Ability:

@@ -121,7 +121,7 @@ namespace GartaRel.Talents
                         weaponType.gameObject.SetActive(true);
                         weaponType.sprite = talent.TalentHitType() switch
                         {
-                            HitType.Physical => physicType,
+                            JALMEFEN.Skills.HitboxType.Physical => physicType,
                             _ => magicType
                         };
                         weaponLevel.sprite = levels[talent.talentLevel + (isNew ? 0 : 1)];

@@ -4,7 +4,6 @@ using Dravirel.Helpers;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.Stats;
 using GartaRel;
-using GartaRel.InteractionSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;

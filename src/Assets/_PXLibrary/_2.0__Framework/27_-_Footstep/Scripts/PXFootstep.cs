@@ -1,4 +1,3 @@
-using PrincessAura;
 using JALMEFEN.Audio;
 using Dravirel.Helpers;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using JALMEFEN.Stats;
 using JALMEFEN.ActionPipelineSystem;
 using TalvoNo;
 using JALMEFEN.HitboxSystem;
-using Dravirel.Input;
 using UnityEngine;
 
 

@@ -4,7 +4,6 @@ using TalvoNo;
 using GartaRel;
 using JALMEFEN.Stats;
 using Lean.Pool;
-using PX.VFXSystem;
 using MoreMountains.Feedbacks;
 using com.ootii.Messages;
 

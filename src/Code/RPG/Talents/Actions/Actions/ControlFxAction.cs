@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TalvoNo;
-using PX.VFXSystem;
 using MoreMountains.Feedbacks;
 using Lean.Pool;
 using JALMEFEN.ActionPipelineSystem;

@@ -6,7 +6,6 @@ using TalvoNo;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
-using GartaRel.AI;
 using AlmeTro.Talents;
 using GartaRel.Talents;
 

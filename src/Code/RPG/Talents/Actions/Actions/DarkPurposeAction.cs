@@ -4,7 +4,6 @@ using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using com.ootii.Messages;
 using GartaRel;
-using EvolveUtils;
 
 namespace AlmeTro.RPG
 {

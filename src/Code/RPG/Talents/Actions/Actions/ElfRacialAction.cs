@@ -7,7 +7,6 @@ using TalvoNo;
 using JALMEFEN.ActionPipelineSystem;
 using GartaRel;
 using Dravirel.Helpers;
-using EvolveUtils;
 
 namespace AlmeTro.RPG
 {

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common;
-using Deprecated.Mocks;
 using DG.Tweening;
 using Lean.Pool;
-using Lean.Transition;
-using ModularFramework.Core;
 using MoreMountains.Feedbacks;
 using Dravirel.Helpers;
 using AlmeTro;
-using AlmeTro.Abilities.Relics.Nuckelavee;
 using AlmeTro.RPG;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using ActionCode.Audio;
 using DG.Tweening;
 using MoreMountains.Feedbacks;
 using JALMEFEN.Input;
@@ -10,8 +9,6 @@ using Dravirel.Helpers;
 using AlmeTro.Movement;
 using AlmeTro.RPG;
 using UnityEngine;
-using TOSData.Global;
-using AlmeTro.GameWorld;
 using JALMEFEN.UI;
 using com.ootii.Messages;
 using TalvoNo;

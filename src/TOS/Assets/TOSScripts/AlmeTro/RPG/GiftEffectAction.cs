@@ -2,7 +2,6 @@ using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using TalvoNo;
 using Dravirel.Helpers;
-using Dravirel.Rendering;
 using GartaRel;
 using Sirenix.OdinInspector;
 using System.Linq;
@@ -49,16 +48,16 @@ namespace AlmeTro.RPG
                 (
                     new GiftAction
                     (
-                        talent: talent,
-                        giftedID: gifted.id,
-                        giftScale: giftScale ? OwnerTalent.talentLevel : 0,
-                        rarityLvl: giftScale ? OwnerTalent.rarityLvl : TalentRarity.None,
-                        sender: _casterProxy, // source
-                        giftedTo: receiver is ActionPointOfView.Self ? _casterProxy : _targetProxy, //Gifted
-                        giftActionHandler: _casterProxy.giftActionHandler,
-                        giftActionHandlerReceiver: receiver is ActionPointOfView.Self ? _casterProxy.giftActionHandlerReceiver : _targetProxy.giftActionHandlerReceiver,
-                        isMaleficent: isMaleficent,
-                        name: OwnerTalent.id
+                        talent,
+                        gifted.id,
+                        giftScale ? OwnerTalent.talentLevel : 0,
+                        giftScale ? OwnerTalent.rarityLvl : TalentRarity.None,
+                        _casterProxy, // source
+                        receiver is ActionPointOfView.Self ? _casterProxy : _targetProxy, //Gifted
+                        _casterProxy.giftActionHandler,
+                        receiver is ActionPointOfView.Self ? _casterProxy.giftActionHandlerReceiver : _targetProxy.giftActionHandlerReceiver,
+                        isMaleficent,
+                        OwnerTalent.id
                     )
                 );
 
@@ -77,16 +76,16 @@ namespace AlmeTro.RPG
                 (
                     new GiftAction
                     (
-                        talent: talent,
-                        giftedID: gifted.id,
-                        giftScale: giftScale ? OwnerTalent.talentLevel : 0,
-                        rarityLvl: giftScale ? OwnerTalent.rarityLvl : TalentRarity.None,
-                        sender: _casterProxy,
-                        giftedTo: _casterProxy,
-                        giftActionHandler: _casterProxy.giftActionHandler,
-                        giftActionHandlerReceiver: _casterProxy.giftActionHandlerReceiver,
-                        isMaleficent: isMaleficent,
-                        name: OwnerTalent.id
+                        talent,
+                        gifted.id,
+                        giftScale ? OwnerTalent.talentLevel : 0,
+                        giftScale ? OwnerTalent.rarityLvl : TalentRarity.None,
+                        _casterProxy,
+                        _casterProxy,
+                        _casterProxy.giftActionHandler,
+                        _casterProxy.giftActionHandlerReceiver,
+                        isMaleficent,
+                        OwnerTalent.id
                     )
                 );
 
@@ -104,16 +103,16 @@ namespace AlmeTro.RPG
                 (
                     new GiftAction
                     (
-                        talent: talent,
-                        giftedID: t.id,
-                        giftScale: giftScale ? OwnerTalent.talentLevel : 0,
-                        rarityLvl: giftScale ? OwnerTalent.rarityLvl : TalentRarity.None,
-                        sender: senderProxy != null ? senderProxy : Cproxy, //sender
-                        giftedTo: Cproxy, // gifted,
-                        giftActionHandler: senderProxy != null ? senderProxy.giftActionHandler : Cproxy.giftActionHandler,
-                        giftActionHandlerReceiver: Cproxy.giftActionHandlerReceiver,
-                        isMaleficent: isMaleficent,
-                        name: OwnerTalent.id
+                        talent,
+                        t.id,
+                        giftScale ? OwnerTalent.talentLevel : 0,
+                        giftScale ? OwnerTalent.rarityLvl : TalentRarity.None,
+                        senderProxy != null ? senderProxy : Cproxy, //sender
+                        Cproxy, // gifted,
+                        senderProxy != null ? senderProxy.giftActionHandler : Cproxy.giftActionHandler,
+                        Cproxy.giftActionHandlerReceiver,
+                        isMaleficent,
+                        OwnerTalent.id
                     )
                 );
             }

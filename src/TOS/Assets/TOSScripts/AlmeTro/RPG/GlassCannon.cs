@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TalvoNo;
-using TalvoNo.TalentCalcActions;
 using JALMEFEN.Stats;
 
 namespace AlmeTro.RPG

@@ -1,19 +1,15 @@
 using com.ootii.Messages;
 using TalvoNo;
 using System;
-using mobs;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.Stats;
 using Dravirel.Helpers;
 using GartaRel;
-using Sirenix.Serialization;
 using Sirenix.OdinInspector;
-using GartaRel.Windlass;
 using System.Collections.Generic;
 using UnityEngine;
 using AlmeTro.Talents;
 using TMPro;
-using TOS_Helpers;
 using GartaRel.UI;
 
 namespace AlmeTro.RPG

@@ -3,7 +3,6 @@ using TalvoNo;
 using JALMEFEN.HitboxSystem;
 using Dravirel.Helpers;
 using GartaRel;
-using Dravirel.Rendering;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using AlmeTro.ActionPipelineActions;

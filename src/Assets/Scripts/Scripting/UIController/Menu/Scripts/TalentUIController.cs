@@ -192,7 +192,7 @@ namespace GartaRel.Talents
             ScarletSave.Instance.gold -= cost;
             AudioManager.Play(set.talent.talentLevel == 4 ? "talent-upgrade-max" : "talent-upgrade");
 
-            ScarletSave.Instance.RegisterTalent(set.talent.GetState(), set.isOffensive, forceUpdate:true);
+            ScarletSave.Instance.RegisterTalent(set.talent.GetState(), set.isOffensive, false, false);
             Show(set.talent);
         }
     }

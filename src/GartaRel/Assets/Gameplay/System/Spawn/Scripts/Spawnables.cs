@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Lean.Pool;
-using PX;
 using JALMEFEN.DayCycle.Time;
 using Dravirel.Helpers;
 using JALMEFEN.Utility;

@@ -6,7 +6,6 @@ using TalvoNo;
 using GartaRel.Talents;
 using AlmeTro.RPG;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 namespace GartaRel.UI
 {

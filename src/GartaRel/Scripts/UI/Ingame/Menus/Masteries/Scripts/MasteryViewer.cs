@@ -1,5 +1,4 @@
 using System;
-using InfinityPBR;
 using JALMEFEN.Audio;
 using JALMEFEN.UI;
 using JALMEFEN.UI.Tooltip;
