@@ -120,6 +120,8 @@ namespace DebuggingEssentials
             foreach (var asm in assemblies)
             {
                 if (asm.IsDynamic) continue;
+                // only assemblies that can hold [ConsoleCommand]: others may carry attributes that do not load here
+                if (asm != typeof(ConsoleCommand).Assembly && asm.GetReferencedAssemblies().All(r => r.Name != typeof(ConsoleCommand).Assembly.GetName().Name)) continue;
                 Type[] types;
                 try { types = asm.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }

@@ -597,7 +597,7 @@ namespace GartaRel
             allRelicsPool.AddRange(allRelics.Where(t => t != null && t.talentType == TalvoNo.TalentType.Weapon));
             allRelicsPool.AddRange(heroesRelics.Where(t =>
                 t != null && t.talentType == TalvoNo.TalentType.Weapon &&
-                t.possibleHeroes.ToString().Equals(Hero.Instance.gameObject.name)));
+                t.possibleHeroes.ToString().Equals(Hero.Instance.heroName)));
             return allRelicsPool
                 .Where(t => !IsTalentOnAList(t, Proxy.talents))
                 .Where(t => !IsTalentOnAList(t, selectedList))

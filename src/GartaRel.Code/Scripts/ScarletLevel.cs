@@ -120,7 +120,7 @@ namespace GartaRel
                 {
                     int excess = currentXp - XPToNextLevel;
                     GoToTheNextLevel();
-                    if (excess > 1)
+                    if (excess > 0)
                     {
                         AddXP(excess);
                     }

@@ -25,7 +25,7 @@ namespace Game.Scripts.Talents.Actions{
 			healthToRestore = health.Attribute.Max - health.Attribute.Current;
 			decayTick = healthToRestore/decayTime;
 			health.Add(healthToRestore, false, false, true);
-			StartCoroutine(DecayRestoredHealth());
+			StartCoroutine("DecayRestoredHealth");
 		}
 
 		IEnumerator DecayRestoredHealth()

@@ -24,7 +24,7 @@ namespace Game.Scripts.Talents.Actions {
 		{
 			DamageAction damageAction = action as DamageAction;
 			
-			if(damageAction == null) return;
+			if(damageAction == null || action is ExtraDamageAction) return;
 
 			List<TalentProxy> bloodmancer = Hero.Instance.TalentProxy.Relationships.FindAll(s => s!= null && s.gameObject.GetComponent<GartaRel.Ally>().intlID == "bloodmancer").ToList();
 		
@@ -42,7 +42,7 @@ namespace Game.Scripts.Talents.Actions {
 			if(!(action is ExtraDamageAction))
 			{
 				DamageAction damageExtra = new ExtraDamageAction();
-				damageExtra.Setup(hitbox.alias, 0, damageExtra.caster._damageActionHandler, damageExtra.target.damageHandler , buffValue , hitbox, damageExtra.target, false);
+				damageExtra.Setup(hitbox.alias, 0, hitbox._damageActionHandler, damageAction.target.damageHandler , buffValue , hitbox, damageAction.target, false);
 				ActionPipeline.Instance.DeclareMessage(damageExtra);
 			}
 		}

@@ -118,9 +118,9 @@ namespace GartaRel.Masteries
                     burn._burstRemainingDmg = true;
             }
             
-            if (receiver.HasTalent("freezing"))
+            if (receiver.HasTalent("freeze"))
             {
-                receiver.talents.Find(t => t != null && t.id == "freezing").time += _freezeDurationBonus;
+                receiver.talents.Find(t => t != null && t.id == "freeze").time += _freezeDurationBonus;
             }
 
             var burning = frostfireTalent.GetComponent<TalvoNo.Talent>().actions

@@ -399,6 +399,7 @@ namespace GartaRel
         {
             if (settings == null)
             {
+                ExtractMapString();
                 ES3.Save("perks", PerkStates);
                 ES3.Save("unlockables", unlockableState);
                 ES3.Save("gold", gold);
@@ -518,8 +519,8 @@ namespace GartaRel
 
         public MapState GetMapStateFromRedundancy(string id)
         {
-            ConvertMapStateRedundancyToDictionary(mapStateRedundancy);
-            return maps.TryGetValue(id, out var map) ? map : null;
+            var mapsDictionary = ConvertMapStateRedundancyToDictionary(mapStateRedundancy);
+            return mapsDictionary.TryGetValue(id, out var map) ? map : null;
         }
 
         public void SaveCurrentFamiliarSelected(string currentSelected, bool ignoreWrite = true)

@@ -87,6 +87,7 @@ namespace GartaRel
 
             hero.TalentProxy.SimpleCallOnPostAddFollower(BuildAction(ally));
             OnAddFollower?.Invoke();
+            com.ootii.Messages.MessageDispatcher.SendMessage("ally-join", 0f);
         }
 
         /// <summary>
@@ -119,6 +120,7 @@ namespace GartaRel
                 hero.TalentProxy.SimpleCallOnRemoveFollower(BuildAction(ally));
             }
 
+            com.ootii.Messages.MessageDispatcher.SendMessage("ally-remove", 0f);
             return true;
         }
 

@@ -12,8 +12,9 @@ namespace JALMEFEN.Stats {
         }
     }
 
+    [System.Serializable]
     public class FloatStat : Stat {
-        protected float _base;
+        [SerializeField] protected float _base;
         public virtual float Base => Mathf.Clamp(_base, minValue, maxValue);
         public float minValue;
         public float maxValue;
@@ -87,6 +88,8 @@ namespace JALMEFEN.Stats {
         public void SetBase(float value) {
             this._base = value;
         }
+
+        protected FloatStat() { }
 
         public FloatStat(string name, float baseValue, float minValue = 0f, float maxValue = float.MaxValue) {
             this.name = name;

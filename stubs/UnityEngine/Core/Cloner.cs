@@ -158,9 +158,15 @@ namespace UnityEngine
             foreach (var f in SerializedFields(src.GetType()))
             {
                 var v = CopyValue(f.GetValue(src), map, depth);
+                if (v == null && NeverNull(f)) v = Activator.CreateInstance(f.FieldType);   // Unity's serializer keeps no null plain class
                 if (v != Skip) f.SetValue(dst, v);
             }
         }
+
+        static bool NeverNull(FieldInfo f) =>
+            f.DeclaringType.Assembly != stubs && !IsOdin(f.DeclaringType) && !f.IsDefined(typeof(SerializeReference)) && f.FieldType.IsClass
+            && f.FieldType != typeof(string) && !f.FieldType.IsArray && !typeof(Object).IsAssignableFrom(f.FieldType)
+            && IsSerializable(f.FieldType, true) && f.FieldType.GetConstructor(Type.EmptyTypes) != null;
 
         static object CopyValue(object v, Dictionary<object, object> map, int depth)
         {

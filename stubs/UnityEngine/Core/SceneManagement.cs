@@ -150,6 +150,7 @@ namespace UnityEngine.SceneManagement
         {
             scenes.Clear(); pending.Clear();
             activeHandle = buildingHandle = 0;
+            sceneLoaded = null; sceneUnloaded = null;
         }
     }
 }

@@ -79,19 +79,19 @@ namespace AlmeTro.Currency
                 case Currencies.Core:
                     if (cores >= 0)
                     {
-                        cores -= value*CollectRate.CurrentInt;
+                        cores -= value;
                     }
                     break;
                 case Currencies.Tears:
                     if (tears >= 0)
                     {
-                        tears -= value*CollectRate.CurrentInt;
+                        tears -= value;
                     }
                     break;
                 case Currencies.Gold:
                     if (gold >= 0)
                     {
-                        gold -= value*CollectRate.CurrentInt;
+                        gold -= value;
                     }
                     break;
             }

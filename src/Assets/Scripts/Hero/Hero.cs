@@ -632,7 +632,7 @@ namespace AlmeTro.RPG
             special += specialDebug * Time.deltaTime;
             special = Mathf.Clamp(special, 0, specialMax);
 
-            if (_antiDebuffCheckTimer.IsRunning)
+            if (!_antiDebuffCheckTimer.IsRunning)
             {
                 _antiDebuffCheckTimer.StartTimer(_antiDebuffInt);
                 AntiDebuffHandler();

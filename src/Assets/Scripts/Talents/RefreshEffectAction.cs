@@ -16,7 +16,7 @@ namespace AlmeTro.RPG
         
         public override void Act(string talentId, IAction action, TalentProxy proxy, bool isEmitter, IActionPipelineHandler handler, LifeCycleHook hook)
         {
-            Talent talent = proxy.talents.Find(t => t.id.Equals(talentId));
+            Talent talent = proxy.talents.Find(t => t.id.Equals(this.talentId));
 
             switch (refreshType)
             {

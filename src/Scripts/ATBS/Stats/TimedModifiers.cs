@@ -13,7 +13,7 @@ namespace JALMEFEN.Stats
         public string id;
         public int sk;
 
-        private AttributeModifier mod;
+        internal AttributeModifier mod;
         public bool Completed => !_timer.IsRunning;
 
         public TimedModifierEventHandler OnTimeEnd;
@@ -70,6 +70,7 @@ namespace JALMEFEN.Stats
                     m.RemoveModifier();
                 return shouldRemove;
             });
+            if (!timedModifier.stat.HasModifier(timedModifier.id, timedModifier.sk)) timedModifier.stat.AddModifier(timedModifier.mod); // the old one's removal took it off too
             modifiers.Add(timedModifier);
         }
 

@@ -261,7 +261,6 @@ namespace GartaRel
          }
 
          activated = false;
-         ScarletGathering.Instance.PlayPickUpFeedback(true, false, false, false);
          LeanPool.Despawn(gameObject, 0f);
       }
 

@@ -793,7 +793,8 @@ namespace TalvoNo {
 			if ((this.proxy != null)
 			    && trigger != TriggerType.None
 			    && trigger != TriggerType.OnEachFrame
-			    && trigger != TriggerType.OnInterval) {
+			    && trigger != TriggerType.OnInterval
+			    && trigger != TriggerType.OnPickUpXp) {
 				this.proxy.RemoveListener (trigger, OnEvent);
 			}
 			
@@ -801,6 +802,10 @@ namespace TalvoNo {
 				if (this.trigger == TriggerType.OnEcho) {
 					com.ootii.Messages.MessageDispatcher.RemoveListener(this.echo, OnEcho);
 				}
+				if (this.trigger == TriggerType.OnPickUpXp) {
+					com.ootii.Messages.MessageDispatcher.RemoveListener("PickUpXP", OnPickUpXP);
+				}
+				ClearDynamicTriggers();
 			}
 			catch (Exception e) {
 				Debug.LogError(e);
@@ -809,6 +814,7 @@ namespace TalvoNo {
 
 		public void Refresh(TalentProxy proxy, GameObject giftSender = null) {
 			CancelInvoke("TimedAutoDestruction");
+			CancelInvoke("OnInterval");
 
 			if (incrementTriggerLimitWheneverRefreshed) {
 				Debug.Log("Refreshou!");

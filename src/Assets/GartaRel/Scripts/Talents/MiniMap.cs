@@ -25,6 +25,7 @@ public class MiniMap : MonoBehaviour
     private void Init()
     {
         unlocked = true;
+        StartCoroutine(Cleaning());
         PXInputManager.Input.Player.ToggleMap.performed += ToggleMap_performed;
         MessageDispatcher.SendMessage("MiniMapInit");
     }

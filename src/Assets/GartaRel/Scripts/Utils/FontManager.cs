@@ -52,7 +52,7 @@ public class FontManager : MonoBehaviour
     {
         var asset = Intl.currentLanguage.id switch
         {
-            "jp" => jp,
+            "ja" => jp,
             "ko" => kr,
             "zh-CN" => cn,
             "ru" => globalRegular,

@@ -23,7 +23,7 @@ namespace Game.Scripts.Talents.Actions
             increase = OwnerTalent.LevelValue<int>();
             OwnerTalent.triggerLimit = _baseTriggerLimit;
             _count = AffixHandler.Instance.currentCurseLevel;
-            OwnerTalent.triggerLimit = increase*_count;
+            OwnerTalent.triggerLimit += increase*_count;
         }
         public override void Dispose()
         {

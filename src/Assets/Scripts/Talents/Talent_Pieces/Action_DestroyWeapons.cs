@@ -57,11 +57,11 @@ namespace Game.Scripts.Talents.Actions
 
             if (destroyLeastDamage)
             {
-                OwnerProxy.talents.RemoveAll(t => t != null && t.id == _leastDmg);
+                OwnerProxy.talents.FindAll(t => t != null && t.id == _leastDmg).ForEach(t => { t.Dispose(); Destroy(t.gameObject); });
             }
             if (destroyMostDamage)
             {
-                OwnerProxy.talents.RemoveAll(t => t != null && t.id == _mostDmg);
+                OwnerProxy.talents.FindAll(t => t != null && t.id == _mostDmg).ForEach(t => { t.Dispose(); Destroy(t.gameObject); });
             }
         }
 

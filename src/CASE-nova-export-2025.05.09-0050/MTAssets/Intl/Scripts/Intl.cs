@@ -79,6 +79,10 @@ namespace JALMEFEN.Language
         private static string token;
 
         public static string path;
+
+        // Where the OpenAI client and Google's translate endpoint are reached (the real services unless set).
+        public static string apiUrlFormat = "https://api.openai.com/{0}/{1}";
+        public static string googleUrl = "https://translate.googleapis.com";
         
         // Creates a list of all Languages
         public static void Init()
@@ -115,7 +119,7 @@ namespace JALMEFEN.Language
             
             token = ES3.Load<IntlData>("Token", appdataMyGames, new ES3Settings(ES3.EncryptionType.None, ES3.CompressionType.None)).token;
             
-            api = new OpenAIAPI(new APIAuthentication(token));
+            api = new OpenAIAPI(new APIAuthentication(token)) { ApiUrlFormat = apiUrlFormat };
             
             chat = api.Chat.CreateConversation();
             

@@ -165,6 +165,7 @@ namespace JALMEFEN.Language
         private System.Collections.IEnumerator AddGPTRoutine()
         {
             gptRunning = true;
+            if (Intl.chat == null) Intl.SetUp();
 
             while (_gptQueue.Count > 0)
             {
@@ -262,7 +263,7 @@ namespace JALMEFEN.Language
                         continue;
                     }
                     
-                    string url = $"https://translate.googleapis.com/translate_a/single?client=gtx&sl=en&tl={language.id}&dt=t&q={UnityWebRequest.EscapeURL(def.Replace('.', '^'))}";
+                    string url = $"{Intl.googleUrl}/translate_a/single?client=gtx&sl=en&tl={language.id}&dt=t&q={UnityWebRequest.EscapeURL(def.Replace('.', '^'))}";
 
                     using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
                     {

@@ -5,6 +5,7 @@ namespace JALMEFEN.Stats
     /// <summary>
     /// Base class that contains common properties on a stat.
     /// </summary>
+    [System.Serializable]
     public class Stat
     {
         public string name;

@@ -245,6 +245,7 @@ namespace GartaRel.UI
                     continue;
                 }
 
+                talentViewers[i].gameObject.SetActive(true);
                 talentViewers[i].Init(mainGroup.talents[i]);
             }
             
@@ -270,6 +271,7 @@ namespace GartaRel.UI
                     continue;
                 }
 
+                subTalentViewers[i].gameObject.SetActive(true);
                 subTalentViewers[i].Init(extraGroup.talents[i]);
             }
         }

@@ -75,6 +75,7 @@ namespace GartaRel.Results
 			this.rerollText.text = GameManager.Instance.diceCount.ToString();
 			this.missionText.text = MissionManager.Instance.count.FloatToRpgString();
 			this.timeText.suffix = " " + TimeCounter.Instance.TotalTime.SecondsToClockString(true);
+			this.timeText.Set();
 			this.victory.SetActive(TimeCounter.Instance.playLength.Minutes < 24 && !Hero.Instance.Health.isDead);
 			this.defeat.SetActive(TimeCounter.Instance.playLength.Minutes >= 24 || Hero.Instance.Health.isDead);
 			this.AddUnlockables();

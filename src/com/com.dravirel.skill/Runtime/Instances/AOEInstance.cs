@@ -69,9 +69,9 @@ namespace JALMEFEN.Skills.Instances
 
         private void Clear()
         {
-            for (int i = 0; i < _instances.Count; i++)
+            foreach (var aoe in _instances.ToArray())
             {
-                StartCoroutine(_instances[i].Despawn());
+                StartCoroutine(aoe.Despawn());
             }
 
             _instances.Clear();

@@ -53,7 +53,7 @@ namespace JALMEFEN.Skills.Instances
 
         private void Clear()
         {
-            foreach (var ff in _instances)
+            foreach (var ff in _instances.ToArray())
             {
                 StartCoroutine(ff.Despawn());
             }

@@ -36,7 +36,7 @@ namespace AlmeTro.RPG
         public override void Act(string talentId, IAction action, TalentProxy proxy, bool isEmitter, IActionPipelineHandler handler, LifeCycleHook hook)
         {  
             _stat = OwnerProxy.gameObject.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat(targetStat.ToString());
-            _stat2 = OwnerProxy.gameObject.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat(targetStat2.ToString());
+            _stat2 = targetStat2 == TOSRpg.ExistingStats.None ? null : OwnerProxy.gameObject.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat(targetStat2.ToString());
             _health = OwnerProxy.gameObject.GetComponent<Health>();
 
             _healthFraction = (_health.Attribute.Max) * (lostHealthAmount / 100);

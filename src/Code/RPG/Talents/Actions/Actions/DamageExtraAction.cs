@@ -24,7 +24,7 @@ namespace AlmeTro.RPG
 
                 DamageAction dmgExtra = new ExtraDamageAction();
                 dmgExtra.Setup(talentId, 0,
-                    dmgExtra.caster._damageActionHandler,
+                    dmgAction.caster._damageActionHandler,
                     dmgAction.target.damageHandler,
                     value,
                     dmgAction.caster,

@@ -69,7 +69,7 @@ namespace AlmeTro.RPG
                 return;
             }
 
-            StartCoroutine(NewDoT());
+            StartCoroutine("NewDoT");
         }
 
         public void DoTSetup()

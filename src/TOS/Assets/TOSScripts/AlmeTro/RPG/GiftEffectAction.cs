@@ -89,7 +89,7 @@ namespace AlmeTro.RPG
                     )
                 );
 
-                ReplicateGift(gifted, _targetProxy, _casterProxy);
+                ReplicateGift(gifted, _casterProxy);
             }
         }
 

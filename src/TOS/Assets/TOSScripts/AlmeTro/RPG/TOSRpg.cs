@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using JALMEFEN.HitboxSystem;
 using UnityEngine;
 
@@ -58,54 +60,14 @@ namespace AlmeTro.RPG
         /// <summary>
         /// The key of each stat in the Stats component.
         /// </summary>
-        public static readonly Dictionary<ExistingStats, string> StatDict = new Dictionary<ExistingStats, string>
-        {
-            { ExistingStats.HP, "HP" },
-            { ExistingStats.HPRegen, "HPRegen" },
-            { ExistingStats.Armor, "Armor" },
-            { ExistingStats.MagicArmor, "MagicArmor" },
-            { ExistingStats.MoveSpeed, "MoveSpeed" },
-            { ExistingStats.PhysicalPower, "PhysicalPower" },
-            { ExistingStats.MagicPower, "MagicPower" },
-            { ExistingStats.AttackSpeed, "AttackSpeed" },
-            { ExistingStats.CriticalChance, "CriticalChance" },
-            { ExistingStats.CriticalDamage, "CriticalDamage" },
-            { ExistingStats.SpellAcceleration, "SpellAcceleration" },
-            { ExistingStats.Gathering, "Gathering" },
-            { ExistingStats.Luck, "Luck" },
-            { ExistingStats.Greed, "Greed" },
-            { ExistingStats.Faith, "Faith" },
-            { ExistingStats.Perseverance, "Perseverance" },
-            { ExistingStats.Occultism, "Occultism" },
-            { ExistingStats.SummonLimit, "SummonLimit" },
-            { ExistingStats.SentryLimit, "SentryLimit" },
-        };
+        public static readonly Dictionary<ExistingStats, string> StatDict =
+            Enum.GetValues(typeof(ExistingStats)).Cast<ExistingStats>().Where(s => s != ExistingStats.None).ToDictionary(s => s, s => s.ToString());
 
         /// <summary>
-        /// The name of each stat as the player reads it.
+        /// The name of each stat as the player reads it ("HPRegen" reads "HP Regen").
         /// </summary>
-        public static readonly Dictionary<ExistingStats, string> StatName = new Dictionary<ExistingStats, string>
-        {
-            { ExistingStats.HP, "HP" },
-            { ExistingStats.HPRegen, "HP Regen" },
-            { ExistingStats.Armor, "Armor" },
-            { ExistingStats.MagicArmor, "Magic Armor" },
-            { ExistingStats.MoveSpeed, "Move Speed" },
-            { ExistingStats.PhysicalPower, "Physical Power" },
-            { ExistingStats.MagicPower, "Magic Power" },
-            { ExistingStats.AttackSpeed, "Attack Speed" },
-            { ExistingStats.CriticalChance, "Critical Chance" },
-            { ExistingStats.CriticalDamage, "Critical Damage" },
-            { ExistingStats.SpellAcceleration, "Spell Acceleration" },
-            { ExistingStats.Gathering, "Gathering" },
-            { ExistingStats.Luck, "Luck" },
-            { ExistingStats.Greed, "Greed" },
-            { ExistingStats.Faith, "Faith" },
-            { ExistingStats.Perseverance, "Perseverance" },
-            { ExistingStats.Occultism, "Occultism" },
-            { ExistingStats.SummonLimit, "Summon Limit" },
-            { ExistingStats.SentryLimit, "Sentry Limit" },
-        };
+        public static readonly Dictionary<ExistingStats, string> StatName =
+            StatDict.ToDictionary(p => p.Key, p => Regex.Replace(p.Value, "(?<=[a-z])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", " "));
 
         /// <summary>
         /// The stat that scales the damage of each element.

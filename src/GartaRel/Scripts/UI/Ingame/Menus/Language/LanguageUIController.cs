@@ -17,7 +17,7 @@ namespace GartaRel.UI
             {
                 switch (SettingsController.Data.language)
                 {
-                    case "jp":
+                    case "ja":
                     case "ko":
                     case "zh-CN":
                     case "ru":
@@ -44,7 +44,7 @@ namespace GartaRel.UI
             SettingsController.Data.languageSetted = 1;
             SettingsController.Instance.LanguageSetterOnValueChanged(SettingsController.Instance.LanguageById(langID));
             UIManager.Instance.Close();
-            if (langID == "jp" || langID == "ko" || langID == "zh-CN" || langID == "ru" || langID == "uk")
+            if (langID == "ja" || langID == "ko" || langID == "zh-CN" || langID == "ru" || langID == "uk")
             {
                 UIManager.Instance.Close();
                 Invoke(nameof(Menu), 0.1f);

@@ -14,8 +14,9 @@ namespace AlmeTro.RPG
 
         private Health _health;
         
-        private void Awake()
+        public override void Setup(Talent OwnerTalent, TalentProxy OwnerProxy)
         {
+            base.Setup(OwnerTalent, OwnerProxy);
             if (OwnerProxy.gameObject.TryGetComponent(out Health health))
             {
                 _health = health;

@@ -1,0 +1,599 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GartaRel.Tests.Support;
+using GartaRel.UI;
+using JALMEFEN.Input;
+using JALMEFEN.Settings;
+using JALMEFEN.UI;
+using TalvoNo;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using Xunit;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
+using static GartaRel.Tests.Support.Menus;
+using ExistingStats = AlmeTro.RPG.TOSRpg.ExistingStats;
+using Hero = AlmeTro.RPG.Hero;
+using TMP = TMPro.TextMeshProUGUI;
+
+namespace GartaRel.Tests
+{
+    // Menus, save, settings and text: each job started where the game starts it, on the stand-ins.
+    public class MenuTests : WorldTest, IDisposable
+    {
+        readonly string _home = Environment.GetEnvironmentVariable("HOME");
+        readonly string _root = Folders();
+
+        public new void Dispose()
+        {
+            base.Dispose();
+            Environment.SetEnvironmentVariable("HOME", _home);
+            Application.streamingAssetsPath = null;
+        }
+
+        static ScarletSave Profile() => Scene<ScarletSave>("ScarletSave");
+
+        static void Reload() => PlayerLoop.Reset();
+
+        // J48: what the menus put in the profile is written and comes back on the next start.
+        [Fact]
+        public void ProfileIsWrittenAndLoadedOnTheNextStart()
+        {
+            var save = Profile();
+            save.gold = 120;
+            save.PersistPerk(ExistingStats.Armor, 3);
+            save.RegisterTalent(new TalentState { id = "fury", talentLevel = 2 }, true, false);
+            save.SelectTalent("fury", true, 0);
+            save.SetSelectedCharacterPassive(Heroes.Lance, "lance-passive");
+            save.GetMapById("ocean").unlockedCorruptionLevel = 4;
+            save.Write();
+
+            Reload();
+            save = Profile();
+            Assert.Equal(120, save.gold);
+            Assert.Equal(3, save.PerkStates[ExistingStats.Armor].amount);
+            Assert.Equal(2, save.offensiveTalents["fury"].talentLevel);
+            Assert.Equal("fury", save.offensiveTierSelection[0]);
+            Assert.Equal("lance-passive", save.characterSelectedPassives[Heroes.Lance].selectedTalentId);
+            Assert.Equal(4, save.GetMapById("ocean").unlockedCorruptionLevel);
+        }
+
+        // J48: a broken save file is read from its backup, a lost map table from the map string; all copies broken: a new slot.
+        [Fact]
+        public void BrokenSaveIsRecoveredFromItsBackups()
+        {
+            var save = Profile();
+            (save.nightshard, save.GetMapById("plaguelands").unlockedCorruptionLevel) = (42, 6);
+            save.Write();
+            ES3.Save("maps", new Dictionary<string, MapState>());
+            Reload();
+            save = Profile();
+            Assert.Equal(6, save.GetMapById("plaguelands").unlockedCorruptionLevel);
+            save.IncrementMapProgressOnRedundancy("ocean", 3);
+            Assert.Equal(4, save.GetMapStateFromRedundancy("ocean").unlockedCorruptionLevel);
+            Reload();
+
+            var file = (string name) => Path.Combine(Application.persistentDataPath, name);
+            File.WriteAllText(file("SaveFile.es3"), "{ broken");
+            Assert.Equal(42, Profile().nightshard);
+            Reload();
+            foreach (var name in new[] { "SaveFile.es3", "001", "002" }) File.WriteAllText(file(name), "{ broken");
+            save = Profile();
+            Assert.Equal(0, save.nightshard);
+            Assert.True(save.GetMapById("nightpine").unlocked);
+        }
+
+        // J49: the options menu applies each change, saves Settings.json, and the next start loads it.
+        [Fact]
+        public void SettingsAreAppliedSavedAndLoadedOnTheNextStart()
+        {
+            var errors = World.Errors();
+            var settings = Base();
+            PlayerLoop.Step(0.1f);
+            Assert.True(settings.loaded);
+            settings.master.value = 0.5f;
+            Click(settings.vsyncSetter.minus);
+            Click(settings.resolutionSetter.plus);
+            PlayerLoop.Step(0.1f);
+            Assert.True(settings.apply.gameObject.activeSelf);
+            Click(settings.apply);
+
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
+            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.True(settings.mixer.GetFloat("MasterVolume", out var db) && Math.Abs(db + 6.02f) < 0.01f);
+            Assert.Contains("\"masterVolume\": 0.5", File.ReadAllText(SettingsFile));
+
+            Reload();
+            QualitySettings.vSyncCount = 1;
+            settings = Base();
+            PlayerLoop.Step(0.1f);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.Equal(0.5f, settings.master.value);
+            Assert.True(settings.mixer.GetFloat("MasterVolume", out db) && Math.Abs(db + 6.02f) < 0.01f);
+            NoErrors(errors);
+        }
+
+        // J49: in the demo build a hero behind an unlock stays locked even when earned, and corruption stays at 1.
+        [Fact]
+        public void DemoBuildKeepsItsLocks()
+        {
+            Base(demo: true);
+            var profile = Profile();
+            profile.GetMapById("nightpine").unlockedCorruptionLevel = 5;
+            Scale();
+            var map = MapMenu();
+            profile.unlockableState["unlock-ninn"] = new UnlockableState("unlock-ninn", 1);
+            var unlock = Scene<ScarletUnlockable>("unlock-ninn", u => u.triggerName = "unlock-ninn");
+            Scene<UnlockableDatabase>("Unlockables", d => d.unlockables.Add(unlock));
+            var viewer = Scene<HeroViewer>("Ninn", v =>
+            {
+                v.hero = Heroes.Ninn;
+                v.unlock.enable = true;
+                v.unlock.text = "unlock-ninn";
+                v.button = Button();
+                v.locked = Go("locked");
+                v.demoLock = Go("demoLock");
+            });
+            PlayerLoop.Step(0.1f);
+
+            Assert.True(unlock.unlocked);
+            Assert.True(viewer.demoLock.activeSelf);
+            Assert.False(viewer.button.interactable);
+            Assert.False(Get<UnityEngine.UI.Slider>(map, "corruptionSlider").interactable);
+            Assert.True(Get<GameObject>(map, "demoLock").activeSelf);
+        }
+
+        // J50: the shipped English file is read at start; the first-boot pick of a language swaps texts and font.
+        [Fact]
+        public void PickedLanguageSwapsTextsAndFont()
+        {
+            StreamingAssets(_root);
+            Language("ja", "Japonês", ("ocean", "海"));
+            var errors = World.Errors();
+            var menu = false;
+            Scenes.RegisterScene("Main Menu", () => menu = true);
+            Base();
+            Fonts();
+            var intl = IntlText("map-name");
+            var label = intl.GetComponent<TMP>();
+            (intl.key, intl.fallback) = ("ocean", "ocean");
+            var japanese = Scene<LanguageViewer>("ja", v => { v.langID = "ja"; World.Set(v, "button", Button()); });
+            Ui<LanguageUIController>("language", ui => World.Set(ui, "viewers", new[] { japanese }));
+            PlayerLoop.Run(1f, 0.1f);
+
+            Assert.Equal("Ocean", label.text);
+            Assert.Equal("Plaguelands", JALMEFEN.Language.Intl.Get("plaguelands", "plaguelands"));
+
+            Click(Get<PXButton>(japanese, "button"));
+            Assert.Equal("海", label.text);
+            Assert.Equal(Japanese, label.font);
+            Assert.Equal("plaguelands", JALMEFEN.Language.Intl.Get("plaguelands", "plaguelands"));
+            Assert.Equal("ja", SettingsController.Data.language);
+            PlayerLoop.Run(0.3f, 0.1f);
+            Assert.True(menu);
+            NoErrors(errors);
+        }
+
+        // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
+        [Fact]
+        public void UIManagerOpensSwitchesAndClosesUIsFromInput()
+        {
+            Base();
+            var ui = Ui;
+            var status = Ui<FadeUIController>("status", u => { World.Set(u, "next", "map"); World.Set(u, "hasBack", true); });
+            var map = Ui<FadeUIController>("map", u => World.Set(u, "hasBack", true));
+            var closed = 0;
+            ui.OnCloseUI += () => closed++;
+            PlayerLoop.Step(0.02f);
+
+            Tap(Keys.Player.Escape);
+            Assert.Same(status, ui.current);
+            PlayerLoop.Run(1.1f, 0.1f);
+            Assert.Equal(1f, status.GetComponent<CanvasGroup>().alpha);
+
+            Tap(Keys.UI.Next);
+            Assert.Same(map, ui.current);
+            PlayerLoop.Run(1.1f, 0.1f);
+            Assert.False(Get<GameObject>(status, "obj").activeSelf);
+
+            map.Permanent = true;
+            ui.Open("status");
+            Assert.Same(map, ui.current);
+            Tap(Keys.UI.Back);
+            Assert.Null(ui.current);
+            Assert.Equal(2, closed);
+        }
+
+        // J39: the character menu shows the picked hero's kit, keeps the passive and glyph picked, and levels talents for currency.
+        [Fact]
+        public void CharacterMenuShowsTheHeroAndSpendsOnItsTalents()
+        {
+            Base();
+            var save = Profile();
+            save.bloodgem = 7;
+            Characters(Heroes.Vylat, Heroes.Ninn);
+            var menu = CharacterMenu(Heroes.Vylat, Heroes.Ninn);
+            PlayerLoop.Step(0.02f);
+            Ui.Open("char-selection");
+            Assert.Equal("Vylat-weapon", Shown(menu, "weaponName"));
+
+            var heroes = Get<List<HeroViewer>>(menu, "heroViewers");
+            Click(heroes[1].button);
+            Assert.Equal(Heroes.Ninn, GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero);
+            Assert.Equal("Ninn-weapon", Shown(menu, "weaponName"));
+            Assert.Equal("Ninn-p1", save.characterSelectedPassives[Heroes.Ninn].selectedTalentId);
+
+            var passives = Get<List<GartaRel.Talents.PassiveViewer>>(menu, "passives");
+            Click(ButtonOf(passives[1]));
+            Assert.Equal("Ninn-p2", save.characterSelectedPassives[Heroes.Ninn].selectedTalentId);
+            Assert.Equal("Ninn-p2-g1", save.selectedGlyphs["Ninn-p2"]);
+
+            var ultimate = ButtonOf(Get<Component>(menu, "ultimate"));
+            EventSystem.current.SetSelectedGameObject(ultimate.gameObject);
+            Assert.Equal("Ninn-ult", Shown(menu, "ultimateName"));
+            Tap(Keys.UI.ActionOne);
+            Tap(Keys.UI.ActionOne);
+            Assert.Equal(2, save.bloodgem);
+            Assert.Equal(1, save.characterTalents["Ninn-ult"].talentLevel);
+        }
+
+        static UIManager Ui => UIManager.Instance;
+        static PXSpacialOrientation Keys => PXInputManager.Input;
+        static T Get<T>(object o, string field) => (T)World.Get(o, field);
+
+        static void NoErrors(List<string> errors) => Assert.True(errors.Count == 0, string.Join("\n--\n", errors.Distinct().Take(2)));
+
+        static string Shown(Component ui, string field) => Get<TMP>(ui, field).text;
+
+        // J40: the map menu offers the unlocked maps and corruption levels, shows the rewards and starts the run with them.
+        [Fact]
+        public void MapMenuStartsTheRunOnThePickedMapAndCorruption()
+        {
+            var errors = World.Errors();
+            Base();
+            var save = Profile();
+            var plague = save.GetMapById("plaguelands");
+            (plague.unlocked, plague.unlockedCorruptionLevel) = (true, 3);
+            Scale();
+            var menu = MapMenu();
+            Ui<FadeUIController>("loading");
+            var loaded = "";
+            Scenes.RegisterScene("Heroes", () => loaded += "Heroes;");
+            Scenes.RegisterScene("Selective UIs", () => loaded += "Selective UIs;");
+            PlayerLoop.Step(0.02f);
+            Ui.Open("maps");
+
+            var maps = Get<List<PXButton>>(menu, "mapButtons");
+            Assert.True(maps[1].interactable);
+            Assert.False(maps[2].interactable);
+            Click(maps[1]);
+            var slider = Get<UnityEngine.UI.Slider>(menu, "corruptionSlider");
+            slider.value = 9f;
+            PlayerLoop.Run(0.2f, 0.05f);
+            Assert.Equal(3f, slider.value);
+            Assert.Equal("+30%", Shown(menu, "goldAmount"));
+            Assert.Equal("+Enemy Power 15%", Shown(menu, "enemyAmount"));
+
+            Tap(Keys.UI.Start);
+            PlayerLoop.Run(1.2f, 0.1f);
+            Assert.Equal("Heroes;Selective UIs;", loaded);
+            Assert.Equal("plaguelands", ScarletScale.CurrentMapId);
+            Assert.Equal(3, ScarletScale.Instance.currentCorruptionLevel);
+            NoErrors(errors);
+        }
+
+        // J41: the power-up shop sells stat perks for gold and racial levels for nightshards, kept in the profile.
+        [Fact]
+        public void PowerUpShopSpendsCurrencyOnPerksAndRacials()
+        {
+            var errors = World.Errors();
+            Base();
+            var save = Profile();
+            (save.gold, save.nightshard) = (15, 7);
+            GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero = Heroes.Vylat;
+            var shop = PowerUps(Heroes.Vylat);
+            var perk = StatPerk(ExistingStats.MagicArmor);
+            PlayerLoop.Step(0.02f);
+            Assert.Equal("10", perk.priceTmp.text);
+
+            Click(perk.upgradeButton);
+            Click(perk.upgradeButton);
+            Assert.Equal(5, save.gold);
+            Assert.Equal(1, save.PerkStates[ExistingStats.MagicArmor].amount);
+            Assert.Equal("Rank I <color=#2BD007>+2%", perk.rankTmp.text);
+
+            EventSystem.current.SetSelectedGameObject(shop.racials[0].button.gameObject);
+            Tap(Keys.UI.ActionOne);
+            Assert.Equal(2, save.nightshard);
+            Assert.Equal(1, save.characterTalents["Vylat-racial"].talentLevel);
+            Click(ButtonOf(shop.glyphs[1]));
+            Assert.Equal("Vylat-glyph2", save.selectedGlyphs["Vylat-racial"]);
+            NoErrors(errors);
+        }
+
+        // J42: the HUD follows the hero: name, HP bar and text, XP bar, ultimate meter.
+        [Fact]
+        public void HudFollowsTheHerosHealthXpAndUltimate()
+        {
+            var errors = World.Errors();
+            RunScene.BuildPersistent(new SettingsData { damageMeter = 0 });
+            RunScene.BuildGameplayScene(RunScene.BuildHero("Vylat", Heroes.Vylat, hp: 100f), Heroes.Vylat, g =>
+            {
+                g.colorSet = ScriptableObject.CreateInstance<AlmeTro.General.ColorSet>();
+                g.colorSet.hp = Color.red;
+            });
+            var hud = Scene<HPUIController>("HP", h =>
+            {
+                World.Set(h, "heroImage", Image("portrait"));
+                foreach (var f in new[] { "levelText", "hpText", "heroNameText" }) World.Set(h, f, Text(f));
+                World.Set(h, "hpJuicyBar", Bar("hp"));
+                World.Set(h, "shellJuicyBar", Bar("shell"));
+            });
+            var xp = Scene<LevelUIController>("XP", l => World.Set(l, "juicyBar", Bar("xp")));
+            var ultimate = Scene<UltimateUIController>("Ultimate", u =>
+            {
+                World.Set(u, "progressBar", Image("ultimate"));
+                World.Set(u, "animator", u.gameObject.AddComponent<Animator>());
+                World.Set(u, "button", Go("ultimate-button"));
+            });
+            RunScene.Start();
+            var hero = Hero.Instance;
+            Assert.Equal("Vylat", Shown(hud, "heroNameText"));
+
+            hero.Health.DirectDamage(40f);
+            LevelManager.Instance.SendXP(5);
+            hero.special = hero.specialNeeded;
+            PlayerLoop.Run(1f, 0.05f);
+            Assert.Equal(0.6f, Fill(Get<PXJuicyBar>(hud, "hpJuicyBar")), 2);
+            Assert.Equal("HP <color=#FF0000>60/100", Shown(hud, "hpText"));
+            Assert.Equal(ScarletLevel.Instance.NormalizedXP / 100f, Fill(Get<PXJuicyBar>(xp, "juicyBar")), 2);
+            Assert.True(ScarletLevel.Instance.NormalizedXP > 0);
+            Assert.True(Get<GameObject>(ultimate, "button").activeSelf);
+            NoErrors(errors);
+        }
+
+        // J46: at the run's end the results screen shows the map, corruption, counters, time, damage rows and unlocks.
+        [Fact]
+        public void ResultsScreenSumsUpTheRun()
+        {
+            var errors = World.Errors();
+            RunScene.BuildPersistent(corruption: 3);
+            TextAndSettings();
+            ScarletScale.Instance.SetCurrentMap("ocean");
+            var won = PlayerLoop.CreatePrefab("first-win", typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
+            (won.triggerName, won.defaultTitle) = ("first-win", "First Win");
+            var game = RunScene.BuildGameplayScene(RunScene.BuildHero(), inspector: g => g.unlockableDatabase.unlockables.Add(won));
+            Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock");
+            Scene<GartaRel.Allies.Mission.MissionManager>("Missions", m =>
+            {
+                foreach (var f in new[] { "missionText", "completedFlag", "failedFlag" }) World.Set(m, f, Text(f));
+            });
+            var results = Menus.Results();
+            RunScene.Start();
+            PlayerLoop.Run(65f, 0.5f);
+
+            (game.commonKillCount, game.gold) = (12, 1500f);
+            ScarletTracker.Instance.TrackDamage("sword", 300f);
+            ScarletTracker.Instance.TrackDamage("fireball", 100f);
+            com.ootii.Messages.MessageDispatcher.SendMessage("first-win");
+            Hero.Instance.ScarletController.LoadGameOverScreenDelayed(0.1f);
+            PlayerLoop.Run(0.5f, 0.1f);
+
+            Assert.Same(results, Ui.current);
+            Assert.Equal("Ocean", Shown(results, "mapNameTMP"));
+            Assert.Equal("Corruption 3", Shown(results, "corruptionTMP"));
+            Assert.Equal("12", Shown(results, "enemiesSlayedText"));
+            Assert.Equal("1.5K", Shown(results, "goldText"));
+            Assert.Matches(@"^Time 01:0\d$", Get<Component>(results, "timeText").GetComponent<TMP>().text);
+            Assert.True(Get<GameObject>(results, "victory").activeSelf);
+            var rows = Get<GameObject>(results, "damageStatsContainer").GetComponentsInChildren<GameplayStatsViewer>();
+            Assert.Equal(new[] { "sword", "fireball" }, rows.Select(r => r.id.text));
+            Assert.StartsWith("<color=#E1C8A7>300</color> (", rows[0].value.text);
+            var unlocks = Get<RectTransform>(results, "unlockableParent").GetComponentsInChildren<GartaRel.Unlockables.UnlockableGOViewer>();
+            Assert.Equal("First Win", Get<TMP>(unlocks.Single(), "title").text);
+            Assert.True(errors.Count == 0, string.Join("\n--\n", errors.Distinct().Take(3)));
+        }
+
+        // J38: the main menu plays its intro until a key is pressed, then Start leads to the character menu.
+        [Fact]
+        public void MainMenuIntroWaitsForAKeyThenStartOpensCharacterSelect()
+        {
+            var errors = World.Errors();
+            Base();
+            Profile();
+            var menu = MainMenu();
+            Ui<FadeUIController>("char-selection");
+            var keyboard = InputSystem.AddDevice<Keyboard>();
+            PlayerLoop.Run(5f, 0.1f);
+            Assert.Same(menu, Ui.current);
+            Assert.Equal("v1.0.0", Shown(menu, "version"));
+            Assert.True(Get<GameObject>(menu, "blockButtons").activeSelf);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<MenuBat>());
+
+            keyboard.anyKey.Press();
+            PlayerLoop.Run(4f, 0.1f);
+            Assert.False(Get<GameObject>(menu, "blockButtons").activeSelf);
+            Assert.Equal(1f, Get<CanvasGroup>(menu, "menuFade").alpha);
+
+            Click(Get<PXButton>(menu, "start"));
+            PlayerLoop.Run(2f, 0.1f);
+            Assert.Equal("char-selection", Ui.current.ID);
+            InputSystem.RemoveDevice(keyboard);
+            NoErrors(errors);
+        }
+
+        // J52: the starter kit gives only the passive picked for the hero; an unlockable counts its trigger, rewards once
+        // unlocked and is saved; with Steam not running no stat is sent.
+        [Fact]
+        public void KitsGiveThePickedPassiveAndUnlockablesCountTheirTrigger()
+        {
+            var errors = World.Errors();
+            var save = RunScene.BuildPersistent();
+            save.SetSelectedCharacterPassive(Heroes.Ninn, "ninn-p2");
+            var passives = new[] { Talents.Prefab("ninn-p1"), Talents.Prefab("ninn-p2") };
+            foreach (var p in passives) (p.handlePassiveLoad, p.owners) = (true, Heroes.Ninn);
+            var kit = RunScene.Kit("ninn-kit", passives[0], passives[1], Talents.Prefab("dagger", type: TalentType.Weapon));
+            var hunter = PlayerLoop.CreatePrefab("hunter", typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
+            (hunter.triggerName, hunter.amountToUnlock, hunter.incrementByEventAmount, hunter.givesGold, hunter.goldAmount) = ("kill-elite", 10, true, true, 50);
+            hunter.steamStat = ScriptableObject.CreateInstance<HeathenEngineering.SteamworksIntegration.IntStatObject>();
+            var game = RunScene.BuildGameplayScene(RunScene.BuildHero(starterKit: kit), inspector: g => g.unlockableDatabase.unlockables.Add(hunter));
+            RunScene.Start();
+            var ids = Hero.Instance.TalentProxy.talents.Select(t => t.id).ToList();
+            Assert.Contains("ninn-p2", ids);
+            Assert.Contains("dagger", ids);
+            Assert.DoesNotContain("ninn-p1", ids);
+
+            com.ootii.Messages.MessageDispatcher.SendMessage(null, "kill-elite", 6);
+            Assert.Equal(0f, game.gold);
+            com.ootii.Messages.MessageDispatcher.SendMessage(null, "kill-elite", 6);
+            com.ootii.Messages.MessageDispatcher.SendMessage(null, "kill-elite", 6);
+            Assert.Equal(50f, game.gold);
+            game.SaveStuff();
+            Assert.Equal(10, save.unlockableState["kill-elite"].currentAmount);
+            Assert.Equal(0, hunter.steamStat.Value);
+            NoErrors(errors);
+        }
+
+        // J45: the smuggler offers the map's two stat deals; a shining coin buys one for good and the hero gets it.
+        [Fact]
+        public void SmugglerSellsAStatDealForAShiningCoin()
+        {
+            var errors = World.Errors();
+            var save = RunScene.BuildPersistent();
+            save.shiningCoin = 1;
+            TextAndSettings();
+            ScarletScale.Instance.SetCurrentMap("nightpine");
+            RunScene.BuildGameplayScene(RunScene.BuildHero());
+            var smuggler = SmugglerUIController.Instance;
+            var (armor, speed) = (ExistingStats.Armor, ExistingStats.MoveSpeed);
+            World.Set(smuggler, "data", new[] { new DealSetting { map = "nightpine", firstStat = armor, secondStat = speed } });
+            World.Set(smuggler, "statIncrease", new[] { new StatDeal { stat = armor, type = JALMEFEN.Stats.AttributeType.Flat, value = 5f },
+                new StatDeal { stat = speed, type = JALMEFEN.Stats.AttributeType.FlatPercentage, value = 10f } });
+            var viewers = new[] { Deal("deal1"), Deal("deal2") };
+            World.Set(smuggler, "viewers", viewers);
+            World.Set(smuggler, "statsSprites", new[] { new StatSprite { stat = armor }, new StatSprite { stat = speed } });
+            World.Set(smuggler, "shiningAmountTmp", Text("shining"));
+            var heard = World.Listen("smuggler-exit");
+            RunScene.Start();
+
+            Ui.Open("smuggler");
+            Assert.Equal("Increases Move Speed permanently by +10%", Shown(viewers[1], "descriptionTmp"));
+            PlayerLoop.Run(1f, 0.1f);
+            Tap(Keys.UI.SelectionOne);
+            Assert.Equal(0, save.shiningCoin);
+            Assert.Equal(1, save.deals[(int)armor]);
+            Assert.Equal(5f, Hero.Instance.Stats.GetFloatStat("Armor").Current);
+            Assert.Null(Ui.current);
+            Assert.Equal(new[] { "smuggler-exit" }, heard);
+
+            Ui.Open("smuggler");
+            PlayerLoop.Run(1f, 0.1f);
+            Tap(Keys.UI.SelectionTwo);
+            Assert.Equal(0, save.deals[(int)speed]);
+            NoErrors(errors);
+        }
+
+        // J51: with a gamepad the prompts turn to its buttons and an open UI gets a virtual mouse moved by the stick.
+        [Fact]
+        public void GamepadDrivesAVirtualCursorAndButtonPrompts()
+        {
+            var errors = World.Errors();
+            Base();
+            var refs = ScriptableObject.CreateInstance<ButtonReferences>();
+            (refs.buttonXbox, refs.keyboardKey) = (Toggle(), Toggle());
+            var prompt = Scene<ButtonGetter>("Prompt", b => (b.button, b.buttonReferences) = (Image("prompt"), refs));
+            Ui<FadeUIController>("status");
+            PlayerLoop.Step(0.02f);
+            Assert.Same(refs.keyboardKey.sprite, prompt.button.sprite);
+
+            var pad = InputSystem.AddDevice<Gamepad>();
+            PXInputManager.PlayerInput.SwitchCurrentControlScheme("Gamepad", pad);
+            Ui.Open("status");
+            var mouse = Mouse.current;
+            var start = mouse.position.ReadValue();
+            Keys.Player.Move.SetValue(new Vector2(1f, 0f));
+            PlayerLoop.Run(0.5f, 0.05f);
+            Assert.True(mouse.position.ReadValue().x > start.x + 10f);
+            Assert.Same(refs.buttonXbox.sprite, prompt.button.sprite);
+
+            Ui.Close();
+            Assert.False(mouse.added);
+            InputSystem.RemoveDevice(pad);
+            NoErrors(errors);
+        }
+
+        static JALMEFEN.Utility.SpriteToggle Toggle() => new() { enable = true, sprite = Sprite.Create(null, default, default) };
+
+        // J44: hovering a stat perk opens the stat tooltip with the stat's name; with no pointer left it closes.
+        [Fact]
+        public void HoveringAStatOpensItsTooltip()
+        {
+            var errors = World.Errors();
+            Base();
+            Fonts();
+            Profile();
+            GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero = Heroes.Vylat;
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            var tooltips = Scene<JALMEFEN.UI.Tooltip.TooltipManager>("Tooltips", t =>
+                (t.canvas, t.sensorPrefab) = (Scene<Canvas>("TooltipCanvas"), PlayerLoop.CreatePrefab("Pointer", typeof(SensorToolkit.RangeSensor2D)).GetComponent<SensorToolkit.RangeSensor2D>()));
+            var tooltip = Scene<JALMEFEN.UI.Tooltip.StatTooltip>("stat", t =>
+            {
+                (t.id, t.tooltip, t.recommended) = ("stat", Go("box"), Go("recommended"));
+                (t.statName, t.statDescription) = (IntlText("name"), IntlText("description"));
+            });
+            PowerUps(Heroes.Vylat);
+            var perk = StatPerk(ExistingStats.MagicArmor);
+            PlayerLoop.Step(0.02f);
+
+            perk.upgradeButton.OnPointerEnter(new PointerEventData(EventSystem.current));
+            Assert.Same(tooltip, tooltips.current);
+            Assert.True(tooltip.tooltip.activeSelf);
+            Assert.Equal("Magic Armor", tooltip.statName.GetComponent<TMP>().text);
+            PlayerLoop.Step(0.02f);
+            Assert.False(tooltip.tooltip.activeSelf);
+            NoErrors(errors);
+        }
+
+        // J53: the dev panel finds talents the hero lacks and adds them, raises a picked stat and levels the hero up.
+        [Fact]
+        public void DevPanelAddsTalentsStatsAndLevels()
+        {
+            var errors = World.Errors();
+            RunScene.BuildPersistent();
+            RunScene.BuildGameplayScene(RunScene.BuildHero());
+            var view = PlayerLoop.CreatePrefab("TalentView", typeof(DEVTalentView)).GetComponent<DEVTalentView>();
+            (view.uiTitle, view.levelText) = (Text("title", view.transform), Text("level", view.transform));
+            (view.addButton, view.levelUpButton, view.deleteButton) = (Scene<UnityEngine.UI.Button>("add", null, view.transform),
+                Scene<UnityEngine.UI.Button>("up", null, view.transform), Scene<UnityEngine.UI.Button>("delete", null, view.transform));
+            var dev = Scene<DevCanvas>("DEV", d =>
+            {
+                (d.searchField, d.attrBonus) = (Scene<TMPro.TMP_InputField>("search"), Scene<TMPro.TMP_InputField>("bonus"));
+                (d.dropdown, d.damageText, d.talentSearchResult, d.talentContainer) = (Scene<TMPro.TMP_Dropdown>("stat"), Text("damage"), view, Go("results", true));
+                d.Talents.AddRange(new[] { Talents.Prefab("bloodlust"), Talents.Prefab("frostbite") });
+            });
+            RunScene.Start();
+            var hero = Hero.Instance;
+
+            dev.searchField.text = "blood";
+            dev.Search();
+            var found = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().Single();
+            Assert.Equal("bloodlust", found.uiTitle.text);
+            found.AddTalent();
+            PlayerLoop.Step(0.02f);
+            Assert.Contains(hero.TalentProxy.talents, t => t.id == "bloodlust");
+            Assert.Empty(dev.talentContainer.GetComponentsInChildren<DEVTalentView>());
+
+            dev.dropdown.value = (int)ExistingStats.Armor;
+            dev.attrBonus.text = "10";
+            dev.AddAttr();
+            Assert.Equal(10f, hero.Stats.GetFloatStat("Armor").Current);
+            var level = ScarletLevel.Instance.current;
+            dev.LevelUP(2);
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.Equal(level + 2, ScarletLevel.Instance.current);
+            NoErrors(errors);
+        }
+    }
+}

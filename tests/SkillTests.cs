@@ -1,0 +1,364 @@
+using System.Collections.Generic;
+using System.Linq;
+using AlmeTro.RPG;
+using com.ootii.Messages;
+using GartaRel.Masteries;
+using GartaRel.Talents;
+using GartaRel.Tests.Support;
+using JALMEFEN.Language;
+using JALMEFEN.Stats;
+using TalvoNo;
+using JALMEFEN.HitboxSystem;
+using JALMEFEN.Skills;
+using JALMEFEN.Skills.Data;
+using UnityEngine;
+using Xunit;
+
+namespace GartaRel.Tests
+{
+    // J21 skills: Skill.Launch -> cooldown-gated cast of the SkillData's shape; spawned hitboxes carry the skill's damage.
+    // J20 weapons: SkillNonRegular casts the weapon's skill per level in its aim mode.
+    // J22 masteries: hero hit events -> mastery effects scaled by Faith/Perseverance/Occultism.
+    public class SkillTests : WorldTest
+    {
+        static void Run(float seconds) => PlayerLoop.Run(seconds, 0.02f);
+
+        static ProjectileData Shot(float speed = 10f, float duration = 10f, int hits = 0) =>
+            Skills.Data<ProjectileData>(d => { d.speed = speed; d.duration = duration; d.maxCollisions = hits; });
+
+        [Fact]
+        public void AProjectileSkillFliesFromItsCasterAndItsHitboxCarriesTheDamage()
+        {
+            var hero = Talents.Owner("Hero");
+            var enemy = Skills.Enemy(new Vector2(3f, 0f));
+            var bolt = Skills.Bolt();
+            var skill = Skills.Prefab("firebolt", Shot(10f, 2f, 1), bolt, damage: 25f)
+                .Equip(hero);
+
+            skill.Launch(Vector2.right, 0f, hero.transform);
+            var shot = Skills.Spawned(bolt).Single();
+            var hitbox = shot.GetComponent<Hitbox>();
+            Assert.Equal((25f, "firebolt", hero.gameObject), (hitbox.baseDamage, hitbox.alias, hitbox.Owner));
+            Assert.Contains(hitbox, hero.hitboxes);
+
+            Run(0.1f);
+            Assert.True(shot.transform.position.x > 0.5f);
+            Run(0.5f);
+
+            Assert.Equal(475f, enemy.Hp());
+            Assert.Empty(Skills.Spawned(bolt));
+        }
+
+        [Fact]
+        public void CircleRainAndOrbitPlaceTheirProjectilesAroundTheCaster()
+        {
+            var hero = Talents.Owner("Hero");
+            hero.transform.position = new Vector3(1f, 1f);
+            Vector2 at = hero.transform.position;
+            GameObject ring = Skills.Bolt("Ring"), rain = Skills.Bolt("Rain"), orbit = Skills.Bolt("Orbit");
+            var ringSkill = Skills.Prefab("ring", Skills.Data<CircleData>(d => { d.amount = 4; d.radius = 1f; d.speed = 5f; d.duration = 0.1f; }), ring).Equip(hero);
+            var rainSkill = Skills.Prefab("rain", Skills.Data<RainData>(d => { d.amount = 3; d.distance = 2f; d.speed = 5f; d.duration = 0.1f; }), rain).Equip(hero);
+            var orbitSkill = Skills.Prefab("orbit", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 2f; d.speed = 90f; d.duration = 1f; d.maxCollisions = 0; }), orbit, cooldown: 0f).Equip(hero);
+            ringSkill.Launch(Vector2.right, 0f, hero.transform);
+            rainSkill.Launch(Vector2.right, 0f, hero.transform);
+
+            var rings = Skills.Spawned(ring);
+            Assert.Equal(4, rings.Count);
+            Assert.All(rings, r => Assert.Equal(1f, Vector2.Distance(r.transform.position, at), 3));
+            Assert.All(rings, r => Assert.True(Vector2.Dot((Vector2)r.transform.position - at, r.GetComponent<Rigidbody2D>().velocity) > 4.9f));
+            var drops = Skills.Spawned(rain).OrderBy(r => r.transform.position.y).ToList();
+            Assert.Equal(new[] { -1f, 1f, 3f }, drops.Select(r => (float)System.Math.Round(r.transform.position.y, 3)));
+            Assert.Single(drops.Select(r => r.GetComponent<Rigidbody2D>().velocity).Distinct());
+
+            Run(0.2f);
+            orbitSkill.Launch(Vector2.zero, 0f, hero.transform);
+            Run(0.8f);
+            orbitSkill.Launch(Vector2.zero, 0f, hero.transform);
+            hero.transform.position = new Vector3(5f, 5f);
+            Run(0.6f);
+            var orbs = Skills.Spawned(orbit);
+            Assert.Equal(2, orbs.Count);
+            Assert.All(orbs, o => Assert.Equal(2f, Vector2.Distance(o.transform.position, hero.transform.position), 3));
+        }
+
+        [Fact]
+        public void AGrenadeLandsOnItsMarkWhereItsEndSubSkillBlasts()
+        {
+            var hero = Talents.Owner("Hero");
+            var enemy = Skills.Enemy(new Vector2(4f, 2f));
+            GameObject grenade = Skills.Bolt("Grenade"), blast = Skills.Area(1f, "Blast");
+            var explosion = Skills.Prefab("explosion", Skills.Data<AOEData>(d => d.duration = 0.1f), blast, damage: 40f);
+            var skill = Skills.Prefab("bomb", Skills.Data<GrenadeData>(d => d.duration = 0.5f), grenade).Equip(hero);
+            skill.subSkills.Add(new SubSkill { type = SubType.OnEnd, delay = 0.05f, skill = explosion });
+
+            skill.Launch(new Vector2(4f, 2f), 0f, hero.transform);
+            var shell = Skills.Spawned(grenade).Single();
+            Run(0.3f);
+            Assert.Equal(500f, enemy.Hp());
+            Run(0.3f);
+
+            Near(new Vector2(4f, 2f), shell.transform.position, 0.05f);
+            Assert.Equal(460f, enemy.Hp());
+        }
+
+        [Fact]
+        public void AreasHitWhatIsInsideEachTickAndARecastEndsThePreviousOnes()
+        {
+            var hero = Talents.Owner("Hero");
+            var enemy = Skills.Enemy(new Vector2(5f, 0f));
+            GameObject area = Skills.Area(1f), holy = Skills.Area(1f, "Holy"), field = PlayerLoop.CreatePrefab("Field", typeof(PXForce.ForceField));
+            var ticking = Skills.Prefab("consecration", Skills.Data<AOEData>(d => { d.amount = 2; d.range = 4f; d.duration = 0.8f; d.tickRate = 0.5f; }), area).Equip(hero);
+            var lasting = Skills.Prefab("sanctuary", Skills.Data<AOEData>(d => { d.amount = 2; d.range = 4f; d.duration = 5f; d.tickRate = 1f; }), holy, cooldown: 0f).Equip(hero);
+            var vortex = Skills.Prefab("vortex", Skills.Data<ForceFieldData>(d => { d.type = PXForce.FFType.Continuous; d.pull = true; d.range = 10f; d.duration = 5f; d.force = 20f; }), field, cooldown: 0f).Equip(hero);
+
+            ticking.Launch(Vector2.zero, 0f, null, new Vector2(5f, 0f));
+            Assert.Equal(new[] { 0f, 4f }, Skills.Spawned(area).Select(a => a.transform.position.y).OrderBy(y => y));
+            Run(1.2f);
+            Assert.Equal(480f, enemy.Hp());
+            Assert.Empty(Skills.Spawned(area));
+
+            lasting.Launch(Vector2.zero, 0f, null, new Vector2(-5f, 0f));
+            lasting.Launch(Vector2.zero, 0f, null, new Vector2(-5f, 0f));
+            Assert.Equal(2, Skills.Spawned(holy).Count);
+            vortex.Launch(Vector2.zero, 0f, null, Vector2.zero);
+            Run(0.5f);
+            vortex.Launch(Vector2.zero, 0f, null, Vector2.zero);
+            Assert.Single(Skills.Spawned(field));
+            Assert.True(enemy.transform.position.x < 4.5f);
+        }
+
+        [Fact]
+        public void AChainRetargetsTheNearestEnemyItHasNotHitYet()
+        {
+            var hero = Talents.Owner("Hero");
+            var first = Skills.Enemy(new Vector2(3f, 0f), "First");
+            var second = Skills.Enemy(new Vector2(3f, 3f), "Second");
+            var third = Skills.Enemy(new Vector2(-3f, 3f), "Third");
+            var spark = Skills.Bolt("Spark");
+            var chain = Skills.Prefab("lightning", Skills.Data<ChainData>(d => { d.speed = 10f; d.detectRange = 5f; d.maxChain = 2; d.duration = 3f; }), spark).Equip(hero);
+
+            chain.Launch(Vector2.right, 0f, hero.transform);
+            Run(2f);
+
+            Assert.Equal(new[] { 490f, 490f, 500f }, new[] { first.Hp(), second.Hp(), third.Hp() });
+            Assert.Empty(Skills.Spawned(spark));
+        }
+
+        [Fact]
+        public void ASensorStrikeHitsTheNearestTargetsWithTheSkillsOwnHitbox()
+        {
+            var hero = Talents.Owner("Hero");
+            var enemies = new[] { 3f, 1f, 2f }.Select(x => Skills.Enemy(new Vector2(x, 0f), "Mob" + x)).ToList();
+            enemies.ForEach(e => e.gameObject.AddComponent<AlmeTro.RPG.TOSRpg>());
+            var smite = Skills.Prefab("smite", Skills.Data<SensorData>(d => { d.range = 5f; d.maxHits = 2; }), null, damage: 30f, extra: typeof(Hitbox)).Equip(hero);
+            Run(0.02f);
+
+            smite.Launch(Vector2.zero, 0f, hero.transform);
+
+            Assert.Equal(new[] { 500f, 470f, 470f }, enemies.Select(e => e.Hp()));
+        }
+
+        [Fact]
+        public void ALaserRunsToTheFirstEnemyInItsWayOrToItsRange()
+        {
+            var hero = Talents.Owner("Hero");
+            var beam = PlayerLoop.CreatePrefab("Beam", typeof(LineRenderer), typeof(SensorToolkit.RaySensor2D), typeof(Laser));
+            var laser = Skills.Prefab("ray", Skills.Data<LaserData>(d => d.range = 10f), beam, cooldown: 0f).Equip(hero);
+
+            laser.Launch(Vector2.up, 90f, hero.transform);
+            Skills.Enemy(new Vector2(4f, 0f));
+            laser.Launch(Vector2.right, 0f, hero.transform);
+            Run(0.02f);
+
+            var ends = Skills.Spawned(beam).Select(b => b.GetComponent<LineRenderer>().GetPosition(1)).ToList();
+            Near(new Vector2(0f, 10f), ends[0]);
+            Near(new Vector2(3.5f, 0f), ends[1]);
+        }
+
+        [Fact]
+        public void ABuffSkillGiftsTheCasterAndAHitGiftsTheTargetAndLaunchesTheHitSubSkill()
+        {
+            var hero = Talents.Owner("Hero");
+            Skills.Prefab("warcry", Skills.Data<BuffSkillData>(), Talents.Prefab("warcry").gameObject).Equip(hero).Launch(Vector2.zero, 0f, hero.transform);
+            Assert.True(hero.HasTalent("warcry"));
+
+            var enemy = Skills.Enemy(new Vector2(3f, 0f));
+            var blast = Skills.Area(1f, "Blast");
+            var skill = Skills.Prefab("firebolt", Shot(10f, 2f, 1), Skills.Bolt(), damage: 25f).Equip(hero);
+            skill.giftOnHit = Talents.Prefab("burning").gameObject;
+            skill.subSkills.Add(new SubSkill { type = SubType.OnHit, delay = 0.05f, skill = Skills.Prefab("blast", Skills.Data<AOEData>(d => d.duration = 0.1f), blast, damage: 15f) });
+
+            skill.Launch(Vector2.right, 0f, hero.transform);
+            Run(0.6f);
+
+            Assert.True(enemy.HasTalent("burning"));
+            Assert.Equal(460f, enemy.Hp());
+        }
+
+        // Weapons: the hero at rest with GameAssets (the weapon slots AddTalent checks).
+        static NonRegularSkill Level(float damage, float cd = 0f, SkillData data = null, string text = "", string d = "") =>
+            new NonRegularSkill { damage = damage, cd = cd, skillData = data, baseDescription = text, variables = new List<DescriptionVariable> { new DescriptionVariable { value = d } } };
+
+        static Hero Armed()
+        {
+            World.Scene<GameAssets>("Assets", g => g.maxWeaponsCount = 4);
+            return World.Hero();
+        }
+
+        [Fact]
+        public void AWeaponCastsItsSkillTheWayTheHeroFacesOnEachBasicAttack()
+        {
+            var hero = Armed();
+            var bolt = Skills.Bolt();
+            var weapon = Skills.Weapon("firestaff", Skills.Prefab("staffbolt", Shot(), bolt, damage: 10f, cooldown: 0.5f), w => w.castOnPlayerBasicAttack = true);
+            hero.TalentProxy.Give(weapon);
+            Run(0.02f);
+
+            MessageDispatcher.SendMessage("PlayerBasicAttack");
+            MessageDispatcher.SendMessage("PlayerBasicAttack");
+            var shot = Skills.Spawned(bolt).Single();
+            var hitbox = shot.GetComponent<Hitbox>();
+            Assert.Equal(("firestaff", 10f, hero.gameObject), (hitbox.alias, hitbox.baseDamage, hitbox.Owner));
+            Assert.Equal(Vector2.left * 10f, shot.GetComponent<Rigidbody2D>().velocity);
+            Run(0.5f);
+            MessageDispatcher.SendMessage("PlayerBasicAttack");
+            Assert.Equal(2, Skills.Spawned(bolt).Count);
+        }
+
+        [Fact]
+        public void AWeaponsLevelSetsItsSkillAndItsDescription()
+        {
+            Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
+            var hero = Armed();
+            var bolt = Skills.Bolt();
+            var weapon = Skills.Weapon("firestaff", Skills.Prefab("staffbolt", Shot(), bolt, damage: 10f), w => w.castOnPlayerBasicAttack = true,
+                Level(10f, text: "Shoots a bolt."), Level(25f, data: Shot(), text: "Bolts deal {d}.", d: "25"), Level(40f, data: Shot(), text: "Bolts deal {d}.", d: "40"));
+            Assert.Equal("Bolts deal 25.", weapon.GetDescription(1));
+
+            var held = hero.TalentProxy.Give(weapon);
+            held.LevelUp();
+            Run(0.02f);
+            MessageDispatcher.SendMessage("PlayerBasicAttack");
+
+            Assert.Equal(25f, Skills.Spawned(bolt).Single().GetComponent<Hitbox>().baseDamage);
+            Assert.Equal("Bolts deal 40.", held.ToString());
+        }
+
+        [Fact]
+        public void AnAutoCastWeaponCastsOnItsCooldownCutBySpellAcceleration()
+        {
+            var hero = Armed();
+            hero.Stats.GetFloatStat("SpellAcceleration").AddModifier(new AttributeModifier(50f, "test", type: AttributeType.Flat));
+            var bolt = Skills.Bolt();
+            var weapon = Skills.Weapon("bible", Skills.Prefab("page", Shot(0f), bolt), w => { w.autoCastByCd = true; w.usesCDR = true; }, Level(10f, cd: 4f));
+            hero.TalentProxy.Give(weapon);
+
+            Run(3.9f);
+            Assert.Empty(Skills.Spawned(bolt));
+            Run(5.2f);
+            Assert.Equal(3, Skills.Spawned(bolt).Count);
+        }
+
+        [Fact]
+        public void AWeaponTriggeredByAKillCastsAtTheDeathPoint()
+        {
+            var hero = Armed();
+            World.Scene<ScarletTracker>("Tracker");
+            var enemy = Skills.Enemy(new Vector2(3f, 2f));
+            enemy.GetComponent<Health>().managedDeath = false;
+            var burst = Skills.Area(1f, "Burst");
+            var weapon = Skills.Weapon("soulburst", Skills.Prefab("burst", Skills.Data<AOEData>(d => d.duration = 1f), burst), w => { w.castTriggedByTalent = true; w.aim = AimType.DeathPoint; });
+            weapon.trigger = TriggerType.OnDeath;
+            weapon.hook = LifeCycleHook.OnComplete;
+            hero.TalentProxy.Give(weapon);
+            Talents.Wire();
+
+            Talents.Weapon(hero.TalentProxy, 600f).Hit(enemy);
+
+            Assert.Equal(new Vector3(3f, 2f), Skills.Spawned(burst).Single().transform.position);
+        }
+
+        // Masteries: the hero with its loyalty system and damage tally, a target; masteries are scene objects set in the inspector.
+        static (Hero hero, AlmeTro.Talents.TOSTalentProxy enemy) MasteryRun(string stat, float value)
+        {
+            Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
+            var hero = World.Hero();
+            hero.Stats.GetFloatStat(stat).AddModifier(new AttributeModifier(value, "test", type: AttributeType.Flat));
+            World.Scene<LoyaltySystem>("Loyalty");
+            World.Scene<ScarletTracker>("Tracker");
+            return (hero, Skills.Enemy(new Vector2(1f, 0f)));
+        }
+
+        static Mastery Mastery(System.Type type, params (string field, object value)[] inspector)
+        {
+            var go = new GameObject(type.Name);
+            go.SetActive(false);
+            var mastery = (Mastery)go.AddComponent(type);
+            mastery.variables = new Dictionary<string, JALMEFEN.Utility.VariableText>();
+            mastery.faithScaling = mastery.perseveranceScaling = mastery.occultismScaling = new MasteryScaling();
+            foreach (var (field, value) in inspector) World.Set(mastery, field, value);
+            go.SetActive(true);
+            return mastery;
+        }
+
+        static Hitbox Strike(Hero hero, HitboxFaction faction, AlmeTro.Talents.TOSTalentProxy enemy)
+        {
+            Talents.Wire();
+            var weapon = Talents.Weapon(hero.TalentProxy, 10f, faction.ToString());
+            weapon.faction = faction;
+            weapon.Hit(enemy);
+            return weapon;
+        }
+
+        [Fact]
+        public void BleedingBleedsWhatASmithWeaponHitsWithMoreStacksPerFaith()
+        {
+            var (hero, enemy) = MasteryRun("Faith", 10f);
+            var bleed = Talents.Prefab("bleeding");
+            Mastery(typeof(Bleeding), ("bleedTalent", bleed.gameObject), ("baseChanceToActivate", 100f), ("faithScaling", new MasteryScaling { unit = 5, perUnitIncrease = 1f }));
+            var heard = World.Listen("MasteryActivated");
+
+            Strike(hero, HitboxFaction.Smith, enemy);
+            Assert.True(enemy.HasTalent("bleeding"));
+            Assert.Single(heard);
+            Run(1.1f);
+            Assert.Equal(3 + 2, bleed.maxStacks);
+        }
+
+        [Fact]
+        public void FrostfireBurnLengthensTheFreezeOfWhatAnElementalistHitsAndTellsItsScaledChance()
+        {
+            var (hero, enemy) = MasteryRun("Perseverance", 10f);
+            var freeze = enemy.Give(Talents.Prefab("freeze"));
+            freeze.time = 3f;
+            var frostfire = Mastery(typeof(FrostfireBurn), ("frostfireTalent", Talents.Prefab("frostfire").gameObject), ("baseChanceToActivate", 100f),
+                ("perseveranceScaling", new MasteryScaling { unit = 5, perUnitIncrease = 5f }), ("description", "Chance: {curPers}"));
+            Run(1.1f);
+
+            Strike(hero, HitboxFaction.Elementalist, enemy);
+
+            Assert.True(enemy.HasTalent("frostfire"));
+            Assert.Equal(10f, freeze.time);
+            Assert.Equal("Chance: <color=#C3EA00>110%</color>", frostfire.ToString());
+        }
+
+        [Fact]
+        public void TheAlchemicalMirrorSpendsAChargeToRepeatAnotherMasterysActivation()
+        {
+            var (hero, enemy) = MasteryRun("Faith", 0f);
+            var bleed = Talents.Prefab("bleeding");
+            Mastery(typeof(Bleeding), ("bleedTalent", bleed.gameObject), ("baseChanceToActivate", 100f));
+            var mirror = Mastery(typeof(Bleeding).Assembly.GetType("GartaRel.Masteries.AlchemicalMirror"), ("charges", 1),
+                ("hitbox", new GameObject("MirrorShard").AddComponent<Hitbox>()), ("buffTalent", Talents.Prefab("alchemicalmirrorbuffviewer").gameObject));
+
+            Strike(hero, HitboxFaction.Smith, enemy);
+            Run(0.6f);
+
+            Assert.Equal(2, enemy.talents.Count(t => t.id == "bleeding"));
+            Assert.Equal(0, World.Get(mirror, "charges"));
+        }
+
+        static void Near(Vector2 expected, Vector3 actual, float tolerance = 1e-3f) =>
+            Assert.True(Vector2.Distance(expected, actual) <= tolerance, $"{actual} is not at {expected}");
+    }
+}

@@ -1,0 +1,478 @@
+using System.Collections.Generic;
+using AlmeTro.RPG;
+using AlmeTro.Talents;
+using Game.Scripts.Talents.Actions;
+using GartaRel.Tests.Support;
+using JALMEFEN.HitboxSystem;
+using JALMEFEN.Stats;
+using TalvoNo;
+using static AlmeTro.RPG.TOSRpg;
+using UnityEngine;
+using Xunit;
+
+namespace GartaRel.Tests
+{
+    // J14-J16: talent actions, given through TalentProxy.AddTalent and raised by the talent's trigger.
+    public class TalentActionTests : WorldTest, System.IDisposable
+    {
+        readonly List<string> errors = new List<string>();
+        public TalentActionTests() => Application.logMessageReceived += OnLog;
+        void System.IDisposable.Dispose() { Application.logMessageReceived -= OnLog; Dispose(); }
+        void OnLog(string text, string stack, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception) errors.Add(text + " @ " + stack.Split('\n')[0]);
+        }
+        void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
+
+        static float HP(Component c) => c.GetComponent<Health>().Attribute.Current;
+
+        // The gameplay scene's services the actions call: damage numbers, damage tally, healing, summons, curses.
+        static void Services()
+        {
+            World.Scene<GameAssets>("GameAssets", a =>
+            {
+                a.enabled = false;
+                a.damagePrefabs = new[] { PlayerLoop.CreatePrefab("DamageNumber") };
+                a.healPrefab = PlayerLoop.CreatePrefab("HealNumber");
+                a.shellPrefab = PlayerLoop.CreatePrefab("ShellNumber");
+            });
+            new GameObject("Tracker").AddComponent<ScarletTracker>();
+            new GameObject("Ambulance").AddComponent<Ambulance>();
+            new GameObject("DamageMeter").AddComponent<AlmeTro.Responses.DamageMeterQueue>();
+            new GameObject("Summons").AddComponent<ScarletSummonManager>();
+            new GameObject("Curses").AddComponent<AffixHandler>();
+        }
+
+        // The hero at rest with the gameplay scene's services.
+        static Hero Hero(float hp = 500f)
+        {
+            var hero = World.Hero(hp: hp);
+            Services();
+            return hero;
+        }
+
+        // An ally summoned next to the hero (ScarletSummonManager.AddSummon), built like its prefab, its follower idle.
+        static TOSTalentProxy Summon(string intlID, float hp = 200f)
+        {
+            var go = new GameObject(intlID);
+            go.SetActive(false);
+            var stats = go.AddComponent<Stats>();
+            foreach (var s in Talents.CombatStats) stats.inspectorStats.Add(new FloatStat(s, 0f));
+            stats.inspectorStats.Add(new FloatStat("MoveSpeed", 100f));
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            go.AddComponent<Animator>();
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Hurtbox>();
+            var health = go.AddComponent<Health>();
+            health.baseValue = hp;
+            health.managedDeath = false;
+            var proxy = go.AddComponent<TOSTalentProxy>();
+            var ally = go.AddComponent<Ally>();
+            ally.intlID = intlID;
+            ally.type = AllyType.Summon;
+            go.SetActive(true);
+            ally.follower.moveMode = false;
+            ScarletSummonManager.Instance.AddSummon(ally);
+            return proxy;
+        }
+
+        static Talent Scaled(Talent prefab, params int[] scaling) { prefab.scaling = new List<int>(scaling); return prefab; }
+
+        // J14: an OnHit talent raises the damage of the hero's hit before the enemy takes it.
+        [Fact]
+        public void AnOnHitDamageModifierRaisesTheDamageTheEnemyTakes()
+        {
+            var hero = Talents.Owner("Hero");
+            var enemy = Talents.Owner("Enemy");
+            var fury = Talents.Prefab("fury", TriggerType.OnHit);
+            fury.AddAction<DamageModifierAction>(a => { a.value = 50f; a.type = AttributeType.Percentage; });
+            hero.Give(fury);
+            Talents.Wire();
+
+            Talents.Weapon(hero, 20f).Hit(enemy);
+
+            Assert.Equal(470f, HP(enemy));
+            NoErrors();
+        }
+
+        // J14: DamageExtra and BrothersInBlood declare an extra hit on the enemy; BrothersInBlood pays for it with the
+        // Bloodmancer ally's HP.
+        [Fact]
+        public void ExtraDamageFollowsTheHit()
+        {
+            var hero = Hero().TalentProxy;
+            var enemy = Talents.Owner("Enemy");
+            var bloodmancer = Summon("bloodmancer");
+            var extra = Talents.Prefab("sharpedge", TriggerType.OnHit);
+            extra.AddAction<DamageExtraAction>(a => a.value = 15f);
+            var brothers = Talents.Prefab("brothersinblood", TriggerType.OnHit);
+            brothers.AddAction<BrothersInBlood>(a =>
+            {
+                a.drainedPercentage = 10f;
+                a.hitbox = a.gameObject.AddComponent<Hitbox>();
+                a.hitbox.alias = "brothersinblood";
+            });
+            hero.Give(extra);
+            Talents.Wire();
+
+            Talents.Weapon(hero, 20f).Hit(enemy);
+            Assert.Equal(500f - 20f - 15f, HP(enemy));
+
+            hero.Give(brothers);
+            Talents.Wire();
+            Talents.Weapon(hero, 20f, "axe").Hit(enemy);
+            // 20 + 15 extra, and (20 + level value 1) x 20 HP drained / 100 = 4.2 from the ally's blood
+            Assert.Equal(465f - 35f - 4f, HP(enemy));
+            Assert.Equal(180f, HP(bloodmancer));
+            NoErrors();
+        }
+
+        // J14: flat bonuses grow with the hero's lost health, the curse level, the summons, the stacks on the target and
+        // a loyalty stat; Dark Accord doubles the lot when Power Bargain is held (for 10 HP); the hit strips a ward.
+        [Fact]
+        public void DamageBonusesScaleWithTheirSource()
+        {
+            var hero = Hero();
+            AffixHandler.Instance.currentCurseLevel = 3;
+            Summon("skeleton");
+            Summon("skeleton");
+            var enemy = Talents.Owner("Enemy");
+            enemy.Give(Talents.Prefab("bleed"));
+            enemy.Give(Talents.Prefab("bleed"));
+            enemy.Give(Talents.Prefab("ward"));
+            hero.Health.RemoveHealth(250f);
+            hero.Stats.GetFloatStat("Faith").SetBase(25f);
+            var bonuses = Talents.Prefab("bonuses", TriggerType.OnHit);
+            bonuses.AddAction<BOHDamageModAction>(a => { a.healthCheckType = HealthCheckType.Lost; a.healthAmount = 10f; a.damageIncreaseValue = 2f; });
+            bonuses.AddAction<CurseDamageModifier>(a => a.value = 1f);
+            bonuses.AddAction<AlliesDamageModifierAction>(a => a.value = 4f);
+            bonuses.AddAction<BasedOnStacksDamageModifier>(a => { a.talentID = "bleed"; a.value = 5f; });
+            bonuses.AddAction<LoyaltyDamageModifier>(a => { a.targetStat = ExistingStats.Faith; a.loyaltyAmount = 10; a.increase = 2f; });
+            bonuses.AddAction<RemoveTalentAction>(a => { a.talentToRemove = "ward"; a.checkTarget = true; });
+            var accord = Scaled(Talents.Prefab("darkaccord", TriggerType.OnHit), 50);
+            accord.AddAction<DarkAccord>();
+            hero.TalentProxy.Give(bonuses);
+            hero.TalentProxy.Give(accord);
+            hero.TalentProxy.Give(Scaled(Talents.Prefab("powerbargain"), 100));
+            Talents.Wire();
+
+            Talents.Weapon(hero.TalentProxy, 20f).Hit(enemy);
+
+            // (20 + 5 lost 10% stacks x 2 + curse 3 x 1 + 2 summons x 4 + 2 bleeds x 5 + 25 faith / 10 x 2) x (1 + 50% x 2)
+            Assert.Equal(500f - 110f, HP(enemy));
+            Assert.Equal(240f, HP(hero));
+            Assert.False(enemy.HasTalent("ward"));
+            NoErrors();
+        }
+
+        // J14: hits taken are answered: Retaliation and the Templar Core strike back at the attacker, Divine Ties heals
+        // the hero's allies with a share of the damage.
+        [Fact]
+        public void HitsTakenAreAnsweredByRetaliationAndHealing()
+        {
+            var hero = Hero();
+            var squire = Summon("squire");
+            squire.GetComponent<Health>().RemoveHealth(50f);
+            hero.Stats.GetFloatStat("Faith").SetBase(20f);
+            var enemy = Talents.Owner("Enemy");
+            var thorns = Scaled(Talents.Prefab("thorns", TriggerType.OnTakeDamage, from: ActionPointOfView.Target), 50);
+            thorns.AddAction<RetaliationAction>(a => a.canScale = true);
+            thorns.AddAction<TemplarCoreAction>(a =>
+            {
+                a.hitbox = a.gameObject.AddComponent<Hitbox>();
+                a.hitbox.alias = "templarcore";
+                a.faith = ExistingStats.Faith;
+                a.perseverance = ExistingStats.Perseverance;
+                a.baseRetaliateAmount = 50f;
+                a.perFaithPointIncrease = 10f;
+                a.faithDmgIncrement = 10f;
+                a.perChanceIncrease = 10f;
+            });
+            var ties = Scaled(Talents.Prefab("divineties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target), 25);
+            ties.AddAction<DivineTies>();
+            hero.TalentProxy.Give(thorns);
+            hero.TalentProxy.Give(ties);
+            Talents.Wire();
+
+            Talents.Weapon(enemy, 40f).Hit(hero);
+
+            Assert.Equal(460f, HP(hero));
+            // retaliation 40 x 50 %; templar 40 x 50 % + 20 faith x (1 + 2 x 10 %)
+            Assert.Equal(500f - 20f - 44f, HP(enemy));
+            Assert.Equal(160f, HP(squire));
+            NoErrors();
+        }
+
+        // J15: a stat talent converts a share of one of its owner's stats into another, follows the talent's level and is
+        // undone when the talent is disposed.
+        [Fact]
+        public void AStatTalentModifiesTheOwnersStatsUntilDisposed()
+        {
+            var owner = Talents.Owner("Hero");
+            var stats = owner.GetComponent<Stats>();
+            stats.GetFloatStat("MagicPower").SetBase(50f);
+            var prefab = Scaled(Talents.Prefab("arcanemight"), 20, 40);
+            prefab.AddAction<ConvertStatsAction>(a =>
+            {
+                a.canScale = a.talentScale = a.remove = true;
+                a.compareStat = ExistingStats.MagicPower;
+                a.targetStat = ExistingStats.PhysicalPower;
+            });
+
+            var talent = owner.Give(prefab);
+            Assert.Equal(10f, stats.GetFloatStat("PhysicalPower").Current);
+            talent.LevelUp();
+            Assert.Equal(20f, stats.GetFloatStat("PhysicalPower").Current);
+            talent.Dispose();
+            Assert.Equal(0f, stats.GetFloatStat("PhysicalPower").Current);
+            NoErrors();
+        }
+
+        // J15: modifiers tied to the owner's health are worked out again on each act (replaced, not stacked) and
+        // removed on Dispose; Glass Cannon cuts the max HP.
+        [Fact]
+        public void HealthBoundStatModifiersFollowTheOwnersHealth()
+        {
+            var hero = Hero();
+            var enemy = Talents.Owner("Enemy");
+            var armor = hero.Stats.GetFloatStat("Armor");
+            var bulwark = Talents.Prefab("bulwark", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnComplete, from: ActionPointOfView.Target);
+            bulwark.AddAction<BOHStatModAction>(a =>
+            {
+                a.checkType = AlmeTro.RPG.CheckType.Lost;
+                a.lostHealthAmount = 10f;
+                a.statModifyValue = 2f;
+                a.targetStat = ExistingStats.Armor;
+                a.targetStat2 = ExistingStats.None;
+            });
+            var limiar = Scaled(Talents.Prefab("limiar"), 1, 2);
+            limiar.AddAction<LimiarStatBuffAction>(a =>
+            {
+                a.canScale = a.remove = true;
+                a.baseStat = ExistingStats.PhysicalPower;
+                a.threshold = 20f;
+                a.type = AttributeType.Percentage;
+            });
+            var glass = Talents.Prefab("glasscannon");
+            glass.AddAction<GlassCannon>(a => a.value = 50f);
+            var held = hero.TalentProxy.Give(bulwark);
+            Talents.Wire();
+            var claw = Talents.Weapon(enemy, 100f);
+            claw.afterHitHurtboxToleranceTime = 0f;
+
+            claw.Hit(hero);
+            Assert.Equal(4f, armor.Current);          // 400/500: 2 stacks of 10 % lost
+            PlayerLoop.Step(0.1f);
+            claw.Hit(hero);                            // 96 after 4 % armour: 304/500, 4 stacks
+            Assert.Equal(8f, armor.Current);
+            held.Dispose();
+            Assert.Equal(0f, armor.Current);
+
+            hero.Stats.GetFloatStat("PhysicalPower").SetBase(30f);
+            var limiarHeld = hero.TalentProxy.Give(limiar);
+            Assert.Equal(750f, hero.Health.Attribute.Max);  // (30 - 20) / 20 = 50 steps x 1 %
+            limiarHeld.LevelUp();
+            Assert.Equal(1000f, hero.Health.Attribute.Max);
+            limiarHeld.Dispose();
+            hero.TalentProxy.Give(glass);
+            Assert.Equal(250f, hero.Health.Attribute.Max);
+            NoErrors();
+        }
+
+        // J15: one-shot talents on the hero's controller, ultimate meter, armour and summon-scaled power.
+        [Fact]
+        public void HeroTalentsChangeDashBatModeUltimateAndSummonScaledStats()
+        {
+            var hero = Hero();
+            Summon("skeleton");
+            Summon("skeleton");
+            var controller = hero.GetComponent<ScarletController>();
+            hero.Stats.GetFloatStat("Armor").SetBase(30f);
+            hero.Stats.GetFloatStat("PhysicalPower").SetBase(10f);
+            hero.special = 10f;
+            var kit = Scaled(Talents.Prefab("nightkit"), 3);
+            kit.AddAction<DashBonusAction>();
+            kit.AddAction<BatModeAction>(a => { a.SpeedScale[0] = 20f; a.TimeScale[0] = 5f; });
+            kit.AddAction<BatImprovementAction>(a => { a.SpeedScale[0] = 10f; a.TimeScale[0] = 1f; });
+            kit.AddAction<SpecialModifierAction>(a => { a.value = 15f; a.effectType = EffectType.Increase; });
+            kit.AddAction<ShadowsReinforcementAction>();
+            kit.AddAction<DarkLinkAction>();
+            kit.AddAction<LustSinPage>();
+
+            hero.TalentProxy.Give(kit);
+
+            Assert.Equal(3f, controller.DashBonus);
+            Assert.True(controller.HasBatMode);
+            Assert.Equal(30f, controller.BatSpeedBonus.Current);
+            Assert.Equal(6f, controller.TimeInBatForm.Current);
+            Assert.Equal(25f, hero.special);
+            Assert.Equal(0f, hero.Stats.GetFloatStat("Armor").Current);
+            Assert.Equal(6f + 6f, hero.Stats.GetFloatStat("MagicPower").Current);  // 2 summons x 3 twice
+            Assert.Equal((10f + 6f) * 1.3f, hero.Stats.GetFloatStat("PhysicalPower").Current, 3);  // + the 30 armour as %
+            NoErrors();
+        }
+
+        // J16: a drain talent heals the hero by a share of each hit's damage and echoes "drainecho".
+        [Fact]
+        public void ADrainTalentHealsTheHeroByAShareOfItsHits()
+        {
+            var hero = Hero();
+            var enemy = Talents.Owner("Enemy");
+            hero.Health.RemoveHealth(200f);
+            var drain = Talents.Prefab("vampirism", TriggerType.OnHit);
+            drain.AddAction<DrainAction>(a => { a.percentageValue = true; a.drainValue = 25f; });
+            hero.TalentProxy.Give(drain);
+            Talents.Wire();
+            var echoes = World.Listen("drainecho");
+
+            Talents.Weapon(hero.TalentProxy, 40f).Hit(enemy);
+
+            Assert.Equal(310f, HP(hero));
+            Assert.Single(echoes);
+            NoErrors();
+        }
+
+        // J16: heals that answer events: a delayed share of the damage taken, max HP every second kill, max HP filled.
+        [Fact]
+        public void HealsFollowDamageTakenKillsAndMaxHealth()
+        {
+            var hero = Hero();
+            var enemy = Talents.Owner("Enemy");
+            var skin = Scaled(Talents.Prefab("secondskin", TriggerType.OnTakeDamage, from: ActionPointOfView.Target), 20);
+            skin.AddAction<HealOnDamageAction>(a => { a.canScale = true; a.delayedTime = 0.5f; });
+            var feast = Talents.Prefab("feast", TriggerType.OnDeath);
+            feast.AddAction<KillCountHealthAction>(a => { a.killCount = 2; a.value = 50f; a.modify = HealthModifierAction.ModifierType.Max; });
+            var vigor = Talents.Prefab("vigor");
+            vigor.AddAction<HealthModifierAction>(a => { a.value = 20f; a.type = AttributeType.Percentage; a.fillHp = true; });
+            hero.TalentProxy.Give(skin);
+            hero.TalentProxy.Give(feast);
+            Talents.Wire();
+
+            Talents.Weapon(enemy, 50f).Hit(hero);
+            Assert.Equal(450f, HP(hero));
+            PlayerLoop.Run(0.6f, 0.1f);
+            Assert.Equal(460f, HP(hero));
+
+            var sword = Talents.Weapon(hero.TalentProxy, 40f);
+            for (int i = 0; i < 2; i++)
+            {
+                var mob = Talents.Owner("Mob", 30f);
+                mob.GetComponent<Health>().managedDeath = false;
+                sword.Hit(mob);
+                Assert.True(mob.GetComponent<Health>().isDead);
+                Assert.Equal(i == 0 ? 500f : 550f, hero.Health.Attribute.Max);
+            }
+            Assert.Equal(510f, HP(hero));
+
+            hero.TalentProxy.Give(vigor);
+            Assert.Equal(660f, hero.Health.Attribute.Max);
+            Assert.Equal(660f, HP(hero));
+            NoErrors();
+        }
+
+        // J16: shells: a bonus on every shell, a shell of 20 % max HP, a shell from the damage dealt, half of each shell
+        // copied on the allies; hits strip the enemy's shells; shells end with their time.
+        [Fact]
+        public void ShellsAreGainedBoostedSharedAndStripped()
+        {
+            var hero = Hero();
+            var squire = Summon("squire");
+            var enemy = Talents.Owner("Enemy");
+            enemy.GetComponent<Health>().AddShell(100f, 10f, "ward");
+            var share = Scaled(Talents.Prefab("sharedward", TriggerType.OnShell, hook: LifeCycleHook.OnPublish), 50);
+            share.AddAction<ReplicateHealShellOnAllies>();
+            var bonus = Talents.Prefab("thickskin");
+            bonus.AddAction<ShellBonusAction>(a => a.value = 50f);
+            var gain = Talents.Prefab("aegis");
+            gain.AddAction<GainShellAction>(a => { a.shellGain = 20f; a.basedOnHealth = true; a.duration = 5f; });
+            var onHit = Scaled(Talents.Prefab("bloodshield", TriggerType.OnHit), 25);
+            onHit.AddAction<ShellWithDamageAction>(a => { a.canScale = true; a.duration = 5f; });
+            onHit.AddAction<RemoveShellAction>();
+            hero.TalentProxy.Give(share);
+            hero.TalentProxy.Give(bonus);
+            hero.TalentProxy.Give(onHit);
+            Talents.Wire();
+
+            hero.TalentProxy.Give(gain);
+            Assert.Equal(150f, hero.Health.Shell);
+            Assert.Equal(75f, squire.GetComponent<Health>().Shell);
+
+            Talents.Weapon(hero.TalentProxy, 40f).Hit(enemy);
+            Assert.Equal(460f, HP(enemy));
+            Assert.Equal(165f, hero.Health.Shell);     // + 40 x 25 % x 1.5
+            Assert.Equal(82.5f, squire.GetComponent<Health>().Shell, 3);
+
+            PlayerLoop.Run(5.1f, 0.1f);
+            Assert.Equal(0f, hero.Health.Shell);
+            NoErrors();
+        }
+
+        // J16: a burn gifted by the hero ticks its damage through its hitbox, an adrenaline shot fills the HP and lets
+        // it decay; both stop when their talent is disposed (cleansed) before their time is up.
+        [Fact]
+        public void DamageAndDecayOverTimeStopWithTheirTalent()
+        {
+            var hero = Hero();
+            new GameObject("Loyalty").AddComponent<GartaRel.Talents.LoyaltySystem>().enabled = false;
+            var enemy = Talents.Owner("Enemy");
+            var burn = Talents.Prefab("burn");
+            burn.AddAction<DamageOverTimeAction>(a =>
+            {
+                a.hitbox = a.gameObject.AddComponent<Hitbox>();
+                a.hitbox.alias = "burn";
+                a.totalDamage = 30f;
+                a.duration = 3f;
+            });
+            var shot = Talents.Prefab("adrenaline");
+            shot.AddAction<AdrenalineShot>(a => a.decayTime = 4f);
+            Talents.Wire();
+            hero.Health.RemoveHealth(400f);
+
+            var burning = enemy.Give(burn, hero.gameObject);
+            var pumped = hero.TalentProxy.Give(shot);
+            Assert.Equal(400f, HP(hero));              // filled to 500, then 100 of the 400 decays each second
+            PlayerLoop.Run(1.5f, 0.1f);
+            Assert.Equal(480f, HP(enemy));             // ticks of 10 at 0 s and 1 s
+            Assert.Equal(300f, HP(hero));
+            burning.Dispose();
+            pumped.Dispose();
+            PlayerLoop.Run(3f, 0.1f);
+
+            Assert.Equal(480f, HP(enemy));
+            Assert.Equal(300f, HP(hero));
+            Assert.Empty(enemy.talents);
+            NoErrors();
+        }
+
+        // J16: losses: max HP cut, heals reduced by half, a dying ally traded for the owner's health, skeletons dismissed.
+        [Fact]
+        public void SacrificesAndLossesTakeHealth()
+        {
+            var hero = Hero();
+            var weak = Summon("squire");
+            var skeleton = Summon("skeletonAlly");
+            weak.GetComponent<Health>().RemoveHealth(150f);
+            var toll = Talents.Prefab("bloodtoll");
+            toll.AddAction<RemoveHealth>(a => { a.value = 100f; a.modify = RemoveHealth.RemoveModifierType.Max; });
+            toll.AddAction<ReduceHealingAction>(a => a.amount = 50f);
+            var purpose = Scaled(Talents.Prefab("darkpurpose"), 40);
+            purpose.AddAction<DarkPurposeAction>();
+            var dismiss = Talents.Prefab("dismiss");
+            dismiss.AddAction<Game.Scripts.RemoveSkeletons>();
+
+            var held = hero.TalentProxy.Give(toll);
+            Assert.Equal(400f, hero.Health.Attribute.Max);
+            hero.Health.RemoveHealth(300f);
+            hero.TalentProxy.Give(purpose);              // heals 40 % of 400, halved
+            Assert.True(weak.GetComponent<Health>().isDead);
+            Assert.Equal(280f, HP(hero));
+            held.Dispose();
+            Ambulance.Instance.DealHealing(100f, "potion", hero.gameObject, hero.gameObject);
+            Assert.Equal(380f, HP(hero));
+
+            hero.TalentProxy.Give(dismiss);
+            Assert.True(skeleton.GetComponent<Health>().isDead);
+            NoErrors();
+        }
+    }
+}

@@ -1,0 +1,316 @@
+using System.Collections.Generic;
+using AlmeTro.RPG;
+using com.ootii.Messages;
+using Game.Scripts.Talents.Actions;
+using JALMEFEN.ActionPipelineSystem;
+using JALMEFEN.Stats;
+using Lean.Pool;
+using MoreMountains.Feedbacks;
+using TalvoNo;
+using UnityEngine;
+using Xunit;
+
+namespace GartaRel.Tests
+{
+    // J17 progression talent actions, J18 summon, skill and effect talent actions, J19 talent helpers in the world.
+    public class WorldTalentTests : WorldTest
+    {
+        static readonly Vector2 Away = new Vector2(-20f, 0f); // the hero, out of the glyphs' sight lines
+        static T Scene<T>() where T : Component => Support.World.Scene<T>(typeof(T).Name);
+
+        static Talent Timed(string id, float time)
+        {
+            var prefab = Talents.Prefab(id);
+            prefab.time = time;
+            return prefab;
+        }
+
+        // ---- J17 ----
+
+        [Fact]
+        public void AScholarTalentRaisesTheRunsXpRateByItsLevel()
+        {
+            var levels = Scene<LevelManager>();
+            var scholar = Talents.Prefab("scholar");
+            scholar.scaling = new List<int> { 20, 50 };
+            scholar.talentLevel = 1;
+            scholar.AddAction<ExpModifierAction>(a => { a.canScale = true; a.xpModifierType = XpModifierType.Rate; a.type = AttributeType.Percentage; });
+
+            Talents.Owner("Hero").Give(scholar);
+
+            Assert.Equal(1.5f, levels.xpRate.Current, 3);
+        }
+
+        [Fact]
+        public void RefreshEffectLengthensTheTalentItNames()
+        {
+            var hero = Talents.Owner("Hero");
+            var burn = hero.Give(Timed("burn", 4f));
+            var kindling = Talents.Prefab("kindling");
+            kindling.AddAction<RefreshEffectAction>(a => { a.talentId = "burn"; a.refreshType = RefreshType.Add; a.value = 3f; });
+
+            hero.Give(kindling);
+
+            Assert.Equal(7f, burn.time);
+        }
+
+        [Fact]
+        public void ATalentLengtheningAnotherGivesTheTimeBackWhenItRunsOut()
+        {
+            var hero = Talents.Owner("Hero");
+            var frenzy = hero.Give(Timed("frenzy", 4f));
+            var focus = Timed("focus", 1f);
+            focus.enableTimeLimit = true;
+            focus.AddAction<TalentDurationModifierAction>(a => { a.getTalentFromProxy = true; a.talentID = "frenzy"; a.newDuration = 2f; });
+
+            hero.Give(focus);
+            Assert.Equal(6f, frenzy.time);
+
+            PlayerLoop.Run(1.5f, 0.1f);
+            Assert.False(hero.HasTalent("focus"));
+            Assert.Equal(4f, frenzy.time);
+        }
+
+        [Fact]
+        public void DestroyWeaponsTakesTheLeastDamagingWeaponAwayWithItsEffects()
+        {
+            var hero = Support.World.Hero(Away).TalentProxy;
+            var enemy = Talents.Owner("Enemy");
+            WorldTalents.Assets();
+            var tracker = Scene<ScarletTracker>();
+            hero.Give(Talents.Prefab("axe", type: TalentType.Weapon));
+            var wand = Talents.Prefab("wand", TriggerType.OnHit, TalentType.Weapon);
+            wand.AddAction<EchoAction>(a => a.eventName = "wandproc");
+            hero.Give(wand);
+            tracker.damageByWeapon["axe"] = 900f;
+            tracker.damageByWeapon["wand"] = 40f;
+            Talents.Wire();
+            int procs = 0;
+            MessageDispatcher.AddListener("wandproc", m => procs++);
+            var sacrifice = Talents.Prefab("sacrifice");
+            sacrifice.AddAction<DestroyWeaponsAction>(a => a.destroyLeastDamage = true);
+
+            hero.Give(sacrifice);
+            Talents.Weapon(hero, 10f).Hit(enemy);
+
+            Assert.True(hero.HasTalent("axe"));
+            Assert.False(hero.HasTalent("wand"));
+            Assert.Equal(0, procs);
+        }
+
+        [Fact]
+        public void CurseTalentsDrawACurseAndRaiseTheCurseLevelThatScalesTriggerLimits()
+        {
+            var affixes = Scene<AffixHandler>();
+            affixes.curses.Add(new AffixConfig { curseID = "frailty", curseLevel = 2 });
+            var hero = Talents.Owner("Hero");
+            var pact = Talents.Prefab("pact");
+            pact.AddAction<RandomCurseHandler>(a => { a.actionType = RandomCurseHandler.Type.Add; a.persistCurseLvl = true; });
+            pact.AddAction<CurseLevelModifierAction>(a => { a.value = 1; a.type = AttributeType.Flat; });
+            var tithe = Talents.Prefab("tithe");
+            tithe.scaling = new List<int> { 4 };
+            tithe.triggerLimit = 1;
+            tithe.AddAction<TriggerLimitCurseModifierAction>();
+
+            var heldPact = hero.Give(pact);
+            var heldTithe = hero.Give(tithe);
+
+            Assert.Equal("frailty", Assert.Single(affixes.currentCurses).curseID);
+            Assert.Equal(2f, heldPact.persistantValue);
+            Assert.Equal(3, affixes.currentCurseLevel);
+            Assert.Equal(1 + 4 * 3, heldTithe.triggerLimit);
+        }
+
+        // ---- J18 ----
+
+        [Fact]
+        public void ASummonTalentCallsItsAllyToTheHerosSide()
+        {
+            var hero = Support.World.Hero(Away);
+            var summons = Scene<ScarletSummonManager>();
+            var raise = Talents.Prefab("raiseskeleton");
+            raise.AddAction<ScarletSummonAction>(a => { a.allyToSummon = WorldTalents.AllyPrefab("skeletonAlly").gameObject; a.lowerTorus = 2f; a.higherTorus = 4f; });
+
+            hero.TalentProxy.Give(raise);
+            PlayerLoop.Run(0.5f, 0.05f);
+
+            var ally = Assert.Single(summons.allies);
+            Assert.Equal("skeletonAlly", ally.intlID);
+            Assert.True(ally.gameObject.activeInHierarchy);
+            Assert.InRange(Vector3.Distance(ally.transform.position, hero.transform.position), 1.9f, 4.1f);
+            Assert.Contains(ally.GetComponent<AlmeTro.Talents.TOSTalentProxy>(), hero.TalentProxy.children);
+        }
+
+        [Fact]
+        public void EachSummonIsReplicatedAndAFullRosterGivesUpItsOldestMinion()
+        {
+            var hero = Support.World.Hero(Away).TalentProxy;
+            var summons = Scene<ScarletSummonManager>();
+            var echo = Talents.Prefab("echoofbones", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish);
+            echo.hasCooldown = true;
+            echo.cdAmount = 5f;
+            echo.AddAction<ReplicateSummonAction>(a => { a.freeSlot = true; a.lowerTorus = 1f; a.higherTorus = 2f; });
+            hero.Give(echo);
+            Talents.Wire();
+            var skeleton = WorldTalents.AllyPrefab("skeletonAlly", slots: 2).gameObject;
+            Talent Raise(string id)
+            {
+                var raise = Talents.Prefab(id);
+                raise.AddAction<ScarletSummonAction>(a => { a.allyToSummon = skeleton; a.lowerTorus = 2f; a.higherTorus = 4f; });
+                return raise;
+            }
+
+            hero.Give(Raise("raiseskeleton"));
+            Assert.Equal(new[] { 2, 0 }, summons.allies.ConvertAll(a => a.slots));
+            var first = summons.allies[0];
+
+            hero.Give(Raise("bonecall")); // 2 + 2 slots > 3: the oldest skeleton goes; the echo is on cooldown
+            Assert.False(first.gameObject.activeSelf);
+            Assert.Same(first.gameObject, summons.lastRemovedAlly);
+            Assert.Equal(new[] { 0, 2 }, summons.allies.ConvertAll(a => a.slots));
+        }
+
+        [Fact]
+        public void AReplicatedGiftFromTheHerosOwnTalentReachesHisAllies()
+        {
+            var hero = Talents.Owner("Hero");
+            var ally = Talents.Owner("Ally");
+            hero.AddChild(ally);
+            var blessing = Talents.Prefab("blessing");
+            blessing.AddAction<GiftEffectAction>(a => { a.talent = Talents.Prefab("holyaura").gameObject; a.propagation = PropagationType.Replica; });
+
+            hero.Give(blessing);
+
+            Assert.True(hero.HasTalent("holyaura"));
+            Assert.True(ally.HasTalent("holyaura"));
+        }
+
+        [Fact]
+        public void AnFxTalentShowsItsEffectOnTheOwnerUntilItsTimingEnds()
+        {
+            var hero = Talents.Owner("Hero");
+            var halo = Talents.Prefab("halo");
+            halo.AddAction<ControlFxAction>(a => { a.fxPrefab = PlayerLoop.CreatePrefab("HaloFx", typeof(MMFeedbacks)); a.endDelay = true; a.timing = 1f; });
+
+            hero.Give(halo);
+            PlayerLoop.Step(0.1f);
+            Assert.NotNull(hero.GetComponentInChildren<MMFeedbacks>());
+
+            PlayerLoop.Run(1.2f, 0.1f);
+            Assert.Null(hero.GetComponentInChildren<MMFeedbacks>());
+        }
+
+        // ---- J19 ----
+
+        [Fact]
+        public void EnoughExorcismsGrantTheHeroSoulEnhancement()
+        {
+            var hero = Support.World.Hero(Away).TalentProxy;
+            var glyph = Scene<ExorcismGlyphHandler>();
+            glyph.maxStacks = 2;
+            glyph.SoulEnhancementPrefab = Talents.Prefab("soulenhancement").gameObject;
+            PlayerLoop.Run(1.5f, 0.1f);
+
+            MessageDispatcher.SendMessage("onexorcismproc");
+            MessageDispatcher.SendMessage("onexorcismproc"); // an echo of the same exorcism
+            Assert.False(hero.HasTalent("soulenhancement"));
+
+            PlayerLoop.Run(1.5f, 0.1f);
+            MessageDispatcher.SendMessage("onexorcismproc");
+            Assert.True(hero.HasTalent("soulenhancement"));
+        }
+
+        [Fact]
+        public void GodTouchCallsForItsBlessingWhileAFoeIsInSightButNotOnCooldown()
+        {
+            var hero = Support.World.Hero(Away).TalentProxy;
+            var godtouch = Talents.Prefab("godtouch");
+            godtouch.scaling = new List<int> { 3 };
+            hero.Give(godtouch);
+            var touch = new GameObject("GodTouch");
+            WorldTalents.Ray(touch);
+            touch.AddComponent<GodTouch>();
+            var foe = WorldTalents.Foe(2f);
+            int calls = 0;
+            MessageDispatcher.AddListener("godtouchtrigger", m => calls++);
+
+            PlayerLoop.Run(0.3f, 0.1f);
+            Assert.True(calls > 0);
+
+            MessageDispatcher.SendMessage("godtouchsave");
+            PlayerLoop.Step(0.1f);
+            calls = 0;
+            PlayerLoop.Run(2.5f, 0.1f);
+            Assert.Equal(0, calls);
+            PlayerLoop.Run(2f, 0.1f);
+            Assert.True(calls > 0);
+
+            hero.Give(Talents.Prefab("godtouchgift"));
+            PlayerLoop.Step(0.1f);
+            Assert.True(hero.HasTalent("godtouchgift"));
+            Object.Destroy(foe);
+            PlayerLoop.Run(0.3f, 0.1f);
+            Assert.False(hero.HasTalent("godtouchgift"));
+        }
+
+        [Fact]
+        public void TheConsecrationGlyphEmpowersTheHeroWhileFoesStandInIt()
+        {
+            var hero = Support.World.Hero(Away);
+            var encouragement = Talents.Prefab("holyencouragement");
+            encouragement.scaling = new List<int> { 15 };
+            encouragement.AddAction<HolyEncouragementAction>();
+            hero.TalentProxy.Give(encouragement);
+            var glyph = new GameObject("Consecration");
+            WorldTalents.Ray(glyph);
+            glyph.AddComponent<ConsecrationGlyphHandler>();
+            var foe = WorldTalents.Foe(2f);
+            var power = hero.Stats.GetFloatStat("PhysicalPower");
+
+            PlayerLoop.Run(0.8f, 0.1f);
+            Assert.Equal(15f, power.Current);
+            Assert.Equal(15f, hero.Stats.GetFloatStat("MagicPower").Current);
+
+            Object.Destroy(foe);
+            PlayerLoop.Run(0.2f, 0.1f);
+            Assert.Equal(0f, power.Current);
+        }
+
+        [Fact]
+        public void AJinnSkillAddsAShareOfTheHerosHealthToItsHits()
+        {
+            var hero = Support.World.Hero(Away, 500f).TalentProxy;
+            var jinn = Talents.Prefab("jinn");
+            jinn.scaling = new List<int> { 10 };
+            hero.Give(jinn);
+            Scene<JinnHandler>().jinnTalentid = "jinn";
+            Scene<ScarletTracker>();
+            var enemy = Talents.Owner("Enemy", 1000f);
+            Talents.Wire();
+            var bolt = Talents.Weapon(hero, 10f, "jinnbolt");
+            bolt.gameObject.AddComponent<JinnSkillCalculatorInjector>();
+            PlayerLoop.Run(0.2f, 0.05f);
+
+            bolt.Hit(enemy);
+
+            Assert.Equal(1000f - (10f + 500f * 0.1f), enemy.GetComponent<Health>().Attribute.Current, 2);
+        }
+
+        [Fact]
+        public void EndingTheDualGunHoldStopsItsEffects()
+        {
+            var hero = Support.World.Hero(Away);
+            var hold = LeanPool.Spawn(PlayerLoop.CreatePrefab("DualGunHold", typeof(MMFeedbacks), typeof(DualGunHoldDisabler)));
+            var polarisPrefab = PlayerLoop.CreatePrefab("Polaris", typeof(MMFeedbacks), typeof(Polaris));
+            polarisPrefab.GetComponent<Polaris>().stopFeedback = PlayerLoop.CreatePrefab("PolarisStop", typeof(MMFeedbacks));
+            var polaris = LeanPool.Spawn(polarisPrefab);
+
+            MessageDispatcher.SendMessage("EndDualGunHold");
+            PlayerLoop.Step(0.1f);
+
+            Assert.False(hold.activeSelf);
+            Assert.True(polaris == null);
+            Assert.NotNull(hero.GetComponentInChildren<MMFeedbacks>());
+        }
+    }
+}

@@ -1,0 +1,423 @@
+using System.Collections.Generic;
+using System.Linq;
+using AlmeTro.Talents;
+using GartaRel.Tests.Support;
+using JALMEFEN.DayCycle.DayCycle;
+using TALSAREL;
+using TALSAREL.Data;
+using UnityEngine;
+using Xunit;
+
+namespace GartaRel.Tests
+{
+    // J27-J36: loyalty missions, allies, familiars, enemies, spawning, AI, World Eater, map, day and night, minimap.
+    public class WorldTests : WorldTest
+    {
+        static Enemy Spawn(Enemy prefab, float x, float y = 0f) => Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);
+
+        static Enemy Mob(AIData data, Vector2 at, System.Action<AI> inspector = null)
+        {
+            var prefab = World.MobPrefab(data.GetType().Name);
+            var ai = prefab.gameObject.AddComponent<AI>();
+            ai.data = data;
+            inspector?.Invoke(ai);
+            return Spawn(prefab, at.x, at.y);
+        }
+
+        static T Data<T>(System.Action<T> set) where T : ScriptableObject
+        {
+            var data = ScriptableObject.CreateInstance<T>();
+            set(data);
+            return data;
+        }
+
+        // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap).
+        [Fact]
+        public void ClockTurnsToNightAtItsNightHour()
+        {
+            var errors = World.Errors();
+            var clock = World.Clock(17, 58);
+            var sun = World.Scene<DynamicTimeObject>("Sun", d => d.period = DynamicTimeObject.Period.Day);
+            var moon = World.Scene<DynamicTimeObject>("Moon", d => d.period = DynamicTimeObject.Period.Night);
+            var heard = World.Listen("OnDayStart", "OnNightStart");
+
+            PlayerLoop.Run(1f, 0.1f);
+            Assert.True(clock.IsDay);
+            PlayerLoop.Run(3f, 0.1f);
+            Assert.Equal((18, true), (clock.currentHour.Hours, clock.IsNight));
+            Assert.Equal(new[] { "OnDayStart", "OnNightStart" }, heard);
+            Assert.Equal("night", EventManager.Instance.currentEvent);
+            Assert.Equal((false, true), (sun.gameObject.activeSelf, moon.gameObject.activeSelf));
+            World.None(errors);
+        }
+
+        // J32: AI.Start -> AIData.Init puts a ChargerInstance on the mob: near the hero it stops chasing, winds up and charges.
+        [Fact]
+        public void ChargerChargesAtTheHeroInRange()
+        {
+            var errors = World.Errors();
+            World.Gameplay();
+            var mob = Mob(Data<ChargerData>(d => { d.startDelay = 0.2f; d.preChargeDuration = 0.2f; d.chargeDuration = 0.5f; }), new Vector2(5f, 0f));
+            var animator = mob.GetComponentInChildren<Animator>();
+
+            PlayerLoop.Run(0.3f, 0.02f);
+            Assert.False(mob.Follower.enabled);                                // the charge took over from the chase
+            PlayerLoop.Run(0.2f, 0.02f);
+            Assert.True(animator.GetBool("Cast"));
+            Assert.True(mob.GetComponent<Rigidbody2D>().velocity.x < -3f);     // at the hero, at 2x speed
+            PlayerLoop.Run(1f, 0.02f);
+            Assert.InRange(mob.transform.position.x, -1f, 3.5f);
+            Assert.Equal(Vector2.zero, mob.GetComponent<Rigidbody2D>().velocity);
+            Assert.False(animator.GetBool("Cast"));
+            World.None(errors);
+        }
+
+        // J32 rules: the summoner keeps to its limit; the thief takes its share of the gold and runs off; the tentacle
+        // (no knockback) strikes only near the hero.
+        [Fact]
+        public void SummonerThiefAndTentacleFollowTheirRules()
+        {
+            World.Gameplay();
+            AlmeTro.GameManager.Instance.gold = 200f;
+            var summoner = Mob(Data<SummonData>(d => { d.summonPrefab = PlayerLoop.CreatePrefab("Imp"); d.summonLimit = 2; d.summoningCooldown = 1f; }), new Vector2(30f, 0f));
+            var thief = Mob(Data<ThiefData>(d => { d.stealingPercentage = 10f; d.maxDuration = 1f; }), new Vector2(-3f, 0f));
+            void Tentacle(AI ai) { ai.isTentacle = true; ai.hitCollider = ai.gameObject.AddComponent<BoxCollider2D>(); ai.hitCollider.enabled = false; }
+            var tentacle = Data<TentacleData>(d => { d.useSmartSpawn = false; d.attackingRange = 4f; d.startDelay = 0.2f; d.attackDuration = 0.5f; });
+            var near = Mob(tentacle, new Vector2(0f, 2f), Tentacle).GetComponent<AI>();
+            var far = Mob(tentacle, new Vector2(0f, 20f), Tentacle).GetComponent<AI>();
+
+            PlayerLoop.Run(0.4f, 0.02f);
+            Assert.InRange(summoner.transform.position.magnitude, 2.4f, 5.1f);   // it appears near the hero
+            Assert.Equal(180f, AlmeTro.GameManager.Instance.gold);
+            Assert.True(thief.transform.position.x < -3.5f);                   // away from the hero
+            Assert.Equal((true, false, true), (near.hitCollider.enabled, far.hitCollider.enabled, near.knockback.blockKnockback));
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.False(near.hitCollider.enabled);
+
+            PlayerLoop.Run(5f, 0.05f);
+            var imps = summoner.GetComponent<TALSAREL.Instances.SummonInstance>().summons;
+            Assert.Equal(2, imps.Count);
+            Object.Destroy(imps[0]);
+            PlayerLoop.Run(3f, 0.05f);
+            Assert.Equal(2, Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("Imp")));
+        }
+
+        // J32 rules: Vorgron, the bridge's boss, screams, shows its bar and rises from below the hero.
+        [Fact]
+        public void VorgronRisesFromBelowTheHero()
+        {
+            var errors = World.Errors();
+            World.Gameplay();
+            var bar = World.BossBar();
+            var vorgron = Mob(Data<VorgronData>(d => d.stoppedMoveSpeed = 300f), new Vector2(0f, -200f));
+
+            PlayerLoop.Run(3.5f, 0.05f);
+            Assert.False(bar.activeSelf);
+            PlayerLoop.Run(0.7f, 0.05f);
+            Assert.True(bar.activeSelf);
+            Assert.InRange(vorgron.transform.position.y, -20.5f, -18f);        // 5 below its start distance
+            PlayerLoop.Run(3f, 0.05f);
+            Assert.InRange(vorgron.transform.position.y, -18.5f, -5f);
+            World.None(errors);
+        }
+
+        // J30: a mob scales with the corruption level, chases the hero and, killed with no spawner, is removed.
+        [Fact]
+        public void MobScalesWithCorruptionChasesAndDiesAway()
+        {
+            var errors = World.Errors();
+            World.Gameplay();
+            ScarletScale.Instance.Common.hpScale = new AnimationCurve(new Keyframe(1, 0), new Keyframe(5, 100));
+            ScarletScale.Instance.Common.damageScale = new AnimationCurve(new Keyframe(0, 10), new Keyframe(11, 10));
+            ScarletScale.Instance.SetCorruptionLevel(3);
+            var mob = Spawn(World.MobPrefab("Ghoul", hp: 100f, stats: ("PhysicalPower", 20f)), 8f);
+
+            PlayerLoop.Run(2f, 0.02f);
+            Assert.Equal((150f, 150f), (mob.Health.Attribute.Max, mob.Health.Attribute.Current));
+            Assert.Equal(30f, mob.Stats.GetFloatStat("PhysicalPower").Current);
+            Assert.InRange(mob.transform.position.x, 0.5f, 7.5f);              // closing in
+            Assert.False(mob.Follower.IsFacingRight);
+            mob.Health.Kill();
+            PlayerLoop.Step(0.02f);
+            Assert.True(mob == null);
+            World.None(errors);
+        }
+
+        // J31: the spawner keeps its flow's mobs around the hero up to the desired amount, reusing its pool.
+        [Fact]
+        public void SpawnerKeepsTheFlowsMobsAroundTheHero()
+        {
+            var errors = World.Errors();
+            World.Gameplay();
+            var spawner = World.Spawner(desired: 3);
+            Enemy[] Mobs() => Object.FindObjectsOfType<Enemy>();
+
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.Equal(3, Mobs().Length);
+            Assert.All(Mobs(), m => Assert.Same(spawner, m.spawnManager));
+            Assert.All(Mobs(), m => Assert.InRange(m.transform.position.magnitude, 9f, 12.5f));
+            var first = Mobs()[0];
+            first.Health.Kill();
+            Assert.False(first.gameObject.activeSelf);                         // back in the pool
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.Equal(3, Mobs().Length);
+            Assert.Equal(4, Object.FindObjectsOfType<Enemy>(true).Length);      // the pool's 4, reused
+            World.None(errors);
+        }
+
+        // J33: the last boss dies: "game-win", its achievements, flawless-win unlocks, next corruption level and map
+        // saved, the results screen on its way.
+        [Fact]
+        public void KillingTheLastBossWinsTheRun()
+        {
+            var errors = World.Errors();
+            var hero = World.Gameplay(corruption: 3);
+            World.Scene<AlmeTro.GameWinUnlockablesHandler>("WinUnlocks");
+            var heard = World.Listen("game-win", "unlock-boss", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-allure");
+            var prefab = World.MobPrefab("Lord", LootTier.Boss);
+            var win = prefab.gameObject.AddComponent<KillAchievement>();
+            win.callGameOverScreenWhenEnd = true;
+            win.triggers.Add("unlock-boss");
+            var boss = Spawn(prefab, 5f);
+            PlayerLoop.Run(0.2f, 0.02f);
+
+            boss.Health.Kill();
+            Assert.Equal(new[] { "game-win", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-boss" }, heard);
+            Assert.Equal(4, ScarletSave.Instance.GetMapById("nightpine").unlockedCorruptionLevel);
+            Assert.True(ScarletSave.Instance.GetMapById("plaguelands").unlocked);
+            Assert.True(hero.ScarletController.IsInvoking("LoadGameOverScreen"));
+            World.None(errors);
+        }
+
+        // J33 rules: the World Eater eats the mobs its sensor finds (not those it ignores), heals and grows.
+        [Fact]
+        public void WorldEaterEatsMobsAndGrows()
+        {
+            var errors = World.Errors();
+            World.Gameplay(heroAt: new Vector2(50f, 0f));
+            var prefab = World.MobPrefab("WorldEater", LootTier.Boss, hp: 1000f);
+            var eater = prefab.gameObject.AddComponent<DevourerManager>();
+            GameObject Child(string name) { var c = new GameObject(name); c.transform.SetParent(prefab.transform); return c; }
+            eater.rangeSensor = Child("Mouth").AddComponent<SensorToolkit.RangeSensor2D>();
+            eater.rangeSensor.SensorRange = 3f; eater.rangeSensor.DetectsOnLayers = ~0; eater.rangeSensor.CheckInterval = 0.1f;
+            eater.hitbox = Child("Bite").AddComponent<JALMEFEN.HitboxSystem.Hitbox>();
+            eater.hitbox.Owner = prefab.gameObject;
+            eater.SmallContainer = Child("Small"); eater.MediumContainer = Child("Medium"); eater.BigContainer = Child("Big");
+            eater.landingHitbox = Child("Landing");
+            eater.foodCountForEvolution = 1;
+            eater.ignoreList = new List<string> { "WorldEater", "Tentacle" };
+            eater = Spawn(prefab, 0f).GetComponent<DevourerManager>();
+            var food = new[] { Spawn(World.MobPrefab("Ghoul"), 1f), Spawn(World.MobPrefab("Ghoul"), -1f, 1f) };
+            var tentacle = Spawn(World.MobPrefab("Tentacle"), 0f, -1f);
+            eater.GetComponent<AlmeTro.RPG.Health>().Remove(500f);
+
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.All(food, f => Assert.True(f == null));                       // eaten
+            Assert.True(tentacle.gameObject.activeSelf);
+            Assert.Equal(1000f, eater.health.Attribute.Current);
+            Assert.Equal(DevourerManager.EvolutionStage.Medium, eater.currentEvolutionStage);
+            Assert.Equal((true, false), (eater.MediumContainer.activeSelf, eater.SmallContainer.activeSelf));
+            World.None(errors);
+        }
+
+        // J28: a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
+        // goes for the closest enemy; at the cap the oldest ally dies for the new one.
+        [Fact]
+        public void SummonedAllyJoinsFollowsAndFightsUpToTheCap()
+        {
+            var errors = World.Errors();
+            var hero = World.Gameplay();
+            var summons = ScarletSummonManager.Instance;
+            summons.MaxSize(AllyType.Summon).SetBase(1f);
+            var viewer = PlayerLoop.CreatePrefab("AllyViewer", typeof(RectTransform)).AddComponent<GartaRel.UI.AllyViewer>();
+            World.Set(viewer, "nameText", viewer.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+            var list = World.Scene<GartaRel.UI.AllyUIController>("Allies", ui => { World.Set(ui, "allyContainer", ui.gameObject); World.Set(ui, "allyPrefab", viewer); });
+            var skeleton = World.AllyPrefab("skeletonAlly").gameObject;
+            GameObject Summon(string id) => Talents.Prefab(id).AddAction<Game.Scripts.Talents.Actions.ScarletSummonAction>(a => { a.allyToSummon = skeleton; a.lowerTorus = 2; a.higherTorus = 3; }).transform.parent.gameObject;
+            PlayerLoop.Step(0.02f);
+
+            hero.TalentProxy.AddTalent(Summon("raise-skeleton"));
+            PlayerLoop.Step(0.02f);
+            var ally = Assert.Single(summons.allies);
+            Assert.Contains(ally.GetComponent<TalvoNo.TalentProxy>(), hero.TalentProxy.children);
+            Assert.Equal("skeletonAlly", Assert.Single(list.GetComponentsInChildren<TMPro.TextMeshProUGUI>()).text);
+
+            hero.transform.position = new Vector3(25f, 0f);
+            var from = ally.transform.position.x;
+            PlayerLoop.Run(2f, 0.02f);
+            Assert.InRange(ally.transform.position.x - from, 7f, 9f);           // after the hero at 4 u/s
+            hero.transform.position = ally.transform.position + new Vector3(4f, 0f);
+            var mob = Spawn(World.MobPrefab("Ghoul"), ally.transform.position.x, ally.transform.position.y + 6f);
+            mob.gameObject.layer = LayerMask.NameToLayer("Enemy");
+            PlayerLoop.Run(1.2f, 0.02f);                                        // the hero's enemy sensor pulses each second
+            Assert.Same(mob.transform, ally.follower.target);
+
+            hero.TalentProxy.AddTalent(Summon("raise-skeleton-2"));
+            Assert.Single(summons.allies);
+            Assert.Same(ally.gameObject, summons.lastRemovedAlly);
+            World.None(errors);
+        }
+
+        // J27: a Templar weapon activates the Templar loyalty; its mission NPC comes; reached, it calls its demons; when
+        // they are dead the mission is done and the Templar joins.
+        [Fact]
+        public void TemplarWeaponBringsTheTemplarMission()
+        {
+            var errors = World.Errors();
+            var hero = World.Gameplay();
+            var missions = World.Missions();
+            World.Scene<MiniMap>("MiniMap");
+            var mission = World.AllyPrefab("templar", AllyType.Champion).gameObject.AddComponent<Game.Scripts.The_GartaRel.UI.Menu.TemplarMission>();
+            mission.id = "templar-mission";
+            SensorToolkit.RangeSensor2D Sensor() => PlayerLoop.CreatePrefab("Sensor", typeof(SensorToolkit.RangeSensor2D)).GetComponent<SensorToolkit.RangeSensor2D>();
+            foreach (var (f, v) in new (string, object)[] { ("defaultId", "Templar's Trial"), ("minimumStartDistance", 8f), ("maximumStartDistance", 9f),
+                         ("demonAmount", 2), ("demonSpawnMinimumDistance", 20f), ("demonSpawnMaximumDistance", 25f), ("demonPrefab", World.MobPrefab("Demon")),
+                         ("waterSensor", Sensor()), ("treeSensor", Sensor()) })
+                World.Set(mission, f, v);
+            var loyalties = World.Scene<GartaRel.Talents.LoyaltySystem>("Loyalties", l =>
+            {
+                l.Loyalties.Add(new GartaRel.Talents.Loyalty { type = TalvoNo.TalentSubtype.Templar, NpcPrefab = mission });
+                World.Set(l, "minimumNpcDelay", 0.01f); World.Set(l, "maximumNpcDelay", 0.01f);   // minutes
+            });
+            var heard = World.Listen("unlock-templar-mission");
+            var sword = Talents.Prefab("holy-sword", type: TalvoNo.TalentType.Weapon);
+            sword.talentSubType = TalvoNo.TalentSubtype.Templar;
+            PlayerLoop.Step(0.02f);
+
+            hero.TalentProxy.AddTalent(sword.gameObject);
+            Assert.True(loyalties.CheckLoyalty(TalvoNo.TalentSubtype.Templar));
+            PlayerLoop.Run(1f, 0.02f);
+            var npc = Object.FindObjectOfType<Game.Scripts.The_GartaRel.UI.Menu.TemplarMission>();
+            Assert.InRange(Vector2.Distance(npc.transform.position, hero.transform.position), 7.9f, 9.1f);
+            hero.transform.position = npc.transform.position + new Vector3(2f, 0f);
+            PlayerLoop.Run(1f, 0.02f);
+            var demons = Object.FindObjectsOfType<Enemy>().Where(e => e.name.StartsWith("Demon")).ToArray();
+            Assert.Equal(2, demons.Length);
+            Assert.Contains("Templar's Trial", ((TMPro.TextMeshProUGUI)World.Get(missions, "missionText")).text);
+
+            foreach (var d in demons) d.Health.Kill();
+            PlayerLoop.Run(0.1f, 0.02f);
+            Assert.Equal(new[] { "unlock-templar-mission" }, heard);
+            Assert.Equal(1, missions.count);
+            Assert.Contains(npc.GetComponent<Ally>(), ScarletSummonManager.Instance.allies);
+            World.None(errors);
+        }
+
+        // J29: the familiar picked on the menu comes at the stage of its saved XP, gives the hero its stage's skill and
+        // kit, follows the hero and casts at its target; the run's XP is added and saved at the end.
+        [Fact]
+        public void ChosenFamiliarFollowsAtItsStageAndGainsXp()
+        {
+            var errors = World.Errors();
+            var bolt = Skills.Bolt("WispBolt");
+            var hero = World.Gameplay(menus: () =>
+            {
+                var record = ScriptableObject.CreateInstance<GartaRel.Familiars.FamiliarRecord>();
+                record.id = "wisp";
+                foreach (var stage in new[] { "Wisp", "GreatWisp" })
+                {
+                    var prefab = PlayerLoop.CreatePrefab(stage, typeof(Animator)).AddComponent<SummonFollower>();
+                    prefab.isFamiliar = true;
+                    prefab.skillCd = 0.5f;
+                    prefab.skill = Skills.Weapon(stage + "-bolt", Skills.Prefab("wispbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => d.speed = 10f), bolt), w => w.manualCast = true).gameObject;
+                    prefab.familiarKit = RunScene.Kit(stage + "-kit", Talents.Prefab(stage + "-blessing"));
+                    record.stages.Add(new GartaRel.Familiars.FamiliarStage { prefab = prefab.gameObject });
+                }
+                World.Scene<GartaRel.Familiars.FamiliarAPI>("Familiars", f =>
+                {
+                    f.familiarsDatabase.Add(record);
+                    f.familiarLevelInfo = new GartaRel.Familiars.FamiliarLevelInfo { toLevelTwo = 100, toLevelThree = 1000 };
+                }).Select("wisp");
+                ScarletSave.Instance.SaveFamiliarState(new GartaRel.Familiars.FamiliarState { id = "wisp", currentXp = 150 }, "wisp");
+            });
+
+            var familiar = Object.FindObjectOfType<SummonFollower>();
+            Assert.StartsWith("GreatWisp", familiar.name);                     // stage 2 at 150 XP
+            Assert.Contains(familiar, ScarletSummonManager.Instance.followers);
+            PlayerLoop.Run(1.5f, 0.02f);
+            Assert.True(hero.TalentProxy.HasTalent("GreatWisp-bolt") && hero.TalentProxy.HasTalent("GreatWisp-blessing"));
+            hero.transform.position = new Vector3(30f, 0f);
+            Spawn(World.MobPrefab("Ghoul"), 35f).gameObject.layer = LayerMask.NameToLayer("Enemy");
+            PlayerLoop.Run(3f, 0.02f);
+            Assert.InRange(Vector2.Distance(familiar.transform.position, hero.transform.position), 0f, 7f);
+            Assert.NotEmpty(Skills.Spawned(bolt));                              // cast at the hero's target
+
+            Object.FindObjectOfType<LevelManager>().SendXP(40);
+            AlmeTro.GameManager.Instance.SaveStuff();
+            Assert.Equal(190, ScarletSave.Instance.familiarsState["wisp"].currentXp);
+            World.None(errors);
+        }
+
+        // J34: the map streams 3x3 chunks around the hero, each dressing itself (a shrine on its spot, a tree shown only
+        // near the hero); as the hero walks on, far chunks go back to the pool with their shrines and new ones come.
+        [Fact]
+        public void MapStreamsChunksAroundTheHero()
+        {
+            var errors = World.Errors();
+            var hero = World.Gameplay();
+            var chunk = PlayerLoop.CreatePrefab("Meadow", typeof(Chunk));
+            T Part<T>(string name) where T : Component { var c = new GameObject(name); c.transform.SetParent(chunk.transform); return c.AddComponent<T>(); }
+            var tree = Part<MapRandom>("Tree");
+            tree.chance = 100f; tree.maxDistance = 50f;
+            var spot = Part<Spawnables>("ShrineSpot");
+            var shrine = PlayerLoop.CreatePrefab("Shrine");
+            spot.generalChance = 100f;
+            spot.spawnables.Add(new Spawnable { prefab = shrine, chance = 100f, unlock = "", rateOverTime = new JALMEFEN.Utility.CurveToggle() });
+            World.Scene<MapGenerator>("Map", m =>
+            {
+                m.prefabs = new List<MapGenerator.BiomeConfig> { new MapGenerator.BiomeConfig { chunks = { new MapGenerator.ChunkConfig { prefab = chunk, chance = 1 } } } };
+                foreach (var f in typeof(MapGenerator).GetFields().Where(f => f.FieldType == typeof(MapGenerator.Quadrant)))
+                    f.SetValue(m, new MapGenerator.Quadrant(Vector2.zero));   // as the scene holds them
+            });
+            List<Chunk> Chunks() => Object.FindObjectsOfType<Chunk>().ToList();
+
+            PlayerLoop.Run(0.2f, 0.02f);
+            Assert.Equal((9, 9), (Chunks().Count, Skills.Spawned(shrine).Count));
+            Assert.Equal(new Vector3(72f, 59.97f), Chunks().Select(c => c.transform.position).OrderBy(p => p.x + p.y).Last());   // cell (1,1) + offset
+            var trees = Chunks().SelectMany(c => c.randoms).ToList();
+            Assert.Equal(9, trees.Count);
+            Assert.All(trees, t => Assert.Equal(Vector2.Distance(t.transform.position, hero.transform.position) < 50f, t.gameObject.activeSelf));
+
+            hero.transform.position = new Vector3(4 * 24f + 1f, 1f);
+            PlayerLoop.Run(0.2f, 0.02f);
+            Assert.Equal((9, 9), (Chunks().Count, Skills.Spawned(shrine).Count));
+            Assert.All(Chunks(), c => Assert.InRange(c.transform.position.x, 3 * 24f, 7 * 24f));
+            World.None(errors);
+        }
+
+        // J36: the minimap keeps the world's spots (one switched off drops out), opens after its delay and toggles on
+        // ToggleMap; an off-screen pointer points the way to its target and goes with it.
+        [Fact]
+        public void MinimapSpotsAndPointersFollowTheWorld()
+        {
+            var errors = World.Errors();
+            World.Gameplay();
+            var map = World.Scene<MiniMap>("MiniMap");
+            var heard = World.Listen("MiniMapInit", "MiniMapToggle");
+            var vendor = World.Scene<GartaRel.Minimap.MiniMapSpot>("Vendor", v => v.transform.position = new Vector3(0f, 40f));
+            var shrine = World.Scene<GartaRel.Minimap.MiniMapSpot>("Shrine");
+            var viewer = PlayerLoop.CreatePrefab("Pointer", typeof(RectTransform)).AddComponent<JALMEFEN.Utility.PXObjectViewer>();
+            viewer.cursor = new GameObject("Cursor", typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
+            viewer.icon = new GameObject("Icon").AddComponent<UnityEngine.UI.Image>();
+            viewer.cursor.transform.SetParent(viewer.transform);
+            viewer.icon.transform.SetParent(viewer.transform);
+            var pointers = World.Scene<JALMEFEN.Utility.PXObjectPointer>("Pointers", p => { p.parent = p.gameObject; p.pointerPrefab = viewer; });
+
+            var arrow = pointers.AddFollow(null, null, vendor.transform, null).GetComponent<JALMEFEN.Utility.PXObjectViewer>();
+            PlayerLoop.Run(2.2f, 0.02f);
+            Assert.Equal(new[] { vendor, shrine }, map.GetSpots());
+            Assert.Equal(175f, ((RectTransform)arrow.transform).anchoredPosition.y, 3);   // up, at the pointer radius
+            Assert.True(arrow.cursor.enabled);
+
+            JALMEFEN.Input.PXInputManager.Input.Player.ToggleMap.Perform();
+            Assert.False(map.visible);
+            shrine.enabled = false;
+            vendor.gameObject.SetActive(false);
+            PlayerLoop.Run(0.6f, 0.02f);
+            Assert.Equal(new[] { vendor }, map.GetSpots());
+            Assert.True(arrow == null);                                         // its target is gone
+            Assert.Equal(new[] { "MiniMapInit", "MiniMapToggle" }, heard);
+            World.None(errors);
+        }
+    }
+}
