@@ -188,7 +188,9 @@ namespace GartaRel.Tests
             HeroProxy.AddListener(TriggerType.OnDash, p => dashes += p.hook == LifeCycleHook.OnPublish ? 1 : 0);
 
             Input.Move.SetValue(new Vector2(1f, 0f));
-            Run(1f);
+            Run(0.5f);
+            Assert.True(Hero.Instance.ScarletController.IsFacingRight); // walking right faces right: weapons and the idle dash fire that way
+            Run(0.5f);
             var walked = Hero.Instance.transform.position.x;
             Assert.InRange(walked, 4.5f, 5.5f); // MoveSpeed 300 = 5 u/s
             Assert.InRange(game.cameraRig.position.x, 1f, walked);

@@ -195,18 +195,7 @@ namespace GartaRel.Tests
         {
             var errors = World.Errors();
             World.Gameplay(heroAt: new Vector2(50f, 0f));
-            var prefab = World.MobPrefab("WorldEater", LootTier.Boss, hp: 1000f);
-            var eater = prefab.gameObject.AddComponent<DevourerManager>();
-            GameObject Child(string name) { var c = new GameObject(name); c.transform.SetParent(prefab.transform); return c; }
-            eater.rangeSensor = Child("Mouth").AddComponent<SensorToolkit.RangeSensor2D>();
-            eater.rangeSensor.SensorRange = 3f; eater.rangeSensor.DetectsOnLayers = ~0; eater.rangeSensor.CheckInterval = 0.1f;
-            eater.hitbox = Child("Bite").AddComponent<JALMEFEN.HitboxSystem.Hitbox>();
-            eater.hitbox.Owner = prefab.gameObject;
-            eater.SmallContainer = Child("Small"); eater.MediumContainer = Child("Medium"); eater.BigContainer = Child("Big");
-            eater.landingHitbox = Child("Landing");
-            eater.foodCountForEvolution = 1;
-            eater.ignoreList = new List<string> { "WorldEater", "Tentacle" };
-            eater = Spawn(prefab, 0f).GetComponent<DevourerManager>();
+            var eater = Spawn(World.WorldEater("WorldEater", "Tentacle"), 0f).GetComponent<DevourerManager>();
             var food = new[] { Spawn(World.MobPrefab("Ghoul"), 1f), Spawn(World.MobPrefab("Ghoul"), -1f, 1f) };
             var tentacle = Spawn(World.MobPrefab("Tentacle"), 0f, -1f);
             eater.GetComponent<AlmeTro.RPG.Health>().Remove(500f);
@@ -267,13 +256,7 @@ namespace GartaRel.Tests
             var hero = World.Gameplay();
             var missions = World.Missions();
             World.Scene<MiniMap>("MiniMap");
-            var mission = World.AllyPrefab("templar", AllyType.Champion).gameObject.AddComponent<Game.Scripts.The_GartaRel.UI.Menu.TemplarMission>();
-            mission.id = "templar-mission";
-            SensorToolkit.RangeSensor2D Sensor() => PlayerLoop.CreatePrefab("Sensor", typeof(SensorToolkit.RangeSensor2D)).GetComponent<SensorToolkit.RangeSensor2D>();
-            foreach (var (f, v) in new (string, object)[] { ("defaultId", "Templar's Trial"), ("minimumStartDistance", 8f), ("maximumStartDistance", 9f),
-                         ("demonAmount", 2), ("demonSpawnMinimumDistance", 20f), ("demonSpawnMaximumDistance", 25f), ("demonPrefab", World.MobPrefab("Demon")),
-                         ("waterSensor", Sensor()), ("treeSensor", Sensor()) })
-                World.Set(mission, f, v);
+            var mission = World.TemplarMission(demons: 2, npcAt: 8f);
             var loyalties = World.Scene<GartaRel.Talents.LoyaltySystem>("Loyalties", l =>
             {
                 l.Loyalties.Add(new GartaRel.Talents.Loyalty { type = TalvoNo.TalentSubtype.Templar, NpcPrefab = mission });
@@ -312,22 +295,7 @@ namespace GartaRel.Tests
             var bolt = Skills.Bolt("WispBolt");
             var hero = World.Gameplay(menus: () =>
             {
-                var record = ScriptableObject.CreateInstance<GartaRel.Familiars.FamiliarRecord>();
-                record.id = "wisp";
-                foreach (var stage in new[] { "Wisp", "GreatWisp" })
-                {
-                    var prefab = PlayerLoop.CreatePrefab(stage, typeof(Animator)).AddComponent<SummonFollower>();
-                    prefab.isFamiliar = true;
-                    prefab.skillCd = 0.5f;
-                    prefab.skill = Skills.Weapon(stage + "-bolt", Skills.Prefab("wispbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => d.speed = 10f), bolt), w => w.manualCast = true).gameObject;
-                    prefab.familiarKit = RunScene.Kit(stage + "-kit", Talents.Prefab(stage + "-blessing"));
-                    record.stages.Add(new GartaRel.Familiars.FamiliarStage { prefab = prefab.gameObject });
-                }
-                World.Scene<GartaRel.Familiars.FamiliarAPI>("Familiars", f =>
-                {
-                    f.familiarsDatabase.Add(record);
-                    f.familiarLevelInfo = new GartaRel.Familiars.FamiliarLevelInfo { toLevelTwo = 100, toLevelThree = 1000 };
-                }).Select("wisp");
+                World.Familiars(World.Familiar("wisp", bolt, "Wisp", "GreatWisp")).Select("wisp");
                 ScarletSave.Instance.SaveFamiliarState(new GartaRel.Familiars.FamiliarState { id = "wisp", currentXp = 150 }, "wisp");
             });
 
@@ -355,20 +323,8 @@ namespace GartaRel.Tests
         {
             var errors = World.Errors();
             var hero = World.Gameplay();
-            var chunk = PlayerLoop.CreatePrefab("Meadow", typeof(Chunk));
-            T Part<T>(string name) where T : Component { var c = new GameObject(name); c.transform.SetParent(chunk.transform); return c.AddComponent<T>(); }
-            var tree = Part<MapRandom>("Tree");
-            tree.chance = 100f; tree.maxDistance = 50f;
-            var spot = Part<Spawnables>("ShrineSpot");
             var shrine = PlayerLoop.CreatePrefab("Shrine");
-            spot.generalChance = 100f;
-            spot.spawnables.Add(new Spawnable { prefab = shrine, chance = 100f, unlock = "", rateOverTime = new JALMEFEN.Utility.CurveToggle() });
-            World.Scene<MapGenerator>("Map", m =>
-            {
-                m.prefabs = new List<MapGenerator.BiomeConfig> { new MapGenerator.BiomeConfig { chunks = { new MapGenerator.ChunkConfig { prefab = chunk, chance = 1 } } } };
-                foreach (var f in typeof(MapGenerator).GetFields().Where(f => f.FieldType == typeof(MapGenerator.Quadrant)))
-                    f.SetValue(m, new MapGenerator.Quadrant(Vector2.zero));   // as the scene holds them
-            });
+            World.Map(World.ChunkPrefab("Meadow", shrine, treeDistance: 50f));
             List<Chunk> Chunks() => Object.FindObjectsOfType<Chunk>().ToList();
 
             PlayerLoop.Run(0.2f, 0.02f);
@@ -396,13 +352,7 @@ namespace GartaRel.Tests
             var heard = World.Listen("MiniMapInit", "MiniMapToggle");
             var vendor = World.Scene<GartaRel.Minimap.MiniMapSpot>("Vendor", v => v.transform.position = new Vector3(0f, 40f));
             var shrine = World.Scene<GartaRel.Minimap.MiniMapSpot>("Shrine");
-            var viewer = PlayerLoop.CreatePrefab("Pointer", typeof(RectTransform)).AddComponent<JALMEFEN.Utility.PXObjectViewer>();
-            viewer.cursor = new GameObject("Cursor", typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
-            viewer.icon = new GameObject("Icon").AddComponent<UnityEngine.UI.Image>();
-            viewer.cursor.transform.SetParent(viewer.transform);
-            viewer.icon.transform.SetParent(viewer.transform);
-            var pointers = World.Scene<JALMEFEN.Utility.PXObjectPointer>("Pointers", p => { p.parent = p.gameObject; p.pointerPrefab = viewer; });
-
+            var pointers = World.Pointers();
             var arrow = pointers.AddFollow(null, null, vendor.transform, null).GetComponent<JALMEFEN.Utility.PXObjectViewer>();
             PlayerLoop.Run(2.2f, 0.02f);
             Assert.Equal(new[] { vendor, shrine }, map.GetSpots());

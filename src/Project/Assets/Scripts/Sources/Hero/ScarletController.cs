@@ -187,7 +187,7 @@ namespace GartaRel
             if (IsMoving)
             {
                 PlayAnimation(walkAnimation);
-                Face(MovementVector.x >= 0f ? FacingDirections.Left : FacingDirections.Right);
+                Face(MovementVector.x >= 0f ? FacingDirections.Right : FacingDirections.Left);
             }
             else
             {
@@ -319,7 +319,7 @@ namespace GartaRel
             CancelInvoke(nameof(ExitDash));
             Invoke(nameof(ExitDash), timeDashing);
 
-            Face(_dashDirection.x > 0 ? FacingDirections.Left : FacingDirections.Right);
+            Face(_dashDirection.x > 0 ? FacingDirections.Right : FacingDirections.Left);
                 
             PlayAnimation(dashAnimation);
 
@@ -383,7 +383,7 @@ namespace GartaRel
 
             _lastDirectionDelta = direction;
             
-            Face(direction > 0f ? FacingDirections.Left : FacingDirections.Right);
+            Face(direction > 0f ? FacingDirections.Right : FacingDirections.Left);
             
             PlayAnimation(attackAnimation, IsMoving ? walkAnimation : idleAnimation);
             ScarletSkillCaster.Instance.CastSpecial();
