@@ -1,80 +1,138 @@
-// The start of GartaRel here: it does Unity's part and no more. It registers the scenes the game loads by name with
-// the objects they hold, builds the persistent objects, runs the player loop at a fixed step for a given game time,
-// passes each line read from standard input to the console, and prints what happens (the game's own Debug.Log lines).
-// Scene objects are built the way a scene file names them: a GameObject and the script classes on it, by name.
+// The start of GartaRel here: it does Unity's part and no more. It registers the scenes the game loads by name with the
+// objects they hold (example/Scenes), builds the persistent objects, loads the main menu and performs the player's
+// button presses and keys there (any key, Start, a hero, a map, Start) so that the menus themselves load the gameplay
+// scene; then it runs the player loop at a fixed step for the given game time, takes the first offer of each level-up,
+// passes each line read from standard input to the console, ends the run from the pause screen and prints what happened.
+// `megatron` as the first argument runs the game's in-game test suite instead.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
+using AlmeTro;
+using AlmeTro.RPG;
 using DebuggingEssentials;
+using GartaRel.Tests.Support;
+using JALMEFEN.UI;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 
 namespace GartaRel.Example
 {
     public static class Program
     {
-        // The objects that live through every scene (DontDestroyOnLoad).
-        static readonly string[][] PersistentObjects =
-        {
-            new[] { "ScarletSave", "ScarletSave" }, new[] { "Settings", "SettingsController" }, new[] { "Intl", "IntlInstance" },
-            new[] { "Input", "PXInputManager" }, new[] { "Fonts", "FontManager" },
-        };
-
-        // The gameplay scene "Heroes".
-        static readonly string[][] HeroesScene =
-        {
-            new[] { "Game", "GameManager", "GameAssets" }, new[] { "Spawner", "ScarletSpawner" }, new[] { "Level", "ScarletLevel", "LevelManager" },
-            new[] { "Clock", "TimeCounter" }, new[] { "HUD", "HPUIController" },
-        };
-
-        static readonly Assembly Game = Assembly.Load("Assembly-CSharp");
-        static readonly ConcurrentQueue<string> Typed = new ConcurrentQueue<string>();
+        const float Step = 1f / 30f;
 
         public static int Main(string[] args)
         {
-            float seconds = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 30f;
-            const float step = 1f / 30f;
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GartaRel", "save");
-            Directory.CreateDirectory(Application.persistentDataPath);
+            if (args.FirstOrDefault() == "megatron") return Report(RunMegatron(), Console.Out);
+            var seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 60f;
+            var typed = new ConcurrentQueue<string>();
+            new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) typed.Enqueue(line); }) { IsBackground = true }.Start();
+            var run = Play(seconds, typed, Console.Out);
+            return run.Saved ? 0 : 1;
+        }
 
-            Start();
-            var reader = new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) Typed.Enqueue(line); }) { IsBackground = true };
-            reader.Start();
+        public class Outcome
+        {
+            public int Kills, Level, Xp;
+            public bool ResultsShown, Saved;
+        }
 
-            Console.WriteLine($"[host] running the player loop for {seconds} s of game time");
-            for (float t = 0f; t < seconds; t += step)
+        /// <summary>The whole game from its start: menus, a run of `seconds` of game time, its end and the results.</summary>
+        public static Outcome Play(float seconds, ConcurrentQueue<string> typed, TextWriter log)
+        {
+            Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("GARTAREL_LOG") == "1";
+            UnityEngine.Random.InitState(7);
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            SceneManager.LoadScene("Main Menu");
+            Frames(3f);
+            log.WriteLine($"[menu] {UIManager.Instance.current?.ID} shown, version {Application.version}");
+
+            Keyboard.current.anyKey.Press();
+            Frames(4f);
+            Keyboard.current.anyKey.Release();
+            Menus.Click((PXButton)GartaRel.Tests.Support.World.Get(UIManager.Instance.current, "start"));
+            Frames(2f);
+            log.WriteLine($"[menu] {UIManager.Instance.current?.ID}: picking {GameScenes.Hero}");
+            Menus.Click(GameScenes.HeroButton);
+            Menus.Tap(GameScenes.Keys.UI.Start);
+            Frames(1f);
+            log.WriteLine($"[menu] {UIManager.Instance.current?.ID}: picking map {ScarletScale.CurrentMapId}, corruption 1");
+            Menus.Click(GameScenes.MapButton);
+            Press(GameScenes.Keys.UI.Start);
+            Frames(2f);
+            log.WriteLine($"[run] scene {SceneManager.GetActiveScene().name}: {Hero.Instance?.name} spawned with {Hero.Instance?.Health.Attribute.Current} HP");
+
+            var level = ScarletLevel.Instance.current;
+            for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead; t += Step)
             {
-                while (Typed.TryDequeue(out var line))
-                    if (line.Trim().Length > 0) { Console.WriteLine($"[host] > {line}"); RuntimeConsole.ExecuteCommand(line); }
-                PlayerLoop.Step(step);
+                while (typed.TryDequeue(out var line))
+                    if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
+                PlayerLoop.Step(Step);
+                if (ScarletLevel.Instance.current != level)
+                    log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
+                if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;
+                if (t >= report)
+                {
+                    report += 10f;
+                    log.WriteLine($"[run] {Time.time:0.0} s: HP {Hero.Instance.Health.Attribute.Current:0}, kills {GameManager.Instance.Kills}, " +
+                                  $"XP {ScarletLevel.Instance.currentXp}, level {ScarletLevel.Instance.current}, talents {Hero.Instance.TalentProxy.talents.Count}");
+                }
             }
-            Console.WriteLine($"[host] stopped after {Time.time:0.0} s, frame {Time.frameCount}");
+
+            if (!Hero.Instance.Health.isDead)
+            {
+                log.WriteLine($"[run] {Time.time:0.0} s: the player pauses and ends the run");
+                GameScenes.EndRun();
+            }
+            else log.WriteLine($"[run] {Time.time:0.0} s: the hero fell");
+            Frames(4f);
+
+            var outcome = new Outcome
+            {
+                Kills = GameManager.Instance.Kills, Level = ScarletLevel.Instance.current, Xp = ScarletLevel.Instance.currentXp,
+                ResultsShown = UIManager.Instance.current?.ID == "results",
+                Saved = File.Exists(Path.Combine(Application.persistentDataPath, "SaveFile.es3")),
+            };
+            log.WriteLine($"[results] {(outcome.ResultsShown ? "shown" : "not shown")}: kills {outcome.Kills}, level {outcome.Level}, " +
+                          $"gold {GameManager.Instance.gold:0}; profile {(outcome.Saved ? "saved" : "not saved")} in {Application.persistentDataPath}");
+            return outcome;
+        }
+
+        /// <summary>The in-game test suite: Megatron.Start runs each MegatronTest against its talent and a dummy.</summary>
+        public static PXTestingSuit.Megatron RunMegatron()
+        {
+            Debug.unityLogger.logEnabled = false;
+            var megatron = MegatronSuite.Build();
+            var tests = megatron.GetComponentsInChildren<PXTestingSuit.MegatronTest>().Length;
+            for (var i = 0; i < 100000 && megatron.Diagnostics.Count < tests; i++) PlayerLoop.Step(0.02f);
+            return megatron;
+        }
+
+        static int Report(PXTestingSuit.Megatron megatron, TextWriter log)
+        {
+            foreach (var d in megatron.Diagnostics)
+            {
+                log.WriteLine($"[megatron] {d.Name}: {d.SuccessCount} passed, {d.FailCount} failed");
+                foreach (var r in d.Results) log.WriteLine($"  {(r.success ? "ok  " : "FAIL")} {r.TestDescription}: {r.msg}");
+            }
+            log.WriteLine($"[megatron] total: {megatron.TotalSuccessCount} passed, {megatron.TotalFailCount} failed, {megatron.Failures.Count} tests with failures");
             return 0;
         }
 
-        // Builds the persistent objects and loads the gameplay scene, the way the game's first frame would see them.
-        public static void Start()
+        /// <summary>A key held for a short moment, as a player presses it.</summary>
+        static void Press(InputAction key)
         {
-            SceneManager.RegisterScene("Heroes", () => Build(HeroesScene));
-            foreach (var go in Build(PersistentObjects)) UnityEngine.Object.DontDestroyOnLoad(go);
-            SceneManager.LoadScene("Heroes");
+            key.Press();
+            Frames(0.15f);
+            key.Release();
         }
 
-        static GameObject[] Build(string[][] objects) => objects.Select(o => Build(o[0], o.Skip(1).ToArray())).ToArray();
-
-        static GameObject Build(string name, string[] scripts)
-        {
-            var go = new GameObject(name);
-            foreach (var script in scripts)
-            {
-                var type = Game.GetTypes().FirstOrDefault(t => t.Name == script && typeof(Component).IsAssignableFrom(t));
-                if (type == null) Console.WriteLine($"[host] {name}: script {script} is not in the build yet");
-                else go.AddComponent(type);
-            }
-            return go;
-        }
+        /// <summary>Runs the player loop for `seconds` of game time.</summary>
+        public static void Frames(float seconds) => PlayerLoop.Run(seconds, Step);
     }
 }

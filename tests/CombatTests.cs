@@ -196,7 +196,7 @@ namespace GartaRel.Tests
         {
             Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");                                      // as SettingsController picks the language
-            var results = Results();
+            var results = RunScene.BuildResultsUi();
             var ambulance = Support.World.Scene<Ambulance>("Ambulance");
             var tracker = Support.World.Scene<ScarletTracker>("Tracker");
             var hero = Support.World.Hero(Vector2.zero);
@@ -228,25 +228,6 @@ namespace GartaRel.Tests
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "potion");
             Assert.Equal(3, rows.Count);
             Assert.Empty(_errors);
-        }
-
-        // The results screen as the scene holds it: a row prefab and the damage/healing/protection containers.
-        static ResultsUIController Results()
-        {
-            var row = PlayerLoop.CreatePrefab("StatRow", typeof(GameplayStatsViewer)).GetComponent<GameplayStatsViewer>();
-            row.id = Menus.Text("id", row.transform);
-            row.value = Menus.Text("value", row.transform);
-            (row.bar, row.bgBar) = (Menus.Image("bar"), Menus.Image("bgBar"));
-            row.bar.transform.SetParent(row.transform);
-            row.bgBar.transform.SetParent(row.transform);
-            return Menus.Ui<ResultsUIController>("results", r =>
-            {
-                r.statsPrefab = row;
-                foreach (var c in new[] { "damage", "healing", "protection" }) Support.World.Set(r, c + "StatsContainer", Menus.Go(c, true));
-                var panel = ((GameObject)Support.World.Get(r, "obj")).transform; // closed during the run
-                Support.World.Set(r, "menu", Menus.Button("menu", panel));
-                Support.World.Set(r, "restart", Menus.Button("restart", panel));
-            });
         }
 
         // J11: a hit taken puts the hero in combat for combatCooldownMin seconds; out of combat for 3 s with the

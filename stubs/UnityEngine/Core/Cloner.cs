@@ -163,6 +163,14 @@ namespace UnityEngine
             }
         }
 
+        // A new component's serialized fields as Unity's serializer leaves them: no null list, array or plain class.
+        internal static void FillNeverNull(Component c)
+        {
+            foreach (var f in SerializedFields(c.GetType()))
+                if (f.GetValue(c) == null && (NeverNull(f) || f.FieldType.IsArray && f.DeclaringType.Assembly != stubs && IsSerializable(f.FieldType, true)))
+                    f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+        }
+
         static bool NeverNull(FieldInfo f) =>
             f.DeclaringType.Assembly != stubs && !IsOdin(f.DeclaringType) && !f.IsDefined(typeof(SerializeReference)) && f.FieldType.IsClass
             && f.FieldType != typeof(string) && !f.FieldType.IsArray && !typeof(Object).IsAssignableFrom(f.FieldType)

@@ -60,6 +60,7 @@ namespace UnityEngine
                 foreach (var rt in req.types)
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             var c = World.Construct(type, this);
+            Cloner.FillNeverNull(c);
             components.Add(c);
             World.Refresh(c);
             return c;

@@ -56,9 +56,9 @@ namespace UnityEngine
             }
             World.RunStarts();
             World.Dispatch("Update");
+            foreach (var u in updates.ToArray()) Guard(u);   // MEC, DOTween, ootii, LeanPool run as Update-phase behaviours
             World.RunInvokes();
             Coroutine.RunFrame();
-            foreach (var u in updates.ToArray()) Guard(u);
             World.Dispatch("LateUpdate");
             Coroutine.RunEndOfFrame();
             World.ProcessDestroys();

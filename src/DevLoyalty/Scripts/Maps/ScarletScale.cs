@@ -44,7 +44,7 @@ namespace GartaRel
         public List<CorruptionCurses> scarletBridge = new List<CorruptionCurses>();
         public List<CorruptionCurses> gartaRel = new List<CorruptionCurses>();
 
-        public MapState currentMap;
+        [NonSerialized] public MapState currentMap;
         public int currentCorruptionLevel = 1;
 
         public float CachedXPScale { get; private set; }

@@ -251,7 +251,21 @@ namespace GartaRel.Tests.Support
         public static GartaRel.Results.ResultsUIController BuildResultsUi()
         {
             Scene<GartaRel.Allies.Mission.MissionManager>("Missions", m => Wire(m));
-            return Menus.Ui<GartaRel.Results.ResultsUIController>("results", ui => Wire(ui));
+            var row = PlayerLoop.CreatePrefab("StatRow", typeof(GameplayStatsViewer)).GetComponent<GameplayStatsViewer>();
+            row.id = Menus.Text("id", row.transform);
+            row.value = Menus.Text("value", row.transform);
+            (row.bar, row.bgBar) = (Menus.Image("bar"), Menus.Image("bgBar"));
+            row.bar.transform.SetParent(row.transform);
+            row.bgBar.transform.SetParent(row.transform);
+            return Menus.Ui<GartaRel.Results.ResultsUIController>("results", ui =>
+            {
+                ui.statsPrefab = row;
+                foreach (var c in new[] { "damage", "healing", "protection" }) World.Set(ui, c + "StatsContainer", Menus.Go(c, true));
+                var panel = ((GameObject)World.Get(ui, "obj")).transform; // closed during the run
+                World.Set(ui, "menu", Menus.Button("menu", panel));
+                World.Set(ui, "restart", Menus.Button("restart", panel));
+                Wire(ui);
+            });
         }
 
         /// <summary>The chest screen (UIManager id "chest") with five drop cards, and the off-screen pointers chests add.</summary>
