@@ -13,7 +13,6 @@ using System.Threading;
 using AlmeTro;
 using AlmeTro.RPG;
 using DebuggingEssentials;
-using GartaRel.Tests.Support;
 using JALMEFEN.UI;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -55,7 +54,7 @@ namespace GartaRel.Example
             Keyboard.current.anyKey.Press();
             Frames(4f);
             Keyboard.current.anyKey.Release();
-            Menus.Click((PXButton)GartaRel.Tests.Support.World.Get(UIManager.Instance.current, "start"));
+            Menus.Click((PXButton)World.Get(UIManager.Instance.current, "start"));
             Frames(2f);
             log.WriteLine($"[menu] {UIManager.Instance.current?.ID}: picking {GameScenes.Hero}");
             Menus.Click(GameScenes.HeroButton);

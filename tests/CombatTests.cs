@@ -24,6 +24,8 @@ using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J07-J11: hits, damage, health, healing, combat state.
     public class CombatTests : WorldTest, IDisposable
     {
@@ -71,10 +73,10 @@ namespace GartaRel.Tests
         {
             SettingsController.Data = new SettingsData();
             var number = PlayerLoop.CreatePrefab("DamageNumber", typeof(TextMeshPro), typeof(ValueMeter));
-            Support.World.Scene<GameAssets>("Assets", a => { a.damagePrefabs = new[] { number }; a.shellPrefab = number; a.prePoolSize = 0; });
-            Support.World.Scene<DamageMeterQueue>("DamageMeters");
-            Support.World.Scene<ScarletTracker>("Tracker");
-            var hero = Support.World.Hero(Vector2.zero);
+            GartaRel.Example.World.Scene<GameAssets>("Assets", a => { a.damagePrefabs = new[] { number }; a.shellPrefab = number; a.prePoolSize = 0; });
+            GartaRel.Example.World.Scene<DamageMeterQueue>("DamageMeters");
+            GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
+            var hero = GartaRel.Example.World.Hero(Vector2.zero);
             var game = Combat.Game();
             var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f), 100f);
             ghoul.gameObject.AddComponent<TOSTalentProxy>();
@@ -109,7 +111,7 @@ namespace GartaRel.Tests
         [Fact]
         public void HeroHealsScaleReduceClampRegenAndBlock()
         {
-            var hero = Support.World.Hero(Vector2.zero, 500f);
+            var hero = GartaRel.Example.World.Hero(Vector2.zero, 500f);
             hero.Stats.GetFloatStat("Spirit").SetBase(20f);
             hero.Stats.GetFloatStat("HPRegen").SetBase(5f);
             var health = hero.Health;
@@ -145,10 +147,10 @@ namespace GartaRel.Tests
         [Fact]
         public void AHitKnocksBackSlashesFlashesAndFreezes()
         {
-            var hero = Support.World.Hero(Vector2.zero);
+            var hero = GartaRel.Example.World.Hero(Vector2.zero);
             Combat.Game();
-            Support.World.Scene<FXQueue>("FXQueue");
-            Support.World.Scene<ScarletTracker>("Tracker");
+            GartaRel.Example.World.Scene<FXQueue>("FXQueue");
+            GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
             var impact = PlayerLoop.CreatePrefab("Impact", typeof(ParticleSystem), typeof(PXImpact)).GetComponent<PXImpact>();
             var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f));
             ghoul.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0f;
@@ -196,10 +198,10 @@ namespace GartaRel.Tests
         {
             Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");                                      // as SettingsController picks the language
-            var results = RunScene.BuildResultsUi();
-            var ambulance = Support.World.Scene<Ambulance>("Ambulance");
-            var tracker = Support.World.Scene<ScarletTracker>("Tracker");
-            var hero = Support.World.Hero(Vector2.zero);
+            var results = Results();
+            var ambulance = GartaRel.Example.World.Scene<Ambulance>("Ambulance");
+            var tracker = GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
+            var hero = GartaRel.Example.World.Hero(Vector2.zero);
             var priest = Combat.Fighter("Priest", new Vector2(9f, 0f));
             var priestProxy = priest.gameObject.AddComponent<TOSTalentProxy>();
             var aura = Combat.Weapon(priest, 40f, new Vector2(-9f, 0f));
@@ -227,7 +229,26 @@ namespace GartaRel.Tests
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "aura" && r.Item3.StartsWith("<color=#E1C8A7>80</color>"));
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "potion");
             Assert.Equal(3, rows.Count);
-            Assert.Empty(_errors);
+            Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+        }
+
+        // The results screen as the scene holds it: a row prefab and the damage/healing/protection containers.
+        static ResultsUIController Results()
+        {
+            var row = PlayerLoop.CreatePrefab("StatRow", typeof(GameplayStatsViewer)).GetComponent<GameplayStatsViewer>();
+            row.id = Menus.Text("id", row.transform);
+            row.value = Menus.Text("value", row.transform);
+            (row.bar, row.bgBar) = (Menus.Image("bar"), Menus.Image("bgBar"));
+            row.bar.transform.SetParent(row.transform);
+            row.bgBar.transform.SetParent(row.transform);
+            return Menus.Ui<ResultsUIController>("results", r =>
+            {
+                r.statsPrefab = row;
+                foreach (var c in new[] { "damage", "healing", "protection" }) GartaRel.Example.World.Set(r, c + "StatsContainer", Menus.Go(c, true));
+                var panel = ((GameObject)GartaRel.Example.World.Get(r, "obj")).transform; // closed during the run
+                GartaRel.Example.World.Set(r, "menu", Menus.Button("menu", panel));
+                GartaRel.Example.World.Set(r, "restart", Menus.Button("restart", panel));
+            });
         }
 
         // J11: a hit taken puts the hero in combat for combatCooldownMin seconds; out of combat for 3 s with the
@@ -235,7 +256,7 @@ namespace GartaRel.Tests
         [Fact]
         public void TheHeroIsInCombatAfterAHitAndChargesMeteorsOutOfIt()
         {
-            var hero = Support.World.Hero(Vector2.zero);
+            var hero = GartaRel.Example.World.Hero(Vector2.zero);
             var check = hero.gameObject.AddComponent<CombatCheck>();
             check.combatCooldownMin = 2f;
             check.defaultMeteorCharge = PlayerLoop.CreatePrefab("MeteorCharge", typeof(ParticleSystem));

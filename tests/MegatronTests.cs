@@ -1,9 +1,10 @@
 using System.Linq;
-using GartaRel.Example;
 using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     public class MegatronTests : WorldTest
     {
         // J54: Megatron.Start runs each MegatronTest in a freshly loaded gameplay scene against its talent and a dummy.

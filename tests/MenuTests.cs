@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GartaRel.Tests.Support;
 using GartaRel.UI;
 using JALMEFEN.Input;
 using JALMEFEN.Settings;
@@ -13,13 +12,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using Xunit;
 using Scenes = UnityEngine.SceneManagement.SceneManager;
-using static GartaRel.Tests.Support.Menus;
+using static GartaRel.Example.Menus;
 using ExistingStats = AlmeTro.RPG.TOSRpg.ExistingStats;
 using Hero = AlmeTro.RPG.Hero;
 using TMP = TMPro.TextMeshProUGUI;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // Menus, save, settings and text: each job started where the game starts it, on the stand-ins.
     public class MenuTests : WorldTest, IDisposable
     {

@@ -7,7 +7,6 @@ using AlmeTro.RPG;
 using AlmeTro.Talents;
 using com.ootii.Messages;
 using DebuggingEssentials;
-using GartaRel.Tests.Support;
 using JALMEFEN.Input;
 using JALMEFEN.Settings;
 using JALMEFEN.Stats;
@@ -16,11 +15,13 @@ using Lean.Pool;
 using TalvoNo;
 using UnityEngine;
 using Xunit;
-using World = GartaRel.Tests.Support.World;
-using static GartaRel.Tests.Support.RunScene;
+using World = GartaRel.Example.World;
+using static GartaRel.Example.RunScene;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     public class RunTests : WorldTest
     {
         readonly List<string> errors;

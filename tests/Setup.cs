@@ -9,7 +9,7 @@ namespace GartaRel.Tests
 {
     public abstract class WorldTest : IDisposable
     {
-        protected WorldTest() { PlayerLoop.Reset(); Debug.unityLogger.logEnabled = false; }
+        protected WorldTest() { PlayerLoop.Reset(); UnityEngine.Random.InitState(1); Debug.unityLogger.logEnabled = false; }
         public void Dispose() => PlayerLoop.Reset();
     }
 }

@@ -4,7 +4,6 @@ using AlmeTro.RPG;
 using com.ootii.Messages;
 using GartaRel.Masteries;
 using GartaRel.Talents;
-using GartaRel.Tests.Support;
 using JALMEFEN.Language;
 using JALMEFEN.Stats;
 using TalvoNo;
@@ -16,6 +15,8 @@ using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J21 skills: Skill.Launch -> cooldown-gated cast of the SkillData's shape; spawned hitboxes carry the skill's damage.
     // J20 weapons: SkillNonRegular casts the weapon's skill per level in its aim mode.
     // J22 masteries: hero hit events -> mastery effects scaled by Faith/Perseverance/Occultism.

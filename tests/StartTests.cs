@@ -1,10 +1,11 @@
 using System.Collections.Concurrent;
 using System.IO;
-using GartaRel.Example;
 using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J01: the game from its start, as the example runs it: the menus load the run, the hero fights the spawned
     // enemies, takes XP and level-ups, a typed line runs as a console command, the run ends in the results and the save.
     public class StartTests : WorldTest

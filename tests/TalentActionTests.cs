@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
 using Game.Scripts.Talents.Actions;
-using GartaRel.Tests.Support;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using TalvoNo;
@@ -12,6 +11,8 @@ using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J14-J16: talent actions, given through TalentProxy.AddTalent and raised by the talent's trigger.
     public class TalentActionTests : WorldTest, System.IDisposable
     {

@@ -11,6 +11,8 @@ using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J12 talent runtime, J13 talent filters: talents given through TalentProxy.AddTalent, raised by their triggers.
     public class TalentTests : WorldTest, System.IDisposable
     {
@@ -217,9 +219,9 @@ namespace GartaRel.Tests
         [Fact]
         public void LevelUpIsClampedByTypeUnlocksContentAndTheDescriptionFollowsTheLevel()
         {
-            Support.Menus.Scene<IntlInstance>("Intl");
+            GartaRel.Example.Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");
-            Support.World.Scene<GameAssets>("Game", a => { a.enabled = false; a.maxWeaponsCount = 6; });
+            GartaRel.Example.World.Scene<GameAssets>("Game", a => { a.enabled = false; a.maxWeaponsCount = 6; });
             var hero = Talents.Owner("Hero");
             var staff = Talents.Prefab("thunder-staff", type: TalentType.Weapon);
             staff.description = "Strikes {n} foes";
@@ -358,7 +360,7 @@ namespace GartaRel.Tests
             grunt.gameObject.AddComponent<Enemy>().tier = EnemyTier.Common;
             var elite = Talents.Owner("Elite");
             elite.gameObject.AddComponent<Enemy>().tier = EnemyTier.Elite;
-            var clock = Support.World.Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock", c => c.enabled = false);   // hours set by hand
+            var clock = GartaRel.Example.World.Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock", c => c.enabled = false);   // hours set by hand
             var slayer = Talents.Prefab("slayer", TriggerType.OnHit);
             slayer.AddFilter<EnemyFilter>(f => f.enemyTier = EnemyTier.Elite);
             var stalker = Talents.Prefab("nightstalker", TriggerType.OnHit);

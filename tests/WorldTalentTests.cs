@@ -12,11 +12,13 @@ using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J17 progression talent actions, J18 summon, skill and effect talent actions, J19 talent helpers in the world.
     public class WorldTalentTests : WorldTest
     {
         static readonly Vector2 Away = new Vector2(-20f, 0f); // the hero, out of the glyphs' sight lines
-        static T Scene<T>() where T : Component => Support.World.Scene<T>(typeof(T).Name);
+        static T Scene<T>() where T : Component => GartaRel.Example.World.Scene<T>(typeof(T).Name);
 
         static Talent Timed(string id, float time)
         {
@@ -74,7 +76,7 @@ namespace GartaRel.Tests
         [Fact]
         public void DestroyWeaponsTakesTheLeastDamagingWeaponAwayWithItsEffects()
         {
-            var hero = Support.World.Hero(Away).TalentProxy;
+            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var enemy = Talents.Owner("Enemy");
             WorldTalents.Assets();
             var tracker = Scene<ScarletTracker>();
@@ -126,7 +128,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ASummonTalentCallsItsAllyToTheHerosSide()
         {
-            var hero = Support.World.Hero(Away);
+            var hero = GartaRel.Example.World.Hero(Away);
             var summons = Scene<ScarletSummonManager>();
             var raise = Talents.Prefab("raiseskeleton");
             raise.AddAction<ScarletSummonAction>(a => { a.allyToSummon = WorldTalents.AllyPrefab("skeletonAlly").gameObject; a.lowerTorus = 2f; a.higherTorus = 4f; });
@@ -144,7 +146,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EachSummonIsReplicatedAndAFullRosterGivesUpItsOldestMinion()
         {
-            var hero = Support.World.Hero(Away).TalentProxy;
+            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var summons = Scene<ScarletSummonManager>();
             var echo = Talents.Prefab("echoofbones", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish);
             echo.hasCooldown = true;
@@ -205,7 +207,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EnoughExorcismsGrantTheHeroSoulEnhancement()
         {
-            var hero = Support.World.Hero(Away).TalentProxy;
+            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var glyph = Scene<ExorcismGlyphHandler>();
             glyph.maxStacks = 2;
             glyph.SoulEnhancementPrefab = Talents.Prefab("soulenhancement").gameObject;
@@ -223,7 +225,7 @@ namespace GartaRel.Tests
         [Fact]
         public void GodTouchCallsForItsBlessingWhileAFoeIsInSightButNotOnCooldown()
         {
-            var hero = Support.World.Hero(Away).TalentProxy;
+            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var godtouch = Talents.Prefab("godtouch");
             godtouch.scaling = new List<int> { 3 };
             hero.Give(godtouch);
@@ -256,7 +258,7 @@ namespace GartaRel.Tests
         [Fact]
         public void TheConsecrationGlyphEmpowersTheHeroWhileFoesStandInIt()
         {
-            var hero = Support.World.Hero(Away);
+            var hero = GartaRel.Example.World.Hero(Away);
             var encouragement = Talents.Prefab("holyencouragement");
             encouragement.scaling = new List<int> { 15 };
             encouragement.AddAction<HolyEncouragementAction>();
@@ -279,7 +281,7 @@ namespace GartaRel.Tests
         [Fact]
         public void AJinnSkillAddsAShareOfTheHerosHealthToItsHits()
         {
-            var hero = Support.World.Hero(Away, 500f).TalentProxy;
+            var hero = GartaRel.Example.World.Hero(Away, 500f).TalentProxy;
             var jinn = Talents.Prefab("jinn");
             jinn.scaling = new List<int> { 10 };
             hero.Give(jinn);
@@ -299,7 +301,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EndingTheDualGunHoldStopsItsEffects()
         {
-            var hero = Support.World.Hero(Away);
+            var hero = GartaRel.Example.World.Hero(Away);
             var hold = LeanPool.Spawn(PlayerLoop.CreatePrefab("DualGunHold", typeof(MMFeedbacks), typeof(DualGunHoldDisabler)));
             var polarisPrefab = PlayerLoop.CreatePrefab("Polaris", typeof(MMFeedbacks), typeof(Polaris));
             polarisPrefab.GetComponent<Polaris>().stopFeedback = PlayerLoop.CreatePrefab("PolarisStop", typeof(MMFeedbacks));

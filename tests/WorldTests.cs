@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.Talents;
-using GartaRel.Tests.Support;
 using JALMEFEN.DayCycle.DayCycle;
 using TALSAREL;
 using TALSAREL.Data;
@@ -10,6 +9,8 @@ using Xunit;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     // J27-J36: loyalty missions, allies, familiars, enemies, spawning, AI, World Eater, map, day and night, minimap.
     public class WorldTests : WorldTest
     {

@@ -17,7 +17,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-namespace GartaRel.Tests.Support
+namespace GartaRel.Example
 {
     public static class GameScenes
     {

@@ -15,7 +15,7 @@ using TalvoNo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-namespace GartaRel.Tests.Support
+namespace GartaRel.Example
 {
     public static class MegatronSuite
     {

@@ -20,13 +20,18 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-namespace GartaRel.Tests.Support
+namespace GartaRel.Example
 {
     public static class Menus
     {
-        // Each test is a new game process: the language's static listeners (FontManager, setters) go with the world.
+        // Each test is a new game process: the language's static listeners (FontManager, setters) go with the world,
+        // and the main menu opens as for the first time.
         static Menus() => PlayerLoop.AddReset(() =>
-            typeof(Intl).GetField(nameof(Intl.OnLanguageChange), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null));
+        {
+            typeof(Intl).GetField(nameof(Intl.OnLanguageChange), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(MenuUIController).GetField("_first", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+            typeof(MenuUIController).GetField("_jump", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        });
 
         // Fresh save folders: Application.persistentDataPath (profile) and HOME/Documents (Settings.json). Returns the root.
         public static string Folders()

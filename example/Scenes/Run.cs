@@ -32,7 +32,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-namespace GartaRel.Tests.Support
+namespace GartaRel.Example
 {
     public static class RunScene
     {

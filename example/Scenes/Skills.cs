@@ -11,7 +11,7 @@ using TalvoNo;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-namespace GartaRel.Tests
+namespace GartaRel.Example
 {
     public static class Skills
     {

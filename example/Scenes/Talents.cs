@@ -10,7 +10,7 @@ using TalvoNo;
 using UnityEngine;
 using Action = TalvoNo.Action;
 
-namespace GartaRel.Tests
+namespace GartaRel.Example
 {
     public static class Talents
     {

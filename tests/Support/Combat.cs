@@ -9,6 +9,8 @@ using UnityEngine;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     public static class Combat
     {
         // The stats the damage calculators and Health read; 0 unless given.
@@ -47,7 +49,7 @@ namespace GartaRel.Tests
 
         // The gameplay scene's GameManager (J02). Its Awake spawns the chosen hero's prefab under the spawn point and
         // hands the camera rig to Hero.Instance, so the hero (World.Hero) comes first; the prefab is an empty stand-in.
-        public static GameManager Game() => Support.World.Scene<GameManager>("Game", gm =>
+        public static GameManager Game() => GartaRel.Example.World.Scene<GameManager>("Game", gm =>
         {
             gm.spawnPoint = new GameObject("SpawnPoint").transform;
             gm.vylat = gm.ninn = gm.lance = gm.rhys = gm.allure = gm.veromus = gm.lyah = gm.maeve = PlayerLoop.CreatePrefab("HeroPrefab");

@@ -1,4 +1,4 @@
-// The world talent actions and talent helpers reach, besides the hero (Support.World.Hero) and talents (Support/Talents.cs):
+// The world talent actions and talent helpers reach, besides the hero (GartaRel.Example.World.Hero) and talents (Support/Talents.cs):
 // the run's caps, allies to summon, ray sensors and foes.
 using System.Collections.Generic;
 using AlmeTro.RPG;
@@ -10,10 +10,12 @@ using UnityEngine;
 
 namespace GartaRel.Tests
 {
+    using GartaRel.Example;
+
     public static class WorldTalents
     {
         /// <summary>GameAssets as the scene holds it, for its weapon/relic caps (its pre-pooling, J02, switched off).</summary>
-        public static GameAssets Assets(int maxWeapons = 6, int maxRelics = 6) => Support.World.Scene<GameAssets>("Game", a =>
+        public static GameAssets Assets(int maxWeapons = 6, int maxRelics = 6) => GartaRel.Example.World.Scene<GameAssets>("Game", a =>
         {
             a.enabled = false;
             a.maxWeaponsCount = maxWeapons;

@@ -60,7 +60,7 @@ namespace UnityEngine.InputSystem
             if (_hooked) return;
             _hooked = true;
             PlayerLoop.AddUpdate(Tick);
-            PlayerLoop.AddReset(() => onAfterUpdate = null);
+            PlayerLoop.AddReset(() => { onAfterUpdate = null; foreach (var d in Devices.ToArray()) RemoveDevice(d); });   // a new game process has no devices yet
         }
 
         private static void Tick()
