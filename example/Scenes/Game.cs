@@ -42,7 +42,7 @@ namespace GartaRel.Example
             Menus.Folders();
             InputSystem.AddDevice<Keyboard>();
             InputSystem.AddDevice<Mouse>();
-            Menus.Base();
+            Menus.Base(demo: true);   // the demo build: its locks hold (Ninn and the first map are open in it)
             Menus.Fonts();
             Menus.Scene<ScarletSave>("ScarletSave");
             Menus.Scale();
@@ -99,7 +99,8 @@ namespace GartaRel.Example
             mob.GetComponent<ScarletLoot>()._lootConfig.gold = RunScene.Drops(50f, RunScene.Orb(CurrencyType.Gold).gameObject, 1);
             var body = new GameObject(name + "Body");
             body.transform.SetParent(mob.transform, false);
-            body.AddComponent<CircleCollider2D>().isTrigger = true;
+            var reach = body.AddComponent<CircleCollider2D>();
+            (reach.isTrigger, reach.radius) = (true, 1.2f);   // the claws reach past the body
             body.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             var hitbox = body.AddComponent<JALMEFEN.HitboxSystem.Hitbox>();
             (hitbox.Owner, hitbox.alias, hitbox.baseDamage) = (mob.gameObject, name, damage);
