@@ -29,14 +29,7 @@ namespace TALSAREL.States
         protected override void Enter()
         {
             base.Enter();
-            if (!AI.isTentacle)
-            {
-                AI.follower.enabled = false;
-            }
-
-            Instance.canFlip = false;
-            AI.rb2d.velocity = Vector2.zero;
-            AI.animator.SetBool(Cast, true);
+            StandAndCast();
         }
 
         public override IEnumerator Routine()

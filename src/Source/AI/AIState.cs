@@ -35,6 +35,21 @@ namespace TALSAREL
             Running = false;
         }
 
+        /// <summary>
+        /// Stops the creature where it stands, facing where it faced, and plays its cast animation.
+        /// </summary>
+        protected void StandAndCast()
+        {
+            if (!AI.isTentacle)
+            {
+                AI.follower.enabled = false;
+            }
+
+            Instance.canFlip = false;
+            AI.rb2d.velocity = Vector2.zero;
+            AI.animator.SetBool(Cast, true);
+        }
+
         public abstract IEnumerator Routine();
     }
 }
