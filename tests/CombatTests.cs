@@ -198,7 +198,7 @@ namespace GartaRel.Tests
         {
             Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");                                      // as SettingsController picks the language
-            var results = Results();
+            var results = RunScene.ResultsScreen();
             var ambulance = GartaRel.Example.World.Scene<Ambulance>("Ambulance");
             var tracker = GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
             var hero = GartaRel.Example.World.Hero(Vector2.zero);
@@ -229,26 +229,7 @@ namespace GartaRel.Tests
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "aura" && r.Item3.StartsWith("<color=#E1C8A7>80</color>"));
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "potion");
             Assert.Equal(3, rows.Count);
-            Assert.True(_errors.Count == 0, string.Join("\n", _errors));
-        }
-
-        // The results screen as the scene holds it: a row prefab and the damage/healing/protection containers.
-        static ResultsUIController Results()
-        {
-            var row = PlayerLoop.CreatePrefab("StatRow", typeof(GameplayStatsViewer)).GetComponent<GameplayStatsViewer>();
-            row.id = Menus.Text("id", row.transform);
-            row.value = Menus.Text("value", row.transform);
-            (row.bar, row.bgBar) = (Menus.Image("bar"), Menus.Image("bgBar"));
-            row.bar.transform.SetParent(row.transform);
-            row.bgBar.transform.SetParent(row.transform);
-            return Menus.Ui<ResultsUIController>("results", r =>
-            {
-                r.statsPrefab = row;
-                foreach (var c in new[] { "damage", "healing", "protection" }) GartaRel.Example.World.Set(r, c + "StatsContainer", Menus.Go(c, true));
-                var panel = ((GameObject)GartaRel.Example.World.Get(r, "obj")).transform; // closed during the run
-                GartaRel.Example.World.Set(r, "menu", Menus.Button("menu", panel));
-                GartaRel.Example.World.Set(r, "restart", Menus.Button("restart", panel));
-            });
+            Assert.Empty(_errors);
         }
 
         // J11: a hit taken puts the hero in combat for combatCooldownMin seconds; out of combat for 3 s with the

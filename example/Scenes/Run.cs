@@ -251,6 +251,13 @@ namespace GartaRel.Example
         public static GartaRel.Results.ResultsUIController BuildResultsUi()
         {
             Scene<GartaRel.Allies.Mission.MissionManager>("Missions", m => Wire(m));
+            return ResultsScreen(Wire);
+        }
+
+        /// <summary>The results screen as the scene holds it: a row prefab, the damage/healing/protection containers and
+        /// its buttons; `inspector` sets the rest.</summary>
+        public static GartaRel.Results.ResultsUIController ResultsScreen(Action<GartaRel.Results.ResultsUIController> inspector = null)
+        {
             var row = PlayerLoop.CreatePrefab("StatRow", typeof(GameplayStatsViewer)).GetComponent<GameplayStatsViewer>();
             row.id = Menus.Text("id", row.transform);
             row.value = Menus.Text("value", row.transform);
@@ -264,7 +271,7 @@ namespace GartaRel.Example
                 var panel = ((GameObject)World.Get(ui, "obj")).transform; // closed during the run
                 World.Set(ui, "menu", Menus.Button("menu", panel));
                 World.Set(ui, "restart", Menus.Button("restart", panel));
-                Wire(ui);
+                inspector?.Invoke(ui);
             });
         }
 
