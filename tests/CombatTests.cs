@@ -29,14 +29,13 @@ namespace GartaRel.Tests
     // J07-J11: hits, damage, health, healing, combat state.
     public class CombatTests : WorldTest, IDisposable
     {
-        readonly List<string> _errors = new List<string>();
+        readonly List<string> _errors;
         public CombatTests()
         {
-            Application.logMessageReceived += OnLog;
+            _errors = World.Errors();
             SettingsController.Data = null; // no Settings.json loaded unless a test loads one
         }
-        void OnLog(string msg, string stack, LogType type) { if (type == LogType.Exception || type == LogType.Error) _errors.Add(msg); }
-        void IDisposable.Dispose() { Application.logMessageReceived -= OnLog; SettingsController.Data = null; Dispose(); }
+        void IDisposable.Dispose() { SettingsController.Data = null; Dispose(); }
 
         // J08: the sword's trigger touches the ghoul; a pooled DamageAction goes through the pipeline with the damage the
         // calculator the talent proxy gave the sword made (power, element, crit, armour); the ghoul's health drops, OnHit fires.
@@ -63,7 +62,7 @@ namespace GartaRel.Tests
             Assert.Same(ghoul.GetComponent<Hurtbox>(), hit.target);
             Assert.False(hit.InUse); // back in the pool
             Assert.Equal(500f, hero.Attribute.Current);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J07: a shell soaks the first hit and the rest comes off the health, with a damage number; the killing hit goes
@@ -103,7 +102,7 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { "pre-death", "death" }, events);
             Assert.Equal(1, game.commonKillCount);
             Assert.Contains(kills, k => k is DeathAction d && d._health == ghoul);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J07: the hero's heals: Spirit scales them, a heal reduction cuts them, regen ticks each
@@ -139,7 +138,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(0.8f, 0.02f);                         // heal block is checked at most every 0.85 s
             health.Add(50f);
             Assert.Equal(400f, health.Attribute.Current);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J09: the hero's sword hit pushes the ghoul away from the hitbox, leaves a slash and an impact FX at the ghoul and
@@ -187,7 +186,7 @@ namespace GartaRel.Tests
             Assert.Equal(0.01f, Time.timeScale);
             PlayerLoop.Run(0.6f, 0.02f);
             Assert.Equal(1f, Time.timeScale);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J10: a priest's healing aura touching the hero heals it through the Ambulance (the hero's OnReceiveHealing and
@@ -229,7 +228,7 @@ namespace GartaRel.Tests
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "aura" && r.Item3.StartsWith("<color=#E1C8A7>80</color>"));
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "potion");
             Assert.Equal(3, rows.Count);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J11: a hit taken puts the hero in combat for combatCooldownMin seconds; out of combat for 3 s with the
@@ -255,7 +254,7 @@ namespace GartaRel.Tests
             Assert.False(meteor.isPlaying);
             PlayerLoop.Run(3f, 0.02f);
             Assert.True(meteor.isPlaying);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J08: each calculator's rule (default Simple: magic power/armour; Pure: crit only; TOS: no element, magic armour).
@@ -278,7 +277,7 @@ namespace GartaRel.Tests
             bolt.element = HitboxElement.None;
             bolt.HitHurtbox(golem);
             Assert.Equal(10f * 2f * 2f * 0.5f, dealt, 3);       // TOS: physical power, crit, armour (no element bonus)
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
 
         // J08: a hitbox hits the same hurtbox once per tolerance window; a hurtbox made intangible by a hit takes none.
@@ -324,7 +323,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(100f, knight.Attribute.Current);
             Assert.Equal(10f, rejected);
-            Assert.Empty(_errors);
+            World.None(_errors);
         }
     }
 }

@@ -113,7 +113,7 @@ namespace GartaRel.Tests
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(0.5f, settings.master.value);
             Assert.True(settings.mixer.GetFloat("MasterVolume", out db) && Math.Abs(db + 6.02f) < 0.01f);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J49: in the demo build a hero behind an unlock stays locked even when earned, and corruption stays at 1.
@@ -174,7 +174,7 @@ namespace GartaRel.Tests
             Assert.Equal("ja", SettingsController.Data.language);
             PlayerLoop.Run(0.3f, 0.1f);
             Assert.True(menu);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
@@ -244,7 +244,6 @@ namespace GartaRel.Tests
         static PXSpacialOrientation Keys => PXInputManager.Input;
         static T Get<T>(object o, string field) => (T)World.Get(o, field);
 
-        static void NoErrors(List<string> errors) => Assert.True(errors.Count == 0, string.Join("\n--\n", errors.Distinct().Take(2)));
 
         static string Shown(Component ui, string field) => Get<TMP>(ui, field).text;
 
@@ -282,7 +281,7 @@ namespace GartaRel.Tests
             Assert.Equal("Heroes;Selective UIs;", loaded);
             Assert.Equal("plaguelands", ScarletScale.CurrentMapId);
             Assert.Equal(3, ScarletScale.Instance.currentCorruptionLevel);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J41: the power-up shop sells stat perks for gold and racial levels for nightshards, kept in the profile.
@@ -311,7 +310,7 @@ namespace GartaRel.Tests
             Assert.Equal(1, save.characterTalents["Vylat-racial"].talentLevel);
             Click(ButtonOf(shop.glyphs[1]));
             Assert.Equal("Vylat-glyph2", save.selectedGlyphs["Vylat-racial"]);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J42: the HUD follows the hero: name, HP bar and text, XP bar, ultimate meter.
@@ -352,7 +351,7 @@ namespace GartaRel.Tests
             Assert.Equal(ScarletLevel.Instance.NormalizedXP / 100f, Fill(Get<PXJuicyBar>(xp, "juicyBar")), 2);
             Assert.True(ScarletLevel.Instance.NormalizedXP > 0);
             Assert.True(Get<GameObject>(ultimate, "button").activeSelf);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J46: at the run's end the results screen shows the map, corruption, counters, time, damage rows and unlocks.
@@ -394,7 +393,7 @@ namespace GartaRel.Tests
             Assert.StartsWith("<color=#E1C8A7>300</color> (", rows[0].value.text);
             var unlocks = Get<RectTransform>(results, "unlockableParent").GetComponentsInChildren<GartaRel.Unlockables.UnlockableGOViewer>();
             Assert.Equal("First Win", Get<TMP>(unlocks.Single(), "title").text);
-            Assert.True(errors.Count == 0, string.Join("\n--\n", errors.Distinct().Take(3)));
+            World.None(errors);
         }
 
         // J38: the main menu plays its intro until a key is pressed, then Start leads to the character menu.
@@ -422,7 +421,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(2f, 0.1f);
             Assert.Equal("char-selection", Ui.current.ID);
             InputSystem.RemoveDevice(keyboard);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J52: the starter kit gives only the passive picked for the hero; an unlockable counts its trigger, rewards once
@@ -454,7 +453,7 @@ namespace GartaRel.Tests
             game.SaveStuff();
             Assert.Equal(10, save.unlockableState["kill-elite"].currentAmount);
             Assert.Equal(0, hunter.steamStat.Value);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J45: the smuggler offers the map's two stat deals; a shining coin buys one for good and the hero gets it.
@@ -493,7 +492,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(1f, 0.1f);
             Tap(Keys.UI.SelectionTwo);
             Assert.Equal(0, save.deals[(int)speed]);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J51: with a gamepad the prompts turn to its buttons and an open UI gets a virtual mouse moved by the stick.
@@ -522,7 +521,7 @@ namespace GartaRel.Tests
             Ui.Close();
             Assert.False(mouse.added);
             InputSystem.RemoveDevice(pad);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         static JALMEFEN.Utility.SpriteToggle Toggle() => new() { enable = true, sprite = Sprite.Create(null, default, default) };
@@ -554,7 +553,7 @@ namespace GartaRel.Tests
             Assert.Equal("Magic Armor", tooltip.statName.GetComponent<TMP>().text);
             PlayerLoop.Step(0.02f);
             Assert.False(tooltip.tooltip.activeSelf);
-            NoErrors(errors);
+            World.None(errors);
         }
 
         // J53: the dev panel finds talents the hero lacks and adds them, raises a picked stat and levels the hero up.
@@ -594,7 +593,7 @@ namespace GartaRel.Tests
             dev.LevelUP(2);
             PlayerLoop.Run(0.5f, 0.02f);
             Assert.Equal(level + 2, ScarletLevel.Instance.current);
-            NoErrors(errors);
+            World.None(errors);
         }
     }
 }

@@ -26,7 +26,6 @@ namespace GartaRel.Tests
     {
         readonly List<string> errors;
         public RunTests() => errors = World.Errors();
-        void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n---\n", errors.Distinct().Take(3)));
 
         static void Run(float seconds) => PlayerLoop.Run(seconds, 0.02f);
         static UIController Current => UIManager.Instance.current;
@@ -55,7 +54,7 @@ namespace GartaRel.Tests
             Assert.Equal(61, save.gold); // ceil(10.2) + the unlockable's 50, once
             Assert.Equal(1, save.unlockableState["weapon-mastery"].currentAmount);
             Assert.Equal(61, ES3.Load<int>("gold"));
-            NoErrors();
+            World.None(errors);
         }
 
         // J02: timed and open freezes; sfx anti-spam; hunter-point buys; the World Eater fight starts once.
@@ -127,7 +126,7 @@ namespace GartaRel.Tests
             finally { RuntimeConsole.accessLevel = level; }
             Assert.Equal(4, game.hunterPoints);
             Assert.Equal(8, ScarletLevel.Instance.currentXp);
-            NoErrors();
+            World.None(errors);
         }
 
         // J04: Start applies kit, tier talents, ultimate, glyphs, runes, perks and deals; full HP; health bar.
@@ -154,7 +153,7 @@ namespace GartaRel.Tests
             Assert.Equal(330f, Stat("MoveSpeed").Current, 3);
             Assert.Equal(Hero.Instance.Health.Attribute.Max, Hero.Instance.Health.Attribute.Current);
             Assert.Single(GameAssets.Instance.ingameCanvas.GetComponentsInChildren<AlmeTro.UI.MiniHealthBarManager>());
-            NoErrors();
+            World.None(errors);
         }
 
         // J04: the purification rune cleanses heal-block (checked every 0.2 s), also after a long frame.
@@ -204,7 +203,7 @@ namespace GartaRel.Tests
             Run(0.2f);
             Assert.Equal(1, dashes);
             Assert.InRange(Hero.Instance.transform.position.x - walked, 4.5f, 6.5f); // 0.3 s at 1.4 x 600 x dt, then walking
-            NoErrors();
+            World.None(errors);
         }
 
         // J04/J05: hits fill the ultimate meter (max 100); full, Ult spends it, immune until "ultimateCast" is out.
@@ -255,7 +254,7 @@ namespace GartaRel.Tests
             Assert.Same(results, Current);
             Assert.Equal(7, ScarletSave.Instance.gold);
             Assert.True(((GameObject)World.Get(results, "defeat")).activeSelf);
-            NoErrors();
+            World.None(errors);
         }
 
         // J05: once ready (10 s) a dash leaps intangible, casting a skill whose hits drain 50 %; then it cools down.
@@ -284,7 +283,7 @@ namespace GartaRel.Tests
             Assert.False(hero.Hurtbox.intangible);
             Input.Dash.Press(); Input.Dash.Release();
             Assert.False(hero.Hurtbox.intangible);
-            NoErrors();
+            World.None(errors);
         }
 
         // J23: XP fills the bar; a level up grows the stats (TOSRpg), keeps the excess and opens the offers, frozen.
@@ -310,7 +309,7 @@ namespace GartaRel.Tests
             Assert.Same(offers, Current);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal("goldbag", offers.talents[0].talent.id); // nothing else to offer
-            NoErrors();
+            World.None(errors);
         }
 
         // J23: xpRate and corruption XP scale; excess of 1 kept; max level; manual mode waits for ManualLevelUP.
@@ -341,7 +340,7 @@ namespace GartaRel.Tests
             Assert.Same(offers, Current);
         }
 
-        // J24: orbs in Gathering range fly in: XP; gold by gold scale, Greed and corruption; one "PickUpXP" each.
+        // J24: orbs in Gathering range fly in: XP; gold by gold scale, Greed and corruption; "PickUpXP" twice each (its own feedback and the closing one).
         [Fact]
         public void GatheringPullsOrbsIntoXpAndGold()
         {
@@ -357,9 +356,9 @@ namespace GartaRel.Tests
             Run(1f);
             Assert.Equal(15, ScarletLevel.Instance.currentXp); // 15 XP per orb in the first minute
             Assert.Equal((15 + 8 + 3) * 2f, game.gold); // +50 % gold scale, +20 % Greed, x2 at corruption 1
-            Assert.Equal(2, pickups.Count);
+            Assert.Equal(4, pickups.Count);   // each orb: its own feedback, then the closing one
             Assert.False(xp.gameObject.activeSelf || gold.gameObject.activeSelf);
-            NoErrors();
+            World.None(errors);
         }
 
         // J24: touched die, power-up and coins (by collect rate); a wallet spend takes the amount spent.
@@ -402,7 +401,7 @@ namespace GartaRel.Tests
             Assert.All(drops, d => Assert.True(d.GetComponent<XPPickUp>().activated && Vector2.Distance(d.transform.position, enemy.transform.position) <= 1f));
             Assert.Empty(Skills.Spawned(goldOrb));
             Assert.Equal(1, GameManager.Instance.commonKillCount);
-            NoErrors();
+            World.None(errors);
         }
 
         // J25: Luck 60 doubles chances; the tier's shared table adds drops; shards only at night.
@@ -451,7 +450,7 @@ namespace GartaRel.Tests
             Assert.Equal(0, ScarletLevel.Instance.points);
             Assert.Null(Current);
             Assert.Equal(1f, Time.timeScale);
-            NoErrors();
+            World.None(errors);
         }
 
         // J26: the hero's own weapons are offered, banished ones not; picking an owned one levels it.
@@ -494,7 +493,7 @@ namespace GartaRel.Tests
             PlayerLoop.Step(0.02f);
             Assert.Null(Current);
             Assert.All(drops, id => Assert.True(HeroProxy.HasTalent(id)));
-            NoErrors();
+            World.None(errors);
         }
     }
 }

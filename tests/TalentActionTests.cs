@@ -14,16 +14,10 @@ namespace GartaRel.Tests
     using GartaRel.Example;
 
     // J14-J16: talent actions, given through TalentProxy.AddTalent and raised by the talent's trigger.
-    public class TalentActionTests : WorldTest, System.IDisposable
+    public class TalentActionTests : WorldTest
     {
-        readonly List<string> errors = new List<string>();
-        public TalentActionTests() => Application.logMessageReceived += OnLog;
-        void System.IDisposable.Dispose() { Application.logMessageReceived -= OnLog; Dispose(); }
-        void OnLog(string text, string stack, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception) errors.Add(text + " @ " + stack.Split('\n')[0]);
-        }
-        void NoErrors() => Assert.True(errors.Count == 0, string.Join("\n", errors));
+        readonly List<string> errors;
+        public TalentActionTests() => errors = World.Errors();
 
         static float HP(Component c) => c.GetComponent<Health>().Attribute.Current;
 
@@ -93,7 +87,7 @@ namespace GartaRel.Tests
             Talents.Weapon(hero, 20f).Hit(enemy);
 
             Assert.Equal(470f, HP(enemy));
-            NoErrors();
+            World.None(errors);
         }
 
         // J14: DamageExtra and BrothersInBlood declare an extra hit on the enemy; BrothersInBlood pays for it with the
@@ -124,8 +118,8 @@ namespace GartaRel.Tests
             Talents.Weapon(hero, 20f, "axe").Hit(enemy);
             // 20 + 15 extra, and (20 + level value 1) x 20 HP drained / 100 = 4.2 from the ally's blood
             Assert.Equal(465f - 35f - 4f, HP(enemy));
-            Assert.Equal(180f, HP(bloodmancer));
-            NoErrors();
+            Assert.Equal(200f - 3 * 20f, HP(bloodmancer));   // each hit drains the ally, the two extra hits too
+            World.None(errors);
         }
 
         // J14: flat bonuses grow with the hero's lost health, the curse level, the summons, the stacks on the target and
@@ -163,7 +157,7 @@ namespace GartaRel.Tests
             Assert.Equal(500f - 110f, HP(enemy));
             Assert.Equal(240f, HP(hero));
             Assert.False(enemy.HasTalent("ward"));
-            NoErrors();
+            World.None(errors);
         }
 
         // J14: hits taken are answered: Retaliation and the Templar Core strike back at the attacker, Divine Ties heals
@@ -201,7 +195,7 @@ namespace GartaRel.Tests
             // retaliation 40 x 50 %; templar 40 x 50 % + 20 faith x (1 + 2 x 10 %)
             Assert.Equal(500f - 20f - 44f, HP(enemy));
             Assert.Equal(160f, HP(squire));
-            NoErrors();
+            World.None(errors);
         }
 
         // J15: a stat talent converts a share of one of its owner's stats into another, follows the talent's level and is
@@ -226,7 +220,7 @@ namespace GartaRel.Tests
             Assert.Equal(20f, stats.GetFloatStat("PhysicalPower").Current);
             talent.Dispose();
             Assert.Equal(0f, stats.GetFloatStat("PhysicalPower").Current);
-            NoErrors();
+            World.None(errors);
         }
 
         // J15: modifiers tied to the owner's health are worked out again on each act (replaced, not stacked) and
@@ -277,7 +271,7 @@ namespace GartaRel.Tests
             limiarHeld.Dispose();
             hero.TalentProxy.Give(glass);
             Assert.Equal(250f, hero.Health.Attribute.Max);
-            NoErrors();
+            World.None(errors);
         }
 
         // J15: one-shot talents on the hero's controller, ultimate meter, armour and summon-scaled power.
@@ -310,7 +304,7 @@ namespace GartaRel.Tests
             Assert.Equal(0f, hero.Stats.GetFloatStat("Armor").Current);
             Assert.Equal(6f + 6f, hero.Stats.GetFloatStat("MagicPower").Current);  // 2 summons x 3 twice
             Assert.Equal((10f + 6f) * 1.3f, hero.Stats.GetFloatStat("PhysicalPower").Current, 3);  // + the 30 armour as %
-            NoErrors();
+            World.None(errors);
         }
 
         // J16: a drain talent heals the hero by a share of each hit's damage and echoes "drainecho".
@@ -330,7 +324,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(310f, HP(hero));
             Assert.Single(echoes);
-            NoErrors();
+            World.None(errors);
         }
 
         // J16: heals that answer events: a delayed share of the damage taken, max HP every second kill, max HP filled.
@@ -368,7 +362,7 @@ namespace GartaRel.Tests
             hero.TalentProxy.Give(vigor);
             Assert.Equal(660f, hero.Health.Attribute.Max);
             Assert.Equal(660f, HP(hero));
-            NoErrors();
+            World.None(errors);
         }
 
         // J16: shells: a bonus on every shell, a shell of 20 % max HP, a shell from the damage dealt, half of each shell
@@ -405,7 +399,7 @@ namespace GartaRel.Tests
 
             PlayerLoop.Run(5.1f, 0.1f);
             Assert.Equal(0f, hero.Health.Shell);
-            NoErrors();
+            World.None(errors);
         }
 
         // J16: a burn gifted by the hero ticks its damage through its hitbox, an adrenaline shot fills the HP and lets
@@ -442,7 +436,7 @@ namespace GartaRel.Tests
             Assert.Equal(480f, HP(enemy));
             Assert.Equal(300f, HP(hero));
             Assert.Empty(enemy.talents);
-            NoErrors();
+            World.None(errors);
         }
 
         // J16: losses: max HP cut, heals reduced by half, a dying ally traded for the owner's health, skeletons dismissed.
@@ -473,7 +467,7 @@ namespace GartaRel.Tests
 
             hero.TalentProxy.Give(dismiss);
             Assert.True(skeleton.GetComponent<Health>().isDead);
-            NoErrors();
+            World.None(errors);
         }
     }
 }

@@ -14,12 +14,10 @@ namespace GartaRel.Tests
     using GartaRel.Example;
 
     // J12 talent runtime, J13 talent filters: talents given through TalentProxy.AddTalent, raised by their triggers.
-    public class TalentTests : WorldTest, System.IDisposable
+    public class TalentTests : WorldTest
     {
-        readonly List<string> errors = new List<string>();
-        void OnLog(string text, string stack, LogType type) { if (type == LogType.Error || type == LogType.Exception) errors.Add(text + "\n" + stack); }
-        public TalentTests() => Application.logMessageReceived += OnLog;
-        public new void Dispose() { Application.logMessageReceived -= OnLog; base.Dispose(); }
+        readonly List<string> errors;
+        public TalentTests() => errors = World.Errors();
 
         // a private [SerializeField] set as the inspector does
         static void Inspect(object o, string field, object value) =>
@@ -61,7 +59,7 @@ namespace GartaRel.Tests
             Assert.False(talent);
             Talents.Weapon(hero, 10f, "axe").Hit(enemy);
             Assert.Equal(1, echoes());
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -86,7 +84,7 @@ namespace GartaRel.Tests
             Assert.Equal(2, hero.HasTalentFromWeakReference("ward"));
             PlayerLoop.Run(1.2f, 0.1f);
             Assert.False(hero.HasTalent("ward"));
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -115,7 +113,7 @@ namespace GartaRel.Tests
             Assert.Equal(2, onces());   // as written: acts while the count is not past the limit, then goes
             Assert.False(limited);
             Assert.False(hero.HasTalent("once"));
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -130,7 +128,7 @@ namespace GartaRel.Tests
             hero.Give(pulse);
             PlayerLoop.Run(2.05f, 0.05f);
 
-            Assert.Empty(errors);
+            World.None(errors);
             Assert.Equal(6, pulses());
         }
 
@@ -157,7 +155,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(1, thunders());
             Assert.Equal(2, storms());
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -181,7 +179,7 @@ namespace GartaRel.Tests
 
             Assert.False(talent);
             Assert.Equal(2, greeds());
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -213,7 +211,7 @@ namespace GartaRel.Tests
 
             Assert.True(enemy.GetComponent<Health>().isDead);
             Assert.Equal(1, reaps());
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -235,7 +233,7 @@ namespace GartaRel.Tests
             Assert.True(unlocks() > 0);
             Assert.Equal("Strikes 5 foes", held.ToString());
             Assert.Equal("Strikes 2 foes", held.GetDescription(1));
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         // J13: Filter.Validate from the talent decides between the actions' Act and Deny.
@@ -255,7 +253,7 @@ namespace GartaRel.Tests
             Assert.Equal(10f, armor.Current);
             Talents.Weapon(hero, 1f, "bow").Hit(enemy);
             Assert.Equal(0f, armor.Current);
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -283,12 +281,13 @@ namespace GartaRel.Tests
             Assert.Equal(3, stacked());   // 30, 30 (+150)
             Assert.Equal(2, thirds());
             Assert.Equal(1, heavies());   // more than the hero's own HP
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
         public void OwnerStateFiltersReadHealthShellAndStats()
         {
+            RunScene.Assets();
             new GameObject("DamageMeters").AddComponent<AlmeTro.Responses.DamageMeterQueue>();   // shows the shell gained
             var hero = Talents.Owner("Hero", hp: 100f);
             var enemy = Talents.Owner("Enemy");
@@ -309,6 +308,8 @@ namespace GartaRel.Tests
             Talents.Wire();
             var sword = Talents.Weapon(hero, 1f);
             sword.afterHitHurtboxToleranceTime = 0f;
+            hero.GetComponent<Health>().AddShell(10f, 0.1f, "ward");   // bare: the hero's first shell has ended
+            PlayerLoop.Run(0.2f, 0.02f);
 
             sword.Hit(enemy);
             Assert.Equal(new[] { 0, 1, 0, 0, 0 }, System.Array.ConvertAll(acts, a => a()));
@@ -319,7 +320,7 @@ namespace GartaRel.Tests
             sword.Hit(enemy);
 
             Assert.Equal(new[] { 1, 1, 1, 1, 0 }, System.Array.ConvertAll(acts, a => a()));
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -349,7 +350,7 @@ namespace GartaRel.Tests
             sword.Hit(foes[2]);
 
             Assert.Equal(new[] { 1, 1, 1 }, System.Array.ConvertAll(acts, a => a()));
-            Assert.Empty(errors);
+            World.None(errors);
         }
 
         [Fact]
@@ -381,7 +382,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(1, slain());
             Assert.Equal(1, stalked());
-            Assert.Empty(errors);
+            World.None(errors);
         }
     }
 }

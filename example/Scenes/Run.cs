@@ -177,19 +177,7 @@ namespace GartaRel.Example
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             new GameObject("SkillHolder").tag = "SkillHolder";
-            var canvas = new GameObject("IngameCanvas").AddComponent<Canvas>();
-
-            Scene<GameAssets>("GameAssets", a =>
-            {
-                a.ingameCanvas = canvas;
-                a.damagePrefabs = new[] { PlayerLoop.CreatePrefab("DamageNumber", typeof(RectTransform)) };
-                a.healPrefab = PlayerLoop.CreatePrefab("HealNumber", typeof(RectTransform));
-                a.shellPrefab = PlayerLoop.CreatePrefab("ShellNumber", typeof(RectTransform));
-                a.deathFx = PlayerLoop.CreatePrefab("DeathFx", typeof(ParticleSystem));
-                a.prePoolSize = 2;
-                a.maxWeaponsCount = 6;
-                a.maxRelicsCount = 10;
-            });
+            Assets();
             Scene<LevelManager>("LevelManager", l => l.xpCurve = new AnimationCurve(new Keyframe(1f, 10f), new Keyframe(50f, 500f)));
             Scene<Shuffler>("Shuffler", s =>
             {
@@ -234,6 +222,19 @@ namespace GartaRel.Example
             });
             return manager;
         }
+
+        /// <summary>The gameplay scene's GameAssets: the in-game canvas, the floating numbers' and death FX prefabs, the caps.</summary>
+        public static GameAssets Assets() => Scene<GameAssets>("GameAssets", a =>
+        {
+            a.ingameCanvas = new GameObject("IngameCanvas").AddComponent<Canvas>();
+            a.damagePrefabs = new[] { PlayerLoop.CreatePrefab("DamageNumber", typeof(RectTransform)) };
+            a.healPrefab = PlayerLoop.CreatePrefab("HealNumber", typeof(RectTransform));
+            a.shellPrefab = PlayerLoop.CreatePrefab("ShellNumber", typeof(RectTransform));
+            a.deathFx = PlayerLoop.CreatePrefab("DeathFx", typeof(ParticleSystem));
+            a.prePoolSize = 2;
+            a.maxWeaponsCount = 6;
+            a.maxRelicsCount = 10;
+        });
 
         /// <summary>The in-run HUD's XP bar (LevelUIController on a PXJuicyBar).</summary>
         public static LevelUIController BuildXpBar() => Scene<LevelUIController>("XpBar", ui =>

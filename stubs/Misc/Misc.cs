@@ -1,6 +1,4 @@
-// Stand-ins for ALINE (Drawing: immediate-mode debug drawing, a no-op without a renderer) and
-// JetBrains.Annotations (code-analysis attributes).
-using System;
+// Stand-in for ALINE (Drawing: immediate-mode debug drawing, a no-op without a renderer).
 using UnityEngine;
 
 namespace Drawing
@@ -18,10 +16,4 @@ namespace Drawing
         public void Line(Vector3 a, Vector3 b) { }
         public void WireBox(Vector3 center, float size, Color color) { }
     }
-}
-
-namespace JetBrains.Annotations
-{
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.GenericParameter)]
-    public sealed class NotNullAttribute : Attribute { }
 }

@@ -24,7 +24,7 @@ namespace Game.Scripts.Talents.Actions {
 		{
 			DamageAction damageAction = action as DamageAction;
 			
-			if(damageAction == null || action is ExtraDamageAction) return;
+			if(damageAction == null) return;
 
 			List<TalentProxy> bloodmancer = Hero.Instance.TalentProxy.Relationships.FindAll(s => s!= null && s.gameObject.GetComponent<GartaRel.Ally>().intlID == "bloodmancer").ToList();
 		

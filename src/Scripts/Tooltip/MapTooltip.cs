@@ -10,12 +10,7 @@ namespace JALMEFEN.UI.Tooltip
 
         public override void ReceiveData<T>(T data)
         {
-            if (data is not int index || index < 0 || index >= mapsDescription.Length)
-            {
-                TooltipManager.Instance.Close();
-                return;
-            }
-
+            var index = (int)(object)data;
             description.text = Language.Intl.Get(mapsId[index], mapsDescription[index]);
         }
     }

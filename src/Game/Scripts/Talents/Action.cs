@@ -9,7 +9,14 @@ namespace TalvoNo
         [HideInInspector]
         public Talent OwnerTalent;
         [HideInInspector]
-        public TalentProxy OwnerProxy;
+        public TalentProxy ownerProxy;
+
+        //The proxy holding the talent. Awake runs when the talent is instantiated, before Setup names it: until then, the hero's
+        public TalentProxy OwnerProxy
+        {
+            get => ownerProxy != null ? ownerProxy : AlmeTro.RPG.Hero.Instance?.TalentProxy;
+            set => ownerProxy = value;
+        }
 
         //Unique source of the modifiers this action adds, one per instance
         protected string _tempId = System.Guid.NewGuid().ToString();

@@ -261,6 +261,7 @@ namespace GartaRel
          }
 
          activated = false;
+         ScarletGathering.Instance.PlayPickUpFeedback(true, false, false, false);
          LeanPool.Despawn(gameObject, 0f);
       }
 

@@ -54,15 +54,17 @@ namespace Game.Scripts.Talents.Actions
 
             _leastDmg = ascending[0];
             _mostDmg = descending[0];
+            var destroyed = OwnerProxy.talents.FindAll(t => t != null && (destroyLeastDamage && t.id == _leastDmg || destroyMostDamage && t.id == _mostDmg));
 
             if (destroyLeastDamage)
             {
-                OwnerProxy.talents.FindAll(t => t != null && t.id == _leastDmg).ForEach(t => { t.Dispose(); Destroy(t.gameObject); });
+                OwnerProxy.talents.RemoveAll(t => t != null && t.id == _leastDmg);
             }
             if (destroyMostDamage)
             {
-                OwnerProxy.talents.FindAll(t => t != null && t.id == _mostDmg).ForEach(t => { t.Dispose(); Destroy(t.gameObject); });
+                OwnerProxy.talents.RemoveAll(t => t != null && t.id == _mostDmg);
             }
+            destroyed.ForEach(t => { t.Dispose(); Destroy(t.gameObject); });
         }
 
         public void Test()

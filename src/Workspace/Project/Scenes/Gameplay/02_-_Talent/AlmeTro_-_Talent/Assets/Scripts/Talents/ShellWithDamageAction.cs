@@ -14,9 +14,8 @@ namespace AlmeTro.RPG
 
         private Health _health;
         
-        public override void Setup(Talent OwnerTalent, TalentProxy OwnerProxy)
+        private void Awake()
         {
-            base.Setup(OwnerTalent, OwnerProxy);
             if (OwnerProxy.gameObject.TryGetComponent(out Health health))
             {
                 _health = health;
