@@ -128,10 +128,11 @@ namespace GartaRel.Tests
             Assert.True(enemy.transform.position.x < 4.5f);
         }
 
+        // From the run's hero, whose body, hurtbox and loot sensor stand at the cast point: its shapes, on "Enemy", pass it by.
         [Fact]
         public void AChainRetargetsTheNearestEnemyItHasNotHitYet()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = World.Gameplay().TalentProxy;
             var first = Skills.Enemy(new Vector2(3f, 0f), "First");
             var second = Skills.Enemy(new Vector2(3f, 3f), "Second");
             var third = Skills.Enemy(new Vector2(-3f, 3f), "Third");
@@ -141,7 +142,7 @@ namespace GartaRel.Tests
             chain.Launch(Vector2.right, 0f, hero.transform);
             Run(2f);
 
-            Assert.Equal(new[] { 490f, 490f, 500f }, new[] { first.Hp(), second.Hp(), third.Hp() });
+            Assert.Equal(new[] { 489f, 489f, 500f, 100f }, new[] { first.Hp(), second.Hp(), third.Hp(), hero.Hp() });   // 10 and the hero's power
             Assert.Empty(Skills.Spawned(spark));
         }
 

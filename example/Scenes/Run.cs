@@ -134,7 +134,7 @@ namespace GartaRel.Example
             gathering.xupXupFeedback = Child(hero, "XupXupFeedback").AddComponent<MMFeedbacks>();
 
             var lootSensor = Child(hero, "LootSensor");
-            lootSensor.tag = "LootSensor";
+            (lootSensor.tag, lootSensor.layer) = ("LootSensor", hero.layer);
             lootSensor.AddComponent<CircleCollider2D>().radius = 1f;
 
             var level = hero.AddComponent<ScarletLevel>();

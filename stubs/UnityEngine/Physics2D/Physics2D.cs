@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Physics2D and RaycastHit2D: on each fixed step moves the bodies, pushes overlapping solid
-// colliders apart and sends OnTriggerEnter2D/Stay2D/Exit2D; answers circle-overlap and ray queries with exact maths.
+// colliders of layers that meet apart and sends OnTriggerEnter2D/Stay2D/Exit2D; answers circle-overlap and ray queries
+// with exact maths.
 using System;
 using System.Collections.Generic;
 
@@ -66,7 +67,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider2D a = cols[i], b = cols[j];
-                    if (!a.Live || !b.Live || a.gameObject == b.gameObject) continue;
+                    if (!a.Live || !b.Live || a.gameObject == b.gameObject || !LayersMeet(a.gameObject.layer, b.gameObject.layer)) continue;
                     Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == null && rb == null || ra != null && ra == rb) continue; // Unity needs a body, and not the same one
                     if (!Overlap(ShapeOf(a), ShapeOf(b), out var n, out var depth) || depth <= 0f) continue;
@@ -89,6 +90,12 @@ namespace UnityEngine
                     Send(kv.Value.b, "OnTriggerExit2D", kv.Value.a);
                 }
         }
+
+        // The project's layer collision matrix (its Physics 2D settings, as LayerMask holds its layers): a skill's shapes go
+        // on the layer of the side they hit (SkillInstance.Launch), so "Ally" and "Enemy" don't meet and a caster's own
+        // shapes pass it by. Every other pair of layers meets, as in a new Unity project.
+        static readonly int Ally = LayerMask.NameToLayer("Ally"), Enemy = LayerMask.NameToLayer("Enemy");
+        static bool LayersMeet(int a, int b) => !(a == Ally && b == Enemy || a == Enemy && b == Ally);
 
         static (int, int) Key(Collider2D a, Collider2D b)
         {
