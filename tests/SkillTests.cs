@@ -147,6 +147,24 @@ namespace GartaRel.Tests
         }
 
         [Fact]
+        public void GuidedSeekersFromTheRunsHeroIdleThenHomeOnTheNearestEnemy()
+        {
+            var hero = World.Gameplay().TalentProxy;
+            var near = Skills.Enemy(new Vector2(0f, 4f), "Near");
+            var far = Skills.Enemy(new Vector2(6f, 6f), "Far");
+            var seeker = Skills.Bolt("Seeker");
+            var guided = Skills.Prefab("seekers", Skills.Data<GuidedData>(d => { d.amount = 2; d.speed = 10f; d.detectRange = 10f; d.timeIdle = 0.2f; d.spawnRadius = 1f; d.duration = 3f; }), seeker).Equip(hero);
+
+            guided.Launch(Vector2.right, 0f, hero.transform);
+            Run(0.1f);   // idling where they spawned
+            Assert.Equal(new[] { -1f, 1f }, Skills.Spawned(seeker).Select(g => (float)System.Math.Round(g.transform.position.y, 3)).OrderBy(y => y));
+            Run(1.5f);
+
+            Assert.Equal(new[] { 478f, 500f }, new[] { near.Hp(), far.Hp() });
+            Assert.Empty(Skills.Spawned(seeker));
+        }
+
+        [Fact]
         public void ASensorStrikeHitsTheNearestTargetsWithTheSkillsOwnHitbox()
         {
             var hero = Talents.Owner("Hero");

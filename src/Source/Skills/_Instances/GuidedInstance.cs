@@ -41,6 +41,8 @@ namespace JALMEFEN.Skills.Instances
                 sensor.SensorRange = _data.detectRange;
                 sensor.DetectsOnLayers = LayerMask.GetMask(Skill.type == HitType.Enemy ? "Enemy" : "Ally");
                 sensor.SensorUpdateMode = RangeSensor2D.UpdateMode.Manual;
+                sensor.EnableTagFilter = true;
+                sensor.AllowedTags = new string[] { "Enemy" };
 
                 var info = new GuideInfo(projectile, sensor);
                 projectile.OnDespawn += _ =>
