@@ -128,10 +128,11 @@ namespace GartaRel.Tests
             Assert.True(enemy.transform.position.x < 4.5f);
         }
 
+        // From the run's hero, whose body, hurtbox and loot sensor stand at the cast point: its shapes, on "Enemy", pass it by.
         [Fact]
         public void AChainRetargetsTheNearestEnemyItHasNotHitYet()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = World.Gameplay().TalentProxy;
             var first = Skills.Enemy(new Vector2(3f, 0f), "First");
             var second = Skills.Enemy(new Vector2(3f, 3f), "Second");
             var third = Skills.Enemy(new Vector2(-3f, 3f), "Third");
@@ -141,8 +142,26 @@ namespace GartaRel.Tests
             chain.Launch(Vector2.right, 0f, hero.transform);
             Run(2f);
 
-            Assert.Equal(new[] { 490f, 490f, 500f }, new[] { first.Hp(), second.Hp(), third.Hp() });
+            Assert.Equal(new[] { 489f, 489f, 500f, 100f }, new[] { first.Hp(), second.Hp(), third.Hp(), hero.Hp() });   // 10 and the hero's power
             Assert.Empty(Skills.Spawned(spark));
+        }
+
+        [Fact]
+        public void GuidedSeekersFromTheRunsHeroIdleThenHomeOnTheNearestEnemy()
+        {
+            var hero = World.Gameplay().TalentProxy;
+            var near = Skills.Enemy(new Vector2(0f, 4f), "Near");
+            var far = Skills.Enemy(new Vector2(6f, 6f), "Far");
+            var seeker = Skills.Bolt("Seeker");
+            var guided = Skills.Prefab("seekers", Skills.Data<GuidedData>(d => { d.amount = 2; d.speed = 10f; d.detectRange = 10f; d.timeIdle = 0.2f; d.spawnRadius = 1f; d.duration = 3f; }), seeker).Equip(hero);
+
+            guided.Launch(Vector2.right, 0f, hero.transform);
+            Run(0.1f);   // idling where they spawned
+            Assert.Equal(new[] { -1f, 1f }, Skills.Spawned(seeker).Select(g => (float)System.Math.Round(g.transform.position.y, 3)).OrderBy(y => y));
+            Run(1.5f);
+
+            Assert.Equal(new[] { 478f, 500f }, new[] { near.Hp(), far.Hp() });
+            Assert.Empty(Skills.Spawned(seeker));
         }
 
         [Fact]
