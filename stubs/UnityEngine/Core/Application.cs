@@ -46,7 +46,7 @@ namespace UnityEngine
         public static void OpenURL(string url) => Debug.Log("[OpenURL] " + url);
 
         internal static void RaiseLog(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
-        internal static void Reset() => isQuitRequested = false;
+        internal static void Reset() { isQuitRequested = false; Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow); }   // a new process
     }
 
     public interface ILogger { bool logEnabled { get; set; } }
