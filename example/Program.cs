@@ -1,8 +1,10 @@
 // The start of GartaRel here: it does Unity's part and no more. It registers the scenes the game loads by name with the
-// objects they hold (example/Scenes), builds the persistent objects, loads the main menu and performs the player's
-// button presses and keys there (any key, Start, a hero, a map, Start) so that the menus themselves load the gameplay
-// scene; then it runs the player loop at a fixed step for the given game time, takes the first offer of each level-up,
-// passes each line read from standard input to the console, ends the run from the pause screen and prints what happened.
+// objects they hold (example/Scenes), builds the persistent objects over the save folders (GARTAREL_DATA, else
+// GartaRel in the user's data folder), loads the first scene and performs the player's button presses and keys (the
+// language on the first start, any key, Start, a hero, a map, Start; and the menu tour the words after the game time
+// name, see Tour.cs) so that the menus themselves load the gameplay scene; then it runs the player loop at a fixed step
+// for the given game time, takes the first offer of each level-up, passes each line read from standard input to the
+// console, ends the run from the pause screen and prints what happened.
 // `megatron` as the first argument runs the game's in-game test suite instead.
 using System;
 using System.Collections.Concurrent;
@@ -27,10 +29,13 @@ namespace GartaRel.Example
         public static int Main(string[] args)
         {
             if (args.FirstOrDefault() == "megatron") return Report(RunMegatron(), Console.Out);
-            var seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 60f;
+            var timed = args.Length > 0 && float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+            var seconds = timed ? float.Parse(args[0], CultureInfo.InvariantCulture) : 60f;
             var typed = new ConcurrentQueue<string>();
             new Thread(() => { string line; while ((line = Console.In.ReadLine()) != null) typed.Enqueue(line); }) { IsBackground = true }.Start();
-            var run = Play(seconds, typed, Console.Out);
+            var folder = Environment.GetEnvironmentVariable("GARTAREL_DATA") ??
+                         Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "GartaRel");
+            var run = Play(seconds, typed, Console.Out, folder, args.Skip(timed ? 1 : 0).ToArray());
             return run.Saved ? 0 : 1;
         }
 
@@ -40,26 +45,34 @@ namespace GartaRel.Example
             public bool ResultsShown, Saved;
         }
 
-        /// <summary>The whole game from its start: menus, a run of `seconds` of game time, its end and the results.</summary>
-        public static Outcome Play(float seconds, ConcurrentQueue<string> typed, TextWriter log)
+        /// <summary>The whole game from its start: menus (and the `tour` of them), a run of `seconds` of game time, its end
+        /// and the results; the profile and settings in `folder` (fresh folders when null).</summary>
+        public static Outcome Play(float seconds, ConcurrentQueue<string> typed, TextWriter log, string folder = null, params string[] tour)
         {
             Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("GARTAREL_LOG") == "1";
             UnityEngine.Random.InitState(7);
+            var player = new Tour(tour, log);
             GameScenes.Register();
-            GameScenes.BuildPersistent();
-            SceneManager.LoadScene("Main Menu");
-            Frames(3f);
+            GameScenes.BuildPersistent(folder);
+            player.Loaded();
+            SceneManager.LoadScene("Language");
+            Frames(1f);
+            player.Language();
+            for (var t = 0; t < 50 && UIManager.Instance.current?.ID != "main"; t++) Frames(0.1f);
+            Frames(2f);
             log.WriteLine($"[menu] {UIManager.Instance.current?.ID} shown, version {Application.version}");
 
             Keyboard.current.anyKey.Press();
             Frames(4f);
             Keyboard.current.anyKey.Release();
+            player.Options();
             Menus.Click((PXButton)World.Get(UIManager.Instance.current, "start"));
             Frames(2f);
-            log.WriteLine($"[menu] {UIManager.Instance.current?.ID}: picking {GameScenes.Hero}");
-            Menus.Click(GameScenes.HeroButton);
+            player.Hero();
+            player.Shops();
             Menus.Tap(GameScenes.Keys.UI.Start);
             Frames(1f);
+            player.Maps();
             log.WriteLine($"[menu] {UIManager.Instance.current?.ID}: picking map {ScarletScale.CurrentMapId}, corruption 1");
             Menus.Click(GameScenes.MapButton);
             Press(GameScenes.Keys.UI.Start);
@@ -75,6 +88,7 @@ namespace GartaRel.Example
                 if (ScarletLevel.Instance.current != level)
                     log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
                 if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;
+                player.InRun();
                 if (t >= report)
                 {
                     report += 10f;

@@ -9,7 +9,6 @@ using AlmeTro.Responses;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
 using Dravirel.Helpers;
-using GartaRel.Tests.Support;
 using JALMEFEN.ActionPipelineSystem;
 using JALMEFEN.HitboxSystem;
 using GartaRel.Results;

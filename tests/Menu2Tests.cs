@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using GartaRel.Tests.Support;
 using GartaRel.Talents;
 using GartaRel.UI;
 using JALMEFEN.Input;
@@ -52,7 +51,7 @@ namespace GartaRel.Tests
             var kit = RunScene.Kit("kit", passive, RunScene.Weapon("dagger"), blessing, curse);
             RunScene.BuildGameplayScene(RunScene.BuildHero(starterKit: kit), inspector: _ => ExportTalent.Instance.talents.Add(Talents.Prefab("fury")));
             Scene<GartaRel.ScarletSummonManager>("Summons");
-            var status = Menus2.Status(ExistingStats.HP, ExistingStats.PhysicalPower, ExistingStats.Gathering, ExistingStats.SummonLimit);
+            var status = Screens.Status(ExistingStats.HP, ExistingStats.PhysicalPower, ExistingStats.Gathering, ExistingStats.SummonLimit);
             RunScene.Start();
             AlmeTro.RPG.Hero.Instance.Health.DirectDamage(30f);
 
@@ -86,19 +85,13 @@ namespace GartaRel.Tests
             var (sword, flask) = (Weapon("sword", smith), Weapon("flask", alchemist));
             var fusion = Weapon("spellblade", smith, TalentType.Fusion);
             (fusion.talentExtraType, fusion.fusionItem1, fusion.fusionItem2) = (alchemist, sword, flask);
-            Mastery Mastery(TalentSubtype type)
-            {
-                var m = PlayerLoop.CreatePrefab("mastery", typeof(GartaRel.Masteries.Bleeding)).GetComponent<Mastery>();
-                m.type = type;
-                return m;
-            }
             var mob = World.MobPrefab("ghoul", hp: 120f);
             var rpg = mob.gameObject.AddComponent<AlmeTro.RPG.TOSRpg>();
             (rpg.armor, rpg.moveSpeed) = (4f, 1.5f);
-            var book = Menus2.Encyclopedia(new[]
+            var book = Screens.Encyclopedia(new[]
             {
-                new WeaponGroup { type = smith, weapons = new[] { sword, fusion }, mastery = Mastery(smith), talents = new[] { Weapon("anvil", smith) } },
-                new WeaponGroup { type = alchemist, weapons = new[] { flask }, mastery = Mastery(alchemist), talents = new[] { Weapon("brew", alchemist), Weapon("fumes", alchemist) } },
+                new WeaponGroup { type = smith, weapons = new[] { sword, fusion }, mastery = Screens.Mastery(smith), talents = new[] { Weapon("anvil", smith) } },
+                new WeaponGroup { type = alchemist, weapons = new[] { flask }, mastery = Screens.Mastery(alchemist), talents = new[] { Weapon("brew", alchemist), Weapon("fumes", alchemist) } },
             }, new[] { new BiomeGroup { biomeId = "nightpine", enemies = new[] { mob } }, new BiomeGroup { biomeId = "ocean", enemies = new Enemy[0] } });
             PlayerLoop.Step(0.02f);
 
@@ -130,8 +123,8 @@ namespace GartaRel.Tests
             Language("pt-BR", "Português");
             ES3.Save("Token", new IntlData { token = "sk-test" }, Path.Combine(Path.GetDirectoryName(SettingsFile), "Token.json"), new ES3Settings(ES3.EncryptionType.None));
             using var chat = new OpenAIServer.ChatServer();
-            using var google = Menus2.GoogleTranslate(out var googleUrl);
-            (Intl.apiUrlFormat, Intl.googleUrl, Intl.chat) = (chat.UrlFormat, googleUrl, null);   // a new game process: no chat yet
+            using var google = new GoogleTranslate.TranslateServer();
+            (Intl.apiUrlFormat, Intl.googleUrl, Intl.chat) = (chat.UrlFormat, google.Url, null);   // a new game process: no chat yet
             var intl = Scene<IntlInstance>("Intl");
 
             intl.Add("greeting", "Hello {name}");

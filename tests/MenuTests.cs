@@ -116,34 +116,23 @@ namespace GartaRel.Tests
             NoErrors(errors);
         }
 
-        // J49: in the demo build a hero behind an unlock stays locked even when earned, and corruption stays at 1.
+        // J49: in the demo build a hero unlocked by play stays locked even when earned: its click is refused.
         [Fact]
         public void DemoBuildKeepsItsLocks()
         {
-            Base(demo: true);
-            var profile = Profile();
-            profile.GetMapById("nightpine").unlockedCorruptionLevel = 5;
-            Scale();
-            var map = MapMenu();
-            profile.unlockableState["unlock-ninn"] = new UnlockableState("unlock-ninn", 1);
-            var unlock = Scene<ScarletUnlockable>("unlock-ninn", u => u.triggerName = "unlock-ninn");
-            Scene<UnlockableDatabase>("Unlockables", d => d.unlockables.Add(unlock));
-            var viewer = Scene<HeroViewer>("Ninn", v =>
-            {
-                v.hero = Heroes.Ninn;
-                v.unlock.enable = true;
-                v.unlock.text = "unlock-ninn";
-                v.button = Button();
-                v.locked = Go("locked");
-                v.demoLock = Go("demoLock");
-            });
+            Base();
+            Profile().unlockableState["unlock-lance"] = new UnlockableState("unlock-lance", 1);
+            Menus.Unlockables();
+            Characters(Heroes.Vylat, Heroes.Lance);
+            var heroes = Get<List<HeroViewer>>(CharacterMenu(Heroes.Vylat, Heroes.Lance), "heroViewers");
             PlayerLoop.Step(0.1f);
+            Ui.Open("char-selection");
 
-            Assert.True(unlock.unlocked);
-            Assert.True(viewer.demoLock.activeSelf);
-            Assert.False(viewer.button.interactable);
-            Assert.False(Get<UnityEngine.UI.Slider>(map, "corruptionSlider").interactable);
-            Assert.True(Get<GameObject>(map, "demoLock").activeSelf);
+            Assert.True(UnlockableDatabase.Instance.IsUnlockableUnlocked("unlock-lance"));
+            Click(heroes[1].button);
+            Assert.Equal(Heroes.Vylat, GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero);
+            Assert.True(heroes[1].demoLock.activeSelf);
+            Assert.True(heroes[0].button.interactable && !heroes[0].demoLock.activeSelf);
         }
 
         // J50: the shipped English file is read at start; the first-boot pick of a language swaps texts and font.
@@ -160,14 +149,14 @@ namespace GartaRel.Tests
             var intl = IntlText("map-name");
             var label = intl.GetComponent<TMP>();
             (intl.key, intl.fallback) = ("ocean", "ocean");
-            var japanese = Scene<LanguageViewer>("ja", v => { v.langID = "ja"; World.Set(v, "button", Button()); });
-            Ui<LanguageUIController>("language", ui => World.Set(ui, "viewers", new[] { japanese }));
+            Screens.LanguageScene();
             PlayerLoop.Run(1f, 0.1f);
 
             Assert.Equal("Ocean", label.text);
             Assert.Equal("Plaguelands", JALMEFEN.Language.Intl.Get("plaguelands", "plaguelands"));
 
-            Click(Get<PXButton>(japanese, "button"));
+            Assert.Equal("language", Ui.current.ID);   // the first start
+            Click(Get<PXButton>(UnityEngine.Object.FindObjectsOfType<LanguageViewer>().Single(v => v.langID == "ja"), "button"));
             Assert.Equal("海", label.text);
             Assert.Equal(Japanese, label.font);
             Assert.Equal("plaguelands", JALMEFEN.Language.Intl.Get("plaguelands", "plaguelands"));
@@ -248,15 +237,14 @@ namespace GartaRel.Tests
 
         static string Shown(Component ui, string field) => Get<TMP>(ui, field).text;
 
-        // J40: the map menu offers the unlocked maps and corruption levels, shows the rewards and starts the run with them.
+        // J40: in the demo build the map menu keeps its lock: the corruption stays at 1 even when more is earned; Start
+        // loads the run on the first map with the rewards shown.
         [Fact]
-        public void MapMenuStartsTheRunOnThePickedMapAndCorruption()
+        public void MapMenuStartsTheRunOnTheFirstMapAtCorruptionOneInTheDemo()
         {
             var errors = World.Errors();
             Base();
-            var save = Profile();
-            var plague = save.GetMapById("plaguelands");
-            (plague.unlocked, plague.unlockedCorruptionLevel) = (true, 3);
+            Profile().GetMapById("nightpine").unlockedCorruptionLevel = 3;
             Scale();
             var menu = MapMenu();
             Ui<FadeUIController>("loading");
@@ -266,28 +254,25 @@ namespace GartaRel.Tests
             PlayerLoop.Step(0.02f);
             Ui.Open("maps");
 
-            var maps = Get<List<PXButton>>(menu, "mapButtons");
-            Assert.True(maps[1].interactable);
-            Assert.False(maps[2].interactable);
-            Click(maps[1]);
             var slider = Get<UnityEngine.UI.Slider>(menu, "corruptionSlider");
-            slider.value = 9f;
-            PlayerLoop.Run(0.2f, 0.05f);
-            Assert.Equal(3f, slider.value);
-            Assert.Equal("+30%", Shown(menu, "goldAmount"));
-            Assert.Equal("+Enemy Power 15%", Shown(menu, "enemyAmount"));
+            Assert.True(Get<GameObject>(menu, "demoLock").activeSelf);
+            Assert.False(slider.interactable);
+            Assert.Equal(1f, slider.value);
+            Assert.Equal("+10%", Shown(menu, "goldAmount"));
+            Assert.Equal("+Enemy Power 5%", Shown(menu, "enemyAmount"));
 
             Tap(Keys.UI.Start);
             PlayerLoop.Run(1.2f, 0.1f);
             Assert.Equal("Heroes;Selective UIs;", loaded);
-            Assert.Equal("plaguelands", ScarletScale.CurrentMapId);
-            Assert.Equal(3, ScarletScale.Instance.currentCorruptionLevel);
+            Assert.Equal("nightpine", ScarletScale.CurrentMapId);
+            Assert.Equal(1, ScarletScale.Instance.currentCorruptionLevel);
             NoErrors(errors);
         }
 
-        // J41: the power-up shop sells stat perks for gold and racial levels for nightshards, kept in the profile.
+        // J41: the power-up shop sells a stat perk for gold, kept in the profile, and refuses it when the gold is short;
+        // in the demo build a racial level is refused.
         [Fact]
-        public void PowerUpShopSpendsCurrencyOnPerksAndRacials()
+        public void PowerUpShopSellsPerksForGoldAndKeepsRacialsLockedInTheDemo()
         {
             var errors = World.Errors();
             Base();
@@ -307,10 +292,35 @@ namespace GartaRel.Tests
 
             EventSystem.current.SetSelectedGameObject(shop.racials[0].button.gameObject);
             Tap(Keys.UI.ActionOne);
-            Assert.Equal(2, save.nightshard);
-            Assert.Equal(1, save.characterTalents["Vylat-racial"].talentLevel);
-            Click(ButtonOf(shop.glyphs[1]));
-            Assert.Equal("Vylat-glyph2", save.selectedGlyphs["Vylat-racial"]);
+            Assert.Equal(7, save.nightshard);
+            Assert.False(save.characterTalents.ContainsKey("Vylat-racial"));
+            Assert.True(shop.demoLock.activeSelf);
+            NoErrors(errors);
+        }
+
+        // J41: the talent shop levels a tier talent for gold (the first one picked), refuses it when the gold is short,
+        // and in the demo build keeps the tiers past the first locked.
+        [Fact]
+        public void TalentShopLevelsATierTalentAndKeepsLaterTiersLockedInTheDemo()
+        {
+            var errors = World.Errors();
+            Base();
+            var save = Profile();
+            (save.gold, save.nightshard) = (15, 500);
+            MainMenu();
+            var shop = Shops.TalentShop();
+            PlayerLoop.Step(0.02f);
+            Assert.Equal("fury", save.offensiveTierSelection[0]);
+
+            EventSystem.current.SetSelectedGameObject(shop.offensiveTalents[0].button.gameObject);
+            Tap(Keys.UI.ActionOne);
+            Tap(Keys.UI.ActionOne);
+            Assert.Equal(5, save.gold);
+            Assert.Equal(1, save.offensiveTalents["fury"].talentLevel);
+
+            Click(shop.offensiveTier[1].unlockButton);
+            Assert.Equal((500, 0), (save.nightshard, save.currentTalentOffensiveTier));
+            Assert.True(shop.offensiveTier[1].demoLock.activeSelf);
             NoErrors(errors);
         }
 
@@ -417,6 +427,11 @@ namespace GartaRel.Tests
             PlayerLoop.Run(4f, 0.1f);
             Assert.False(Get<GameObject>(menu, "blockButtons").activeSelf);
             Assert.Equal(1f, Get<CanvasGroup>(menu, "menuFade").alpha);
+
+            Click(Get<PXButton>(menu, "settings"));
+            Assert.Equal("options", Ui.current.ID);
+            Tap(Keys.UI.Back);
+            Assert.Same(menu, Ui.current);
 
             Click(Get<PXButton>(menu, "start"));
             PlayerLoop.Run(2f, 0.1f);
@@ -537,19 +552,13 @@ namespace GartaRel.Tests
             Profile();
             GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero = Heroes.Vylat;
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            var tooltips = Scene<JALMEFEN.UI.Tooltip.TooltipManager>("Tooltips", t =>
-                (t.canvas, t.sensorPrefab) = (Scene<Canvas>("TooltipCanvas"), PlayerLoop.CreatePrefab("Pointer", typeof(SensorToolkit.RangeSensor2D)).GetComponent<SensorToolkit.RangeSensor2D>()));
-            var tooltip = Scene<JALMEFEN.UI.Tooltip.StatTooltip>("stat", t =>
-            {
-                (t.id, t.tooltip, t.recommended) = ("stat", Go("box"), Go("recommended"));
-                (t.statName, t.statDescription) = (IntlText("name"), IntlText("description"));
-            });
+            var tooltips = Screens.Tooltips();
             PowerUps(Heroes.Vylat);
             var perk = StatPerk(ExistingStats.MagicArmor);
             PlayerLoop.Step(0.02f);
 
             perk.upgradeButton.OnPointerEnter(new PointerEventData(EventSystem.current));
-            Assert.Same(tooltip, tooltips.current);
+            var tooltip = Assert.IsType<JALMEFEN.UI.Tooltip.StatTooltip>(tooltips.current);
             Assert.True(tooltip.tooltip.activeSelf);
             Assert.Equal("Magic Armor", tooltip.statName.GetComponent<TMP>().text);
             PlayerLoop.Step(0.02f);

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Concurrent;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 namespace GartaRel.Tests
@@ -8,17 +10,32 @@ namespace GartaRel.Tests
 
     // J01: the game from its start, as the example runs it: the menus load the run, the hero fights the spawned
     // enemies, takes XP and level-ups, a typed line runs as a console command, the run ends in the results and the save.
+    // J48, J49: the next start over the same folders finds the settings applied and the profile's gold, spends it in the
+    // shops, and its run has the perk bought.
     public class StartTests : WorldTest
     {
         [Fact]
-        public void TheStartPlaysARunToItsResultsAndSavesTheProfile()
+        public void TheStartPlaysARunToItsResultsAndTheNextStartFindsWhatItSaved()
         {
+            var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
             var log = new StringWriter();
-            var run = Program.Play(30f, new ConcurrentQueue<string>(new[] { "AddXP 5" }), log);
+            var run = Program.Play(30f, new ConcurrentQueue<string>(new[] { "AddXP 5" }), log, folder, "options", "powerup", "hero=Lance");
             var text = log.ToString();
             Assert.Contains("[console] AddXP 5 -> done", text);
             Assert.True(run.Kills > 0 && run.Level > 1, text);
             Assert.True(run.ResultsShown && run.Saved, text);
+            Assert.Contains("[options] resolution 1920 x 1080 -> 1600 x 900, applied; Back: main", text);
+            Assert.Contains("[powerup] HP perk for 10 gold: refused, gold 0", text);
+            Assert.Contains("clicks Lance: refused (locked in the demo build), the hero stays Vylat", text);
+            Assert.Contains("Vylat(Clone) spawned with 100 HP", text);
+
+            PlayerLoop.Reset();   // the next start
+            log = new StringWriter();
+            Program.Play(5f, new ConcurrentQueue<string>(), log, folder, "powerup");
+            text = log.ToString();
+            Assert.Contains("settings: screen 1600 x 900", text);
+            Assert.Contains("[powerup] HP perk for 10 gold: bought", text);
+            Assert.Contains("Ninn(Clone) spawned with 110 HP", text);
         }
     }
 }

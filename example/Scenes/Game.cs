@@ -1,6 +1,7 @@
 // The game's scenes as the host holds them (Unity would load them from scene files): the persistent objects,
-// "Main Menu" (main menu, character menu with its tab bar, map menu), "Heroes" (the gameplay scene: the hero with
-// his weapon, the spawner and its mobs, the HUD's XP bar, the level-up, results and pause screens) and "Selective UIs".
+// "Language" (the first scene: language and font menus), "Main Menu" (main menu, the tab bar's character menu, shops,
+// familiars and encyclopedia, map menu), "Heroes" (the gameplay scene: the hero picked, with his weapon, the spawner and
+// its mobs, the HUD's XP bar, the level-up, results, status and pause screens) and "Selective UIs".
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,8 +22,8 @@ namespace GartaRel.Example
 {
     public static class GameScenes
     {
-        public const Heroes Hero = Heroes.Ninn;
-        public static PXButton HeroButton, MapButton;
+        public static GartaRel.UI.Controllers.CharSelectionUIController Characters;
+        public static PXButton MapButton;
         static PXButton _endRun;
         static LevelUPUIController _levelUp;
 
@@ -30,34 +31,43 @@ namespace GartaRel.Example
 
         public static void Register()
         {
+            SceneManager.RegisterScene("Language", () => Screens.LanguageScene());
             SceneManager.RegisterScene("Main Menu", MainMenu);
             SceneManager.RegisterScene("Heroes", Gameplay);
             SceneManager.RegisterScene("Selective UIs", () => { });
         }
 
         /// <summary>The objects that live through every scene: language, input, cursor, UI manager, settings, fonts,
-        /// the profile and the run's scale; and the player's keyboard and mouse.</summary>
-        public static void BuildPersistent()
+        /// the profile (in `folder`, else in fresh folders), the run's scale, the unlockables, the tooltips and the
+        /// familiars; and the player's keyboard and mouse.</summary>
+        public static void BuildPersistent(string folder = null)
         {
-            Menus.Folders();
+            Menus.Folders(folder);
             InputSystem.AddDevice<Keyboard>();
             InputSystem.AddDevice<Mouse>();
-            Menus.Base(demo: true);   // the demo build: its locks hold (Ninn and the first map are open in it)
+            Menus.Base();   // the demo build: its locks hold (the heroes not unlocked by play and the first map are open in it)
             Menus.Fonts();
             Menus.Scene<ScarletSave>("ScarletSave");
             Menus.Scale();
+            Menus.Unlockables();
+            Screens.Tooltips();
+            Shops.Familiars();
             foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Object.DontDestroyOnLoad(root);
         }
 
         static void MainMenu()
         {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             Menus.MainMenu();
             var heroes = (Heroes[])System.Enum.GetValues(typeof(Heroes));
             Menus.Characters(heroes);
-            var characters = Menus.CharacterMenu(heroes);
-            World.Set(characters, "tab", "main");
-            HeroButton = ((List<HeroViewer>)World.Get(characters, "heroViewers")).Find(v => v.hero == Hero).button;
-            Tabs(inGame: false);
+            Characters = Menus.CharacterMenu(heroes);
+            var powerUps = Menus.PowerUps(heroes);
+            foreach (var stat in Menus.PerkStats) Menus.StatPerk(stat);
+            Shops.RuneDatabase();
+            Shops.Currency();
+            Tabs(false, Menus.TabBar((Characters, "Heroes"), (powerUps, "Power-ups"), (Shops.TalentShop(), "Talents"), (Shops.Runes(), "Runes"),
+                (Shops.Exchange(), "Exchange"), (Shops.FamiliarMenu(), "Familiars"), (Screens.Encyclopedia(), "Encyclopedia")));
             MapButton = ((List<PXButton>)World.Get(Menus.MapMenu(), "mapButtons"))[0];
             Menus.Ui<FadeUIController>("loading");
         }
@@ -67,18 +77,21 @@ namespace GartaRel.Example
             var bolt = Skills.Bolt("Dagger");
             Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
             var weapon = Skills.Weapon("dagger", Skills.Prefab("daggerbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }),
-                bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true);
+                bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true, new NonRegularSkill { baseDescription = "Throws a dagger at the foe ahead." });
             weapon.rarity = AlmeTro.Currency.Rarity.Common;
-            var hero = RunScene.BuildHero(Hero.ToString(), Hero, RunScene.Kit("ninn-kit", weapon));
-            hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
+            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h, RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", weapon)));
+            foreach (var hero in heroes.Values) hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
             World.Scene<AffixHandler>("Affixes");
             World.Scene<ScarletSummonManager>("Summons");
-            RunScene.BuildGameplayScene(hero, Hero);
+            var pick = GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero;   // the hero picked on the character menu
+            RunScene.BuildGameplayScene(heroes[pick], pick, g => { foreach (var (h, prefab) in heroes) typeof(AlmeTro.GameManager).GetField(h.ToString().ToLowerInvariant()).SetValue(g, prefab); });
+            ExportTalent.Instance.talents.AddRange(Shops.TierTalents());
             Object.FindObjectOfType<GartaRel.Shuffler>().allRelics.Add(RunScene.Weapon("axe"));
             World.Spawner(12, Mob("Ghoul", hp: 40f, damage: 6f));
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
+            Screens.Status(Screens.StatusStats);
             Menus.Ui<ExitUIController>("exit", p =>
             {
                 World.Set(p, "tab", "ingame");
@@ -117,8 +130,8 @@ namespace GartaRel.Example
             hitbox.keys.Add(key);
         }
 
-        /// <summary>The tab bar of the menus (MainTabController): UI Start opens the map menu; in a run, its End run button.</summary>
-        static PXButton Tabs(bool inGame)
+        /// <summary>The tab bar of the menus (MainTabController) over `screens`: UI Start opens the map menu; in a run, its End run button.</summary>
+        static PXButton Tabs(bool inGame, params string[] screens)
         {
             var end = Menus.Button("endRun");
             end.pointerDown.action = new UnityEngine.Events.UnityEvent();
@@ -126,11 +139,12 @@ namespace GartaRel.Example
             {
                 World.Set(t, "id", inGame ? "ingame" : "main");
                 World.Set(t, "obj", Menus.Go("tabs"));
-                World.Set(t, "content", new List<string> { inGame ? "exit" : "char-selection" });
+                var content = inGame ? new List<string> { "exit" } : screens.ToList();
+                World.Set(t, "content", content);
                 World.Set(t, "inGame", inGame);
-                World.Set(t, "tabs", new List<Image> { Menus.Image("tab") });
-                World.Set(t, "active", new List<Sprite> { Sprite.Create(null, default, default) });
-                World.Set(t, "inactive", new List<Sprite> { Sprite.Create(null, default, default) });
+                World.Set(t, "tabs", content.Select(c => Menus.Image(c + "-tab")).ToList());
+                World.Set(t, "active", content.Select(_ => Sprite.Create(null, default, default)).ToList());
+                World.Set(t, "inactive", content.Select(_ => Sprite.Create(null, default, default)).ToList());
                 World.Set(t, "title", Menus.Text("title"));
                 World.Set(t, "endRunButton", end);
                 World.Set(t, "buttonFiller", Menus.Image("filler"));

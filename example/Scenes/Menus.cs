@@ -33,10 +33,11 @@ namespace GartaRel.Example
             typeof(MenuUIController).GetField("_jump", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         });
 
-        // Fresh save folders: Application.persistentDataPath (profile) and HOME/Documents (Settings.json). Returns the root.
-        public static string Folders()
+        // The save folders under `root`: Application.persistentDataPath (profile) and HOME/Documents (Settings.json), so
+        // each start with the same root loads what the last one saved; no root: fresh folders (a new player). Returns the root.
+        public static string Folders(string root = null)
         {
-            var root = Path.Combine(Path.GetTempPath(), "menus-" + Guid.NewGuid().ToString("N"));
+            root ??= Path.Combine(Path.GetTempPath(), "menus-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "home", "Documents"));
             Application.persistentDataPath = Path.Combine(root, "save");
             Environment.SetEnvironmentVariable("HOME", Path.Combine(root, "home"));
@@ -155,7 +156,7 @@ namespace GartaRel.Example
             button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
 
         // The persistent objects the menus lean on: language, input, cursor, event system, UI manager, settings.
-        public static SettingsController Base(bool demo = false)
+        public static SettingsController Base()
         {
             Scene<IntlInstance>("Intl");
             PXInputManager.Input = null; // a new game process
@@ -163,7 +164,7 @@ namespace GartaRel.Example
             Scene<UniversalCursor>("Cursor", c => (c.cursorPrefab, c.canvas, c.acceleration) = (Crosshair(), Scene<Canvas>("Canvas"), 1f));
             Scene<EventSystem>("EventSystem");
             Scene<UIManager>("UI");
-            return Settings(demo);
+            return Settings();
         }
 
         // Language, settings and fonts, beside RunScene.BuildPersistent's objects.
@@ -182,10 +183,13 @@ namespace GartaRel.Example
             return crosshair;
         }
 
-        // The settings menu with every option as the inspector wires it.
-        public static SettingsController Settings(bool demo = false) => Ui<SettingsController>("options", s =>
+        // The settings menu ("options") with every option as the inspector wires it; Back returns to the main menu.
+        // This is the demo build: its locks hold.
+        public static SettingsController Settings() => Ui<SettingsController>("options", s =>
         {
-            s.demo = demo;
+            s.demo = true;
+            World.Set(s, "hasBack", true);
+            World.Set(s, "back", "main");
             s.mixer = new AudioMixer();
             s.apply = Button("apply");
             s.autoAimSetter = Setter("autoAim", 2); s.autoAttackSetter = Setter("autoAttack", 2);
@@ -240,7 +244,11 @@ namespace GartaRel.Example
             foreach (var f in new[] { "ultimatePrice", "passivePrice", "glyphPrice" }) World.Set(db, f, Flat(5f));
         });
 
-        // The character menu ("char-selection") with a hero viewer per hero.
+        // The heroes unlocked by play, each by the trigger of its unlockable (sent by the game); the demo build locks them.
+        public static readonly Dictionary<Heroes, string> HeroUnlocks = new()
+            { [Heroes.Lance] = "unlock-lance", [Heroes.Rhys] = "unlock-rhys", [Heroes.Allure] = "unlock-allure", [Heroes.Maeve] = "unlock-maeve" };
+
+        // The character menu ("char-selection") with a hero viewer per hero, holding its unlock as the inspector does.
         public static GartaRel.UI.Controllers.CharSelectionUIController CharacterMenu(params Heroes[] heroes) =>
             Ui<GartaRel.UI.Controllers.CharSelectionUIController>("char-selection", m =>
             {
@@ -254,6 +262,7 @@ namespace GartaRel.Example
                 World.Set(m, "heroViewers", heroes.Select(h => Scene<HeroViewer>(h.ToString(), v =>
                 {
                     v.hero = h; v.button = Button(h + "-button", v.transform); v.locked = Go("locked"); v.demoLock = Go("demoLock");
+                    if (HeroUnlocks.TryGetValue(h, out var trigger)) (v.unlock.enable, v.unlock.text) = (true, trigger);
                 })).ToList());
                 World.Set(m, "heroSelector", Enumerable.Range(0, 8).Select(i => Go("selector" + i)).ToList());
                 World.Set(m, "heroIcons", Sprites(8));
@@ -292,19 +301,21 @@ namespace GartaRel.Example
 
         // ---- meta shops ----
 
-        // The power-up shop ("powerup"): one racial for `hero` with two glyphs, stat perks priced 10 gold, racial and glyph levels 5 nightshards.
-        public static GartaRel.UI.PowerUp.PowerUpUIController PowerUps(Heroes hero) => Ui<GartaRel.UI.PowerUp.PowerUpUIController>("powerup", p =>
+        // The power-up shop ("powerup"): a racial per hero with two glyphs, stat perks priced 10 gold (HP +10 a rank),
+        // racial and glyph levels 5 nightshards.
+        public static GartaRel.UI.PowerUp.PowerUpUIController PowerUps(params Heroes[] heroes) => Ui<GartaRel.UI.PowerUp.PowerUpUIController>("powerup", p =>
         {
             p.statPrices = Flat(10f);
             p.racialPrices = p.glyphPrice = Flat(5f);
             foreach (var f in typeof(GartaRel.UI.PowerUp.PowerUpUIController).GetFields().Where(f => f.FieldType == typeof(AnimationCurve) && f.GetValue(p) == null && !f.IsStatic))
                 f.SetValue(p, Rising(1f));
             p.magicArmor = Rising(2f);
+            p.hp = Rising(10f);
             p.demoLock = Go("demoLock");
             foreach (var f in new[] { "racialName", "racialDescription", "racialPrice", "glyphName", "glyphDescription", "glyphCost" }) World.Set(p, f, Text(f));
             p.worksWith = Enumerable.Range(0, 8).Select(i => Go("works" + i)).ToList();
             p.glyphs = new List<GartaRel.Talents.GlyphViewer> { Card<GartaRel.Talents.GlyphViewer>("glyph1"), Card<GartaRel.Talents.GlyphViewer>("glyph2") };
-            p.racials = new List<GartaRel.UI.PowerUp.RacialViewer> { Scene<GartaRel.UI.PowerUp.RacialViewer>("racial", r =>
+            p.racials = heroes.Select(hero => Scene<GartaRel.UI.PowerUp.RacialViewer>(hero + "-racial", r =>
             {
                 r.works = new List<Heroes> { hero };
                 r.talent = Talents.Prefab(hero + "-racial");
@@ -312,8 +323,12 @@ namespace GartaRel.Example
                 r.level = Image("racial-level");
                 r.levelSprites = Sprites(6);
                 r.button = Button("racial-button", r.transform);
-            }) };
+            })).ToList();
         });
+
+        // The stat perks of the power-up shop: the stats its curves cover.
+        public static readonly AlmeTro.RPG.TOSRpg.ExistingStats[] PerkStats = Enum.GetValues<AlmeTro.RPG.TOSRpg.ExistingStats>()
+            .Where(s => s <= AlmeTro.RPG.TOSRpg.ExistingStats.Greed).ToArray();
 
         public static GartaRel.UI.PowerUp.StatUpgradeViewer StatPerk(AlmeTro.RPG.TOSRpg.ExistingStats stat) => Scene<GartaRel.UI.PowerUp.StatUpgradeViewer>(stat.ToString(), v =>
         {
@@ -384,6 +399,42 @@ namespace GartaRel.Example
             World.Set(m, "castleAnimator", m.gameObject.AddComponent<Animator>());
             World.Set(m, "batPrefab", PlayerLoop.CreatePrefab("Bat", typeof(RectTransform), typeof(Rigidbody2D), typeof(MenuBat)).GetComponent<MenuBat>());
         });
+
+        // The screens of the main menu's tab bar, in its order: each is on the tab "main" under its title, UI Next and
+        // Previous go to the screens beside it and Back returns to the main menu.
+        public static string[] TabBar(params (UIController ui, string title)[] screens)
+        {
+            for (var i = 0; i < screens.Length; i++)
+            {
+                var ui = screens[i].ui;
+                World.Set(ui, "tab", "main");
+                World.Set(ui, "fallback", screens[i].title);
+                World.Set(ui, "next", i + 1 < screens.Length ? screens[i + 1].ui.ID : "");
+                World.Set(ui, "previous", i > 0 ? screens[i - 1].ui.ID : "");
+                World.Set(ui, "hasBack", true);
+                World.Set(ui, "back", "main");
+            }
+            return screens.Select(s => s.ui.ID).ToArray();
+        }
+
+        // ---- unlockables ----
+
+        // The triggers the game sends when something is earned (a time survived, a hero, a weapon, a boss slain...).
+        public static readonly string[] Triggers = new[]
+        {
+            "unlock-2m", "unlock-5m", "unlock-12m", "unlock-15m", "unlock-24m", "unlock-24m-diablo", "unlock-against-time", "unlock_tower10",
+            "unlock_reroll", "unlock_banish", "unlock_health_powerup", "unlock_physicalpower_powerup", "unlock_magicpower_powerup",
+            "unlock-hellfirestaff", "unlock-glacialstaff", "unlock-frostscythe", "unlock-slain-we-on-nv", "unlock-slain-we-on-pl",
+            "unlock-slain-we-on-oc", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-familiar-mastery-wisp",
+        }.Concat(HeroUnlocks.Values).Concat(Enum.GetNames<Heroes>().Select(h => "unlock-mastery-" + h.ToLowerInvariant())).ToArray();
+
+        // The persistent unlockable database: an unlockable prefab per trigger, unlocked by one message.
+        public static UnlockableDatabase Unlockables() => Scene<UnlockableDatabase>("Unlockables", d => d.unlockables.AddRange(Triggers.Select(trigger =>
+        {
+            var u = PlayerLoop.CreatePrefab(trigger, typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
+            (u.triggerName, u.defaultTitle, u.defaultDescription) = (trigger, trigger.Substring(7).Replace('-', ' ').Replace('_', ' '), "");
+            return u;
+        })));
 
         // ---- smuggler ----
 

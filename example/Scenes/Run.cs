@@ -207,7 +207,7 @@ namespace GartaRel.Example
             });
             Scene<ScarletLootConfig>("LootConfig");
             Scene<ExportTalent>("ExportTalent");
-            Scene<RuneDatabase>("RuneDatabase");
+            Shops.RuneDatabase();
             Scene<ScarletDatabase>("ScarletDatabase");
             Menus.Ui<SmugglerUIController>("smuggler");
             Scene<AlmeTro.Responses.DamageMeterQueue>("DamageMeters");
@@ -215,7 +215,7 @@ namespace GartaRel.Example
             Scene<Ambulance>("Ambulance");
             Scene<ScarletTracker>("ScarletTracker");
             Scene<ScarletMusicChanger>("Music");
-            var unlockables = Scene<UnlockableDatabase>("Unlockables");
+            var unlockables = UnlockableDatabase.Instance != null ? UnlockableDatabase.Instance : Scene<UnlockableDatabase>("Unlockables");   // the persistent one
 
             GameManager manager = null;
             manager = Scene<GameManager>("GameManager", g =>
