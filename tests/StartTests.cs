@@ -19,22 +19,25 @@ namespace GartaRel.Tests
         {
             var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
             var log = new StringWriter();
-            var run = Program.Play(30f, new ConcurrentQueue<string>(new[] { "AddXP 5" }), log, folder, "options", "powerup", "hero=Lance");
+            var run = Program.Play(30f, new ConcurrentQueue<string>(new[] { "AddXP 5" }), log, folder, "tour", "hero=Lance");
             var text = log.ToString();
             Assert.Contains("[console] AddXP 5 -> done", text);
             Assert.True(run.Kills > 0 && run.Level > 1, text);
             Assert.True(run.ResultsShown && run.Saved, text);
             Assert.Contains("[options] resolution 1920 x 1080 -> 1600 x 900, applied; Back: main", text);
-            Assert.Contains("[powerup] HP perk for 10 gold: refused, gold 0", text);
             Assert.Contains("clicks Lance: refused (locked in the demo build), the hero stays Vylat", text);
-            Assert.Contains("Vylat(Clone) spawned with 100 HP", text);
+            foreach (var refused in new[] { "[powerup] HP perk for 10 gold: refused", "[talents] fury (tier 1) level 0 -> 0: refused",
+                         "[runes] enchant stone for 10 gold: refused", "[exchange] a shining coin for 25 gold: refused" })
+                Assert.Contains(refused, text);
+            Assert.Contains("[status] status: HP 100/100", text);
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();
-            Program.Play(5f, new ConcurrentQueue<string>(), log, folder, "powerup");
+            Program.Play(5f, new ConcurrentQueue<string>(), log, folder, "tour");
             text = log.ToString();
             Assert.Contains("settings: screen 1600 x 900", text);
-            Assert.Contains("[powerup] HP perk for 10 gold: bought", text);
+            foreach (var bought in new[] { "[powerup] HP perk for 10 gold: bought", "[talents] fury (tier 1) level 0 -> 1 for 10 gold", "[familiars] picks wisp" })
+                Assert.Contains(bought, text);
             Assert.Contains("Ninn(Clone) spawned with 110 HP", text);
         }
     }
