@@ -66,12 +66,14 @@ namespace GartaRel.Example
             Frames(2f);
             log.WriteLine($"[run] scene {SceneManager.GetActiveScene().name}: {Hero.Instance?.name} spawned with {Hero.Instance?.Health.Attribute.Current} HP");
 
+            var world = new WorldLog(log);
             var level = ScarletLevel.Instance.current;
             for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead; t += Step)
             {
                 while (typed.TryDequeue(out var line))
                     if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
                 PlayerLoop.Step(Step);
+                world.Watch();
                 if (ScarletLevel.Instance.current != level)
                     log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
                 if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;

@@ -257,7 +257,7 @@ namespace GartaRel.Tests
             var hero = World.Gameplay();
             var missions = World.Missions();
             World.Scene<MiniMap>("MiniMap");
-            var mission = World.TemplarMission(demons: 2, npcAt: 8f);
+            var mission = Companions.TemplarMission(demons: 2, npcAt: 8f);
             var loyalties = World.Scene<GartaRel.Talents.LoyaltySystem>("Loyalties", l =>
             {
                 l.Loyalties.Add(new GartaRel.Talents.Loyalty { type = TalvoNo.TalentSubtype.Templar, NpcPrefab = mission });

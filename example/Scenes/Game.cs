@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static GartaRel.Example.Mobs;
 
 namespace GartaRel.Example
 {
@@ -76,6 +77,10 @@ namespace GartaRel.Example
             RunScene.BuildGameplayScene(hero, Hero);
             Object.FindObjectOfType<GartaRel.Shuffler>().allRelics.Add(RunScene.Weapon("axe"));
             World.Spawner(12, Mob("Ghoul", hp: 40f, damage: 6f));
+            Mobs.Build(ScarletSpawner.Instance);
+            WorldEvents.Build();
+            WorldMap.Build(ScarletSpawner.Instance);
+            Companions.Build();
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
@@ -89,32 +94,6 @@ namespace GartaRel.Example
                 RunScene.Wire(p);
             });
             _endRun = Tabs(inGame: true);
-        }
-
-        /// <summary>A mob prefab whose body hurts the hero it touches (a hitbox keyed on the hero's hurtbox).</summary>
-        static Enemy Mob(string name, float hp, float damage)
-        {
-            var mob = World.MobPrefab(name, hp: hp, stats: ("MoveSpeed", 120f));
-            mob.GetComponent<ScarletLoot>()._lootConfig.xp = RunScene.Drops(100f, RunScene.Orb(CurrencyType.XP).gameObject, 2);
-            mob.GetComponent<ScarletLoot>()._lootConfig.gold = RunScene.Drops(50f, RunScene.Orb(CurrencyType.Gold).gameObject, 1);
-            var body = new GameObject(name + "Body");
-            body.transform.SetParent(mob.transform, false);
-            var reach = body.AddComponent<CircleCollider2D>();
-            (reach.isTrigger, reach.radius) = (true, 1.2f);   // the claws reach past the body
-            body.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-            var hitbox = body.AddComponent<JALMEFEN.HitboxSystem.Hitbox>();
-            (hitbox.Owner, hitbox.alias, hitbox.baseDamage) = (mob.gameObject, name, damage);
-            Keyed(hitbox, "hero");
-            hitbox.afterHitHurtboxToleranceTime = 1f;
-            mob.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
-            return mob;
-        }
-
-        /// <summary>A hitbox that hits only the hurtboxes holding `key` (hero and mobs stay apart, as Unity's layers keep them).</summary>
-        static void Keyed(JALMEFEN.HitboxSystem.Hitbox hitbox, string key)
-        {
-            hitbox.enableKeyFilter = true;
-            hitbox.keys.Add(key);
         }
 
         /// <summary>The tab bar of the menus (MainTabController): UI Start opens the map menu; in a run, its End run button.</summary>

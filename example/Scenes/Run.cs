@@ -137,6 +137,7 @@ namespace GartaRel.Example
             lootSensor.tag = "LootSensor";
             lootSensor.AddComponent<CircleCollider2D>().radius = 1f;
 
+            WorldMap.Underwater(hero);
             var level = hero.AddComponent<ScarletLevel>();
             level.levelUpFeedback = Child(hero, "LevelUpFeedback").AddComponent<MMFeedbacks>();
             return hero;
@@ -187,12 +188,7 @@ namespace GartaRel.Example
                 s.common = 50; s.uncommon = 30; s.rare = 15; s.epic = 4; s.legendary = 1;
             });
             Scene<EventManager>("Events");
-            Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock", c =>
-            {
-                World.Set(c, "startHour", new JALMEFEN.DayCycle.Time.TimeData { Hours = 8 });
-                c.currentHour = new JALMEFEN.DayCycle.Time.TimeData();
-                c.playLength = new JALMEFEN.DayCycle.Time.TimeData();
-            });
+            World.Clock(8);
             Scene<ScarletLootConfig>("LootConfig");
             Scene<ExportTalent>("ExportTalent");
             Scene<RuneDatabase>("RuneDatabase");
@@ -251,7 +247,7 @@ namespace GartaRel.Example
         /// <summary>The results screen (UIManager id "results") and the mission list it counts.</summary>
         public static GartaRel.Results.ResultsUIController BuildResultsUi()
         {
-            Scene<GartaRel.Allies.Mission.MissionManager>("Missions", m => Wire(m));
+            World.Missions();
             return ResultsScreen(Wire);
         }
 
@@ -279,10 +275,7 @@ namespace GartaRel.Example
         /// <summary>The chest screen (UIManager id "chest") with five drop cards, and the off-screen pointers chests add.</summary>
         public static ChestUIController BuildChestUi()
         {
-            var viewer = PlayerLoop.CreatePrefab("ChestPointer", typeof(RectTransform), typeof(JALMEFEN.Utility.PXObjectViewer)).GetComponent<JALMEFEN.Utility.PXObjectViewer>();
-            viewer.cursor = Child(viewer.gameObject, "Cursor").AddComponent<Image>();
-            viewer.icon = Child(viewer.gameObject, "Icon").AddComponent<Image>();
-            Scene<JALMEFEN.Utility.PXObjectPointer>("Pointers", p => { p.parent = p.gameObject; p.pointerPrefab = viewer; });
+            World.Pointers();
             return Menus.Ui<ChestUIController>("chest", ui =>
             {
                 Wire(ui);

@@ -1,0 +1,91 @@
+// What a run of the start meets of the world, for its log: the spawner's mobs and the AI of each kind at work, the
+// events and their corruption gates, the chunks streamed and the vendor, day and night, the loyalty missions, the
+// allies and the familiar. It only reads the scene; each change is printed once, in the log's style.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AlmeTro.Talents;
+using GartaRel.Allies.Mission;
+using GartaRel.Talents;
+using JALMEFEN.DayCycle.DayCycle;
+using JALMEFEN.DayCycle.Time;
+using TALSAREL;
+using UnityEngine;
+
+namespace GartaRel.Example
+{
+    public class WorldLog
+    {
+        readonly TextWriter _log;
+        readonly HashSet<string> _seen = new HashSet<string>();
+        readonly HashSet<Chunk> _chunks = new HashSet<Chunk>();
+        string _event;
+        bool _day, _rainArmed = true;
+        float _arena, _scan;
+        int _allies, _missions;
+
+        public WorldLog(TextWriter log)
+        {
+            _log = log;
+            var spawner = ScarletSpawner.Instance;
+            var mobs = spawner.nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab.name).Distinct();
+            Line($"spawner on {ScarletScale.CurrentMapId}: {string.Join(", ", mobs)}; bosses {spawner.voraxPrefab.name} (gartarel1), {spawner.vorgronPrefab.name} (scarletbridge)");
+            string Armed(MonoBehaviour e) => e.IsInvoking("StartTimerOnTimerEnd") ? "armed" : "off";
+            Line($"events at corruption {ScarletScale.Instance.currentCorruptionLevel}: {EventManager.Instance.currentEvent}, arena trap armed, " +
+                 $"running {Armed(Object.FindObjectOfType<RunningEvent>())}, wall {Armed(Object.FindObjectOfType<WallEvent>())}");
+            var familiar = Object.FindObjectsOfType<SummonFollower>().FirstOrDefault(f => f.isFamiliar);
+            Line(familiar != null ? $"familiar {familiar.name} follows the hero" : "no familiar chosen in the profile");
+            _day = TimeCounter.Instance.IsDay;
+            _event = EventManager.Instance.currentEvent;
+            _arena = ArenaEvent.Instance._timer;
+        }
+
+        /// <summary>Prints what changed in the world since the last frame.</summary>
+        public void Watch()
+        {
+            if (EventManager.Instance.currentEvent != _event) Line($"event {_event = EventManager.Instance.currentEvent}");
+            if (ArenaEvent.Instance._timer < _arena) Line($"arena trap: {Object.FindObjectsOfType<Transform>().Count(t => t.name == "ArenaWall")} walls ring the hero");
+            _arena = ArenaEvent.Instance._timer;
+            var rain = BloodRainEvent.Instance;
+            if (_rainArmed && !rain.IsInvoking("StartBloodRain") && !rain.IsBloodRainHappening) Line("the blood rain held off and is over for this run");
+            if (rain.IsBloodRainHappening) Once("blood rain falls");
+            _rainArmed = rain.IsInvoking("StartBloodRain") || rain.IsBloodRainHappening;
+            if (TimeCounter.Instance.IsDay != _day)
+            {
+                _day = TimeCounter.Instance.IsDay;
+                var lit = Object.FindObjectsOfType<DynamicTimeObject>(true).Where(d => d.gameObject.activeSelf).Select(d => d.name);
+                Line($"{TimeCounter.Instance.currentHour.Hours}:00, {(_day ? "day" : "night")} comes: {string.Join(", ", lit)} on");
+            }
+            if (Time.time < _scan) return;
+            _scan = Time.time + 0.5f;
+
+            foreach (var ai in Object.FindObjectsOfType<AIInstance>())
+                if (World.Get(ai, "_current") is AIState { Running: true } state && !(state is TALSAREL.States.Chasing || state is TALSAREL.States.Wandering))
+                    Once($"{ai.name} {state.GetType().Name.ToLowerInvariant()}");
+            var chunks = Object.FindObjectsOfType<Chunk>().ToList();
+            if (!_chunks.SetEquals(chunks))
+            {
+                var props = chunks.SelectMany(c => c.GetComponentsInChildren<Spawnables>()).Count(s => s.current != null);
+                Line($"map: {chunks.Count(c => !_chunks.Contains(c))} chunks streamed in, {_chunks.Count(c => !chunks.Contains(c))} out; {props} props on them");
+                _chunks.Clear();
+                _chunks.UnionWith(chunks);
+            }
+            if (VendorManager.Instance.HasVendor) Once($"a vendor stands at {((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position}");
+            foreach (var loyalty in LoyaltySystem.Instance.Loyalties.Where(l => l.Active)) Once($"{loyalty.type} loyalty: its {loyalty.NpcPrefab.name} is on the way");
+            foreach (var npc in Object.FindObjectsOfType<AllyMission>().Where(n => _seen.Add(n.GetInstanceID().ToString())))
+                Line($"{npc.name} waits {Vector2.Distance(npc.transform.position, AlmeTro.RPG.Hero.Instance.transform.position):0} u away with its mission");
+            if (MissionManager.Instance.count != _missions) Line($"missions done: {_missions = MissionManager.Instance.count}");
+            var allies = ScarletSummonManager.Instance.allies.Where(a => a != null).ToList();
+            if (allies.Count != _allies) Line($"allies: {_allies = allies.Count} ({string.Join(", ", allies.Select(a => a.name))})");
+            if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)
+                Once($"boss bar: {((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text}");
+        }
+
+        void Once(string what)
+        {
+            if (_seen.Add(what)) Line(what);
+        }
+
+        void Line(string what) => _log.WriteLine($"[world] {Time.time:0.0} s: {what}");
+    }
+}
