@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.Talents;
-using JALMEFEN.DayCycle.DayCycle;
 using TALSAREL;
-using TALSAREL.Data;
 using UnityEngine;
 using Xunit;
 
@@ -16,30 +14,15 @@ namespace GartaRel.Tests
     {
         static Enemy Spawn(Enemy prefab, float x, float y = 0f) => Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);
 
-        static Enemy Mob(AIData data, Vector2 at, System.Action<AI> inspector = null)
-        {
-            var prefab = World.MobPrefab(data.GetType().Name);
-            var ai = prefab.gameObject.AddComponent<AI>();
-            ai.data = data;
-            inspector?.Invoke(ai);
-            return Spawn(prefab, at.x, at.y);
-        }
-
-        static T Data<T>(System.Action<T> set) where T : ScriptableObject
-        {
-            var data = ScriptableObject.CreateInstance<T>();
-            set(data);
-            return data;
-        }
-
-        // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap).
+        // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap, the
+        // HUD's dial shows the moon).
         [Fact]
         public void ClockTurnsToNightAtItsNightHour()
         {
             var errors = World.Errors();
             var clock = World.Clock(17, 58);
-            var sun = World.Scene<DynamicTimeObject>("Sun", d => d.period = DynamicTimeObject.Period.Day);
-            var moon = World.Scene<DynamicTimeObject>("Moon", d => d.period = DynamicTimeObject.Period.Night);
+            var (sun, moon) = WorldMap.DayAndNight();
+            var dial = WorldMap.ClockUi();
             var heard = World.Listen("OnDayStart", "OnNightStart");
 
             PlayerLoop.Run(1f, 0.1f);
@@ -49,6 +32,7 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { "OnDayStart", "OnNightStart" }, heard);
             Assert.Equal("night", EventManager.Instance.currentEvent);
             Assert.Equal((false, true), (sun.gameObject.activeSelf, moon.gameObject.activeSelf));
+            Assert.Same(dial.moon, dial.timer.sprite);
             World.None(errors);
         }
 
@@ -58,7 +42,7 @@ namespace GartaRel.Tests
         {
             var errors = World.Errors();
             World.Gameplay();
-            var mob = Mob(Data<ChargerData>(d => { d.startDelay = 0.2f; d.preChargeDuration = 0.2f; d.chargeDuration = 0.5f; }), new Vector2(5f, 0f));
+            var mob = Spawn(Mobs.Charger(d => { d.startDelay = 0.2f; d.preChargeDuration = 0.2f; d.chargeDuration = 0.5f; }), 5f);
             var animator = mob.GetComponentInChildren<Animator>();
 
             PlayerLoop.Run(0.3f, 0.02f);
@@ -80,12 +64,11 @@ namespace GartaRel.Tests
         {
             World.Gameplay();
             AlmeTro.GameManager.Instance.gold = 200f;
-            var summoner = Mob(Data<SummonData>(d => { d.summonPrefab = PlayerLoop.CreatePrefab("Imp"); d.summonLimit = 2; d.summoningCooldown = 1f; }), new Vector2(30f, 0f));
-            var thief = Mob(Data<ThiefData>(d => { d.stealingPercentage = 10f; d.maxDuration = 1f; }), new Vector2(-3f, 0f));
-            void Tentacle(AI ai) { ai.isTentacle = true; ai.hitCollider = ai.gameObject.AddComponent<BoxCollider2D>(); ai.hitCollider.enabled = false; }
-            var tentacle = Data<TentacleData>(d => { d.useSmartSpawn = false; d.attackingRange = 4f; d.startDelay = 0.2f; d.attackDuration = 0.5f; });
-            var near = Mob(tentacle, new Vector2(0f, 2f), Tentacle).GetComponent<AI>();
-            var far = Mob(tentacle, new Vector2(0f, 20f), Tentacle).GetComponent<AI>();
+            var summoner = Spawn(Mobs.Summoner(d => { d.summonLimit = 2; d.summoningCooldown = 1f; }), 30f);
+            var thief = Spawn(Mobs.Thief(d => { d.stealingPercentage = 10f; d.maxDuration = 1f; }), -3f);
+            var tentacle = Mobs.Tentacle(d => { d.useSmartSpawn = false; d.attackingRange = 4f; d.startDelay = 0.2f; d.attackDuration = 0.5f; });
+            var near = Spawn(tentacle, 0f, 2f).GetComponent<AI>();
+            var far = Spawn(tentacle, 0f, 20f).GetComponent<AI>();
 
             PlayerLoop.Run(0.4f, 0.02f);
             Assert.InRange(summoner.transform.position.magnitude, 2.4f, 5.1f);   // it appears near the hero
@@ -100,25 +83,87 @@ namespace GartaRel.Tests
             Assert.Equal(2, imps.Count);
             Object.Destroy(imps[0]);
             PlayerLoop.Run(3f, 0.05f);
-            Assert.Equal(2, Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("Imp")));
+            Assert.Equal(2, Object.FindObjectsOfType<Enemy>().Count(g => g.name.StartsWith("Imp")));
         }
 
-        // J32 rules: Vorgron, the bridge's boss, screams, shows its bar and rises from below the hero.
+        // J32 rules: on the bridge the spawner calls Vorgron after its delay, far below the hero: it screams, shows its
+        // bar and rises from below the hero.
         [Fact]
         public void VorgronRisesFromBelowTheHero()
         {
             var errors = World.Errors();
-            World.Gameplay();
-            var bar = World.BossBar();
-            var vorgron = Mob(Data<VorgronData>(d => d.stoppedMoveSpeed = 300f), new Vector2(0f, -200f));
+            World.Gameplay(map: "scarletbridge");
+            World.Missions();
+            var spawner = World.Spawner(0);
+            Mobs.Build(spawner);
+            WorldMap.Bridge(spawner);
+            spawner.vorgronDelay = 0f;
+            var bar = ((GameObject)World.Get(VoraxHealthBar.Instance, "obj"));
 
-            PlayerLoop.Run(3.5f, 0.05f);
+            PlayerLoop.Run(0.1f, 0.05f);
+            World.None(errors);
+            var vorgron = spawner.bridgeMission.vorgron;
+            Assert.Equal(-200f, vorgron.transform.position.y, 0);
+            PlayerLoop.Run(3.4f, 0.05f);
             Assert.False(bar.activeSelf);
             PlayerLoop.Run(0.7f, 0.05f);
             Assert.True(bar.activeSelf);
             Assert.InRange(vorgron.transform.position.y, -20.5f, -18f);        // 5 below its start distance
             PlayerLoop.Run(3f, 0.05f);
             Assert.InRange(vorgron.transform.position.y, -18.5f, -5f);
+            World.None(errors);
+        }
+
+        // J32 rules: on the tower the spawner brings Vorax above the hero, petrified, with its mission; brought below 60 %
+        // of its health it wakes: the mission is done, the spawner stops, the boss fight starts, its bar shows, and it leaps.
+        [Fact]
+        public void VoraxWakesFromStoneIntoTheBossFight()
+        {
+            var errors = World.Errors();
+            World.Gameplay(map: "gartarel1");
+            var missions = World.Missions();
+            var spawner = World.Spawner(0);
+            Mobs.Build(spawner);
+            var bar = (GameObject)World.Get(VoraxHealthBar.Instance, "obj");
+
+            PlayerLoop.Run(2.5f, 0.05f);
+            var vorax = Object.FindObjectsOfType<Enemy>().Single(e => e.name.StartsWith("Vorax"));
+            Assert.Equal(new Vector3(0f, 10f), vorax.transform.position);
+            Assert.Contains("Vorax, The Immortal", ((TMPro.TextMeshProUGUI)World.Get(missions, "missionText")).text);
+            vorax.Health.Remove(vorax.Health.Attribute.Max * 0.5f);
+            PlayerLoop.Run(0.1f, 0.05f);
+            Assert.Equal((1, true, false, false), (missions.count, AlmeTro.GameManager.Instance.bossFightIsHappening, spawner.enabled, bar.activeSelf));
+            PlayerLoop.Run(8f, 0.05f);                                          // it shakes 4 s, wakes in 3
+            Assert.True(bar.activeSelf);
+            Assert.Equal("Vorax, The Immortal", ((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text);
+            PlayerLoop.Run(1.5f, 0.05f);
+            Assert.True(vorax.transform.Find("Shadow").GetComponent<SpriteRenderer>().enabled);   // on air
+            World.None(errors);
+        }
+
+        // J31: the world events keep their corruption gates: the arena trap rings the hero with walls at its second; the
+        // stampede (5-10) and the wall of mobs (7-10) arm and the blood rain (over 8) falls only at their corruption levels.
+        [Theory]
+        [InlineData(1)]
+        [InlineData(9)]
+        public void WorldEventsKeepTheirCorruptionGates(int corruption)
+        {
+            var errors = World.Errors();
+            var hero = World.Gameplay(corruption: corruption);
+            World.Spawner(0);
+            WorldEvents.Build();
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(corruption > 4, Object.FindObjectOfType<RunningEvent>().IsInvoking("StartTimerOnTimerEnd"));
+            Assert.Equal(corruption > 6, Object.FindObjectOfType<WallEvent>().IsInvoking("StartTimerOnTimerEnd"));
+
+            World.Set(ArenaEvent.Instance, "_chance", 1);
+            PlayerLoop.Run(1f, 0.05f);
+            var walls = Object.FindObjectsOfType<Transform>().Where(t => t.name == "ArenaWall").ToList();
+            Assert.Equal(12, walls.Count);
+            Assert.All(walls, w => Assert.Equal(8f, Vector2.Distance(w.position, hero.transform.position), 2));
+            PlayerLoop.Run(60f, 0.1f);                                          // the blood rain comes after a minute
+            Assert.Equal(corruption > 8, BloodRainEvent.Instance.IsBloodRainHappening);
+            Assert.Equal(corruption > 8 ? 279f : 300f, hero.Stats.GetFloatStat("MoveSpeed").Current, 1);
             World.None(errors);
         }
 
@@ -131,11 +176,11 @@ namespace GartaRel.Tests
             ScarletScale.Instance.Common.hpScale = new AnimationCurve(new Keyframe(1, 0), new Keyframe(5, 100));
             ScarletScale.Instance.Common.damageScale = new AnimationCurve(new Keyframe(0, 10), new Keyframe(11, 10));
             ScarletScale.Instance.SetCorruptionLevel(3);
-            var mob = Spawn(World.MobPrefab("Ghoul", hp: 100f, stats: ("PhysicalPower", 20f)), 8f);
+            var mob = Spawn(Mobs.Mob("Ghoul", hp: 100f, damage: 6f), 8f);
 
             PlayerLoop.Run(2f, 0.02f);
             Assert.Equal((150f, 150f), (mob.Health.Attribute.Max, mob.Health.Attribute.Current));
-            Assert.Equal(30f, mob.Stats.GetFloatStat("PhysicalPower").Current);
+            Assert.Equal(10f, mob.Stats.GetFloatStat("PhysicalPower").Current);
             Assert.InRange(mob.transform.position.x, 0.5f, 7.5f);              // closing in
             Assert.False(mob.Follower.IsFacingRight);
             mob.Health.Kill();
@@ -219,9 +264,7 @@ namespace GartaRel.Tests
             var hero = World.Gameplay();
             var summons = ScarletSummonManager.Instance;
             summons.MaxSize(AllyType.Summon).SetBase(1f);
-            var viewer = PlayerLoop.CreatePrefab("AllyViewer", typeof(RectTransform)).AddComponent<GartaRel.UI.AllyViewer>();
-            World.Set(viewer, "nameText", viewer.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
-            var list = World.Scene<GartaRel.UI.AllyUIController>("Allies", ui => { World.Set(ui, "allyContainer", ui.gameObject); World.Set(ui, "allyPrefab", viewer); });
+            var list = Companions.AllyList();
             var skeleton = World.AllyPrefab("skeletonAlly").gameObject;
             GameObject Summon(string id) => Talents.Prefab(id).AddAction<Game.Scripts.Talents.Actions.ScarletSummonAction>(a => { a.allyToSummon = skeleton; a.lowerTorus = 2; a.higherTorus = 3; }).transform.parent.gameObject;
             PlayerLoop.Step(0.02f);
@@ -256,16 +299,12 @@ namespace GartaRel.Tests
             var errors = World.Errors();
             var hero = World.Gameplay();
             var missions = World.Missions();
-            World.Scene<MiniMap>("MiniMap");
-            var mission = Companions.TemplarMission(demons: 2, npcAt: 8f);
-            var loyalties = World.Scene<GartaRel.Talents.LoyaltySystem>("Loyalties", l =>
-            {
-                l.Loyalties.Add(new GartaRel.Talents.Loyalty { type = TalvoNo.TalentSubtype.Templar, NpcPrefab = mission });
-                World.Set(l, "minimumNpcDelay", 0.01f); World.Set(l, "maximumNpcDelay", 0.01f);   // minutes
-            });
+            WorldMap.Minimap();
+            var loyalties = Companions.Loyalties();
+            loyalties.Loyalties[0].NpcPrefab = Companions.TemplarMission(demons: 2, npcAt: 8f);
+            World.Set(loyalties, "minimumNpcDelay", 0.01f); World.Set(loyalties, "maximumNpcDelay", 0.01f);   // minutes
             var heard = World.Listen("unlock-templar-mission");
-            var sword = Talents.Prefab("holy-sword", type: TalvoNo.TalentType.Weapon);
-            sword.talentSubType = TalvoNo.TalentSubtype.Templar;
+            var sword = Companions.Weapon("holy-sword", TalvoNo.TalentSubtype.Templar);
             PlayerLoop.Step(0.02f);
 
             hero.TalentProxy.AddTalent(sword.gameObject);
@@ -293,10 +332,9 @@ namespace GartaRel.Tests
         public void ChosenFamiliarFollowsAtItsStageAndGainsXp()
         {
             var errors = World.Errors();
-            var bolt = Skills.Bolt("WispBolt");
             var hero = World.Gameplay(menus: () =>
             {
-                World.Familiars(World.Familiar("wisp", bolt, "Wisp", "GreatWisp")).Select("wisp");
+                Companions.Familiars().Select("wisp");
                 ScarletSave.Instance.SaveFamiliarState(new GartaRel.Familiars.FamiliarState { id = "wisp", currentXp = 150 }, "wisp");
             });
 
@@ -309,7 +347,7 @@ namespace GartaRel.Tests
             Spawn(World.MobPrefab("Ghoul"), 35f).gameObject.layer = LayerMask.NameToLayer("Enemy");
             PlayerLoop.Run(3f, 0.02f);
             Assert.InRange(Vector2.Distance(familiar.transform.position, hero.transform.position), 0f, 7f);
-            Assert.NotEmpty(Skills.Spawned(bolt));                              // cast at the hero's target
+            Assert.Contains(Object.FindObjectsOfType<JALMEFEN.Skills.Projectile>(), p => p.name == "WispBolt");   // cast at the hero's target
 
             Object.FindObjectOfType<LevelManager>().SendXP(40);
             AlmeTro.GameManager.Instance.SaveStuff();
@@ -318,54 +356,61 @@ namespace GartaRel.Tests
         }
 
         // J34: the map streams 3x3 chunks around the hero, each dressing itself (a shrine on its spot, a tree shown only
-        // near the hero); as the hero walks on, far chunks go back to the pool with their shrines and new ones come.
+        // near the hero, the map's one vendor on a vendor spot); as the hero walks on, far chunks go back to the pool with
+        // their shrines and new ones come.
         [Fact]
         public void MapStreamsChunksAroundTheHero()
         {
             var errors = World.Errors();
             var hero = World.Gameplay();
-            var shrine = PlayerLoop.CreatePrefab("Shrine");
-            World.Map(World.ChunkPrefab("Meadow", shrine, treeDistance: 50f));
+            WorldMap.Map();
             List<Chunk> Chunks() => Object.FindObjectsOfType<Chunk>().ToList();
+            int Shrines() => Object.FindObjectsOfType<Transform>().Count(t => t.name == "Shrine");
 
             PlayerLoop.Run(0.2f, 0.02f);
-            Assert.Equal((9, 9), (Chunks().Count, Skills.Spawned(shrine).Count));
+            Assert.Equal((9, 9), (Chunks().Count, Shrines()));
             Assert.Equal(new Vector3(72f, 59.97f), Chunks().Select(c => c.transform.position).OrderBy(p => p.x + p.y).Last());   // cell (1,1) + offset
             var trees = Chunks().SelectMany(c => c.randoms).ToList();
             Assert.Equal(9, trees.Count);
-            Assert.All(trees, t => Assert.Equal(Vector2.Distance(t.transform.position, hero.transform.position) < 50f, t.gameObject.activeSelf));
+            Assert.All(trees, t => Assert.Equal(Vector2.Distance(t.transform.position, hero.transform.position) < 30f, t.gameObject.activeSelf));
+            Assert.True(VendorManager.Instance.HasVendor);
+            Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Vendor");
 
             hero.transform.position = new Vector3(4 * 24f + 1f, 1f);
             PlayerLoop.Run(0.2f, 0.02f);
-            Assert.Equal((9, 9), (Chunks().Count, Skills.Spawned(shrine).Count));
+            Assert.Equal((9, 9), (Chunks().Count, Shrines()));
             Assert.All(Chunks(), c => Assert.InRange(c.transform.position.x, 3 * 24f, 7 * 24f));
             World.None(errors);
         }
 
-        // J36: the minimap keeps the world's spots (one switched off drops out), opens after its delay and toggles on
-        // ToggleMap; an off-screen pointer points the way to its target and goes with it.
+        // J36: the minimap keeps the world's spots (the vendor the map placed; switched off, it drops out), opens after
+        // its delay and toggles on ToggleMap; an off-screen pointer points the way to its target and goes with it.
         [Fact]
         public void MinimapSpotsAndPointersFollowTheWorld()
         {
             var errors = World.Errors();
             World.Gameplay();
-            var map = World.Scene<MiniMap>("MiniMap");
+            var map = WorldMap.Minimap();
             var heard = World.Listen("MiniMapInit", "MiniMapToggle");
-            var vendor = World.Scene<GartaRel.Minimap.MiniMapSpot>("Vendor", v => v.transform.position = new Vector3(0f, 40f));
-            var shrine = World.Scene<GartaRel.Minimap.MiniMapSpot>("Shrine");
+            WorldMap.Map();
             var pointers = World.Pointers();
+            PlayerLoop.Run(0.1f, 0.02f);
+            var vendor = ((GameObject)World.Get(VendorManager.Instance, "_vendor")).GetComponent<GartaRel.Minimap.MiniMapSpot>();
             var arrow = pointers.AddFollow(null, null, vendor.transform, null).GetComponent<JALMEFEN.Utility.PXObjectViewer>();
             PlayerLoop.Run(2.2f, 0.02f);
-            Assert.Equal(new[] { vendor, shrine }, map.GetSpots());
-            Assert.Equal(175f, ((RectTransform)arrow.transform).anchoredPosition.y, 3);   // up, at the pointer radius
+            Assert.Equal(new[] { vendor }, map.GetSpots());
+            var towards = ((RectTransform)arrow.transform).anchoredPosition;
+            Assert.Equal(175f, towards.magnitude, 3);                           // at the pointer radius
+            Assert.True(Vector2.Angle(towards, vendor.transform.position) < 1f);  // the way to the vendor
             Assert.True(arrow.cursor.enabled);
 
             JALMEFEN.Input.PXInputManager.Input.Player.ToggleMap.Perform();
             Assert.False(map.visible);
-            shrine.enabled = false;
-            vendor.gameObject.SetActive(false);
+            vendor.enabled = false;
             PlayerLoop.Run(0.6f, 0.02f);
-            Assert.Equal(new[] { vendor }, map.GetSpots());
+            Assert.Empty(map.GetSpots());
+            vendor.gameObject.SetActive(false);
+            PlayerLoop.Step(0.02f);
             Assert.True(arrow == null);                                         // its target is gone
             Assert.Equal(new[] { "MiniMapInit", "MiniMapToggle" }, heard);
             World.None(errors);

@@ -79,8 +79,14 @@ namespace GartaRel.Example
         /// <summary>The familiars (wisp, raven), with the one the profile holds chosen, as the menus leave the API.</summary>
         public static FamiliarAPI Familiars()
         {
-            var api = World.Familiars(World.Familiar("wisp", Skills.Bolt("WispBolt"), "Wisp", "GreatWisp", "ElderWisp"),
-                World.Familiar("raven", Skills.Bolt("RavenBolt"), "Raven", "StormRaven", "ElderRaven"));
+            GameObject Bolt(string name)
+            {
+                var bolt = Skills.Bolt(name);
+                GameScenes.Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
+                return bolt;
+            }
+            var api = World.Familiars(World.Familiar("wisp", Bolt("WispBolt"), "Wisp", "GreatWisp", "ElderWisp"),
+                World.Familiar("raven", Bolt("RavenBolt"), "Raven", "StormRaven", "ElderRaven"));
             api.currentFamiliarSelected = ScarletSave.Instance?.currentFamiliarSelected ?? "";
             return api;
         }

@@ -96,6 +96,13 @@ namespace GartaRel.Example
             _endRun = Tabs(inGame: true);
         }
 
+        /// <summary>A hitbox that hits only the hurtboxes holding `key` (hero and mobs stay apart, as Unity's layers keep them).</summary>
+        public static void Keyed(JALMEFEN.HitboxSystem.Hitbox hitbox, string key)
+        {
+            hitbox.enableKeyFilter = true;
+            hitbox.keys.Add(key);
+        }
+
         /// <summary>The tab bar of the menus (MainTabController): UI Start opens the map menu; in a run, its End run button.</summary>
         static PXButton Tabs(bool inGame)
         {

@@ -15,18 +15,19 @@ namespace GartaRel.Example
         public static void Build(ScarletSpawner spawner)
         {
             Map();
-            World.Scene<VendorManager>("VendorManager");
             Bridge(spawner);
             ClockUi();
             DayAndNight();
-            World.Scene<MiniMap>("MiniMap");
+            Minimap();
             World.Pointers();
             Parallax();
         }
 
-        /// <summary>The map generator with a chunk per map: a tree, a prop on its spot, and a vendor spot.</summary>
+        /// <summary>The map generator with a chunk per map (a tree, a prop on its spot, and a vendor spot), and the vendor
+        /// manager keeping the map's one vendor.</summary>
         public static MapGenerator Map()
         {
+            World.Scene<VendorManager>("VendorManager");
             var vendor = PlayerLoop.CreatePrefab("Vendor", typeof(SpriteRenderer), typeof(GartaRel.Minimap.MiniMapSpot));
             Chunk Chunk(string name, string prop) => World.ChunkPrefab(name, PlayerLoop.CreatePrefab(prop, typeof(SpriteRenderer)), 30f, vendor);
             return World.Map(Chunk("Pines", "Shrine"), Chunk("Swamp", "Totem"), Chunk("Reef", "Bubbles"), Chunk("Tower", "Pillar"), Chunk("Planks", "Lamp"));
@@ -71,6 +72,8 @@ namespace GartaRel.Example
         public static (DynamicTimeObject day, DynamicTimeObject night) DayAndNight() =>
             (World.Scene<DynamicTimeObject>("Daylight", d => d.period = DynamicTimeObject.Period.Day),
              World.Scene<DynamicTimeObject>("Moonlight", d => d.period = DynamicTimeObject.Period.Night));
+
+        public static MiniMap Minimap() => World.Scene<MiniMap>("MiniMap");
 
         /// <summary>The parallax layers over the ground (clouds, mist) and the leaves drifting around the hero.</summary>
         public static void Parallax()

@@ -21,13 +21,19 @@ namespace GartaRel.Example
         /// "Enemy" layer, dropping XP and gold, with its CurseManager.</summary>
         public static Enemy Mob(string name, float hp, float damage)
         {
-            var mob = World.MobPrefab(name, hp: hp, stats: ("MoveSpeed", 120f));
-            (mob.tag, mob.gameObject.layer) = ("Enemy", LayerMask.NameToLayer("Enemy"));
+            var mob = Hostile(World.MobPrefab(name, hp: hp, stats: ("MoveSpeed", 120f)));
             mob.GetComponent<ScarletLoot>()._lootConfig.xp = RunScene.Drops(100f, RunScene.Orb(CurrencyType.XP).gameObject, 2);
             mob.GetComponent<ScarletLoot>()._lootConfig.gold = RunScene.Drops(50f, RunScene.Orb(CurrencyType.Gold).gameObject, 1);
             var curses = mob.gameObject.AddComponent<CurseManager>();
             curses.hitbox = Claws(mob, damage);
             curses._spriteRenderer = mob.GetComponent<ScarletFollower>().spriteRenderer;
+            return mob;
+        }
+
+        /// <summary>A mob on the "Enemy" layer whose hurtbox the hero's side hits.</summary>
+        static Enemy Hostile(Enemy mob)
+        {
+            (mob.tag, mob.gameObject.layer) = ("Enemy", LayerMask.NameToLayer("Enemy"));
             mob.GetComponent<Hurtbox>().keys.Add("enemy");
             return mob;
         }
@@ -42,16 +48,9 @@ namespace GartaRel.Example
             body.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             var hitbox = body.AddComponent<Hitbox>();
             (hitbox.Owner, hitbox.alias, hitbox.baseDamage) = (mob.gameObject, mob.name, damage);
-            Keyed(hitbox, "hero");
+            GameScenes.Keyed(hitbox, "hero");
             hitbox.afterHitHurtboxToleranceTime = 1f;
             return hitbox;
-        }
-
-        /// <summary>A hitbox that hits only the hurtboxes holding `key` (hero and mobs stay apart, as Unity's layers keep them).</summary>
-        public static void Keyed(Hitbox hitbox, string key)
-        {
-            hitbox.enableKeyFilter = true;
-            hitbox.keys.Add(key);
         }
 
         /// <summary>The mob run by an AI whose data asset `set` fills as the inspector would.</summary>
@@ -88,7 +87,7 @@ namespace GartaRel.Example
         /// its shadow, as VoraxInstance reads them; its mission and minimap spot.</summary>
         public static Enemy Vorax(Action<VoraxData> set = null)
         {
-            var vorax = World.MobPrefab("Vorax", LootTier.Boss, hp: 4000f, ("MoveSpeed", 150f), ("PhysicalPower", 20f));
+            var vorax = Hostile(World.MobPrefab("Vorax", LootTier.Boss, hp: 4000f, ("MoveSpeed", 150f), ("PhysicalPower", 20f)));
             foreach (var skill in new[]
                      {
                          Skill("vorax-landing", Skills.Data<AOEData>(d => d.duration = 0.3f), Skills.Area(3f, "VoraxLanding"), 30f),
@@ -122,7 +121,7 @@ namespace GartaRel.Example
         /// <summary>A skill of a boss: it hits the hero's side only.</summary>
         static Skill Skill(string id, SkillData data, GameObject spawns, float damage)
         {
-            Keyed(spawns.GetComponent<Hitbox>(), "hero");
+            GameScenes.Keyed(spawns.GetComponent<Hitbox>(), "hero");
             var skill = Skills.Prefab(id, data, spawns, damage);
             skill.type = HitType.Ally;
             return skill;
@@ -131,7 +130,7 @@ namespace GartaRel.Example
         /// <summary>Vorgron, the bridge's boss: it rises from below the hero and keeps climbing after it.</summary>
         public static Enemy Vorgron(Action<VorgronData> set = null)
         {
-            var vorgron = Run(World.MobPrefab("Vorgron", LootTier.Boss, hp: 6000f, ("MoveSpeed", 250f), ("PhysicalPower", 20f)), set);
+            var vorgron = Run(Hostile(World.MobPrefab("Vorgron", LootTier.Boss, hp: 6000f, ("MoveSpeed", 250f), ("PhysicalPower", 20f))), set);
             Claws(vorgron, 30f);
             return vorgron;
         }
