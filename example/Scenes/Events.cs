@@ -1,7 +1,6 @@
 // The world events of the gameplay scene beside the EventManager (which turns "default"/"night" to snow): the arena
 // trap (a ring of walls around the hero at a random second), the stampede (RunningEvent: AI mobs running past the
 // hero), the wall of mobs (WallEvent) and the blood rain, each gated on the corruption level as its code has it.
-using AlmeTro.Talents;
 using UnityEngine;
 
 namespace GartaRel.Example
