@@ -334,7 +334,7 @@ namespace GartaRel.Tests
             var errors = World.Errors();
             var hero = World.Gameplay(menus: () =>
             {
-                Companions.Familiars().Select("wisp");
+                Shops.Familiars().Select("wisp");
                 ScarletSave.Instance.SaveFamiliarState(new GartaRel.Familiars.FamiliarState { id = "wisp", currentXp = 150 }, "wisp");
             });
 

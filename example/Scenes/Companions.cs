@@ -22,7 +22,7 @@ namespace GartaRel.Example
             Loyalties();
             Object.FindObjectOfType<Shuffler>().allRelics.AddRange(new[] { Weapon("holy-sword", TalentSubtype.Templar), Weapon("blood-fang", TalentSubtype.Bloodmancer) });
             AllyList();
-            if (FamiliarAPI.Instance == null) Familiars();
+            if (FamiliarAPI.Instance == null) Shops.Familiars();
         }
 
         /// <summary>A weapon of a loyalty (its subtype).</summary>
@@ -74,21 +74,6 @@ namespace GartaRel.Example
             var viewer = PlayerLoop.CreatePrefab("AllyViewer", typeof(RectTransform)).AddComponent<AllyViewer>();
             World.Set(viewer, "nameText", Menus.Text("Name", viewer.transform));
             return World.Scene<AllyUIController>("Allies", ui => { World.Set(ui, "allyContainer", ui.gameObject); World.Set(ui, "allyPrefab", viewer); });
-        }
-
-        /// <summary>The familiars (wisp, raven), with the one the profile holds chosen, as the menus leave the API.</summary>
-        public static FamiliarAPI Familiars()
-        {
-            GameObject Bolt(string name)
-            {
-                var bolt = Skills.Bolt(name);
-                GameScenes.Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
-                return bolt;
-            }
-            var api = World.Familiars(World.Familiar("wisp", Bolt("WispBolt"), "Wisp", "GreatWisp", "ElderWisp"),
-                World.Familiar("raven", Bolt("RavenBolt"), "Raven", "StormRaven", "ElderRaven"));
-            api.currentFamiliarSelected = ScarletSave.Instance?.currentFamiliarSelected ?? "";
-            return api;
         }
     }
 }
