@@ -67,11 +67,13 @@ namespace GartaRel.Example
             log.WriteLine($"[run] scene {SceneManager.GetActiveScene().name}: {Hero.Instance?.name} spawned with {Hero.Instance?.Health.Attribute.Current} HP");
 
             var level = ScarletLevel.Instance.current;
+            var errands = new Errands(log);
             for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead; t += Step)
             {
                 while (typed.TryDequeue(out var line))
                     if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
                 PlayerLoop.Step(Step);
+                errands.Step(Step);
                 if (ScarletLevel.Instance.current != level)
                     log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
                 if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;
@@ -80,6 +82,7 @@ namespace GartaRel.Example
                     report += 10f;
                     log.WriteLine($"[run] {Time.time:0.0} s: HP {Hero.Instance.Health.Attribute.Current:0}, kills {GameManager.Instance.Kills}, " +
                                   $"XP {ScarletLevel.Instance.currentXp}, level {ScarletLevel.Instance.current}, talents {Hero.Instance.TalentProxy.talents.Count}");
+                    log.WriteLine(errands.Report());
                 }
             }
 

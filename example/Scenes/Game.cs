@@ -25,6 +25,7 @@ namespace GartaRel.Example
         public static PXButton HeroButton, MapButton;
         static PXButton _endRun;
         static LevelUPUIController _levelUp;
+        public static readonly Vector2 ChestAt = new Vector2(2.5f, 0f), SmugglerAt = new Vector2(-2.5f, 0f);
 
         public static PXSpacialOrientation Keys => PXInputManager.Input;
 
@@ -66,11 +67,15 @@ namespace GartaRel.Example
         {
             var bolt = Skills.Bolt("Dagger");
             Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
+            Combat.HitEffects(bolt);
+            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // a blacksmith's weapon
             var weapon = Skills.Weapon("dagger", Skills.Prefab("daggerbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }),
                 bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true);
             weapon.rarity = AlmeTro.Currency.Rarity.Common;
+            weapon.talentSubType = TalentSubtype.Smith;
             var hero = RunScene.BuildHero(Hero.ToString(), Hero, RunScene.Kit("ninn-kit", weapon));
             hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
+            Combat.HeroHurt(hero);
             World.Scene<AffixHandler>("Affixes");
             World.Scene<ScarletSummonManager>("Summons");
             RunScene.BuildGameplayScene(hero, Hero);
@@ -79,6 +84,17 @@ namespace GartaRel.Example
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
+            Combat.Fx();
+            Hud.Build();
+            RunScene.BuildChestUi();
+            RunScene.Chest(ChestAt);
+            RunScreens.SmugglerAt(SmugglerAt);
+            var masteries = Masteries.Build();
+            Masteries.Loyalties(masteries);
+            Masteries.Panel(masteries.Keys);
+            RunScreens.Chambers();
+            RunScreens.DevPanel(ScarletDatabase.Instance.talents.Concat(Object.FindObjectOfType<GartaRel.Shuffler>().allRelics),
+                Object.FindObjectOfType<ScarletSpawner>().nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab).ToArray());
             Menus.Ui<ExitUIController>("exit", p =>
             {
                 World.Set(p, "tab", "ingame");
@@ -107,6 +123,7 @@ namespace GartaRel.Example
             Keyed(hitbox, "hero");
             hitbox.afterHitHurtboxToleranceTime = 1f;
             mob.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
+            Combat.HurtFlash(mob.gameObject, mob.GetComponent<ScarletFollower>().spriteRenderer);
             return mob;
         }
 

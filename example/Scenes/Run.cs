@@ -110,6 +110,7 @@ namespace GartaRel.Example
             controller.deathFeedback = Child(hero, "DeathFeedback").AddComponent<MMFeedbacks>();
 
             hero.AddComponent<ScarletSkillCaster>();
+            Combat.Check(hero);
 
             var h = hero.AddComponent<Hero>();
             h.heroName = name;
@@ -197,7 +198,7 @@ namespace GartaRel.Example
             Scene<ExportTalent>("ExportTalent");
             Scene<RuneDatabase>("RuneDatabase");
             Scene<ScarletDatabase>("ScarletDatabase");
-            Menus.Ui<SmugglerUIController>("smuggler");
+            RunScreens.Smuggler();
             Scene<AlmeTro.Responses.DamageMeterQueue>("DamageMeters");
             Scene<AlmeTro.Currency.WalletSystem>("Wallet", w => { World.Set(w, "goldMax", 99999); World.Set(w, "coreMax", 99999); World.Set(w, "tearsMax", 99999); });
             Scene<Ambulance>("Ambulance");
@@ -212,7 +213,7 @@ namespace GartaRel.Example
                 g.cameraRig = cameraRig.transform;
                 g.unlockableDatabase = unlockables;
                 g.passiveDatabase = Kit("passives");
-                g.colorSet = ScriptableObject.CreateInstance<AlmeTro.General.ColorSet>();
+                g.colorSet = Hud.Colors();
                 g.ultimateFX = PlayerLoop.CreatePrefab("UltimateFx", typeof(ParticleSystem));
                 g.worldEaterIntroMusic = Child(g.gameObject, "WorldEaterIntro").AddComponent<AudioSource>();
                 g.worldEaterLoopMusic = Child(g.gameObject, "WorldEaterLoop").AddComponent<AudioSource>();

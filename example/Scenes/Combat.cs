@@ -1,0 +1,110 @@
+// Fights as the game's prefabs hold them: a fighter (Stats, Hurtbox, Health, a body collider) and a weapon hitbox on a
+// child with a trigger collider and a kinematic body; the hit effects a weapon's hitbox carries (knockback, slash,
+// impact through the scene's FXQueue), the hurt feedbacks of a creature (flash, the hero's freeze) and the hero's
+// CombatCheck.
+using System.Linq;
+using AlmeTro.Feedbacks;
+using AlmeTro.FX;
+using AlmeTro.RPG;
+using Dravirel.Helpers;
+using JALMEFEN.HitboxSystem;
+using JALMEFEN.Stats;
+using AlmeTro;
+using MoreMountains.Feedbacks;
+using UnityEngine;
+
+namespace GartaRel.Example
+{
+    public static class Combat
+    {
+        // The stats the damage calculators and Health read; 0 unless given.
+        static readonly string[] StatNames = { "PhysicalPower", "MagicPower", "CriticalChance", "CriticalDamage", "Armor", "MagicArmor", "HPRegen", "Spirit" };
+
+        public static Health Fighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false); // fields set as the inspector would, before Awake
+            go.transform.position = at;
+            var s = go.AddComponent<Stats>();
+            foreach (var n in StatNames) s.inspectorStats.Add(new FloatStat(n, stats.FirstOrDefault(x => x.stat == n).value));
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Hurtbox>();
+            go.AddComponent<Health>().baseValue = hp;
+            go.SetActive(true);
+            return go.GetComponent<Health>();
+        }
+
+        public static Hitbox Weapon(Health owner, float damage, Vector2 offset, HitboxElement element = HitboxElement.Physical)
+        {
+            var go = new GameObject(owner.name + "Weapon");
+            go.SetActive(false);
+            go.transform.SetParent(owner.transform);
+            go.transform.localPosition = offset;
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            var hitbox = go.AddComponent<Hitbox>();
+            hitbox.Owner = owner.gameObject;
+            hitbox.alias = "sword";
+            hitbox.baseDamage = damage;
+            hitbox.element = element;
+            go.SetActive(true);
+            return hitbox;
+        }
+
+        // The gameplay scene's GameManager (J02). Its Awake spawns the chosen hero's prefab under the spawn point and
+        // hands the camera rig to Hero.Instance, so the hero (World.Hero) comes first; the prefab is an empty stand-in.
+        public static GameManager Game() => World.Scene<GameManager>("Game", gm =>
+        {
+            gm.spawnPoint = new GameObject("SpawnPoint").transform;
+            gm.vylat = gm.ninn = gm.lance = gm.rhys = gm.allure = gm.veromus = gm.lyah = gm.maeve = PlayerLoop.CreatePrefab("HeroPrefab");
+            gm.unlockableDatabase = new GameObject("Unlockables").AddComponent<UnlockableDatabase>();
+        });
+
+        /// <summary>The gameplay scene's FXQueue: it plays the impacts hitboxes queue, one a frame.</summary>
+        public static FXQueue Fx() => World.Scene<FXQueue>("FXQueue");
+
+        /// <summary>What a weapon's hitbox (prefab or object) carries: it pushes the hurt creature away from the hitbox,
+        /// leaves a slash where it hit and queues an impact there.</summary>
+        public static void HitEffects(GameObject hitbox)
+        {
+            hitbox.AddComponent<KnockbackApplierPivot>().speed = 300f;
+            hitbox.AddComponent<HitboxSlasher>().slash = PlayerLoop.CreatePrefab("Slash", typeof(SpriteRenderer));
+            var impact = PlayerLoop.CreatePrefab("Impact", typeof(ParticleSystem), typeof(PXImpact));
+            hitbox.AddComponent<HitboxImpact>().impact = impact.GetComponent<PXImpact>();
+        }
+
+        /// <summary>A creature's hurt flash: its sprite takes the flash material a few times when its hurtbox is hit;
+        /// a knockback of `knockback` seconds (the follower stops chasing meanwhile).</summary>
+        public static Flash HurtFlash(GameObject creature, SpriteRenderer sprite, float knockback = 0.2f)
+        {
+            var knock = creature.GetComponent<Knockback>();
+            if (knock != null) knock.timeKnockbacking = knockback;
+            sprite.sharedMaterial = new Material((Shader)null) { name = creature.name + "Sprite" };
+            var flash = creature.AddComponent<Flash>();
+            flash.flashMaterial = new Material((Shader)null) { name = "Flash" };
+            World.Set(flash, "spriteRenderer", sprite);
+            return flash;
+        }
+
+        /// <summary>The hero's hurt feedbacks (prefab): its body flashes and a hit taken freezes time for a moment.</summary>
+        public static void HeroHurt(GameObject hero, float freeze = 0.08f)
+        {
+            var body = hero.transform.Find("Body").GetComponent<SpriteRenderer>();
+            HurtFlash(hero, body).isPlayer = true;
+            var feedbacks = RunScene.Child(hero, "HitFeedbacks").AddComponent<MMFeedbacks>();
+            var frozen = feedbacks.gameObject.AddComponent<FreezeFeedback>();
+            (frozen.TimeFreezingLength, frozen.FreezeSpeed) = (freeze, 0.01f);
+            feedbacks.Feedbacks.Add(frozen);
+            hero.GetComponent<Hurtbox>().onTakeHitFeedback = feedbacks;
+        }
+
+        /// <summary>The hero prefab's CombatCheck: in combat for `cooldown` s after a hit given or taken; the meteor charge FX.</summary>
+        public static CombatCheck Check(GameObject hero, float cooldown = 2f)
+        {
+            var check = hero.AddComponent<CombatCheck>();
+            check.combatCooldownMin = cooldown;
+            check.defaultMeteorCharge = PlayerLoop.CreatePrefab("MeteorCharge", typeof(ParticleSystem));
+            return check;
+        }
+    }
+}

@@ -1,0 +1,99 @@
+// What the player does in a run besides fighting, one step a frame, with the player's own keys: walk to the chest on
+// the map, look at its drops and take them (Interact); walk to the smuggler, open its screen (Interact), read its two
+// deals, try the first (Selection One) and leave (Back). Report() reads the HUD and the hero's combat state as shown.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AlmeTro;
+using AlmeTro.RPG;
+using com.ootii.Messages;
+using GartaRel.Talents;
+using GartaRel.UI;
+using JALMEFEN.Input;
+using JALMEFEN.UI;
+using TalvoNo;
+using TMPro;
+using UnityEngine;
+
+namespace GartaRel.Example
+{
+    public class Errands
+    {
+        readonly TextWriter _log;
+        readonly List<string> _masteries = new List<string>();
+        int _step;
+        float _since;
+
+        public Errands(TextWriter log)
+        {
+            _log = log;
+            MessageDispatcher.AddListener("MasteryActivated", m => _masteries.Add((string)m.Data));
+        }
+
+        static PXSpacialOrientation Keys => PXInputManager.Input;
+        static string Open => UIManager.Instance.current?.ID;
+
+        public void Step(float dt)
+        {
+            _since += dt;
+            var hero = Hero.Instance.transform.position;
+            switch (_step)
+            {
+                case 0 when _since > 3f:
+                    Walk(GameScenes.ChestAt - (Vector2)hero);
+                    break;
+                case 1 when Open == "chest":
+                    Walk(Vector2.zero);
+                    var drops = ChestUIController.Instance.drops.Where(d => d.gameObject.activeSelf).Select(d => d.talent.id);
+                    _log.WriteLine($"[run] {Time.time:0.0} s: opens a chest: {ChestUIController.Instance.gold.text} gold, drops {string.Join(", ", drops)}");
+                    break;
+                case 2 when _since > 1.5f:
+                    Menus.Tap(Keys.Player.Interact);
+                    _log.WriteLine($"[run] {Time.time:0.0} s: takes the drops; talents {Hero.Instance.TalentProxy.talents.Count}, gold {GameManager.Instance.gold:0}");
+                    break;
+                case 3 when Open == null:
+                    var way = GameScenes.SmugglerAt - (Vector2)hero;
+                    Walk(way.magnitude > 1f ? way : Vector2.zero);
+                    if (way.magnitude > 1f) return;
+                    break;
+                case 4 when _since > 0.5f:
+                    Menus.Tap(Keys.Player.Interact);
+                    break;
+                case 5 when Open == "smuggler" && _since > 1f:
+                    var deals = (DealViewer[])World.Get(SmugglerUIController.Instance, "viewers");
+                    _log.WriteLine($"[run] {Time.time:0.0} s: the smuggler offers {string.Join(" / ", deals.Select(d => Text(d, "descriptionTmp")))}; " +
+                                   $"shining coins {Text(SmugglerUIController.Instance, "shiningAmountTmp")}");
+                    Menus.Tap(Keys.UI.SelectionOne);
+                    break;
+                case 6 when _since > 0.5f:
+                    var bought = Open == null;
+                    if (!bought) Menus.Tap(Keys.UI.Back);
+                    _log.WriteLine($"[run] {Time.time:0.0} s: {(bought ? "buys the first deal" : "has no shining coin for it and leaves")}; " +
+                                   $"Armor {Hero.Instance.Stats.GetFloatStat("Armor").Current:0}");
+                    break;
+                default: return;
+            }
+            _step++;
+            _since = 0f;
+        }
+
+        static void Walk(Vector2 way) => Keys.Player.Move.SetValue(way.normalized);
+
+        static string Text(object ui, string field) => ((TextMeshProUGUI)World.Get(ui, field)).text;
+
+        /// <summary>The HUD as the player sees it, and the hero's combat state and masteries.</summary>
+        public string Report()
+        {
+            var hp = Object.FindObjectOfType<GartaRel.HPUIController>();
+            var weapons = Object.FindObjectsOfType<WeaponViewer>().OrderBy(w => w.transform.GetSiblingIndex()).Select(w => (Talent)World.Get(w, "_talent")).Where(t => t != null).Select(t => $"{t.id} {t.talentLevel + 1}");
+            var ultimate = (UnityEngine.UI.Image)World.Get(Object.FindObjectOfType<UltimateUIController>(), "progressBar");
+            var combat = Hero.Instance.GetComponent<CombatCheck>();
+            var panel = ((List<MasteryUISet>)World.Get(Object.FindObjectOfType<MasteryUIController>(), "loyaltyList"))
+                .Where(l => l.masteryViewer != null).Select(l => $"{l.type} ({LoyaltySystem.Instance.Loyalties.First(m => m.type == l.type).Mastery.defaultName})").DefaultIfEmpty("empty");
+            return $"[hud] {Text(hp, "heroNameText")} level {Text(hp, "levelText")}, {Text(hp, "hpText")}</color>, ultimate {ultimate.fillAmount:P0}, " +
+                   $"weapons {string.Join(", ", weapons)}, buffs {Object.FindObjectsOfType<BuffViewer>().Length}, hunter points {Object.FindObjectOfType<GartaRel.HunterPointsTextView>().GetComponent<TextMeshProUGUI>().text}\n" +
+                   $"[combat] {(combat.isOnCombat ? "in combat" : $"out of combat for {combat.outOfCombatTime:0.0} s")}; mastery panel {string.Join(", ", panel)}, " +
+                   $"masteries activated: {(_masteries.Count == 0 ? "none" : string.Join(", ", _masteries.GroupBy(m => m).Select(g => $"{g.Key} x{g.Count()}")))}";
+        }
+    }
+}
