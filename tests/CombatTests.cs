@@ -141,51 +141,45 @@ namespace GartaRel.Tests
             World.None(_errors);
         }
 
-        // J09: the hero's sword hit pushes the ghoul away from the hitbox, leaves a slash and an impact FX at the ghoul and
-        // flashes its sprite; the ghoul's claw on the hero plays the hero's freeze feedback: time slows, then resumes.
+        // J09: the hero's sword hit (with the effects the start's weapons carry) pushes the start's ghoul away from the
+        // hitbox, leaves a slash and an impact FX at the ghoul and flashes its sprite; a claw on the hero flashes the hero
+        // and plays its freeze feedback: time slows, then resumes.
         [Fact]
         public void AHitKnocksBackSlashesFlashesAndFreezes()
         {
-            var hero = GartaRel.Example.World.Hero(Vector2.zero);
-            Combat.Game();
-            GartaRel.Example.World.Scene<FXQueue>("FXQueue");
-            GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
-            var impact = PlayerLoop.CreatePrefab("Impact", typeof(ParticleSystem), typeof(PXImpact)).GetComponent<PXImpact>();
-            var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f));
-            ghoul.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0f;
-            ghoul.gameObject.AddComponent<Knockback>().timeKnockbacking = 0.2f;
-            var sprite = ghoul.gameObject.AddComponent<SpriteRenderer>();
-            sprite.sharedMaterial = new Material((Shader)null) { name = "Sprite" };
-            var flash = ghoul.gameObject.AddComponent<Flash>().flashMaterial = new Material((Shader)null) { name = "Flash" };
-            var sword = Combat.Weapon(hero.Health, 10f, new Vector2(9f, 0f));
-            sword.gameObject.AddComponent<KnockbackApplierPivot>();
-            sword.gameObject.AddComponent<HitboxSlasher>().slash = PlayerLoop.CreatePrefab("Slash");
-            sword.gameObject.AddComponent<HitboxImpact>().impact = impact;
-            var feedbacks = new GameObject("HitFeedbacks").AddComponent<MMFeedbacks>();
-            var freeze = feedbacks.gameObject.AddComponent<FreezeFeedback>();
-            (freeze.TimeFreezingLength, freeze.FreezeSpeed) = (0.5f, 0.01f);
-            feedbacks.Feedbacks.Add(freeze);
-            hero.Hurtbox.onTakeHitFeedback = feedbacks;
+            var prefab = RunScene.BuildHero();
+            Combat.HeroHurt(prefab);
+            RunScene.Play(prefab);
+            Combat.Fx();
+            var hero = Hero.Instance;
+            var ghoul = UnityEngine.Object.Instantiate(GameScenes.Mob("Ghoul", hp: 500f, damage: 5f).gameObject, new Vector3(6f, 0f), Quaternion.identity);
+            var sprite = ghoul.GetComponent<ScarletFollower>().spriteRenderer;
+            var flash = ghoul.GetComponent<Flash>().flashMaterial;
+            var sword = Combat.Weapon(hero.Health, 10f, new Vector2(20f, 0f));
+            Combat.HitEffects(sword.gameObject);
             PlayerLoop.Step(0.02f);
 
-            sword.transform.localPosition = new Vector3(2.5f, 0f);
+            var at = ghoul.transform.position;
+            sword.transform.position = at - new Vector3(0.5f, 0f);
             PlayerLoop.Run(0.16f, 0.02f);
 
             Assert.True(ghoul.GetComponent<Knockback>().knockbacking);
-            Assert.True(ghoul.transform.position.x > 3.2f);
-            Assert.Equal(new Vector3(3f, 0f, 0f), GameObject.Find("Slash").transform.position);
+            Assert.True(ghoul.transform.position.x > at.x + 0.2f);
+            Assert.Equal(at, GameObject.Find("Slash").transform.position);
             Assert.True(UnityEngine.Object.FindObjectOfType<PXImpact>().GetComponent<ParticleSystem>().isPlaying);
             Assert.Same(flash, sprite.sharedMaterial);
+            sword.transform.localPosition = new Vector3(20f, 0f);
             PlayerLoop.Run(2.1f, 0.02f);
             Assert.False(ghoul.GetComponent<Knockback>().knockbacking);
-            Assert.Equal(Vector2.zero, ghoul.GetComponent<Rigidbody2D>().velocity);
             Assert.Null(GameObject.Find("Slash"));             // despawned after slashTimeAlive
             Assert.NotSame(flash, sprite.sharedMaterial);
 
-            Combat.Weapon(ghoul, 5f, new Vector2(9f, 0f)).HitHurtbox(hero.Hurtbox);
+            Combat.Weapon(ghoul.GetComponent<Health>(), 5f, new Vector2(20f, 0f)).HitHurtbox(hero.Hurtbox);
             Assert.Equal(0.01f, Time.timeScale);
-            PlayerLoop.Run(0.6f, 0.02f);
+            PlayerLoop.Run(0.12f, 0.02f);
             Assert.Equal(1f, Time.timeScale);
+            PlayerLoop.Run(0.08f, 0.02f);
+            Assert.Same(hero.GetComponent<Flash>().flashMaterial, hero.transform.Find("Body").GetComponent<SpriteRenderer>().sharedMaterial);
             World.None(_errors);
         }
 
@@ -231,18 +225,16 @@ namespace GartaRel.Tests
             World.None(_errors);
         }
 
-        // J11: a hit taken puts the hero in combat for combatCooldownMin seconds; out of combat for 3 s with the
-        // "meteorcharge" talent, the meteor charge FX shows on the hero.
+        // J11: a hit taken puts the hero (its CombatCheck, as the start's hero holds it) in combat for combatCooldownMin
+        // seconds; out of combat for 3 s with the "meteorcharge" talent, the meteor charge FX shows on the hero.
         [Fact]
         public void TheHeroIsInCombatAfterAHitAndChargesMeteorsOutOfIt()
         {
-            var hero = GartaRel.Example.World.Hero(Vector2.zero);
-            var check = hero.gameObject.AddComponent<CombatCheck>();
-            check.combatCooldownMin = 2f;
-            check.defaultMeteorCharge = PlayerLoop.CreatePrefab("MeteorCharge", typeof(ParticleSystem));
+            RunScene.Play();
+            var hero = Hero.Instance;
+            var check = hero.GetComponent<CombatCheck>();
             hero.TalentProxy.Give(Talents.Prefab("meteorcharge"));
-            Talents.Wire();
-            var meteor = hero.GetComponentInChildren<ParticleSystem>();
+            var meteor = hero.GetComponentsInChildren<ParticleSystem>().Single(p => p.name.StartsWith("MeteorCharge"));
             var ghoul = Combat.Fighter("Ghoul", new Vector2(9f, 0f));
 
             Combat.Weapon(ghoul, 5f, new Vector2(-9f, 0f)).HitHurtbox(hero.Hurtbox);

@@ -313,31 +313,23 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
-        // J42: the HUD follows the hero: name, HP bar and text, XP bar, ultimate meter.
+        // J42: the HUD of the start's scene follows the hero: name, HP bar and text in the run's HP colour, XP bar,
+        // ultimate meter, the weapon in its slot, buffs and hunter points; the mastery panel shows the weapon's class mastery.
         [Fact]
         public void HudFollowsTheHerosHealthXpAndUltimate()
         {
             var errors = World.Errors();
             RunScene.BuildPersistent(new SettingsData { damageMeter = 0 });
-            RunScene.BuildGameplayScene(RunScene.BuildHero("Vylat", Heroes.Vylat, hp: 100f), Heroes.Vylat, g =>
-            {
-                g.colorSet = ScriptableObject.CreateInstance<AlmeTro.General.ColorSet>();
-                g.colorSet.hp = Color.red;
-            });
-            var hud = Scene<HPUIController>("HP", h =>
-            {
-                World.Set(h, "heroImage", Image("portrait"));
-                foreach (var f in new[] { "levelText", "hpText", "heroNameText" }) World.Set(h, f, Text(f));
-                World.Set(h, "hpJuicyBar", Bar("hp"));
-                World.Set(h, "shellJuicyBar", Bar("shell"));
-            });
-            var xp = Scene<LevelUIController>("XP", l => World.Set(l, "juicyBar", Bar("xp")));
-            var ultimate = Scene<UltimateUIController>("Ultimate", u =>
-            {
-                World.Set(u, "progressBar", Image("ultimate"));
-                World.Set(u, "animator", u.gameObject.AddComponent<Animator>());
-                World.Set(u, "button", Go("ultimate-button"));
-            });
+            var scythe = RunScene.Weapon("scythe");
+            scythe.talentSubType = TalentSubtype.Necromancer;
+            var game = RunScene.BuildGameplayScene(RunScene.BuildHero("Vylat", Heroes.Vylat, RunScene.Kit("vylat-kit", scythe), hp: 100f), Heroes.Vylat);
+            var xp = RunScene.BuildXpBar();
+            Hud.Build();
+            var masteries = Masteries.Build();
+            Masteries.Loyalties(masteries);
+            var panel = Get<List<GartaRel.UI.MasteryUISet>>(Masteries.Panel(masteries.Keys), "loyaltyList");
+            var (hud, ultimate) = (UnityEngine.Object.FindObjectOfType<HPUIController>(), UnityEngine.Object.FindObjectOfType<UltimateUIController>());
+            var slots = UnityEngine.Object.FindObjectOfType<WeaponUIController>().weapons;
             RunScene.Start();
             var hero = Hero.Instance;
             Assert.Equal("Vylat", Shown(hud, "heroNameText"));
@@ -345,12 +337,20 @@ namespace GartaRel.Tests
             hero.Health.DirectDamage(40f);
             LevelManager.Instance.SendXP(5);
             hero.special = hero.specialNeeded;
+            var rage = Talents.Prefab("rage");
+            rage.showAsBuff = true;
+            hero.TalentProxy.Give(rage);
+            game.hunterPoints = 3;
             PlayerLoop.Run(1f, 0.05f);
             Assert.Equal(0.6f, Fill(Get<PXJuicyBar>(hud, "hpJuicyBar")), 2);
-            Assert.Equal("HP <color=#FF0000>60/100", Shown(hud, "hpText"));
+            Assert.Equal("HP <color=#D93603>60/100", Shown(hud, "hpText"));
             Assert.Equal(ScarletLevel.Instance.NormalizedXP / 100f, Fill(Get<PXJuicyBar>(xp, "juicyBar")), 2);
             Assert.True(ScarletLevel.Instance.NormalizedXP > 0);
             Assert.True(Get<GameObject>(ultimate, "button").activeSelf);
+            Assert.Equal((1f, 0f), (slots[0].iconFade.alpha, slots[1].iconFade.alpha));
+            Assert.Equal("rage", Assert.Single(UnityEngine.Object.FindObjectsOfType<BuffViewer>()).talent.id);
+            Assert.Equal("3", UnityEngine.Object.FindObjectOfType<HunterPointsTextView>().GetComponent<TMP>().text);
+            Assert.Same(masteries[TalentSubtype.Necromancer], World.Get(panel.Single(p => p.masteryViewer != null).masteryViewer, "_mastery"));
             World.None(errors);
         }
 
@@ -456,7 +456,8 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
-        // J45: the smuggler offers the map's two stat deals; a shining coin buys one for good and the hero gets it.
+        // J45: the smuggler of the start's scene, met on the map, offers the map's two stat deals; a shining coin buys one
+        // for good, the hero gets it and the smuggler leaves; without a coin nothing is bought.
         [Fact]
         public void SmugglerSellsAStatDealForAShiningCoin()
         {
@@ -467,31 +468,29 @@ namespace GartaRel.Tests
             ScarletScale.Instance.SetCurrentMap("nightpine");
             RunScene.BuildGameplayScene(RunScene.BuildHero());
             var smuggler = SmugglerUIController.Instance;
-            var (armor, speed) = (ExistingStats.Armor, ExistingStats.MoveSpeed);
-            World.Set(smuggler, "data", new[] { new DealSetting { map = "nightpine", firstStat = armor, secondStat = speed } });
-            World.Set(smuggler, "statIncrease", new[] { new StatDeal { stat = armor, type = JALMEFEN.Stats.AttributeType.Flat, value = 5f },
-                new StatDeal { stat = speed, type = JALMEFEN.Stats.AttributeType.FlatPercentage, value = 10f } });
-            var viewers = new[] { Deal("deal1"), Deal("deal2") };
-            World.Set(smuggler, "viewers", viewers);
-            World.Set(smuggler, "statsSprites", new[] { new StatSprite { stat = armor }, new StatSprite { stat = speed } });
-            World.Set(smuggler, "shiningAmountTmp", Text("shining"));
+            var npc = RunScreens.SmugglerAt(new Vector2(1.5f, 0f));
+            var viewers = Get<DealViewer[]>(smuggler, "viewers");
             var heard = World.Listen("smuggler-exit");
             RunScene.Start();
 
-            Ui.Open("smuggler");
+            PlayerLoop.Run(0.2f, 0.02f);
+            Tap(Keys.Player.Interact);
+            Assert.Same(smuggler, Ui.current);
             Assert.Equal("Increases Move Speed permanently by +10%", Shown(viewers[1], "descriptionTmp"));
             PlayerLoop.Run(1f, 0.1f);
             Tap(Keys.UI.SelectionOne);
             Assert.Equal(0, save.shiningCoin);
-            Assert.Equal(1, save.deals[(int)armor]);
+            Assert.Equal(1, save.deals[(int)ExistingStats.Armor]);
             Assert.Equal(5f, Hero.Instance.Stats.GetFloatStat("Armor").Current);
             Assert.Null(Ui.current);
             Assert.Equal(new[] { "smuggler-exit" }, heard);
+            PlayerLoop.Run(1.2f, 0.1f);
+            Assert.True(npc == null);
 
             Ui.Open("smuggler");
             PlayerLoop.Run(1f, 0.1f);
             Tap(Keys.UI.SelectionTwo);
-            Assert.Equal(0, save.deals[(int)speed]);
+            Assert.Equal(0, save.deals[(int)ExistingStats.MoveSpeed]);
             World.None(errors);
         }
 
@@ -556,23 +555,16 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
-        // J53: the dev panel finds talents the hero lacks and adds them, raises a picked stat and levels the hero up.
+        // J53: the dev panel of the start's scene finds talents the hero lacks and adds them, raises a picked stat, levels
+        // the hero up and spawns a standing dummy of a mob; a chamber cleared is counted and its damage flag reset.
         [Fact]
         public void DevPanelAddsTalentsStatsAndLevels()
         {
             var errors = World.Errors();
             RunScene.BuildPersistent();
             RunScene.BuildGameplayScene(RunScene.BuildHero());
-            var view = PlayerLoop.CreatePrefab("TalentView", typeof(DEVTalentView)).GetComponent<DEVTalentView>();
-            (view.uiTitle, view.levelText) = (Text("title", view.transform), Text("level", view.transform));
-            (view.addButton, view.levelUpButton, view.deleteButton) = (Scene<UnityEngine.UI.Button>("add", null, view.transform),
-                Scene<UnityEngine.UI.Button>("up", null, view.transform), Scene<UnityEngine.UI.Button>("delete", null, view.transform));
-            var dev = Scene<DevCanvas>("DEV", d =>
-            {
-                (d.searchField, d.attrBonus) = (Scene<TMPro.TMP_InputField>("search"), Scene<TMPro.TMP_InputField>("bonus"));
-                (d.dropdown, d.damageText, d.talentSearchResult, d.talentContainer) = (Scene<TMPro.TMP_Dropdown>("stat"), Text("damage"), view, Go("results", true));
-                d.Talents.AddRange(new[] { Talents.Prefab("bloodlust"), Talents.Prefab("frostbite") });
-            });
+            var dev = RunScreens.DevPanel(new[] { Talents.Prefab("bloodlust"), Talents.Prefab("frostbite") }, World.MobPrefab("Ghoul").gameObject);
+            var chambers = RunScreens.Chambers();
             RunScene.Start();
             var hero = Hero.Instance;
 
@@ -593,6 +585,14 @@ namespace GartaRel.Tests
             dev.LevelUP(2);
             PlayerLoop.Run(0.5f, 0.02f);
             Assert.Equal(level + 2, ScarletLevel.Instance.current);
+            dev.inputField.text = "ghoul";
+            dev.SpawnDummy();
+            Assert.Equal(0f, GameObject.Find("Ghoul(Clone)").GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("MoveSpeed").Current);
+
+            chambers.DamageChange();
+            JALMEFEN.ActionPipelineSystem.ActionPipeline.Instance.DeclareMessage(new AlmeTro.RPG.ClearChamberAction(hero.gameObject,
+                UnityEngine.Object.FindObjectOfType<Simulators.ClearSimulator>().talentActionHandler));
+            Assert.Equal((1, false), (chambers.clearedChambers, chambers.tookDamage));
             World.None(errors);
         }
     }

@@ -279,26 +279,21 @@ namespace GartaRel.Tests
             Assert.Equal(new Vector3(3f, 2f), Skills.Spawned(burst).Single().transform.position);
         }
 
-        // Masteries: the hero with its loyalty system and damage tally, a target; masteries are scene objects set in the inspector.
+        // Masteries: the hero with the start's masteries, their loyalty system and the damage tally, a target; a test sets a mastery's inspector values.
         static (Hero hero, AlmeTro.Talents.TOSTalentProxy enemy) MasteryRun(string stat, float value)
         {
             Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
             var hero = World.Hero();
             hero.Stats.GetFloatStat(stat).AddModifier(new AttributeModifier(value, "test", type: AttributeType.Flat));
-            World.Scene<LoyaltySystem>("Loyalty");
+            Masteries.Loyalties(Masteries.Build());
             World.Scene<ScarletTracker>("Tracker");
             return (hero, Skills.Enemy(new Vector2(1f, 0f)));
         }
 
         static Mastery Mastery(System.Type type, params (string field, object value)[] inspector)
         {
-            var go = new GameObject(type.Name);
-            go.SetActive(false);
-            var mastery = (Mastery)go.AddComponent(type);
-            mastery.variables = new Dictionary<string, JALMEFEN.Utility.VariableText>();
-            mastery.faithScaling = mastery.perseveranceScaling = mastery.occultismScaling = new MasteryScaling();
+            var mastery = Object.FindObjectsOfType<Mastery>().Single(m => m.GetType() == type);   // the start's scene holds one a class
             foreach (var (field, value) in inspector) World.Set(mastery, field, value);
-            go.SetActive(true);
             return mastery;
         }
 

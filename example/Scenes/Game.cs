@@ -108,7 +108,7 @@ namespace GartaRel.Example
         }
 
         /// <summary>A mob prefab whose body hurts the hero it touches (a hitbox keyed on the hero's hurtbox).</summary>
-        static Enemy Mob(string name, float hp, float damage)
+        public static Enemy Mob(string name, float hp, float damage)
         {
             var mob = World.MobPrefab(name, hp: hp, stats: ("MoveSpeed", 120f));
             mob.GetComponent<ScarletLoot>()._lootConfig.xp = RunScene.Drops(100f, RunScene.Orb(CurrencyType.XP).gameObject, 2);
