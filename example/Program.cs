@@ -2,7 +2,8 @@
 // objects they hold (example/Scenes), builds the persistent objects, loads the main menu and performs the player's
 // button presses and keys there (any key, Start, a hero, a map, Start) so that the menus themselves load the gameplay
 // scene; then it runs the player loop at a fixed step for the given game time, takes the first offer of each level-up,
-// passes each line read from standard input to the console, ends the run from the pause screen and prints what happened.
+// walks to the chest and the smuggler on the map (Errands), passes each line read from standard input to the console,
+// ends the run from the pause screen and prints what happened, with the HUD, combat state and masteries every 10 s.
 // `megatron` as the first argument runs the game's in-game test suite instead.
 using System;
 using System.Collections.Concurrent;

@@ -1,9 +1,10 @@
 // What the player does in a run besides fighting, one step a frame, with the player's own keys: walk to the chest on
 // the map, look at its drops and take them (Interact); walk to the smuggler, open its screen (Interact), read its two
-// deals, try the first (Selection One) and leave (Back). Report() reads the HUD and the hero's combat state as shown.
+// deals, try the first (Selection One) and leave (Back). Report() reads the HUD, the hero's combat state and the masteries.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using AlmeTro;
 using AlmeTro.RPG;
 using com.ootii.Messages;
@@ -88,12 +89,14 @@ namespace GartaRel.Example
             var weapons = Object.FindObjectsOfType<WeaponViewer>().OrderBy(w => w.transform.GetSiblingIndex()).Select(w => (Talent)World.Get(w, "_talent")).Where(t => t != null).Select(t => $"{t.id} {t.talentLevel + 1}");
             var ultimate = (UnityEngine.UI.Image)World.Get(Object.FindObjectOfType<UltimateUIController>(), "progressBar");
             var combat = Hero.Instance.GetComponent<CombatCheck>();
+            var bleeding = Object.FindObjectOfType<GartaRel.Masteries.Bleeding>();   // the mastery of the dagger's blacksmith hits
             var panel = ((List<MasteryUISet>)World.Get(Object.FindObjectOfType<MasteryUIController>(), "loyaltyList"))
                 .Where(l => l.masteryViewer != null).Select(l => $"{l.type} ({LoyaltySystem.Instance.Loyalties.First(m => m.type == l.type).Mastery.defaultName})").DefaultIfEmpty("empty");
             return $"[hud] {Text(hp, "heroNameText")} level {Text(hp, "levelText")}, {Text(hp, "hpText")}</color>, ultimate {ultimate.fillAmount:P0}, " +
                    $"weapons {string.Join(", ", weapons)}, buffs {Object.FindObjectsOfType<BuffViewer>().Length}, hunter points {Object.FindObjectOfType<GartaRel.HunterPointsTextView>().GetComponent<TextMeshProUGUI>().text}\n" +
-                   $"[combat] {(combat.isOnCombat ? "in combat" : $"out of combat for {combat.outOfCombatTime:0.0} s")}; mastery panel {string.Join(", ", panel)}, " +
-                   $"masteries activated: {(_masteries.Count == 0 ? "none" : string.Join(", ", _masteries.GroupBy(m => m).Select(g => $"{g.Key} x{g.Count()}")))}";
+                   $"[combat] {(combat.isOnCombat ? "in combat" : $"out of combat for {combat.outOfCombatTime:0.0} s")}\n" +
+                   $"[masteries] {bleeding.defaultName}: {Regex.Replace(bleeding.ToString(), "<[^>]+>", "").TrimEnd('.')}; activated " +
+                   $"{(_masteries.Count == 0 ? "none" : string.Join(", ", _masteries.GroupBy(m => m).Select(g => $"{g.Key} x{g.Count()}")))}; panel {string.Join(", ", panel)}";
         }
     }
 }

@@ -1,6 +1,7 @@
 // The game's scenes as the host holds them (Unity would load them from scene files): the persistent objects,
 // "Main Menu" (main menu, character menu with its tab bar, map menu), "Heroes" (the gameplay scene: the hero with
-// his weapon, the spawner and its mobs, the HUD's XP bar, the level-up, results and pause screens) and "Selective UIs".
+// his weapon and its hit effects, the spawner and its mobs, the HUD, the level-up, chest, smuggler, results and pause
+// screens, a chest and the smuggler on the map, the masteries, the dev canvas and chambers) and "Selective UIs".
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -68,11 +69,10 @@ namespace GartaRel.Example
             var bolt = Skills.Bolt("Dagger");
             Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
             Combat.HitEffects(bolt);
-            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // a blacksmith's weapon
+            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             var weapon = Skills.Weapon("dagger", Skills.Prefab("daggerbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }),
                 bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true);
             weapon.rarity = AlmeTro.Currency.Rarity.Common;
-            weapon.talentSubType = TalentSubtype.Smith;
             var hero = RunScene.BuildHero(Hero.ToString(), Hero, RunScene.Kit("ninn-kit", weapon));
             hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
             Combat.HeroHurt(hero);
