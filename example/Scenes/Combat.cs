@@ -73,9 +73,9 @@ namespace GartaRel.Example
             hitbox.AddComponent<HitboxImpact>().impact = impact.GetComponent<PXImpact>();
         }
 
-        /// <summary>A creature's hurt flash: its sprite takes the flash material a few times when its hurtbox is hit;
-        /// a knockback of `knockback` seconds (the follower stops chasing meanwhile).</summary>
-        public static Flash HurtFlash(GameObject creature, SpriteRenderer sprite, float knockback = 0.2f)
+        /// <summary>A creature's hurt effects: its sprite takes the flash material a few times when its hurtbox is hit;
+        /// its Knockback, if it has one, lasts `knockback` seconds (its follower stops chasing meanwhile).</summary>
+        public static Flash HurtEffects(GameObject creature, SpriteRenderer sprite, float knockback = 0.2f)
         {
             var knock = creature.GetComponent<Knockback>();
             if (knock != null) knock.timeKnockbacking = knockback;
@@ -90,7 +90,7 @@ namespace GartaRel.Example
         public static void HeroHurt(GameObject hero, float freeze = 0.08f)
         {
             var body = hero.transform.Find("Body").GetComponent<SpriteRenderer>();
-            HurtFlash(hero, body).isPlayer = true;
+            HurtEffects(hero, body).isPlayer = true;
             var feedbacks = RunScene.Child(hero, "HitFeedbacks").AddComponent<MMFeedbacks>();
             var frozen = feedbacks.gameObject.AddComponent<FreezeFeedback>();
             (frozen.TimeFreezingLength, frozen.FreezeSpeed) = (freeze, 0.01f);

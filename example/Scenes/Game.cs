@@ -123,7 +123,7 @@ namespace GartaRel.Example
             Keyed(hitbox, "hero");
             hitbox.afterHitHurtboxToleranceTime = 1f;
             mob.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
-            Combat.HurtFlash(mob.gameObject, mob.GetComponent<ScarletFollower>().spriteRenderer);
+            Combat.HurtEffects(mob.gameObject, mob.GetComponent<ScarletFollower>().spriteRenderer);
             return mob;
         }
 

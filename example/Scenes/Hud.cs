@@ -62,7 +62,8 @@ namespace GartaRel.Example
         public static T Viewer<T>(string name, string data = null) where T : Component
         {
             var viewer = PlayerLoop.CreatePrefab(name, typeof(RectTransform), typeof(T)).GetComponent<T>();
-            if (data != null) World.Set(viewer, data, PlayerLoop.CreatePrefab("unset", typeof(TalvoNo.Talent)).GetComponent<TalvoNo.Talent>());
+            var type = data == null ? null : typeof(T).GetField(data).FieldType;
+            if (data != null) World.Set(viewer, data, PlayerLoop.CreatePrefab("unset", type).GetComponent(type));
             RunScene.Wire(viewer);
             if (data != null) World.Set(viewer, data, null);
             return viewer;
