@@ -145,10 +145,10 @@ namespace GartaRel.Tests
         [Fact]
         public void AHitKnocksBackSlashesFlashesAndFreezes()
         {
-            var prefab = RunScene.BuildHero();
-            Combat.HeroHurt(prefab);
-            RunScene.Play(prefab);
+            RunScene.Play(start: false);
+            Combat.HeroHurt(Hero.Instance.gameObject);
             Combat.Fx();
+            RunScene.Start();
             var hero = Hero.Instance;
             var ghoul = UnityEngine.Object.Instantiate(GameScenes.Mob("Ghoul", hp: 500f, damage: 5f).gameObject, new Vector3(6f, 0f), Quaternion.identity);
             var sprite = ghoul.GetComponent<ScarletFollower>().spriteRenderer;

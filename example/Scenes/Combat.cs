@@ -86,7 +86,7 @@ namespace GartaRel.Example
             return flash;
         }
 
-        /// <summary>The hero's hurt feedbacks (prefab): its body flashes and a hit taken freezes time for a moment.</summary>
+        /// <summary>The hero's hurt feedbacks: its body flashes and a hit taken freezes time for a moment.</summary>
         public static void HeroHurt(GameObject hero, float freeze = 0.08f)
         {
             var body = hero.transform.Find("Body").GetComponent<SpriteRenderer>();

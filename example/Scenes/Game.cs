@@ -75,7 +75,6 @@ namespace GartaRel.Example
             weapon.rarity = AlmeTro.Currency.Rarity.Common;
             var hero = RunScene.BuildHero(Hero.ToString(), Hero, RunScene.Kit("ninn-kit", weapon));
             hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
-            Combat.HeroHurt(hero);
             World.Scene<AffixHandler>("Affixes");
             World.Scene<ScarletSummonManager>("Summons");
             RunScene.BuildGameplayScene(hero, Hero);
@@ -84,6 +83,7 @@ namespace GartaRel.Example
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
+            Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
             Combat.Fx();
             Hud.Build();
             RunScene.BuildChestUi();
