@@ -68,8 +68,6 @@ namespace GartaRel.Example
         {
             var bolt = Skills.Bolt("Dagger");
             Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
-            Combat.HitEffects(bolt);
-            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             var weapon = Skills.Weapon("dagger", Skills.Prefab("daggerbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }),
                 bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true);
             weapon.rarity = AlmeTro.Currency.Rarity.Common;
@@ -83,6 +81,8 @@ namespace GartaRel.Example
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
+            Combat.HitEffects(bolt);   // the dagger's prefab
+            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
             Combat.Fx();
             Hud.Build();
