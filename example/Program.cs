@@ -2,8 +2,7 @@
 // objects they hold (example/Scenes), builds the persistent objects, loads the main menu and performs the player's
 // button presses and keys there (any key, Start, a hero, a map, Start) so that the menus themselves load the gameplay
 // scene; then it runs the player loop at a fixed step for the given game time, takes the first offer of each level-up,
-// walks to the chest and the smuggler on the map (Errands), passes each line read from standard input to the console,
-// ends the run from the pause screen and prints what happened, with the HUD, combat state and masteries every 10 s.
+// passes each line read from standard input to the console, ends the run from the pause screen and prints what happened.
 // `megatron` as the first argument runs the game's in-game test suite instead.
 using System;
 using System.Collections.Concurrent;
@@ -68,7 +67,7 @@ namespace GartaRel.Example
             log.WriteLine($"[run] scene {SceneManager.GetActiveScene().name}: {Hero.Instance?.name} spawned with {Hero.Instance?.Health.Attribute.Current} HP");
 
             var level = ScarletLevel.Instance.current;
-            var errands = new Errands(log);
+            var errands = new Errands(log);   // the walks to the chest and the smuggler; the HUD, combat and masteries every 10 s
             for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead; t += Step)
             {
                 while (typed.TryDequeue(out var line))

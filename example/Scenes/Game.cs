@@ -1,7 +1,6 @@
 // The game's scenes as the host holds them (Unity would load them from scene files): the persistent objects,
 // "Main Menu" (main menu, character menu with its tab bar, map menu), "Heroes" (the gameplay scene: the hero with
-// his weapon and its hit effects, the spawner and its mobs, the HUD, the level-up, chest, smuggler, results and pause
-// screens, a chest and the smuggler on the map, the masteries, the dev canvas and chambers) and "Selective UIs".
+// his weapon, the spawner and its mobs, the HUD's XP bar, the level-up, results and pause screens) and "Selective UIs".
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -81,6 +80,16 @@ namespace GartaRel.Example
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
+            Menus.Ui<ExitUIController>("exit", p =>
+            {
+                World.Set(p, "tab", "ingame");
+                p.buttons = new[] { "resume", "menu", "desktop" }.Select(b => Menus.Button(b, p.transform)).ToArray();
+                p.buttonImages = p.buttons.Select(b => b.gameObject.AddComponent<Image>()).ToArray();
+                p.activeButtonSprites = p.inactiveButtonSprites = p.buttons.Select(_ => Sprite.Create(null, default, default)).ToArray();
+                (p.resume, p.exitMenu, p.exitDesktop) = (p.buttons[0], p.buttons[1], p.buttons[2]);
+                RunScene.Wire(p);
+            });
+            // the hit effects, the HUD, the chest and smuggler on the map with their screens, masteries, dev canvas, chambers
             Combat.HitEffects(bolt);   // the dagger's prefab
             bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
@@ -95,15 +104,6 @@ namespace GartaRel.Example
             RunScreens.Chambers();
             RunScreens.DevPanel(ScarletDatabase.Instance.talents.Concat(Object.FindObjectOfType<GartaRel.Shuffler>().allRelics),
                 Object.FindObjectOfType<ScarletSpawner>().nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab).ToArray());
-            Menus.Ui<ExitUIController>("exit", p =>
-            {
-                World.Set(p, "tab", "ingame");
-                p.buttons = new[] { "resume", "menu", "desktop" }.Select(b => Menus.Button(b, p.transform)).ToArray();
-                p.buttonImages = p.buttons.Select(b => b.gameObject.AddComponent<Image>()).ToArray();
-                p.activeButtonSprites = p.inactiveButtonSprites = p.buttons.Select(_ => Sprite.Create(null, default, default)).ToArray();
-                (p.resume, p.exitMenu, p.exitDesktop) = (p.buttons[0], p.buttons[1], p.buttons[2]);
-                RunScene.Wire(p);
-            });
             _endRun = Tabs(inGame: true);
         }
 
