@@ -25,7 +25,7 @@ namespace GartaRel.Example
         public static PXButton HeroButton, MapButton;
         static PXButton _endRun;
         static LevelUPUIController _levelUp;
-        public static readonly Vector2 ChestAt = new Vector2(2.5f, 0f), SmugglerAt = new Vector2(-2.5f, 0f);
+        public static readonly Vector2 ChestAt = new Vector2(2.5f, 0f), SmugglerAt = new Vector2(0f, 2.5f);
 
         public static PXSpacialOrientation Keys => PXInputManager.Input;
 
