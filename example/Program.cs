@@ -72,8 +72,8 @@ namespace GartaRel.Example
             {
                 while (typed.TryDequeue(out var line))
                     if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
-                PlayerLoop.Step(Step);
                 errands.Step(Step);
+                PlayerLoop.Step(Step);
                 if (ScarletLevel.Instance.current != level)
                     log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
                 if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;

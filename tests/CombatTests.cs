@@ -139,7 +139,7 @@ namespace GartaRel.Tests
             World.None(_errors);
         }
 
-        // J09: the hero's sword hit (with the effects the start's weapons carry) pushes the start's ghoul away from the
+        // J09: the hero's sword hit (with the effects the start's weapons carry) pushes a ghoul (as the start's) away from the
         // hitbox, leaves a slash and an impact FX at the ghoul and flashes its sprite; a claw on the hero flashes the hero
         // and plays its freeze feedback: time slows, then resumes.
         [Fact]
@@ -150,7 +150,9 @@ namespace GartaRel.Tests
             Combat.Fx();
             RunScene.Start();
             var hero = Hero.Instance;
-            var ghoul = UnityEngine.Object.Instantiate(GameScenes.Mob("Ghoul", hp: 500f, damage: 5f).gameObject, new Vector3(6f, 0f), Quaternion.identity);
+            var prefab = World.MobPrefab("Ghoul", hp: 500f).gameObject;
+            Combat.HurtEffects(prefab, prefab.GetComponentInChildren<SpriteRenderer>());   // as the start's scene gives its mobs
+            var ghoul = UnityEngine.Object.Instantiate(prefab, new Vector3(6f, 0f), Quaternion.identity);
             var sprite = ghoul.GetComponent<ScarletFollower>().spriteRenderer;
             var flash = ghoul.GetComponent<Flash>().flashMaterial;
             var sword = Combat.Weapon(hero.Health, 10f, new Vector2(20f, 0f));

@@ -326,7 +326,7 @@ namespace GartaRel.Tests
             var xp = RunScene.BuildXpBar();
             Hud.Build();
             var masteries = Masteries.Build();
-            Masteries.Loyalties(masteries);
+            Masteries.Join(masteries);
             var panel = Get<List<GartaRel.UI.MasteryUISet>>(Masteries.Panel(masteries.Keys), "loyaltyList");
             var (hud, ultimate) = (UnityEngine.Object.FindObjectOfType<HPUIController>(), UnityEngine.Object.FindObjectOfType<UltimateUIController>());
             var slots = UnityEngine.Object.FindObjectOfType<WeaponUIController>().weapons;

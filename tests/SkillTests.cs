@@ -285,7 +285,7 @@ namespace GartaRel.Tests
             Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
             var hero = World.Hero();
             hero.Stats.GetFloatStat(stat).AddModifier(new AttributeModifier(value, "test", type: AttributeType.Flat));
-            Masteries.Loyalties(Masteries.Build());
+            Masteries.Join(Masteries.Build());
             World.Scene<ScarletTracker>("Tracker");
             return (hero, Skills.Enemy(new Vector2(1f, 0f)));
         }

@@ -89,7 +89,8 @@ namespace GartaRel.Example
                 (p.resume, p.exitMenu, p.exitDesktop) = (p.buttons[0], p.buttons[1], p.buttons[2]);
                 RunScene.Wire(p);
             });
-            // the hit effects, the HUD, the chest and smuggler on the map with their screens, masteries, dev canvas, chambers
+            // the hit effects, the HUD, the chest and smuggler on the map with their screens, masteries, chambers, the mobs'
+            // hurt effects, the dev canvas
             Combat.HitEffects(bolt);   // the dagger's prefab
             bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
@@ -99,16 +100,17 @@ namespace GartaRel.Example
             RunScene.Chest(ChestAt);
             RunScreens.SmugglerAt(SmugglerAt);
             var masteries = Masteries.Build();
-            Masteries.Loyalties(masteries);
+            Masteries.Join(masteries);
             Masteries.Panel(masteries.Keys);
             RunScreens.Chambers();
-            RunScreens.DevPanel(ScarletDatabase.Instance.talents.Concat(Object.FindObjectOfType<GartaRel.Shuffler>().allRelics),
-                Object.FindObjectOfType<ScarletSpawner>().nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab).ToArray());
+            var mobs = Object.FindObjectOfType<ScarletSpawner>().nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab).Distinct().ToArray();
+            foreach (var mob in mobs) Combat.HurtEffects(mob, mob.GetComponentInChildren<SpriteRenderer>());
+            RunScreens.DevPanel(ScarletDatabase.Instance.talents.Concat(Object.FindObjectOfType<GartaRel.Shuffler>().allRelics), mobs);
             _endRun = Tabs(inGame: true);
         }
 
         /// <summary>A mob prefab whose body hurts the hero it touches (a hitbox keyed on the hero's hurtbox).</summary>
-        public static Enemy Mob(string name, float hp, float damage)
+        static Enemy Mob(string name, float hp, float damage)
         {
             var mob = World.MobPrefab(name, hp: hp, stats: ("MoveSpeed", 120f));
             mob.GetComponent<ScarletLoot>()._lootConfig.xp = RunScene.Drops(100f, RunScene.Orb(CurrencyType.XP).gameObject, 2);
@@ -123,7 +125,6 @@ namespace GartaRel.Example
             Keyed(hitbox, "hero");
             hitbox.afterHitHurtboxToleranceTime = 1f;
             mob.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
-            Combat.HurtEffects(mob.gameObject, mob.GetComponent<ScarletFollower>().spriteRenderer);
             return mob;
         }
 

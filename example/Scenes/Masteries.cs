@@ -63,9 +63,19 @@ namespace GartaRel.Example
             };
         }
 
-        /// <summary>The loyalty system: one loyalty per class, with its mastery; a weapon of the class makes it active.</summary>
-        public static LoyaltySystem Loyalties(Dictionary<TalentSubtype, Mastery> masteries) => World.Scene<LoyaltySystem>("Loyalty", l =>
-            l.Loyalties.AddRange(masteries.Select(m => new Loyalty { type = m.Key, Mastery = m.Value })));
+        /// <summary>The loyalty system (the scene's, else a new one): each class's loyalty holds its mastery; a weapon of the
+        /// class makes it active. The loyalties' mission NPCs are the world's.</summary>
+        public static LoyaltySystem Join(Dictionary<TalentSubtype, Mastery> masteries)
+        {
+            var system = LoyaltySystem.Instance != null ? LoyaltySystem.Instance : World.Scene<LoyaltySystem>("Loyalties");
+            foreach (var (type, mastery) in masteries)
+            {
+                var loyalty = system.Loyalties.FirstOrDefault(l => l.type == type);
+                if (loyalty == null) system.Loyalties.Add(loyalty = new Loyalty { type = type });
+                loyalty.Mastery = mastery;
+            }
+            return system;
+        }
 
         /// <summary>The HUD's mastery panel: a container per class where the active classes' mastery and talents show.</summary>
         public static MasteryUIController Panel(IEnumerable<TalentSubtype> classes) => Menus.Scene<MasteryUIController>("Masteries", p =>
