@@ -81,10 +81,12 @@ namespace GartaRel.Example
 
             var world = new WorldLog(log);
             var level = ScarletLevel.Instance.current;
+            var errands = new Errands(log);   // the walks to the chest and the smuggler; the HUD, combat and masteries every 10 s
             for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead; t += Step)
             {
                 while (typed.TryDequeue(out var line))
                     if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
+                errands.Step(Step);
                 PlayerLoop.Step(Step);
                 world.Watch();
                 if (ScarletLevel.Instance.current != level)
@@ -96,6 +98,7 @@ namespace GartaRel.Example
                     report += 10f;
                     log.WriteLine($"[run] {Time.time:0.0} s: HP {Hero.Instance.Health.Attribute.Current:0}, kills {GameManager.Instance.Kills}, " +
                                   $"XP {ScarletLevel.Instance.currentXp}, level {ScarletLevel.Instance.current}, talents {Hero.Instance.TalentProxy.talents.Count}");
+                    log.WriteLine(errands.Report());
                 }
             }
 

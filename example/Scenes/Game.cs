@@ -27,6 +27,7 @@ namespace GartaRel.Example
         public static PXButton MapButton;
         static PXButton _endRun;
         static LevelUPUIController _levelUp;
+        public static readonly Vector2 ChestAt = new Vector2(2.5f, 0f), SmugglerAt = new Vector2(0f, 2.5f);
 
         public static PXSpacialOrientation Keys => PXInputManager.Input;
 
@@ -106,6 +107,23 @@ namespace GartaRel.Example
                 (p.resume, p.exitMenu, p.exitDesktop) = (p.buttons[0], p.buttons[1], p.buttons[2]);
                 RunScene.Wire(p);
             });
+            // the hit effects, the HUD, the chest and smuggler on the map with their screens, masteries, chambers, the mobs'
+            // hurt effects, the dev canvas
+            Combat.HitEffects(bolt);   // the dagger's prefab
+            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
+            Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
+            Combat.Fx();
+            Hud.Build();
+            RunScene.BuildChestUi();
+            RunScene.Chest(ChestAt);
+            RunScreens.SmugglerAt(SmugglerAt);
+            var masteries = Masteries.Build();
+            Masteries.Join(masteries);
+            Masteries.Panel(masteries.Keys);
+            RunScreens.Chambers();
+            var mobs = Object.FindObjectOfType<ScarletSpawner>().nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab).Distinct().ToArray();
+            foreach (var mob in mobs) Combat.HurtEffects(mob, mob.GetComponentInChildren<SpriteRenderer>());
+            RunScreens.DevPanel(ScarletDatabase.Instance.talents.Concat(Object.FindObjectOfType<GartaRel.Shuffler>().allRelics), mobs);
             _endRun = Tabs(inGame: true);
         }
 
