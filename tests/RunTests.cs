@@ -478,6 +478,7 @@ namespace GartaRel.Tests
         public void ChestOpensDropsAndConfirmGivesThem()
         {
             var game = Play(start: false);
+            World.Pointers();
             var chest = BuildChestUi();
             Start();
             Shuffler.Instance.allRelics.Add(Weapon("axe"));

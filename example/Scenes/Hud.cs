@@ -51,22 +51,11 @@ namespace GartaRel.Example
                 }, w.transform)).ToList(), canvas);
             Menus.Scene<BuffUIController>("Buffs", b =>
             {
-                World.Set(b, "buffPrefab", Viewer<BuffViewer>("Buff", "talent"));
+                World.Set(b, "buffPrefab", Screens.Prefab<BuffViewer>("Buff", "talent"));
                 World.Set(b, "buffContainer", b.transform);
             }, canvas);
             Menus.Text("hunterPoints", canvas).gameObject.AddComponent<GartaRel.HunterPointsTextView>();
             return canvas.gameObject;
-        }
-
-        /// <summary>A viewer prefab whose UI parts RunScene.Wire fills; the field `data` (set at run time) stays empty.</summary>
-        public static T Viewer<T>(string name, string data = null) where T : Component
-        {
-            var viewer = PlayerLoop.CreatePrefab(name, typeof(RectTransform), typeof(T)).GetComponent<T>();
-            var type = data == null ? null : typeof(T).GetField(data).FieldType;
-            if (data != null) World.Set(viewer, data, PlayerLoop.CreatePrefab("unset", type).GetComponent(type));
-            RunScene.Wire(viewer);
-            if (data != null) World.Set(viewer, data, null);
-            return viewer;
         }
     }
 }

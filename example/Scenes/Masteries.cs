@@ -80,8 +80,8 @@ namespace GartaRel.Example
         /// <summary>The HUD's mastery panel: a container per class where the active classes' mastery and talents show.</summary>
         public static MasteryUIController Panel(IEnumerable<TalentSubtype> classes) => Menus.Scene<MasteryUIController>("Masteries", p =>
         {
-            World.Set(p, "masteryViewerPrefab", Hud.Viewer<MasteryViewer>("MasteryViewer"));
-            World.Set(p, "talentViewerPrefab", Hud.Viewer<InGameTalentViewer>("TalentViewer", "talent"));
+            World.Set(p, "masteryViewerPrefab", Screens.Prefab<MasteryViewer>("MasteryViewer"));
+            World.Set(p, "talentViewerPrefab", Screens.Prefab<InGameTalentViewer>("TalentViewer", "talent"));
             World.Set(p, "main", Menus.Scene<PXLayout>("main", null, p.transform));
             World.Set(p, "container", p.transform);
             World.Set(p, "loyaltyList", classes.Select(c => new MasteryUISet

@@ -273,10 +273,9 @@ namespace GartaRel.Example
             });
         }
 
-        /// <summary>The chest screen (UIManager id "chest") with five drop cards, and the off-screen pointers chests add.</summary>
+        /// <summary>The chest screen (UIManager id "chest") with five drop cards; chests add off-screen pointers (World.Pointers).</summary>
         public static ChestUIController BuildChestUi()
         {
-            World.Pointers();
             return Menus.Ui<ChestUIController>("chest", ui =>
             {
                 Wire(ui);
