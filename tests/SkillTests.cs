@@ -196,13 +196,10 @@ namespace GartaRel.Tests
             Assert.Equal(460f, enemy.Hp());
         }
 
-        // Weapons: the hero at rest with GameAssets (the weapon slots AddTalent checks).
-        static NonRegularSkill Level(float damage, float cd = 0f, SkillData data = null, string text = "", string d = "") =>
-            new NonRegularSkill { damage = damage, cd = cd, skillData = data, baseDescription = text, variables = new List<DescriptionVariable> { new DescriptionVariable { value = d } } };
-
+        // Weapons: the hero at rest with GameAssets (the weapon slots AddTalent checks); the weapons from the catalogue.
         static Hero Armed()
         {
-            World.Scene<GameAssets>("Assets", g => g.maxWeaponsCount = 4);
+            RunScene.Assets();
             return World.Hero();
         }
 
@@ -210,9 +207,8 @@ namespace GartaRel.Tests
         public void AWeaponCastsItsSkillTheWayTheHeroFacesOnEachBasicAttack()
         {
             var hero = Armed();
-            var bolt = Skills.Bolt();
-            var weapon = Skills.Weapon("firestaff", Skills.Prefab("staffbolt", Shot(), bolt, damage: 10f, cooldown: 0.5f), w => w.castOnPlayerBasicAttack = true);
-            hero.TalentProxy.Give(weapon);
+            var bolt = TalentCatalogue.Shot("firestaff");
+            hero.TalentProxy.Give(TalentCatalogue.Get("firestaff"));
             Run(0.02f);
 
             MessageDispatcher.SendMessage("PlayerBasicAttack");
@@ -231,9 +227,8 @@ namespace GartaRel.Tests
         {
             Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
             var hero = Armed();
-            var bolt = Skills.Bolt();
-            var weapon = Skills.Weapon("firestaff", Skills.Prefab("staffbolt", Shot(), bolt, damage: 10f), w => w.castOnPlayerBasicAttack = true,
-                Level(10f, text: "Shoots a bolt."), Level(25f, data: Shot(), text: "Bolts deal {d}.", d: "25"), Level(40f, data: Shot(), text: "Bolts deal {d}.", d: "40"));
+            var bolt = TalentCatalogue.Shot("firestaff");
+            var weapon = TalentCatalogue.Get("firestaff");
             Assert.Equal("Bolts deal 25.", weapon.GetDescription(1));
 
             var held = hero.TalentProxy.Give(weapon);
@@ -250,14 +245,13 @@ namespace GartaRel.Tests
         {
             var hero = Armed();
             hero.Stats.GetFloatStat("SpellAcceleration").AddModifier(new AttributeModifier(50f, "test", type: AttributeType.Flat));
-            var bolt = Skills.Bolt();
-            var weapon = Skills.Weapon("bible", Skills.Prefab("page", Shot(0f), bolt), w => { w.autoCastByCd = true; w.usesCDR = true; }, Level(10f, cd: 4f));
-            hero.TalentProxy.Give(weapon);
+            var page = TalentCatalogue.Shot("bible");
+            hero.TalentProxy.Give(TalentCatalogue.Get("bible"));
 
             Run(3.9f);
-            Assert.Empty(Skills.Spawned(bolt));
+            Assert.Empty(Skills.Spawned(page));
             Run(5.2f);
-            Assert.Equal(3, Skills.Spawned(bolt).Count);
+            Assert.Equal(3, Skills.Spawned(page).Count);
         }
 
         [Fact]
@@ -267,11 +261,8 @@ namespace GartaRel.Tests
             World.Scene<ScarletTracker>("Tracker");
             var enemy = Skills.Enemy(new Vector2(3f, 2f));
             enemy.GetComponent<Health>().managedDeath = false;
-            var burst = Skills.Area(1f, "Burst");
-            var weapon = Skills.Weapon("soulburst", Skills.Prefab("burst", Skills.Data<AOEData>(d => d.duration = 1f), burst), w => { w.castTriggedByTalent = true; w.aim = AimType.DeathPoint; });
-            weapon.trigger = TriggerType.OnDeath;
-            weapon.hook = LifeCycleHook.OnComplete;
-            hero.TalentProxy.Give(weapon);
+            var burst = TalentCatalogue.Shot("soulburst");
+            hero.TalentProxy.Give(TalentCatalogue.Get("soulburst"));
             Talents.Wire();
 
             Talents.Weapon(hero.TalentProxy, 600f).Hit(enemy);
@@ -315,7 +306,7 @@ namespace GartaRel.Tests
         public void BleedingBleedsWhatASmithWeaponHitsWithMoreStacksPerFaith()
         {
             var (hero, enemy) = MasteryRun("Faith", 10f);
-            var bleed = Talents.Prefab("bleeding");
+            var bleed = TalentCatalogue.Get("bleeding");
             Mastery(typeof(Bleeding), ("bleedTalent", bleed.gameObject), ("baseChanceToActivate", 100f), ("faithScaling", new MasteryScaling { unit = 5, perUnitIncrease = 1f }));
             var heard = World.Listen("MasteryActivated");
 
@@ -330,9 +321,9 @@ namespace GartaRel.Tests
         public void FrostfireBurnLengthensTheFreezeOfWhatAnElementalistHitsAndTellsItsScaledChance()
         {
             var (hero, enemy) = MasteryRun("Perseverance", 10f);
-            var freeze = enemy.Give(Talents.Prefab("freeze"));
+            var freeze = enemy.Give(TalentCatalogue.Get("freeze"));
             freeze.time = 3f;
-            var frostfire = Mastery(typeof(FrostfireBurn), ("frostfireTalent", Talents.Prefab("frostfire").gameObject), ("baseChanceToActivate", 100f),
+            var frostfire = Mastery(typeof(FrostfireBurn), ("frostfireTalent", TalentCatalogue.Get("frostfire").gameObject), ("baseChanceToActivate", 100f),
                 ("perseveranceScaling", new MasteryScaling { unit = 5, perUnitIncrease = 5f }), ("description", "Chance: {curPers}"));
             Run(1.1f);
 
@@ -347,10 +338,9 @@ namespace GartaRel.Tests
         public void TheAlchemicalMirrorSpendsAChargeToRepeatAnotherMasterysActivation()
         {
             var (hero, enemy) = MasteryRun("Faith", 0f);
-            var bleed = Talents.Prefab("bleeding");
-            Mastery(typeof(Bleeding), ("bleedTalent", bleed.gameObject), ("baseChanceToActivate", 100f));
+            Mastery(typeof(Bleeding), ("bleedTalent", TalentCatalogue.Get("bleeding").gameObject), ("baseChanceToActivate", 100f));
             var mirror = Mastery(typeof(Bleeding).Assembly.GetType("GartaRel.Masteries.AlchemicalMirror"), ("charges", 1),
-                ("hitbox", new GameObject("MirrorShard").AddComponent<Hitbox>()), ("buffTalent", Talents.Prefab("alchemicalmirrorbuffviewer").gameObject));
+                ("hitbox", new GameObject("MirrorShard").AddComponent<Hitbox>()), ("buffTalent", TalentCatalogue.Get("alchemicalmirrorbuffviewer").gameObject));
 
             Strike(hero, HitboxFaction.Smith, enemy);
             Run(0.6f);

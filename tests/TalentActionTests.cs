@@ -24,13 +24,7 @@ namespace GartaRel.Tests
         // The gameplay scene's services the actions call: damage numbers, damage tally, healing, summons, curses.
         static void Services()
         {
-            World.Scene<GameAssets>("GameAssets", a =>
-            {
-                a.enabled = false;
-                a.damagePrefabs = new[] { PlayerLoop.CreatePrefab("DamageNumber") };
-                a.healPrefab = PlayerLoop.CreatePrefab("HealNumber");
-                a.shellPrefab = PlayerLoop.CreatePrefab("ShellNumber");
-            });
+            RunScene.Assets();
             new GameObject("Tracker").AddComponent<ScarletTracker>();
             new GameObject("Ambulance").AddComponent<Ambulance>();
             new GameObject("DamageMeter").AddComponent<AlmeTro.Responses.DamageMeterQueue>();
@@ -46,32 +40,16 @@ namespace GartaRel.Tests
             return hero;
         }
 
-        // An ally summoned next to the hero (ScarletSummonManager.AddSummon), built like its prefab, its follower idle.
+        // An ally summoned next to the hero (ScarletSummonManager.AddSummon) from its prefab, its follower idle.
         static TOSTalentProxy Summon(string intlID, float hp = 200f)
         {
-            var go = new GameObject(intlID);
-            go.SetActive(false);
-            var stats = go.AddComponent<Stats>();
-            foreach (var s in Talents.CombatStats) stats.inspectorStats.Add(new FloatStat(s, 0f));
-            stats.inspectorStats.Add(new FloatStat("MoveSpeed", 100f));
-            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-            go.AddComponent<Animator>();
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<Hurtbox>();
-            var health = go.AddComponent<Health>();
-            health.baseValue = hp;
-            health.managedDeath = false;
-            var proxy = go.AddComponent<TOSTalentProxy>();
-            var ally = go.AddComponent<Ally>();
-            ally.intlID = intlID;
-            ally.type = AllyType.Summon;
-            go.SetActive(true);
+            var ally = Object.Instantiate(World.AllyPrefab(intlID, hp: hp));
             ally.follower.moveMode = false;
             ScarletSummonManager.Instance.AddSummon(ally);
-            return proxy;
+            return ally.GetComponent<TOSTalentProxy>();
         }
 
-        static Talent Scaled(Talent prefab, params int[] scaling) { prefab.scaling = new List<int>(scaling); return prefab; }
+        static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
         // J14: an OnHit talent raises the damage of the hero's hit before the enemy takes it.
         [Fact]
@@ -79,9 +57,7 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Talents.Owner("Enemy");
-            var fury = Talents.Prefab("fury", TriggerType.OnHit);
-            fury.AddAction<DamageModifierAction>(a => { a.value = 50f; a.type = AttributeType.Percentage; });
-            hero.Give(fury);
+            hero.Give(Prefab("fury"));
             Talents.Wire();
 
             Talents.Weapon(hero, 20f).Hit(enemy);
@@ -98,22 +74,13 @@ namespace GartaRel.Tests
             var hero = Hero().TalentProxy;
             var enemy = Talents.Owner("Enemy");
             var bloodmancer = Summon("bloodmancer");
-            var extra = Talents.Prefab("sharpedge", TriggerType.OnHit);
-            extra.AddAction<DamageExtraAction>(a => a.value = 15f);
-            var brothers = Talents.Prefab("brothersinblood", TriggerType.OnHit);
-            brothers.AddAction<BrothersInBlood>(a =>
-            {
-                a.drainedPercentage = 10f;
-                a.hitbox = a.gameObject.AddComponent<Hitbox>();
-                a.hitbox.alias = "brothersinblood";
-            });
-            hero.Give(extra);
+            hero.Give(Prefab("sharpedge"));
             Talents.Wire();
 
             Talents.Weapon(hero, 20f).Hit(enemy);
             Assert.Equal(500f - 20f - 15f, HP(enemy));
 
-            hero.Give(brothers);
+            hero.Give(Prefab("brothersinblood"));
             Talents.Wire();
             Talents.Weapon(hero, 20f, "axe").Hit(enemy);
             // 20 + 15 extra, and (20 + level value 1) x 20 HP drained / 100 = 4.2 from the ally's blood
@@ -132,23 +99,12 @@ namespace GartaRel.Tests
             Summon("skeleton");
             Summon("skeleton");
             var enemy = Talents.Owner("Enemy");
-            enemy.Give(Talents.Prefab("bleed"));
-            enemy.Give(Talents.Prefab("bleed"));
-            enemy.Give(Talents.Prefab("ward"));
+            enemy.Give(Prefab("bleed"));
+            enemy.Give(Prefab("bleed"));
+            enemy.Give(Prefab("ward"));
             hero.Health.RemoveHealth(250f);
             hero.Stats.GetFloatStat("Faith").SetBase(25f);
-            var bonuses = Talents.Prefab("bonuses", TriggerType.OnHit);
-            bonuses.AddAction<BOHDamageModAction>(a => { a.healthCheckType = HealthCheckType.Lost; a.healthAmount = 10f; a.damageIncreaseValue = 2f; });
-            bonuses.AddAction<CurseDamageModifier>(a => a.value = 1f);
-            bonuses.AddAction<AlliesDamageModifierAction>(a => a.value = 4f);
-            bonuses.AddAction<BasedOnStacksDamageModifier>(a => { a.talentID = "bleed"; a.value = 5f; });
-            bonuses.AddAction<LoyaltyDamageModifier>(a => { a.targetStat = ExistingStats.Faith; a.loyaltyAmount = 10; a.increase = 2f; });
-            bonuses.AddAction<RemoveTalentAction>(a => { a.talentToRemove = "ward"; a.checkTarget = true; });
-            var accord = Scaled(Talents.Prefab("darkaccord", TriggerType.OnHit), 50);
-            accord.AddAction<DarkAccord>();
-            hero.TalentProxy.Give(bonuses);
-            hero.TalentProxy.Give(accord);
-            hero.TalentProxy.Give(Scaled(Talents.Prefab("powerbargain"), 100));
+            foreach (var id in new[] { "bonuses", "darkaccord", "powerbargain" }) hero.TalentProxy.Give(Prefab(id));
             Talents.Wire();
 
             Talents.Weapon(hero.TalentProxy, 20f).Hit(enemy);
@@ -170,23 +126,8 @@ namespace GartaRel.Tests
             squire.GetComponent<Health>().RemoveHealth(50f);
             hero.Stats.GetFloatStat("Faith").SetBase(20f);
             var enemy = Talents.Owner("Enemy");
-            var thorns = Scaled(Talents.Prefab("thorns", TriggerType.OnTakeDamage, from: ActionPointOfView.Target), 50);
-            thorns.AddAction<RetaliationAction>(a => a.canScale = true);
-            thorns.AddAction<TemplarCoreAction>(a =>
-            {
-                a.hitbox = a.gameObject.AddComponent<Hitbox>();
-                a.hitbox.alias = "templarcore";
-                a.faith = ExistingStats.Faith;
-                a.perseverance = ExistingStats.Perseverance;
-                a.baseRetaliateAmount = 50f;
-                a.perFaithPointIncrease = 10f;
-                a.faithDmgIncrement = 10f;
-                a.perChanceIncrease = 10f;
-            });
-            var ties = Scaled(Talents.Prefab("divineties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target), 25);
-            ties.AddAction<DivineTies>();
-            hero.TalentProxy.Give(thorns);
-            hero.TalentProxy.Give(ties);
+            hero.TalentProxy.Give(Prefab("thorns"));
+            hero.TalentProxy.Give(Prefab("divineties"));
             Talents.Wire();
 
             Talents.Weapon(enemy, 40f).Hit(hero);
@@ -206,15 +147,8 @@ namespace GartaRel.Tests
             var owner = Talents.Owner("Hero");
             var stats = owner.GetComponent<Stats>();
             stats.GetFloatStat("MagicPower").SetBase(50f);
-            var prefab = Scaled(Talents.Prefab("arcanemight"), 20, 40);
-            prefab.AddAction<ConvertStatsAction>(a =>
-            {
-                a.canScale = a.talentScale = a.remove = true;
-                a.compareStat = ExistingStats.MagicPower;
-                a.targetStat = ExistingStats.PhysicalPower;
-            });
 
-            var talent = owner.Give(prefab);
+            var talent = owner.Give(Prefab("arcanemight"));
             Assert.Equal(10f, stats.GetFloatStat("PhysicalPower").Current);
             talent.LevelUp();
             Assert.Equal(20f, stats.GetFloatStat("PhysicalPower").Current);
@@ -231,26 +165,7 @@ namespace GartaRel.Tests
             var hero = Hero();
             var enemy = Talents.Owner("Enemy");
             var armor = hero.Stats.GetFloatStat("Armor");
-            var bulwark = Talents.Prefab("bulwark", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnComplete, from: ActionPointOfView.Target);
-            bulwark.AddAction<BOHStatModAction>(a =>
-            {
-                a.checkType = AlmeTro.RPG.CheckType.Lost;
-                a.lostHealthAmount = 10f;
-                a.statModifyValue = 2f;
-                a.targetStat = ExistingStats.Armor;
-                a.targetStat2 = ExistingStats.None;
-            });
-            var limiar = Scaled(Talents.Prefab("limiar"), 1, 2);
-            limiar.AddAction<LimiarStatBuffAction>(a =>
-            {
-                a.canScale = a.remove = true;
-                a.baseStat = ExistingStats.PhysicalPower;
-                a.threshold = 20f;
-                a.type = AttributeType.Percentage;
-            });
-            var glass = Talents.Prefab("glasscannon");
-            glass.AddAction<GlassCannon>(a => a.value = 50f);
-            var held = hero.TalentProxy.Give(bulwark);
+            var held = hero.TalentProxy.Give(Prefab("bulwark"));
             Talents.Wire();
             var claw = Talents.Weapon(enemy, 100f);
             claw.afterHitHurtboxToleranceTime = 0f;
@@ -264,12 +179,12 @@ namespace GartaRel.Tests
             Assert.Equal(0f, armor.Current);
 
             hero.Stats.GetFloatStat("PhysicalPower").SetBase(30f);
-            var limiarHeld = hero.TalentProxy.Give(limiar);
+            var limiarHeld = hero.TalentProxy.Give(Prefab("limiar"));
             Assert.Equal(750f, hero.Health.Attribute.Max);  // (30 - 20) / 20 = 50 steps x 1 %
             limiarHeld.LevelUp();
             Assert.Equal(1000f, hero.Health.Attribute.Max);
             limiarHeld.Dispose();
-            hero.TalentProxy.Give(glass);
+            hero.TalentProxy.Give(Prefab("glasscannon"));
             Assert.Equal(250f, hero.Health.Attribute.Max);
             World.None(errors);
         }
@@ -285,16 +200,8 @@ namespace GartaRel.Tests
             hero.Stats.GetFloatStat("Armor").SetBase(30f);
             hero.Stats.GetFloatStat("PhysicalPower").SetBase(10f);
             hero.special = 10f;
-            var kit = Scaled(Talents.Prefab("nightkit"), 3);
-            kit.AddAction<DashBonusAction>();
-            kit.AddAction<BatModeAction>(a => { a.SpeedScale[0] = 20f; a.TimeScale[0] = 5f; });
-            kit.AddAction<BatImprovementAction>(a => { a.SpeedScale[0] = 10f; a.TimeScale[0] = 1f; });
-            kit.AddAction<SpecialModifierAction>(a => { a.value = 15f; a.effectType = EffectType.Increase; });
-            kit.AddAction<ShadowsReinforcementAction>();
-            kit.AddAction<DarkLinkAction>();
-            kit.AddAction<LustSinPage>();
 
-            hero.TalentProxy.Give(kit);
+            hero.TalentProxy.Give(Prefab("nightkit"));
 
             Assert.Equal(3f, controller.DashBonus);
             Assert.True(controller.HasBatMode);
@@ -314,9 +221,7 @@ namespace GartaRel.Tests
             var hero = Hero();
             var enemy = Talents.Owner("Enemy");
             hero.Health.RemoveHealth(200f);
-            var drain = Talents.Prefab("vampirism", TriggerType.OnHit);
-            drain.AddAction<DrainAction>(a => { a.percentageValue = true; a.drainValue = 25f; });
-            hero.TalentProxy.Give(drain);
+            hero.TalentProxy.Give(Prefab("vampirism"));
             Talents.Wire();
             var echoes = World.Listen("drainecho");
 
@@ -333,14 +238,8 @@ namespace GartaRel.Tests
         {
             var hero = Hero();
             var enemy = Talents.Owner("Enemy");
-            var skin = Scaled(Talents.Prefab("secondskin", TriggerType.OnTakeDamage, from: ActionPointOfView.Target), 20);
-            skin.AddAction<HealOnDamageAction>(a => { a.canScale = true; a.delayedTime = 0.5f; });
-            var feast = Talents.Prefab("feast", TriggerType.OnDeath);
-            feast.AddAction<KillCountHealthAction>(a => { a.killCount = 2; a.value = 50f; a.modify = HealthModifierAction.ModifierType.Max; });
-            var vigor = Talents.Prefab("vigor");
-            vigor.AddAction<HealthModifierAction>(a => { a.value = 20f; a.type = AttributeType.Percentage; a.fillHp = true; });
-            hero.TalentProxy.Give(skin);
-            hero.TalentProxy.Give(feast);
+            hero.TalentProxy.Give(Prefab("secondskin"));
+            hero.TalentProxy.Give(Prefab("feast"));
             Talents.Wire();
 
             Talents.Weapon(enemy, 50f).Hit(hero);
@@ -359,7 +258,7 @@ namespace GartaRel.Tests
             }
             Assert.Equal(510f, HP(hero));
 
-            hero.TalentProxy.Give(vigor);
+            hero.TalentProxy.Give(Prefab("vigor"));
             Assert.Equal(660f, hero.Health.Attribute.Max);
             Assert.Equal(660f, HP(hero));
             World.None(errors);
@@ -374,21 +273,10 @@ namespace GartaRel.Tests
             var squire = Summon("squire");
             var enemy = Talents.Owner("Enemy");
             enemy.GetComponent<Health>().AddShell(100f, 10f, "ward");
-            var share = Scaled(Talents.Prefab("sharedward", TriggerType.OnShell, hook: LifeCycleHook.OnPublish), 50);
-            share.AddAction<ReplicateHealShellOnAllies>();
-            var bonus = Talents.Prefab("thickskin");
-            bonus.AddAction<ShellBonusAction>(a => a.value = 50f);
-            var gain = Talents.Prefab("aegis");
-            gain.AddAction<GainShellAction>(a => { a.shellGain = 20f; a.basedOnHealth = true; a.duration = 5f; });
-            var onHit = Scaled(Talents.Prefab("bloodshield", TriggerType.OnHit), 25);
-            onHit.AddAction<ShellWithDamageAction>(a => { a.canScale = true; a.duration = 5f; });
-            onHit.AddAction<RemoveShellAction>();
-            hero.TalentProxy.Give(share);
-            hero.TalentProxy.Give(bonus);
-            hero.TalentProxy.Give(onHit);
+            foreach (var id in new[] { "sharedward", "thickskin", "bloodshield" }) hero.TalentProxy.Give(Prefab(id));
             Talents.Wire();
 
-            hero.TalentProxy.Give(gain);
+            hero.TalentProxy.Give(Prefab("aegis"));
             Assert.Equal(150f, hero.Health.Shell);
             Assert.Equal(75f, squire.GetComponent<Health>().Shell);
 
@@ -410,21 +298,11 @@ namespace GartaRel.Tests
             var hero = Hero();
             new GameObject("Loyalty").AddComponent<GartaRel.Talents.LoyaltySystem>().enabled = false;
             var enemy = Talents.Owner("Enemy");
-            var burn = Talents.Prefab("burn");
-            burn.AddAction<DamageOverTimeAction>(a =>
-            {
-                a.hitbox = a.gameObject.AddComponent<Hitbox>();
-                a.hitbox.alias = "burn";
-                a.totalDamage = 30f;
-                a.duration = 3f;
-            });
-            var shot = Talents.Prefab("adrenaline");
-            shot.AddAction<AdrenalineShot>(a => a.decayTime = 4f);
             Talents.Wire();
             hero.Health.RemoveHealth(400f);
 
-            var burning = enemy.Give(burn, hero.gameObject);
-            var pumped = hero.TalentProxy.Give(shot);
+            var burning = enemy.Give(Prefab("burn"), hero.gameObject);
+            var pumped = hero.TalentProxy.Give(Prefab("adrenaline"));
             Assert.Equal(400f, HP(hero));              // filled to 500, then 100 of the 400 decays each second
             PlayerLoop.Run(1.5f, 0.1f);
             Assert.Equal(480f, HP(enemy));             // ticks of 10 at 0 s and 1 s
@@ -447,25 +325,18 @@ namespace GartaRel.Tests
             var weak = Summon("squire");
             var skeleton = Summon("skeletonAlly");
             weak.GetComponent<Health>().RemoveHealth(150f);
-            var toll = Talents.Prefab("bloodtoll");
-            toll.AddAction<RemoveHealth>(a => { a.value = 100f; a.modify = RemoveHealth.RemoveModifierType.Max; });
-            toll.AddAction<ReduceHealingAction>(a => a.amount = 50f);
-            var purpose = Scaled(Talents.Prefab("darkpurpose"), 40);
-            purpose.AddAction<DarkPurposeAction>();
-            var dismiss = Talents.Prefab("dismiss");
-            dismiss.AddAction<Game.Scripts.RemoveSkeletons>();
 
-            var held = hero.TalentProxy.Give(toll);
+            var held = hero.TalentProxy.Give(Prefab("bloodtoll"));
             Assert.Equal(400f, hero.Health.Attribute.Max);
             hero.Health.RemoveHealth(300f);
-            hero.TalentProxy.Give(purpose);              // heals 40 % of 400, halved
+            hero.TalentProxy.Give(Prefab("darkpurpose"));              // heals 40 % of 400, halved
             Assert.True(weak.GetComponent<Health>().isDead);
             Assert.Equal(280f, HP(hero));
             held.Dispose();
             Ambulance.Instance.DealHealing(100f, "potion", hero.gameObject, hero.gameObject);
             Assert.Equal(380f, HP(hero));
 
-            hero.TalentProxy.Give(dismiss);
+            hero.TalentProxy.Give(Prefab("dismiss"));
             Assert.True(skeleton.GetComponent<Health>().isDead);
             World.None(errors);
         }

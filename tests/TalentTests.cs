@@ -19,16 +19,10 @@ namespace GartaRel.Tests
         readonly List<string> errors;
         public TalentTests() => errors = World.Errors();
 
-        // a private [SerializeField] set as the inspector does
-        static void Inspect(object o, string field, object value) =>
-            o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(o, value);
+        static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
-        // the talent's action: an echo named after it; returns how many times it acted
-        static System.Func<int> Echoes(Talent prefab)
-        {
-            prefab.AddAction<EchoAction>(a => a.eventName = prefab.id);
-            return Counter(prefab.id);
-        }
+        // how many times the talent's echo (a message named after it) was heard
+        static System.Func<int> Echoes(Talent prefab) => Counter(prefab.id);
 
         static System.Func<int> Counter(string message)
         {
@@ -42,9 +36,7 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Talents.Owner("Enemy");
-            var prefab = Talents.Prefab("bladeecho", TriggerType.OnHit);
-            prefab.enableTimeLimit = true;
-            prefab.time = 2f;
+            var prefab = Prefab("bladeecho");
             var echoes = Echoes(prefab);
 
             var talent = hero.Give(prefab);
@@ -66,12 +58,8 @@ namespace GartaRel.Tests
         public void StacksStopAtMaxStacksAndARefreshableTalentIsRefreshedInstead()
         {
             var hero = Talents.Owner("Hero");
-            var rage = Talents.Prefab("rage", TriggerType.OnHit);
-            rage.maxStacks = 2;
-            var ward = Talents.Prefab("ward");
-            ward.isRefreshable = true;
-            ward.enableTimeLimit = true;
-            ward.time = 2f;
+            var rage = Prefab("rage");
+            var ward = Prefab("ward");
 
             for (int i = 0; i < 3; i++) hero.Give(rage);
             hero.Give(ward);
@@ -92,14 +80,9 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Talents.Owner("Enemy");
-            var slow = Talents.Prefab("slow", TriggerType.OnHit);
-            slow.hasCooldown = true;
-            slow.cdAmount = 1f;
+            var slow = Prefab("slow");
             var slows = Echoes(slow);
-            var once = Talents.Prefab("once", TriggerType.OnHit);
-            once.enableTriggerLimit = true;
-            once.triggerLimit = 1;
-            once.autoDestructOnReachTriggerLimit = true;
+            var once = Prefab("once");
             var onces = Echoes(once);
             hero.Give(slow);
             var limited = hero.Give(once);
@@ -120,8 +103,7 @@ namespace GartaRel.Tests
         public void AnIntervalTalentActsEveryIntervalAlsoWhenStacked()
         {
             var hero = Talents.Owner("Hero");
-            var pulse = Talents.Prefab("pulse", TriggerType.OnInterval);
-            pulse.interval = 1f;
+            var pulse = Prefab("pulse");
             var pulses = Echoes(pulse);
 
             hero.Give(pulse);
@@ -137,14 +119,10 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Talents.Owner("Enemy");
-            var spark = Talents.Prefab("spark", TriggerType.OnHit);
-            spark.AddAction<EchoAction>(a => a.eventName = "sparked");
-            spark.AddAction<DynamicTriggerAction>(a => a.eventName = "sparkhit");
-            var thunder = Talents.Prefab("thunder", TriggerType.OnEcho);
-            thunder.echo = "sparked";
+            var spark = Prefab("spark");
+            var thunder = Prefab("thunder");
             var thunders = Echoes(thunder);
-            var storm = Talents.Prefab("storm", TriggerType.None);   // acts once when added, then on its dynamic trigger
-            storm.dynamicTriggers.Add(new DynamicTrigger { trigger = "sparkhit" });
+            var storm = Prefab("storm");   // acts once when added, then on its dynamic trigger
             var storms = Echoes(storm);
             hero.Give(spark);
             hero.Give(thunder);
@@ -162,10 +140,7 @@ namespace GartaRel.Tests
         public void ATalentWhoseTimeEndedNoLongerAnswersItsMessages()
         {
             var hero = Talents.Owner("Hero");
-            var greed = Talents.Prefab("greed", TriggerType.OnPickUpXp);
-            greed.enableTimeLimit = true;
-            greed.time = 1f;
-            greed.dynamicTriggers.Add(new DynamicTrigger { trigger = "goldrush" });
+            var greed = Prefab("greed");
             var greeds = Echoes(greed);
             var talent = hero.Give(greed);
             Talents.Wire();
@@ -187,14 +162,10 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Talents.Owner("Enemy", hp: 15f);
-            var poison = Talents.Prefab("poison");
-            poison.isMaleficentEffect = true;
-            var venom = Talents.Prefab("venom", TriggerType.OnHit);
-            venom.AddAction<GiftEffectAction>(a => { a.talent = poison.gameObject; a.receiver = ActionPointOfView.Target; a.isMaleficent = true; });
-            var gifted = Talents.Prefab("gifted", TriggerType.OnGift, from: ActionPointOfView.Target);
+            var venom = Prefab("venom");
+            var gifted = Prefab("gifted");
             var gifts = Echoes(gifted);
-            var reaper = Talents.Prefab("reaper", TriggerType.OnDeath);
-            reaper.AddFilter<GiftFilter>(f => f.giftID = new List<string> { "poison" });
+            var reaper = Prefab("reaper");
             var reaps = Echoes(reaper);
             hero.Give(venom);
             hero.Give(reaper);
@@ -219,11 +190,9 @@ namespace GartaRel.Tests
         {
             GartaRel.Example.Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");
-            GartaRel.Example.World.Scene<GameAssets>("Game", a => { a.enabled = false; a.maxWeaponsCount = 6; });
+            RunScene.Assets();
             var hero = Talents.Owner("Hero");
-            var staff = Talents.Prefab("thunder-staff", type: TalentType.Weapon);
-            staff.description = "Strikes {n} foes";
-            staff.staticVariables.Add(new TalentDescriptionStaticVariable { variable = "{n}", value = new List<float> { 1, 2, 3, 4, 5 } });
+            var staff = Prefab("thunder-staff");
             var unlocks = Counter("unlock-lance");
             var held = hero.Give(staff);
 
@@ -242,10 +211,7 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Talents.Owner("Enemy");
-            var guard = Talents.Prefab("bladeguard", TriggerType.OnHit);
-            guard.AddFilter<HitboxFilter>(f => { f.useAlias = true; f.aliases = new List<string> { "sword" }; f.aliasToIgnore = new List<string>(); });
-            guard.AddAction<StackToStatModifierAction>(a => { a.targetStat = TOSRpg.ExistingStats.Armor; a.value = 10f; a.type = JALMEFEN.Stats.AttributeType.Flat; });
-            hero.Give(guard);
+            hero.Give(Prefab("bladeguard"));
             Talents.Wire();
             var armor = hero.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("Armor");
 
@@ -261,14 +227,11 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero", hp: 100f);
             var enemy = Talents.Owner("Enemy", hp: 1000f);
-            var stacker = Talents.Prefab("stacker", TriggerType.OnHit);
-            stacker.AddFilter<DamageStackerFilter>(f => f.value = 25f);
+            var stacker = Prefab("stacker");
             var stacked = Echoes(stacker);
-            var every3rd = Talents.Prefab("every3rd", TriggerType.OnHit);
-            every3rd.AddFilter<CriticalDamageFilter>(f => { f.stackFilter = true; f.value = 3f; });
+            var every3rd = Prefab("every3rd");
             var thirds = Echoes(every3rd);
-            var heavy = Talents.Prefab("heavy", TriggerType.OnHit);
-            heavy.AddFilter<DamageFilter>(f => { Inspect(f, "compareWithHealth", true); f.compareCurrent = true; f.operation = Signal.GreaterThan; });
+            var heavy = Prefab("heavy");
             var heavies = Echoes(heavy);
             foreach (var t in new[] { stacker, every3rd, heavy }) hero.Give(t);
             Talents.Wire();
@@ -291,18 +254,7 @@ namespace GartaRel.Tests
             new GameObject("DamageMeters").AddComponent<AlmeTro.Responses.DamageMeterQueue>();   // shows the shell gained
             var hero = Talents.Owner("Hero", hp: 100f);
             var enemy = Talents.Owner("Enemy");
-            Talent OnHit(string id) => Talents.Prefab(id, TriggerType.OnHit);
-            var lastStand = OnHit("laststand");
-            lastStand.AddFilter<HealthCheckFilter>(f => { f.value = 50f; f.operation = Signal.LessThan; });
-            var bare = OnHit("bare");
-            bare.AddFilter<ShellCheckFilter>(f => f.hasShell = false);
-            var shielded = OnHit("shielded");
-            shielded.AddFilter<ShellCheckFilter>(f => f.hasShell = true);
-            var mighty = OnHit("mighty");
-            mighty.AddFilter<StatFilter>(f => { f.targetStat = TOSRpg.ExistingStats.PhysicalPower; f.value = 10; });
-            var never = OnHit("never");
-            never.AddFilter<ChanceFilter>(f => f.value = 0f);
-            var talents = new[] { lastStand, bare, shielded, mighty, never };
+            var talents = System.Array.ConvertAll(new[] { "laststand", "bare", "shielded", "mighty", "never" }, Prefab);
             var acts = System.Array.ConvertAll(talents, Echoes);
             foreach (var t in talents) hero.Give(t);
             Talents.Wire();
@@ -327,17 +279,11 @@ namespace GartaRel.Tests
         public void KillFiltersCountKillsInTheirWindowAndCheckTheVictimsTalents()
         {
             var hero = Talents.Owner("Hero");
-            var rush = Talents.Prefab("bloodrush", TriggerType.OnDeath);
-            rush.AddFilter<KillTimerFilter>(f => { f.killMin = 1; f.timer = 1f; });
-            var frenzy = Talents.Prefab("frenzy", TriggerType.OnDeath);
-            frenzy.AddFilter<Timeline>(f => { f.numberOfEvents = 2; f.timeSpan = 1; f.timeUnit = Timeline.TimeUnit.Seconds; });
-            var hunter = Talents.Prefab("hunter", TriggerType.OnDeath);
-            hunter.AddFilter<TalentCheckFilter>(f => { f.checkEnemy = true; f.talentId = new List<string> { "marked" }; });
-            var talents = new[] { rush, frenzy, hunter };
+            var talents = System.Array.ConvertAll(new[] { "bloodrush", "frenzy", "hunter" }, Prefab);
             var acts = System.Array.ConvertAll(talents, Echoes);
             foreach (var t in talents) hero.Give(t);
             var foes = new[] { Talents.Owner("Marked", hp: 1f), Talents.Owner("Foe", hp: 1f), Talents.Owner("Late", hp: 1f) };
-            foes[0].Give(Talents.Prefab("marked"));
+            foes[0].Give(Prefab("marked"));
             Talents.Wire();
             var sword = Talents.Weapon(hero, 10f);
 
@@ -362,10 +308,8 @@ namespace GartaRel.Tests
             var elite = Talents.Owner("Elite");
             elite.gameObject.AddComponent<Enemy>().tier = EnemyTier.Elite;
             var clock = GartaRel.Example.World.Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock", c => c.enabled = false);   // hours set by hand
-            var slayer = Talents.Prefab("slayer", TriggerType.OnHit);
-            slayer.AddFilter<EnemyFilter>(f => f.enemyTier = EnemyTier.Elite);
-            var stalker = Talents.Prefab("nightstalker", TriggerType.OnHit);
-            stalker.AddFilter<DaytimeFilter>(f => f.checkNight = true);
+            var slayer = Prefab("slayer");
+            var stalker = Prefab("nightstalker");
             var slain = Echoes(slayer);
             var stalked = Echoes(stalker);
             hero.Give(slayer);

@@ -20,12 +20,7 @@ namespace GartaRel.Tests
         static readonly Vector2 Away = new Vector2(-20f, 0f); // the hero, out of the glyphs' sight lines
         static T Scene<T>() where T : Component => GartaRel.Example.World.Scene<T>(typeof(T).Name);
 
-        static Talent Timed(string id, float time)
-        {
-            var prefab = Talents.Prefab(id);
-            prefab.time = time;
-            return prefab;
-        }
+        static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
         // ---- J17 ----
 
@@ -33,12 +28,8 @@ namespace GartaRel.Tests
         public void AScholarTalentRaisesTheRunsXpRateByItsLevel()
         {
             var levels = Scene<LevelManager>();
-            var scholar = Talents.Prefab("scholar");
-            scholar.scaling = new List<int> { 20, 50 };
-            scholar.talentLevel = 1;
-            scholar.AddAction<ExpModifierAction>(a => { a.canScale = true; a.xpModifierType = XpModifierType.Rate; a.type = AttributeType.Percentage; });
 
-            Talents.Owner("Hero").Give(scholar);
+            Talents.Owner("Hero").Give(Prefab("scholar"));
 
             Assert.Equal(1.5f, levels.xpRate.Current, 3);
         }
@@ -47,30 +38,25 @@ namespace GartaRel.Tests
         public void RefreshEffectLengthensTheTalentItNames()
         {
             var hero = Talents.Owner("Hero");
-            var burn = hero.Give(Timed("burn", 4f));
-            var kindling = Talents.Prefab("kindling");
-            kindling.AddAction<RefreshEffectAction>(a => { a.talentId = "burn"; a.refreshType = RefreshType.Add; a.value = 3f; });
+            var smoulder = hero.Give(Prefab("smoulder"));
 
-            hero.Give(kindling);
+            hero.Give(Prefab("kindling"));
 
-            Assert.Equal(7f, burn.time);
+            Assert.Equal(7f, smoulder.time);
         }
 
         [Fact]
         public void ATalentLengtheningAnotherGivesTheTimeBackWhenItRunsOut()
         {
             var hero = Talents.Owner("Hero");
-            var frenzy = hero.Give(Timed("frenzy", 4f));
-            var focus = Timed("focus", 1f);
-            focus.enableTimeLimit = true;
-            focus.AddAction<TalentDurationModifierAction>(a => { a.getTalentFromProxy = true; a.talentID = "frenzy"; a.newDuration = 2f; });
+            var fervor = hero.Give(Prefab("fervor"));
 
-            hero.Give(focus);
-            Assert.Equal(6f, frenzy.time);
+            hero.Give(Prefab("focus"));
+            Assert.Equal(6f, fervor.time);
 
             PlayerLoop.Run(1.5f, 0.1f);
             Assert.False(hero.HasTalent("focus"));
-            Assert.Equal(4f, frenzy.time);
+            Assert.Equal(4f, fervor.time);
         }
 
         [Fact]
@@ -78,21 +64,17 @@ namespace GartaRel.Tests
         {
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var enemy = Talents.Owner("Enemy");
-            WorldTalents.Assets();
+            RunScene.Assets();
             var tracker = Scene<ScarletTracker>();
-            hero.Give(Talents.Prefab("axe", type: TalentType.Weapon));
-            var wand = Talents.Prefab("wand", TriggerType.OnHit, TalentType.Weapon);
-            wand.AddAction<EchoAction>(a => a.eventName = "wandproc");
-            hero.Give(wand);
+            hero.Give(Prefab("axe"));
+            hero.Give(Prefab("wand"));
             tracker.damageByWeapon["axe"] = 900f;
             tracker.damageByWeapon["wand"] = 40f;
             Talents.Wire();
             int procs = 0;
             MessageDispatcher.AddListener("wandproc", m => procs++);
-            var sacrifice = Talents.Prefab("sacrifice");
-            sacrifice.AddAction<DestroyWeaponsAction>(a => a.destroyLeastDamage = true);
 
-            hero.Give(sacrifice);
+            hero.Give(Prefab("sacrifice"));
             Talents.Weapon(hero, 10f).Hit(enemy);
 
             Assert.True(hero.HasTalent("axe"));
@@ -106,16 +88,9 @@ namespace GartaRel.Tests
             var affixes = Scene<AffixHandler>();
             affixes.curses.Add(new AffixConfig { curseID = "frailty", curseLevel = 2 });
             var hero = Talents.Owner("Hero");
-            var pact = Talents.Prefab("pact");
-            pact.AddAction<RandomCurseHandler>(a => { a.actionType = RandomCurseHandler.Type.Add; a.persistCurseLvl = true; });
-            pact.AddAction<CurseLevelModifierAction>(a => { a.value = 1; a.type = AttributeType.Flat; });
-            var tithe = Talents.Prefab("tithe");
-            tithe.scaling = new List<int> { 4 };
-            tithe.triggerLimit = 1;
-            tithe.AddAction<TriggerLimitCurseModifierAction>();
 
-            var heldPact = hero.Give(pact);
-            var heldTithe = hero.Give(tithe);
+            var heldPact = hero.Give(Prefab("pact"));
+            var heldTithe = hero.Give(Prefab("tithe"));
 
             Assert.Equal("frailty", Assert.Single(affixes.currentCurses).curseID);
             Assert.Equal(2f, heldPact.persistantValue);
@@ -130,10 +105,8 @@ namespace GartaRel.Tests
         {
             var hero = GartaRel.Example.World.Hero(Away);
             var summons = Scene<ScarletSummonManager>();
-            var raise = Talents.Prefab("raiseskeleton");
-            raise.AddAction<ScarletSummonAction>(a => { a.allyToSummon = WorldTalents.AllyPrefab("skeletonAlly").gameObject; a.lowerTorus = 2f; a.higherTorus = 4f; });
 
-            hero.TalentProxy.Give(raise);
+            hero.TalentProxy.Give(Prefab("raiseskeleton"));
             PlayerLoop.Run(0.5f, 0.05f);
 
             var ally = Assert.Single(summons.allies);
@@ -148,25 +121,14 @@ namespace GartaRel.Tests
         {
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var summons = Scene<ScarletSummonManager>();
-            var echo = Talents.Prefab("echoofbones", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish);
-            echo.hasCooldown = true;
-            echo.cdAmount = 5f;
-            echo.AddAction<ReplicateSummonAction>(a => { a.freeSlot = true; a.lowerTorus = 1f; a.higherTorus = 2f; });
-            hero.Give(echo);
+            hero.Give(Prefab("echoofbones"));
             Talents.Wire();
-            var skeleton = WorldTalents.AllyPrefab("skeletonAlly", slots: 2).gameObject;
-            Talent Raise(string id)
-            {
-                var raise = Talents.Prefab(id);
-                raise.AddAction<ScarletSummonAction>(a => { a.allyToSummon = skeleton; a.lowerTorus = 2f; a.higherTorus = 4f; });
-                return raise;
-            }
 
-            hero.Give(Raise("raiseskeleton"));
+            hero.Give(Prefab("raiseskeleton"));
             Assert.Equal(new[] { 2, 0 }, summons.allies.ConvertAll(a => a.slots));
             var first = summons.allies[0];
 
-            hero.Give(Raise("bonecall")); // 2 + 2 slots > 3: the oldest skeleton goes; the echo is on cooldown
+            hero.Give(Prefab("bonecall")); // 2 + 2 slots > 3: the oldest skeleton goes; the echo is on cooldown
             Assert.False(first.gameObject.activeSelf);
             Assert.Same(first.gameObject, summons.lastRemovedAlly);
             Assert.Equal(new[] { 0, 2 }, summons.allies.ConvertAll(a => a.slots));
@@ -178,10 +140,8 @@ namespace GartaRel.Tests
             var hero = Talents.Owner("Hero");
             var ally = Talents.Owner("Ally");
             hero.AddChild(ally);
-            var blessing = Talents.Prefab("blessing");
-            blessing.AddAction<GiftEffectAction>(a => { a.talent = Talents.Prefab("holyaura").gameObject; a.propagation = PropagationType.Replica; });
 
-            hero.Give(blessing);
+            hero.Give(Prefab("blessing"));
 
             Assert.True(hero.HasTalent("holyaura"));
             Assert.True(ally.HasTalent("holyaura"));
@@ -191,10 +151,8 @@ namespace GartaRel.Tests
         public void AnFxTalentShowsItsEffectOnTheOwnerUntilItsTimingEnds()
         {
             var hero = Talents.Owner("Hero");
-            var halo = Talents.Prefab("halo");
-            halo.AddAction<ControlFxAction>(a => { a.fxPrefab = PlayerLoop.CreatePrefab("HaloFx", typeof(MMFeedbacks)); a.endDelay = true; a.timing = 1f; });
 
-            hero.Give(halo);
+            hero.Give(Prefab("halo"));
             PlayerLoop.Step(0.1f);
             Assert.NotNull(hero.GetComponentInChildren<MMFeedbacks>());
 
@@ -210,7 +168,7 @@ namespace GartaRel.Tests
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var glyph = Scene<ExorcismGlyphHandler>();
             glyph.maxStacks = 2;
-            glyph.SoulEnhancementPrefab = Talents.Prefab("soulenhancement").gameObject;
+            glyph.SoulEnhancementPrefab = Prefab("soulenhancement").gameObject;
             PlayerLoop.Run(1.5f, 0.1f);
 
             MessageDispatcher.SendMessage("onexorcismproc");
@@ -226,9 +184,7 @@ namespace GartaRel.Tests
         public void GodTouchCallsForItsBlessingWhileAFoeIsInSightButNotOnCooldown()
         {
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
-            var godtouch = Talents.Prefab("godtouch");
-            godtouch.scaling = new List<int> { 3 };
-            hero.Give(godtouch);
+            hero.Give(Prefab("godtouch"));
             var touch = new GameObject("GodTouch");
             WorldTalents.Ray(touch);
             touch.AddComponent<GodTouch>();
@@ -247,7 +203,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(2f, 0.1f);
             Assert.True(calls > 0);
 
-            hero.Give(Talents.Prefab("godtouchgift"));
+            hero.Give(Prefab("godtouchgift"));
             PlayerLoop.Step(0.1f);
             Assert.True(hero.HasTalent("godtouchgift"));
             Object.Destroy(foe);
@@ -259,10 +215,7 @@ namespace GartaRel.Tests
         public void TheConsecrationGlyphEmpowersTheHeroWhileFoesStandInIt()
         {
             var hero = GartaRel.Example.World.Hero(Away);
-            var encouragement = Talents.Prefab("holyencouragement");
-            encouragement.scaling = new List<int> { 15 };
-            encouragement.AddAction<HolyEncouragementAction>();
-            hero.TalentProxy.Give(encouragement);
+            hero.TalentProxy.Give(Prefab("holyencouragement"));
             var glyph = new GameObject("Consecration");
             WorldTalents.Ray(glyph);
             glyph.AddComponent<ConsecrationGlyphHandler>();
@@ -282,9 +235,7 @@ namespace GartaRel.Tests
         public void AJinnSkillAddsAShareOfTheHerosHealthToItsHits()
         {
             var hero = GartaRel.Example.World.Hero(Away, 500f).TalentProxy;
-            var jinn = Talents.Prefab("jinn");
-            jinn.scaling = new List<int> { 10 };
-            hero.Give(jinn);
+            hero.Give(Prefab("jinn"));
             Scene<JinnHandler>().jinnTalentid = "jinn";
             Scene<ScarletTracker>();
             var enemy = Talents.Owner("Enemy", 1000f);

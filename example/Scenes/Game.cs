@@ -111,7 +111,7 @@ namespace GartaRel.Example
         }
 
         /// <summary>A hitbox that hits only the hurtboxes holding `key` (hero and mobs stay apart, as Unity's layers keep them).</summary>
-        static void Keyed(JALMEFEN.HitboxSystem.Hitbox hitbox, string key)
+        public static void Keyed(JALMEFEN.HitboxSystem.Hitbox hitbox, string key)
         {
             hitbox.enableKeyFilter = true;
             hitbox.keys.Add(key);

@@ -1,0 +1,360 @@
+// The game's talent catalogue as its prefabs hold it: every talent a run reaches, composed from the game's Talent,
+// actions and filters (Talents.Prefab, AddAction, AddFilter): the talent runtime and its filters (J12-J13), the damage,
+// stat, health, progression, summon and effect actions (J14-J18), the talents the world's helpers read (J19), the
+// weapons with their skill and levels (J20), the masteries' talents (J22) and the gold bag; and the kits. Built once
+// per world (a new world builds its own). The gameplay scene registers them in ScarletDatabase by id, for the console's
+// AddTalent/AddKit, and stocks the Shuffler's pools with them (weapons, the hero's own weapon, families, loyalties,
+// gold bags), so level-ups and chests offer them.
+using System.Collections.Generic;
+using System.Linq;
+using AlmeTro.Currency;
+using AlmeTro.RPG;
+using AlmeTro.Talents;
+using Game.Scripts.Talents.Actions;
+using JALMEFEN.HitboxSystem;
+using JALMEFEN.Skills;
+using JALMEFEN.Skills.Data;
+using JALMEFEN.Stats;
+using MoreMountains.Feedbacks;
+using TalvoNo;
+using UnityEngine;
+using static AlmeTro.RPG.TOSRpg;
+
+namespace GartaRel.Example
+{
+    public static class TalentCatalogue
+    {
+        static Dictionary<string, Talent> _talents;
+        static List<ScarletKit> _kits;
+
+        static TalentCatalogue() => PlayerLoop.AddReset(() => (_talents, _kits) = (null, null));   // a new world, new prefabs
+
+        /// <summary>The talent prefab of this id (KeyNotFoundException for an id the game has not).</summary>
+        public static Talent Get(string id) => All[id];
+
+        public static IReadOnlyDictionary<string, Talent> All
+        {
+            get
+            {
+                if (_talents == null) Build();
+                return _talents;
+            }
+        }
+
+        public static IReadOnlyList<ScarletKit> Kits
+        {
+            get
+            {
+                if (_talents == null) Build();
+                return _kits;
+            }
+        }
+
+        /// <summary>The prefab a weapon's skill spawns (its bolt, page or burst).</summary>
+        public static GameObject Shot(string weapon) => Get(weapon).GetComponentInChildren<SkillNonRegular>().prefab.GetComponent<Skill>().prefab;
+
+        /// <summary>The level-up and chest pools: weapons, the hero's own weapons, families, loyalties, gold bags.</summary>
+        public static readonly string[] Weapons = { "axe", "firestaff", "bible", "soulburst" }, HeroWeapons = { "dagger" },
+            Families = { "sharpedge", "vampirism", "fury", "brothersinblood", "venom", "bladeecho", "aegis", "thickskin", "raiseskeleton", "feast" },
+            Loyalties = { "thorns", "divineties" }, GoldBags = { "goldbag" };
+
+        /// <summary>ScarletDatabase holds every talent and kit; the Shuffler's pools hold what a run offers.</summary>
+        public static void Stock(ScarletDatabase database, Shuffler shuffler)
+        {
+            database.talents.AddRange(All.Values);
+            database.kits.AddRange(Kits);
+            shuffler.allRelics.AddRange(Weapons.Select(Get));
+            shuffler.heroesRelics.AddRange(HeroWeapons.Select(Get));
+            shuffler.families.AddRange(Families.Select(Get));
+            shuffler.loyalties.AddRange(Loyalties.Select(Get));
+            shuffler.goldRelics = GoldBags.Select(Get).ToList();
+        }
+
+        static void Build()
+        {
+            _talents = new Dictionary<string, Talent>();
+            Runtime();
+            Damage();
+            StatsAndHealth();
+            Progression();
+            SummonsAndEffects();
+            Helpers();
+            WeaponsAndMasteries();
+
+            foreach (var (id, grade, family) in new[] { ("sharpedge", Grade.Grade1, TalentSubtype.Duelist), ("vampirism", Grade.Grade2, TalentSubtype.Duelist),
+                         ("fury", Grade.Grade1, TalentSubtype.Smith), ("brothersinblood", Grade.Grade2, TalentSubtype.Smith),
+                         ("venom", Grade.Grade1, TalentSubtype.Elementalist), ("bladeecho", Grade.Grade2, TalentSubtype.Elementalist),
+                         ("aegis", Grade.Grade1, TalentSubtype.Priest), ("thickskin", Grade.Grade2, TalentSubtype.Priest),
+                         ("raiseskeleton", Grade.Grade1, TalentSubtype.Necromancer), ("feast", Grade.Grade2, TalentSubtype.Necromancer) })
+                (Get(id).talentGrade, Get(id).talentSubType) = (grade, family);
+            foreach (var id in Loyalties) Get(id).talentSubType = TalentSubtype.Loyalty;
+            foreach (var id in Families.Concat(Loyalties)) Get(id).rarity = Rarity.Uncommon;
+
+            _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()) };
+        }
+
+        static Talent Add(string id, TriggerType trigger = TriggerType.None, TalentType type = TalentType.Effect,
+            LifeCycleHook hook = LifeCycleHook.OnPreExecute, ActionPointOfView from = ActionPointOfView.Caster, params int[] scaling)
+        {
+            var talent = Talents.Prefab(id, trigger, type, hook, from);
+            if (scaling.Length > 0) talent.scaling = scaling.ToList();
+            _talents.Add(id, talent);
+            return talent;
+        }
+
+        // Its action tells that it acted: an ootii message named after the talent.
+        static Talent Echoing(string id, TriggerType trigger = TriggerType.None, ActionPointOfView from = ActionPointOfView.Caster)
+        {
+            var talent = Add(id, trigger, from: from);
+            talent.AddAction<EchoAction>(a => a.eventName = id);
+            return talent;
+        }
+
+        static Talent Timed(string id, float time, bool limit = true)
+        {
+            var talent = Add(id);
+            (talent.enableTimeLimit, talent.time) = (limit, time);
+            return talent;
+        }
+
+        // ---------------- J12 talent runtime, J13 filters ----------------
+
+        static void Runtime()
+        {
+            var bladeecho = Echoing("bladeecho", TriggerType.OnHit);
+            (bladeecho.enableTimeLimit, bladeecho.time) = (true, 2f);
+            Add("rage", TriggerType.OnHit).maxStacks = 2;
+            Timed("ward", 2f).isRefreshable = true;
+            var slow = Echoing("slow", TriggerType.OnHit);
+            (slow.hasCooldown, slow.cdAmount) = (true, 1f);
+            var once = Echoing("once", TriggerType.OnHit);
+            (once.enableTriggerLimit, once.triggerLimit, once.autoDestructOnReachTriggerLimit) = (true, 1, true);
+            Echoing("pulse", TriggerType.OnInterval).interval = 1f;
+            var spark = Add("spark", TriggerType.OnHit);
+            spark.AddAction<EchoAction>(a => a.eventName = "sparked");
+            spark.AddAction<DynamicTriggerAction>(a => a.eventName = "sparkhit");
+            Echoing("thunder", TriggerType.OnEcho).echo = "sparked";
+            Echoing("storm").dynamicTriggers.Add(new DynamicTrigger { trigger = "sparkhit" });   // acts once when added, then on its trigger
+            var greed = Echoing("greed", TriggerType.OnPickUpXp);
+            (greed.enableTimeLimit, greed.time) = (true, 1f);
+            greed.dynamicTriggers.Add(new DynamicTrigger { trigger = "goldrush" });
+
+            var poison = Add("poison");
+            poison.isMaleficentEffect = true;
+            Add("venom", TriggerType.OnHit).AddAction<GiftEffectAction>(a => { a.talent = poison.gameObject; a.receiver = ActionPointOfView.Target; a.isMaleficent = true; });
+            Echoing("gifted", TriggerType.OnGift, ActionPointOfView.Target);
+            Echoing("reaper", TriggerType.OnDeath).AddFilter<GiftFilter>(f => f.giftID = new List<string> { "poison" });
+            var staff = Add("thunder-staff", type: TalentType.Weapon);
+            staff.description = "Strikes {n} foes";
+            staff.staticVariables.Add(new TalentDescriptionStaticVariable { variable = "{n}", value = new List<float> { 1, 2, 3, 4, 5 } });
+
+            var guard = Add("bladeguard", TriggerType.OnHit);
+            guard.AddFilter<HitboxFilter>(f => { f.useAlias = true; f.aliases = new List<string> { "sword" }; f.aliasToIgnore = new List<string>(); });
+            guard.AddAction<StackToStatModifierAction>(a => { a.targetStat = ExistingStats.Armor; a.value = 10f; a.type = AttributeType.Flat; });
+            Echoing("stacker", TriggerType.OnHit).AddFilter<DamageStackerFilter>(f => f.value = 25f);
+            Echoing("every3rd", TriggerType.OnHit).AddFilter<CriticalDamageFilter>(f => { f.stackFilter = true; f.value = 3f; });
+            Echoing("heavy", TriggerType.OnHit).AddFilter<DamageFilter>(f => { World.Set(f, "compareWithHealth", true); f.compareCurrent = true; f.operation = Signal.GreaterThan; });
+            Echoing("laststand", TriggerType.OnHit).AddFilter<HealthCheckFilter>(f => { f.value = 50f; f.operation = Signal.LessThan; });
+            Echoing("bare", TriggerType.OnHit).AddFilter<ShellCheckFilter>(f => f.hasShell = false);
+            Echoing("shielded", TriggerType.OnHit).AddFilter<ShellCheckFilter>(f => f.hasShell = true);
+            Echoing("mighty", TriggerType.OnHit).AddFilter<StatFilter>(f => { f.targetStat = ExistingStats.PhysicalPower; f.value = 10; });
+            Echoing("never", TriggerType.OnHit).AddFilter<ChanceFilter>(f => f.value = 0f);
+            Echoing("bloodrush", TriggerType.OnDeath).AddFilter<KillTimerFilter>(f => { f.killMin = 1; f.timer = 1f; });
+            Echoing("frenzy", TriggerType.OnDeath).AddFilter<Timeline>(f => { f.numberOfEvents = 2; f.timeSpan = 1; f.timeUnit = Timeline.TimeUnit.Seconds; });
+            Echoing("hunter", TriggerType.OnDeath).AddFilter<TalentCheckFilter>(f => { f.checkEnemy = true; f.talentId = new List<string> { "marked" }; });
+            Add("marked");
+            Echoing("slayer", TriggerType.OnHit).AddFilter<EnemyFilter>(f => f.enemyTier = EnemyTier.Elite);
+            Echoing("nightstalker", TriggerType.OnHit).AddFilter<DaytimeFilter>(f => f.checkNight = true);
+        }
+
+        // ---------------- J14 damage-modifying actions ----------------
+
+        static void Damage()
+        {
+            Add("fury", TriggerType.OnHit).AddAction<DamageModifierAction>(a => { a.value = 50f; a.type = AttributeType.Percentage; });
+            Add("sharpedge", TriggerType.OnHit).AddAction<DamageExtraAction>(a => a.value = 15f);
+            Add("brothersinblood", TriggerType.OnHit).AddAction<BrothersInBlood>(a =>
+            {
+                a.drainedPercentage = 10f;
+                a.hitbox = a.gameObject.AddComponent<Hitbox>();
+                a.hitbox.alias = "brothersinblood";
+            });
+            Add("bleed");
+            var bonuses = Add("bonuses", TriggerType.OnHit);
+            bonuses.AddAction<BOHDamageModAction>(a => { a.healthCheckType = HealthCheckType.Lost; a.healthAmount = 10f; a.damageIncreaseValue = 2f; });
+            bonuses.AddAction<CurseDamageModifier>(a => a.value = 1f);
+            bonuses.AddAction<AlliesDamageModifierAction>(a => a.value = 4f);
+            bonuses.AddAction<BasedOnStacksDamageModifier>(a => { a.talentID = "bleed"; a.value = 5f; });
+            bonuses.AddAction<LoyaltyDamageModifier>(a => { a.targetStat = ExistingStats.Faith; a.loyaltyAmount = 10; a.increase = 2f; });
+            bonuses.AddAction<RemoveTalentAction>(a => { a.talentToRemove = "ward"; a.checkTarget = true; });
+            Add("darkaccord", TriggerType.OnHit, scaling: 50).AddAction<DarkAccord>();
+            Add("powerbargain", scaling: 100);
+
+            var thorns = Add("thorns", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 50);
+            thorns.AddAction<RetaliationAction>(a => a.canScale = true);
+            thorns.AddAction<TemplarCoreAction>(a =>
+            {
+                a.hitbox = a.gameObject.AddComponent<Hitbox>();
+                a.hitbox.alias = "templarcore";
+                a.faith = ExistingStats.Faith;
+                a.perseverance = ExistingStats.Perseverance;
+                a.baseRetaliateAmount = 50f;
+                a.perFaithPointIncrease = 10f;
+                a.faithDmgIncrement = 10f;
+                a.perChanceIncrease = 10f;
+            });
+            Add("divineties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 25).AddAction<DivineTies>();
+        }
+
+        // ---------------- J15 stat actions, J16 health actions ----------------
+
+        static void StatsAndHealth()
+        {
+            Add("arcanemight", scaling: new[] { 20, 40 }).AddAction<ConvertStatsAction>(a =>
+            {
+                a.canScale = a.talentScale = a.remove = true;
+                a.compareStat = ExistingStats.MagicPower;
+                a.targetStat = ExistingStats.PhysicalPower;
+            });
+            Add("bulwark", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnComplete, from: ActionPointOfView.Target).AddAction<BOHStatModAction>(a =>
+            {
+                a.checkType = AlmeTro.RPG.CheckType.Lost;
+                a.lostHealthAmount = 10f;
+                a.statModifyValue = 2f;
+                a.targetStat = ExistingStats.Armor;
+                a.targetStat2 = ExistingStats.None;
+            });
+            Add("limiar", scaling: new[] { 1, 2 }).AddAction<LimiarStatBuffAction>(a =>
+            {
+                a.canScale = a.remove = true;
+                a.baseStat = ExistingStats.PhysicalPower;
+                a.threshold = 20f;
+                a.type = AttributeType.Percentage;
+            });
+            Add("glasscannon").AddAction<GlassCannon>(a => a.value = 50f);
+            var kit = Add("nightkit", scaling: 3);
+            kit.AddAction<DashBonusAction>();
+            kit.AddAction<BatModeAction>(a => { a.SpeedScale[0] = 20f; a.TimeScale[0] = 5f; });
+            kit.AddAction<BatImprovementAction>(a => { a.SpeedScale[0] = 10f; a.TimeScale[0] = 1f; });
+            kit.AddAction<SpecialModifierAction>(a => { a.value = 15f; a.effectType = EffectType.Increase; });
+            kit.AddAction<ShadowsReinforcementAction>();
+            kit.AddAction<DarkLinkAction>();
+            kit.AddAction<LustSinPage>();
+
+            Add("vampirism", TriggerType.OnHit).AddAction<DrainAction>(a => { a.percentageValue = true; a.drainValue = 25f; });
+            Add("secondskin", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 20).AddAction<HealOnDamageAction>(a => { a.canScale = true; a.delayedTime = 0.5f; });
+            Add("feast", TriggerType.OnDeath).AddAction<KillCountHealthAction>(a => { a.killCount = 2; a.value = 50f; a.modify = HealthModifierAction.ModifierType.Max; });
+            Add("vigor").AddAction<HealthModifierAction>(a => { a.value = 20f; a.type = AttributeType.Percentage; a.fillHp = true; });
+            Add("sharedward", TriggerType.OnShell, hook: LifeCycleHook.OnPublish, scaling: 50).AddAction<ReplicateHealShellOnAllies>();
+            Add("thickskin").AddAction<ShellBonusAction>(a => a.value = 50f);
+            Add("aegis").AddAction<GainShellAction>(a => { a.shellGain = 20f; a.basedOnHealth = true; a.duration = 5f; });
+            var bloodshield = Add("bloodshield", TriggerType.OnHit, scaling: 25);
+            bloodshield.AddAction<ShellWithDamageAction>(a => { a.canScale = true; a.duration = 5f; });
+            bloodshield.AddAction<RemoveShellAction>();
+            Add("burn").AddAction<DamageOverTimeAction>(a =>
+            {
+                a.hitbox = a.gameObject.AddComponent<Hitbox>();
+                a.hitbox.alias = "burn";
+                a.totalDamage = 30f;
+                a.duration = 3f;
+            });
+            Add("adrenaline").AddAction<AdrenalineShot>(a => a.decayTime = 4f);
+            var toll = Add("bloodtoll");
+            toll.AddAction<RemoveHealth>(a => { a.value = 100f; a.modify = RemoveHealth.RemoveModifierType.Max; });
+            toll.AddAction<ReduceHealingAction>(a => a.amount = 50f);
+            Add("darkpurpose", scaling: 40).AddAction<DarkPurposeAction>();
+            Add("dismiss").AddAction<Game.Scripts.RemoveSkeletons>();
+        }
+
+        // ---------------- J17 progression actions ----------------
+
+        static void Progression()
+        {
+            var scholar = Add("scholar", scaling: new[] { 20, 50 });
+            scholar.talentLevel = 1;
+            scholar.AddAction<ExpModifierAction>(a => { a.canScale = true; a.xpModifierType = XpModifierType.Rate; a.type = AttributeType.Percentage; });
+            Timed("smoulder", 4f, limit: false);
+            Add("kindling").AddAction<RefreshEffectAction>(a => { a.talentId = "smoulder"; a.refreshType = RefreshType.Add; a.value = 3f; });
+            Timed("fervor", 4f, limit: false);
+            Timed("focus", 1f).AddAction<TalentDurationModifierAction>(a => { a.getTalentFromProxy = true; a.talentID = "fervor"; a.newDuration = 2f; });
+            var wand = Add("wand", TriggerType.OnHit, TalentType.Weapon);
+            wand.AddAction<EchoAction>(a => a.eventName = "wandproc");
+            Add("sacrifice").AddAction<DestroyWeaponsAction>(a => a.destroyLeastDamage = true);
+            var pact = Add("pact");
+            pact.AddAction<RandomCurseHandler>(a => { a.actionType = RandomCurseHandler.Type.Add; a.persistCurseLvl = true; });
+            pact.AddAction<CurseLevelModifierAction>(a => { a.value = 1; a.type = AttributeType.Flat; });
+            var tithe = Add("tithe", scaling: 4);
+            tithe.triggerLimit = 1;
+            tithe.AddAction<TriggerLimitCurseModifierAction>();
+            Add("goldbag", type: TalentType.Artifact).AddAction<LootGoldAction>(a => { a.isGold = true; a.changeValue = 50f; });
+        }
+
+        // ---------------- J18 summon, skill and effect actions ----------------
+
+        static void SummonsAndEffects()
+        {
+            var skeleton = World.AllyPrefab("skeletonAlly", slots: 2).gameObject;
+            foreach (var id in new[] { "raiseskeleton", "bonecall" })
+                Add(id).AddAction<ScarletSummonAction>(a => { a.allyToSummon = skeleton; a.lowerTorus = 2f; a.higherTorus = 4f; });
+            var echo = Add("echoofbones", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish);
+            (echo.hasCooldown, echo.cdAmount) = (true, 5f);
+            echo.AddAction<ReplicateSummonAction>(a => { a.freeSlot = true; a.lowerTorus = 1f; a.higherTorus = 2f; });
+            var aura = Add("holyaura");
+            Add("blessing").AddAction<GiftEffectAction>(a => { a.talent = aura.gameObject; a.propagation = JALMEFEN.ActionPipelineSystem.PropagationType.Replica; });
+            Add("halo").AddAction<ControlFxAction>(a => { a.fxPrefab = PlayerLoop.CreatePrefab("HaloFx", typeof(MMFeedbacks)); a.endDelay = true; a.timing = 1f; });
+        }
+
+        // ---------------- J19 talents the world's helpers read ----------------
+
+        static void Helpers()
+        {
+            Add("soulenhancement");
+            Add("godtouch", scaling: 3);
+            Add("godtouchgift");
+            Add("holyencouragement", scaling: 15).AddAction<HolyEncouragementAction>();
+            Add("jinn", scaling: 10);
+        }
+
+        // ---------------- J20 weapons, J22 the masteries' talents ----------------
+
+        static void WeaponsAndMasteries()
+        {
+            ProjectileData Shot(float speed, float duration, int hits = 0) =>
+                Skills.Data<ProjectileData>(d => { d.speed = speed; d.duration = duration; d.maxCollisions = hits; });
+
+            var dagger = Weapon("dagger", "Throws a dagger for {d}.", Skills.Prefab("daggerbolt", Shot(12f, 1f), Skills.Bolt("Dagger"), damage: 25f, cooldown: 0.6f),
+                TalentSubtype.Duelist, w => w.castOnPlayerBasicAttack = true, 25f, 30f, 35f, 40f, 50f);
+            dagger.possibleHeroes = PossibleHeroes.Ninn;
+            Weapon("axe", "Two axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 2f; d.speed = 180f; d.duration = 3f; }),
+                Skills.Bolt("SpinningAxe"), damage: 20f, cooldown: 4f), TalentSubtype.Smith, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 20f, 25f, 30f, 35f, 45f);
+            Weapon("firestaff", "Bolts deal {d}.", Skills.Prefab("staffbolt", Shot(10f, 10f), Skills.Bolt("StaffBolt"), damage: 10f, cooldown: 0.5f),
+                TalentSubtype.Elementalist, w => w.castOnPlayerBasicAttack = true, 10f, 25f, 40f, 55f, 70f);
+            var bible = Weapon("bible", "Pages deal {d}.", Skills.Prefab("page", Shot(0f, 10f), Skills.Bolt("Page")),
+                TalentSubtype.Priest, w => { w.autoCastByCd = true; w.usesCDR = true; }, 10f, 15f, 20f, 25f, 30f);
+            foreach (var level in bible.GetComponentInChildren<SkillNonRegular>()._nonRegularSkills) level.cd = 4f;
+            var soulburst = Weapon("soulburst", "Slain foes burst for {d}.", Skills.Prefab("burst", Skills.Data<AOEData>(d => d.duration = 1f), Skills.Area(1f, "Burst")),
+                TalentSubtype.Necromancer, w => { w.castTriggedByTalent = true; w.aim = AimType.DeathPoint; }, 10f, 15f, 20f, 25f, 30f);
+            (soulburst.trigger, soulburst.hook) = (TriggerType.OnDeath, LifeCycleHook.OnComplete);
+
+            Add("bleeding");
+            Add("freeze");
+            Add("frostfire");
+            Add("alchemicalmirrorbuffviewer");
+        }
+
+        // A weapon of common rarity: its SkillNonRegular casts `skill` (whose hitbox hits only the mobs' hurtboxes) and
+        // sets its damage per level, each level with its skill data and description.
+        static Talent Weapon(string id, string text, Skill skill, TalentSubtype family, System.Action<SkillNonRegular> cast, params float[] damage)
+        {
+            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
+            var weapon = Skills.Weapon(id, skill, cast, damage.Select(d => new NonRegularSkill
+            {
+                damage = d, skillData = skill.data, baseDescription = text,
+                variables = new List<DescriptionVariable> { new DescriptionVariable { value = d.ToString(System.Globalization.CultureInfo.InvariantCulture) } },
+            }).ToArray());
+            (weapon.rarity, weapon.talentSubType) = (Rarity.Common, family);
+            _talents.Add(id, weapon);
+            return weapon;
+        }
+    }
+}
