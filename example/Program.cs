@@ -66,8 +66,10 @@ namespace GartaRel.Example
             Frames(2f);
             log.WriteLine($"[run] scene {SceneManager.GetActiveScene().name}: {Hero.Instance?.name} spawned with {Hero.Instance?.Health.Attribute.Current} HP");
 
+            com.ootii.Messages.MessageDispatcher.AddListener("OnBossFightStart", m => log.WriteLine($"[run] {Time.time:0.0} s: the World Eater's fight starts"));
+            com.ootii.Messages.MessageDispatcher.AddListener("game-win", m => log.WriteLine($"[run] {Time.time:0.0} s: game-win: the run counts as won"));
             var level = ScarletLevel.Instance.current;
-            for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead; t += Step)
+            for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results"; t += Step)
             {
                 while (typed.TryDequeue(out var line))
                     if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
@@ -75,20 +77,23 @@ namespace GartaRel.Example
                 if (ScarletLevel.Instance.current != level)
                     log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
                 if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;
+                if (UIManager.Instance.current?.ID == "chest" && GameScenes.TakeChest(log)) continue;
                 if (t >= report)
                 {
                     report += 10f;
                     log.WriteLine($"[run] {Time.time:0.0} s: HP {Hero.Instance.Health.Attribute.Current:0}, kills {GameManager.Instance.Kills}, " +
-                                  $"XP {ScarletLevel.Instance.currentXp}, level {ScarletLevel.Instance.current}, talents {Hero.Instance.TalentProxy.talents.Count}");
+                                  $"XP {ScarletLevel.Instance.currentXp}, level {ScarletLevel.Instance.current}, talents {Hero.Instance.TalentProxy.talents.Count}; " +
+                                  $"damage by source: {string.Join(", ", GartaRel.ScarletTracker.Instance.damageByWeapon.Select(d => $"{d.Key} {d.Value:0}"))}" +
+                                  (GameManager.Instance.bossFightIsHappening ? $"; World Eater HP {GameManager.Instance.devourer.health.Attribute.Current:0}" : ""));
                 }
             }
 
-            if (!Hero.Instance.Health.isDead)
+            if (!Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results")
             {
                 log.WriteLine($"[run] {Time.time:0.0} s: the player pauses and ends the run");
                 GameScenes.EndRun();
             }
-            else log.WriteLine($"[run] {Time.time:0.0} s: the hero fell");
+            else if (Hero.Instance.Health.isDead) log.WriteLine($"[run] {Time.time:0.0} s: the hero fell");
             Frames(4f);
 
             var outcome = new Outcome

@@ -97,25 +97,44 @@ namespace GartaRel.Tests
             Assert.True(game.bossFightIsHappening && game.worldEaterIntroMusic.isPlaying);
         }
 
-        // J03: typed lines run the commands; below Admin only the Development ones run.
+        // J03: typed lines run the commands on the start's own gameplay scene ("Heroes", as the menus load it): talents and
+        // kits by id, XP, hunter points, the next wave, totems, the Dummy summon, the World Eater's fight, a chest; a wrong
+        // id or argument is refused; below Admin only the Development ones run.
         [Fact]
         public void TypedCommandsRunWithinTheirAccessLevel()
         {
-            var game = Play(start: false);
-            ScarletDatabase.Instance.talents.Add(Talents.Prefab("bloodlust", type: TalentType.Relic));
-            ScarletDatabase.Instance.kits.Add(Kit("guardian", Talents.Prefab("shield", type: TalentType.Relic)));
-            var waves = new[] { Wave(0), Wave(0) };
-            var spawner = Scene<ScarletSpawner>("Spawner", s => s.nightpineFlows = waves.ToList());
-            Start();
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            Run(0.1f);
+            var game = GameManager.Instance;
+            var spawner = ScarletSpawner.Instance;
+            var fights = new List<BossBattleMessage>();
+            MessageDispatcher.AddListener("OnBossFightStart", m => fights.Add((BossBattleMessage)m.Data));
 
-            foreach (var line in new[] { "AddTalent bloodlust", "UpTalent bloodlust", "AddKit guardian", "AddXP 7", "hunterpoints 4", "SkipWave" })
+            foreach (var line in new[] { "AddTalent vampirism", "UpTalent vampirism", "AddKit arsenal", "AddXP 7", "hunterpoints 4", "SkipWave",
+                         "SpawnWaterTotem 1", "SpawnEarthTotem 2", "MockSummon", "StartWE" })
                 Assert.True(RuntimeConsole.ExecuteCommand(line), line);
-            Assert.Equal(1, HeroProxy.talents.Single(t => t.id == "bloodlust").talentLevel);
-            Assert.True(HeroProxy.HasTalent("shield"));
+            Assert.Equal(1, HeroProxy.talents.Single(t => t.id == "vampirism").talentLevel);
+            Assert.All(TalentCatalogue.Weapons, id => Assert.True(HeroProxy.HasTalent(id), id));
             Assert.Equal(7, ScarletLevel.Instance.currentXp);
             Assert.Equal(4, game.hunterPoints);
-            Assert.Same(waves[1], World.Get(spawner, "_currentSpawnFlow"));
+            Assert.Same(spawner.nightpineFlows[1], World.Get(spawner, "_currentSpawnFlow"));
+            Assert.Equal(new[] { 1, 2 }, new[] { "WaterTotem(Clone)", "EarthTotem(Clone)" }.Select(n => Object.FindObjectsOfType<Transform>().Count(t => t.name == n)));
+            Assert.Equal("Dummy", ScarletSummonManager.Instance.allies.Single().intlID);
+            Run(1.5f);
+            Assert.True(game.bossFightIsHappening && game.worldEaterIntroMusic.isPlaying);
+            Assert.Same(game.devourer.health, fights.Single().health);
+            Assert.Equal((Vector2)game.devourer.playerSpawnPoint.position, (Vector2)Hero.Instance.transform.position);
+            Assert.NotNull(game.devourer.arenaSensor);
+            Assert.True(RuntimeConsole.ExecuteCommand("SpawnChest 1"));
+            Run(1f);
+            Assert.Same(ChestUIController.Instance, Current);
+            World.None(errors);
 
+            foreach (var line in new[] { "AddTalent nosuchtalent", "AddKit nosuchkit", "SpawnChest two", "StartWE now" })
+                Assert.False(RuntimeConsole.ExecuteCommand(line), line);
+            Assert.Equal(2, errors.Count);   // the unknown ids' NullReferenceException, logged by the console
             var level = RuntimeConsole.accessLevel;
             try
             {
@@ -126,7 +145,6 @@ namespace GartaRel.Tests
             finally { RuntimeConsole.accessLevel = level; }
             Assert.Equal(4, game.hunterPoints);
             Assert.Equal(8, ScarletLevel.Instance.currentXp);
-            World.None(errors);
         }
 
         // J04: Start applies kit, tier talents, ultimate, glyphs, runes, perks and deals; full HP; health bar.

@@ -1,6 +1,7 @@
 // The game's scenes as the host holds them (Unity would load them from scene files): the persistent objects,
 // "Main Menu" (main menu, character menu with its tab bar, map menu), "Heroes" (the gameplay scene: the hero with
-// his weapon, the spawner and its mobs, the HUD's XP bar, the level-up, results and pause screens) and "Selective UIs".
+// his weapon, the spawner and its three waves, the HUD's XP bar, the level-up, results, chest and pause screens, the
+// talent catalogue in the database and the offers, GameManager's debug prefabs and World Eater) and "Selective UIs".
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -64,21 +65,19 @@ namespace GartaRel.Example
 
         static void Gameplay()
         {
-            var bolt = Skills.Bolt("Dagger");
-            Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
-            var weapon = Skills.Weapon("dagger", Skills.Prefab("daggerbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }),
-                bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true);
-            weapon.rarity = AlmeTro.Currency.Rarity.Common;
-            var hero = RunScene.BuildHero(Hero.ToString(), Hero, RunScene.Kit("ninn-kit", weapon));
+            var hero = RunScene.BuildHero(Hero.ToString(), Hero, TalentCatalogue.Kit("ninn-kit"));
             hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
             World.Scene<AffixHandler>("Affixes");
             World.Scene<ScarletSummonManager>("Summons");
-            RunScene.BuildGameplayScene(hero, Hero);
-            Object.FindObjectOfType<GartaRel.Shuffler>().allRelics.Add(RunScene.Weapon("axe"));
-            World.Spawner(12, Mob("Ghoul", hp: 40f, damage: 6f));
+            RunScene.BuildGameplayScene(hero, Hero, ConsoleTargets.Inspect);
+            TalentCatalogue.Stock(ScarletDatabase.Instance, Object.FindObjectOfType<GartaRel.Shuffler>());
+            var waves = World.Spawner(12, Mob("Ghoul", hp: 40f, damage: 6f)).nightpineFlows;   // three waves, each for 30 s
+            var brute = new PXSpawnSystem.MobConfig { mobPrefab = Mob("Brute", hp: 150f, damage: 12f).gameObject, chance = 25, poolsize = 8 };
+            waves.AddRange(new[] { RunScene.Wave(16, waves[0].mobConfig[0], brute), RunScene.Wave(24, waves[0].mobConfig[0], brute) });
             RunScene.BuildXpBar();
             _levelUp = RunScene.BuildLevelUpUi();
             RunScene.BuildResultsUi();
+            RunScene.BuildChestUi();
             Menus.Ui<ExitUIController>("exit", p =>
             {
                 World.Set(p, "tab", "ingame");
@@ -146,6 +145,16 @@ namespace GartaRel.Example
             if (card.talent == null || !card.Button.interactable) return false;
             log.WriteLine($"[run] {Time.time:0.0} s: takes the offer {card.talent.id}");
             Menus.Click(card.Button);
+            return true;
+        }
+
+        /// <summary>The player takes the drops of the chest screen (Interact) once they are in.</summary>
+        public static bool TakeChest(TextWriter log)
+        {
+            var chest = ChestUIController.Instance;
+            if (!(bool)World.Get(chest, "hasBack")) return false;
+            log.WriteLine($"[run] {Time.time:0.0} s: takes the chest's drops {string.Join(", ", chest.drops.Where(d => d.gameObject.activeSelf).Select(d => d.talent.id))}");
+            Menus.Tap(Keys.Player.Interact);
             return true;
         }
 

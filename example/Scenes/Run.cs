@@ -183,7 +183,7 @@ namespace GartaRel.Example
             {
                 s.allRelics = new List<Talent>(); s.heroesRelics = new List<Talent>(); s.families = new List<Talent>();
                 s.loyalties = new List<Talent>();
-                s.goldRelics = new List<Talent> { Talents.Prefab("goldbag", type: TalentType.Artifact) };
+                s.goldRelics = new List<Talent> { TalentCatalogue.Get("goldbag") };
                 s.common = 50; s.uncommon = 30; s.rare = 15; s.epic = 4; s.legendary = 1;
             });
             Scene<EventManager>("Events");
@@ -216,6 +216,8 @@ namespace GartaRel.Example
                 g.ultimateFX = PlayerLoop.CreatePrefab("UltimateFx", typeof(ParticleSystem));
                 g.worldEaterIntroMusic = Child(g.gameObject, "WorldEaterIntro").AddComponent<AudioSource>();
                 g.worldEaterLoopMusic = Child(g.gameObject, "WorldEaterLoop").AddComponent<AudioSource>();
+                g.worldEaterIntroMusic.clip = AudioClip.Create("WorldEaterIntro", 2 * 44100, 1, 44100, false);   // silent clips: no audio here
+                g.worldEaterLoopMusic.clip = AudioClip.Create("WorldEaterLoop", 60 * 44100, 1, 44100, false);
                 var field = typeof(GameManager).GetField(hero.ToString().ToLowerInvariant());
                 field.SetValue(g, heroPrefab);
                 inspector?.Invoke(g);

@@ -4,7 +4,7 @@
 // weapons with their skill and levels (J20), the masteries' talents (J22) and the gold bag; and the kits. Built once
 // per world (a new world builds its own). The gameplay scene registers them in ScarletDatabase by id, for the console's
 // AddTalent/AddKit, and stocks the Shuffler's pools with them (weapons, the hero's own weapon, families, loyalties,
-// gold bags), so level-ups and chests offer them.
+// the gold bag), so level-ups and chests offer them.
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.Currency;
@@ -50,13 +50,16 @@ namespace GartaRel.Example
             }
         }
 
+        public static ScarletKit Kit(string id) => Kits.First(k => k.id == id);
+
         /// <summary>The prefab a weapon's skill spawns (its bolt, page or burst).</summary>
         public static GameObject Shot(string weapon) => Get(weapon).GetComponentInChildren<SkillNonRegular>().prefab.GetComponent<Skill>().prefab;
 
-        /// <summary>The level-up and chest pools: weapons, the hero's own weapons, families, loyalties, gold bags.</summary>
+        /// <summary>The level-up and chest pools: weapons, the hero's own weapons, families, loyalties (the gold bag is in
+        /// every run's pool: RunScene.BuildGameplayScene).</summary>
         public static readonly string[] Weapons = { "axe", "firestaff", "bible", "soulburst" }, HeroWeapons = { "dagger" },
             Families = { "sharpedge", "vampirism", "fury", "brothersinblood", "venom", "bladeecho", "aegis", "thickskin", "raiseskeleton", "feast" },
-            Loyalties = { "thorns", "divineties" }, GoldBags = { "goldbag" };
+            Loyalties = { "thorns", "divineties" };
 
         /// <summary>ScarletDatabase holds every talent and kit; the Shuffler's pools hold what a run offers.</summary>
         public static void Stock(ScarletDatabase database, Shuffler shuffler)
@@ -67,7 +70,6 @@ namespace GartaRel.Example
             shuffler.heroesRelics.AddRange(HeroWeapons.Select(Get));
             shuffler.families.AddRange(Families.Select(Get));
             shuffler.loyalties.AddRange(Loyalties.Select(Get));
-            shuffler.goldRelics = GoldBags.Select(Get).ToList();
         }
 
         static void Build()
@@ -87,7 +89,11 @@ namespace GartaRel.Example
                          ("aegis", Grade.Grade1, TalentSubtype.Priest), ("thickskin", Grade.Grade2, TalentSubtype.Priest),
                          ("raiseskeleton", Grade.Grade1, TalentSubtype.Necromancer), ("feast", Grade.Grade2, TalentSubtype.Necromancer) })
                 (Get(id).talentGrade, Get(id).talentSubType) = (grade, family);
-            foreach (var id in Loyalties) Get(id).talentSubType = TalentSubtype.Loyalty;
+            foreach (var loyalty in Loyalties.Select(Get))   // a loyalty levels up to 99: its value by a curve from its first
+            {
+                var first = loyalty.scaling[0];
+                (loyalty.talentSubType, loyalty.curveScaling, loyalty.curve) = (TalentSubtype.Loyalty, true, new AnimationCurve(new Keyframe(0f, first, 1f, 1f), new Keyframe(99f, first + 99f, 1f, 1f)));
+            }
             foreach (var id in Families.Concat(Loyalties)) Get(id).rarity = Rarity.Uncommon;
 
             _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()) };
@@ -325,7 +331,7 @@ namespace GartaRel.Example
             var dagger = Weapon("dagger", "Throws a dagger for {d}.", Skills.Prefab("daggerbolt", Shot(12f, 1f), Skills.Bolt("Dagger"), damage: 25f, cooldown: 0.6f),
                 TalentSubtype.Duelist, w => w.castOnPlayerBasicAttack = true, 25f, 30f, 35f, 40f, 50f);
             dagger.possibleHeroes = PossibleHeroes.Ninn;
-            Weapon("axe", "Two axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 2f; d.speed = 180f; d.duration = 3f; }),
+            Weapon("axe", "Two axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 1.5f; d.speed = 180f; d.duration = 3f; }),
                 Skills.Bolt("SpinningAxe"), damage: 20f, cooldown: 4f), TalentSubtype.Smith, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 20f, 25f, 30f, 35f, 45f);
             Weapon("firestaff", "Bolts deal {d}.", Skills.Prefab("staffbolt", Shot(10f, 10f), Skills.Bolt("StaffBolt"), damage: 10f, cooldown: 0.5f),
                 TalentSubtype.Elementalist, w => w.castOnPlayerBasicAttack = true, 10f, 25f, 40f, 55f, 70f);

@@ -1,0 +1,55 @@
+// What GameManager's inspector holds for its console commands and its boss fight (J02, J03, J28, J33): the debug
+// prefabs SpawnWaterTotem, SpawnEarthTotem and SpawnChest place by the hero (no script of the game is a totem: the
+// totems are their blank art and body), the Dummy ally MockSummon summons, and `devourer`, the World Eater waiting in
+// its lair with its arena parts (World.WorldEater), its KillAchievement (the run is won when it dies), the HUD's boss
+// bar (VoraxHealthBar) and the game-win unlocks handler, for StartWE.
+using AlmeTro;
+using AlmeTro.RPG;
+using UnityEngine;
+
+namespace GartaRel.Example
+{
+    public static class ConsoleTargets
+    {
+        /// <summary>Where the World Eater waits until its fight.</summary>
+        public static readonly Vector2 Lair = new Vector2(0f, 40f);
+
+        /// <summary>Sets GameManager's debug prefabs and its World Eater as the inspector would (GameManager inactive).</summary>
+        public static void Inspect(GameManager game)
+        {
+            game.waterTotem = Totem("WaterTotem");
+            game.groundTotem = Totem("EarthTotem");
+            game.testChest = ChestPrefab();
+            game.Dummy = World.AllyPrefab("Dummy", hp: 200f).gameObject;
+
+            World.BossBar();
+            World.Scene<GameWinUnlockablesHandler>("WinUnlocks");
+            var eater = World.WorldEater("WorldEater", "Tentacle");   // it eats neither itself, its minions nor its tentacles
+            var win = eater.gameObject.AddComponent<KillAchievement>();
+            (win.isWorldEater, win.callGameOverScreenWhenEnd) = (true, true);
+            foreach (var body in new[] { eater.gameObject, eater.GetComponent<DevourerManager>().tentacleMob })
+                body.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // the hero's weapons hit them
+            var follower = eater.GetComponent<ScarletFollower>();
+            (follower.speed, follower.minimumDistanceToDespawn) = (0f, 1000f);   // it stays in its lair, out of sight
+            game.devourer = Object.Instantiate(eater.gameObject, Lair, Quaternion.identity).GetComponent<DevourerManager>();
+        }
+
+        // A totem's art and body, blank.
+        static GameObject Totem(string name)
+        {
+            var totem = PlayerLoop.CreatePrefab(name, typeof(SpriteRenderer), typeof(CircleCollider2D));
+            totem.GetComponent<CircleCollider2D>().radius = 0.5f;
+            return totem;
+        }
+
+        // A map chest: the hero's loot sensor opens it (ChestUIController shows its drops).
+        static GameObject ChestPrefab()
+        {
+            var chest = PlayerLoop.CreatePrefab("Chest", typeof(SpriteRenderer), typeof(Animator), typeof(CircleCollider2D));
+            chest.GetComponent<CircleCollider2D>().isTrigger = true;
+            var c = chest.AddComponent<Chest>();
+            (c.time, c.animator) = (0.5f, chest.GetComponent<Animator>());
+            return chest;
+        }
+    }
+}
