@@ -58,7 +58,7 @@ namespace GartaRel.Example
         /// <summary>The level-up and chest pools: weapons, the hero's own weapons, families, loyalties (the gold bag is in
         /// every run's pool: RunScene.BuildGameplayScene).</summary>
         public static readonly string[] Weapons = { "axe", "firestaff", "bible", "soulburst" }, HeroWeapons = { "dagger" },
-            Families = { "sharpedge", "vampirism", "fury", "brothersinblood", "venom", "bladeecho", "aegis", "thickskin", "raiseskeleton", "feast" },
+            Families = { "sharpedge", "vampirism", "fury", "brothersinblood", "venom", "bloodshield", "aegis", "thickskin", "raiseskeleton", "feast" },
             Loyalties = { "thorns", "divineties" };
 
         /// <summary>ScarletDatabase holds every talent and kit; the Shuffler's pools hold what a run offers.</summary>
@@ -85,7 +85,7 @@ namespace GartaRel.Example
 
             foreach (var (id, grade, family) in new[] { ("sharpedge", Grade.Grade1, TalentSubtype.Duelist), ("vampirism", Grade.Grade2, TalentSubtype.Duelist),
                          ("fury", Grade.Grade1, TalentSubtype.Smith), ("brothersinblood", Grade.Grade2, TalentSubtype.Smith),
-                         ("venom", Grade.Grade1, TalentSubtype.Elementalist), ("bladeecho", Grade.Grade2, TalentSubtype.Elementalist),
+                         ("venom", Grade.Grade1, TalentSubtype.Elementalist), ("bloodshield", Grade.Grade2, TalentSubtype.Elementalist),
                          ("aegis", Grade.Grade1, TalentSubtype.Priest), ("thickskin", Grade.Grade2, TalentSubtype.Priest),
                          ("raiseskeleton", Grade.Grade1, TalentSubtype.Necromancer), ("feast", Grade.Grade2, TalentSubtype.Necromancer) })
                 (Get(id).talentGrade, Get(id).talentSubType) = (grade, family);
@@ -281,8 +281,8 @@ namespace GartaRel.Example
             scholar.AddAction<ExpModifierAction>(a => { a.canScale = true; a.xpModifierType = XpModifierType.Rate; a.type = AttributeType.Percentage; });
             Timed("smoulder", 4f, limit: false);
             Add("kindling").AddAction<RefreshEffectAction>(a => { a.talentId = "smoulder"; a.refreshType = RefreshType.Add; a.value = 3f; });
-            Timed("fervor", 4f, limit: false);
-            Timed("focus", 1f).AddAction<TalentDurationModifierAction>(a => { a.getTalentFromProxy = true; a.talentID = "fervor"; a.newDuration = 2f; });
+            var fervor = Timed("fervor", 4f, limit: false);
+            Timed("focus", 1f).AddAction<TalentDurationModifierAction>(a => { a.getTalentFromProxy = true; a.talentID = "fervor"; a.talentObj = fervor.gameObject; a.newDuration = 2f; });
             var wand = Add("wand", TriggerType.OnHit, TalentType.Weapon);
             wand.AddAction<EchoAction>(a => a.eventName = "wandproc");
             Add("sacrifice").AddAction<DestroyWeaponsAction>(a => a.destroyLeastDamage = true);
