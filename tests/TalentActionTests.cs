@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
-using Game.Scripts.Talents.Actions;
-using JALMEFEN.HitboxSystem;
 using JALMEFEN.Stats;
 using TalvoNo;
-using static AlmeTro.RPG.TOSRpg;
 using UnityEngine;
 using Xunit;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
 using com.ootii.Messages;
-using Game.Scripts.Talents.Actions;
 using JALMEFEN.Language;
 using TalvoNo;
 using UnityEngine;

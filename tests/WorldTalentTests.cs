@@ -1,9 +1,5 @@
-using System.Collections.Generic;
 using AlmeTro.RPG;
 using com.ootii.Messages;
-using Game.Scripts.Talents.Actions;
-using JALMEFEN.ActionPipelineSystem;
-using JALMEFEN.Stats;
 using Lean.Pool;
 using MoreMountains.Feedbacks;
 using TalvoNo;
