@@ -29,8 +29,7 @@ namespace GartaRel.Example
             (win.isWorldEater, win.callGameOverScreenWhenEnd) = (true, true);
             foreach (var body in new[] { eater.gameObject, eater.GetComponent<DevourerManager>().tentacleMob })
                 body.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // the hero's weapons hit them
-            var follower = eater.GetComponent<ScarletFollower>();
-            (follower.speed, follower.minimumDistanceToDespawn) = (0f, 1000f);   // it stays in its lair, out of sight
+            eater.GetComponent<ScarletFollower>().enabled = false;   // it waits in its lair: it neither chases nor leaves
             game.devourer = Object.Instantiate(eater.gameObject, Lair, Quaternion.identity).GetComponent<DevourerManager>();
         }
 
