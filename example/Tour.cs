@@ -9,6 +9,7 @@
 //   status         in the run, Escape opens the status screen (its tooltips), Back closes it
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.RPG;
 using GartaRel.Enchant;
@@ -191,18 +192,20 @@ namespace GartaRel.Example
             if (Has("maps")) Hover(Get<System.Collections.Generic.List<PXButton>>(GartaRel.UI.Maps.MapUIController.Instance, "lockButtons")[1]);
         }
 
-        /// <summary>In the run: Escape opens the status screen once; its weapon, stat and familiar show their tooltips; Back closes it.</summary>
+        /// <summary>In the run: Escape opens the status screen once; its weapon, stat, familiar and first ally show their tooltips; Back closes it.</summary>
         public void InRun()
         {
             if (!Has("status") || _statusSeen || Time.time < 5f || Ui.UIIsActive) return;
             _statusSeen = true;
             Menus.Tap(GameScenes.Keys.Player.Escape);
+            PlayerLoop.Step(0.02f);   // the viewers it made start
             var status = Ui.current;
             var stats = Get<GartaRel.UI.Menu.StatViewer[]>(status, "stats");
             _log.WriteLine($"[status] {status?.ID}: " + string.Join(", ", stats.Select(s => $"{s.stat} {s.tmp.text}")));
             Hover(Get<WeaponViewer[]>(status, "weapons")[0].button);
             Hover(stats[0].button);
             Hover(Get<PXButton>(Get<FamiliarViewer>(status, "familiarViewer"), "button"));
+            foreach (var ally in Get<List<AllyViewer>>(status, "_allyViewers").Take(1)) Hover(ally.Button);   // an ally of the run (`MockSummon`)
             Menus.Tap(GameScenes.Keys.UI.Back);
             _log.WriteLine($"[status] Back: {(Ui.current == null ? "closed" : Ui.current.ID)}");
         }

@@ -33,11 +33,15 @@ namespace GartaRel.Example
             return weapon;
         }
 
-        /// <summary>The loyalty system: a Templar or Bloodmancer weapon calls its mission NPC 3 to 5 minutes later.</summary>
+        /// <summary>The loyalty system: a weapon of a class with a mission (Templar, Bloodmancer, Smith, Elementalist,
+        /// Necromancer) calls its mission NPC 3 to 5 minutes later.</summary>
         public static LoyaltySystem Loyalties() => World.Scene<LoyaltySystem>("Loyalties", l =>
         {
             l.Loyalties.Add(new Loyalty { type = TalentSubtype.Templar, NpcPrefab = TemplarMission(demons: 5, npcAt: 50f) });
             l.Loyalties.Add(new Loyalty { type = TalentSubtype.Bloodmancer, NpcPrefab = VampireMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Smith, NpcPrefab = BlacksmithMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Elementalist, NpcPrefab = ElementalistMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Necromancer, NpcPrefab = NecromancerMission() });
         });
 
         // A mission NPC prefab: a champion ally with its mission, appearing npcAt away.
@@ -60,12 +64,53 @@ namespace GartaRel.Example
         /// <summary>The Vampire's mission NPC: reached, it marks the enemies near it and drinks the blood potions they drop.</summary>
         public static VampireMission VampireMission()
         {
-            var bar = PlayerLoop.CreatePrefab("VampireBar", typeof(RectTransform)).AddComponent<JALMEFEN.UI.PXJuicyBar>();
-            RunScene.Wire(bar);
-            var npc = Npc<VampireMission>("vampire", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", bar), ("talent", Talents.Prefab("blood-mark")));
+            var npc = Npc<VampireMission>("vampire", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", Talents.Prefab("blood-mark")));
             foreach (var part in new[] { "barPoint", "stayArea" }) World.Set(npc, part, part == "barPoint" ? RunScene.Child(npc.gameObject, part).transform : RunScene.Child(npc.gameObject, part));
             foreach (var sensor in new[] { "enemySensor", "bloodSensor" }) World.Set(npc, sensor, RunScene.Child(npc.gameObject, sensor).AddComponent<RangeSensor2D>());
             return npc;
+        }
+
+        /// <summary>The Blacksmith's mission NPC: reached, it walks to three ores 30-50 away and mines each while the hero stays near.</summary>
+        public static BlacksmithMission BlacksmithMission()
+        {
+            var npc = Npc<BlacksmithMission>("blacksmith", "blacksmith-mission", "Blacksmith's Ores", 50f, ("barPrefab", Bar("OreBar")),
+                ("orePrefab", PlayerLoop.CreatePrefab("Ore", typeof(SpriteRenderer))));
+            World.Set(npc, "barPoint", RunScene.Child(npc.gameObject, "barPoint").transform);
+            World.Set(npc, "stayArea", RunScene.Child(npc.gameObject, "stayArea"));
+            return npc;
+        }
+
+        /// <summary>The Elementalist's mission NPC: frozen in a block of ice (a mob on "Enemy" the hero's weapons hit) until
+        /// the hero breaks it.</summary>
+        public static ElementalistMission ElementalistMission()
+        {
+            var npc = Npc<ElementalistMission>("elementalist", "elementalist-mission", "Elementalist's Ice", 50f, ("barPrefab", Bar("IceBar")));
+            var ice = RunScene.Child(npc.gameObject, "Ice");
+            ice.SetActive(false);   // the mission shows it on Start
+            (ice.layer, ice.tag) = (LayerMask.NameToLayer("Enemy"), "Enemy");
+            var stats = ice.AddComponent<JALMEFEN.Stats.Stats>();
+            foreach (var stat in Talents.CombatStats) stats.inspectorStats.Add(new JALMEFEN.Stats.FloatStat(stat, 0f));
+            ice.AddComponent<CircleCollider2D>();
+            ice.AddComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
+            var health = ice.AddComponent<AlmeTro.RPG.Health>();
+            (health.baseValue, health.managedDeath) = (200f, false);
+            World.Set(npc, "freezeMob", health);
+            World.Set(npc, "freezeSprite", RunScene.Child(npc.gameObject, "IceSprite").AddComponent<SpriteRenderer>());
+            World.Set(npc, "barPoint", RunScene.Child(npc.gameObject, "barPoint").transform);
+            World.Set(npc, "breakFX", RunScene.Child(npc.gameObject, "BreakFx").AddComponent<ParticleSystem>());
+            return npc;
+        }
+
+        /// <summary>The Necromancer's mission NPC: reached, it follows the hero to a graveyard 100-150 away.</summary>
+        public static NecromancerMission NecromancerMission() => Npc<NecromancerMission>("necromancer", "necromancer-mission", "Necromancer's Graveyard", 50f,
+            ("graveyardPrefab", PlayerLoop.CreatePrefab("Graveyard", typeof(SpriteRenderer), typeof(GartaRel.Minimap.MiniMapSpot))));
+
+        // A mission's progress bar prefab (PXJuicyBar).
+        static JALMEFEN.UI.PXJuicyBar Bar(string name)
+        {
+            var bar = PlayerLoop.CreatePrefab(name, typeof(RectTransform)).AddComponent<JALMEFEN.UI.PXJuicyBar>();
+            RunScene.Wire(bar);
+            return bar;
         }
 
         /// <summary>The HUD's ally list: a viewer per ally of the hero.</summary>

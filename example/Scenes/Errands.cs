@@ -31,6 +31,9 @@ namespace GartaRel.Example
             MessageDispatcher.AddListener("MasteryActivated", m => _masteries.Add((string)m.Data));
         }
 
+        /// <summary>The chest the player walked to is open and its drops are his to take.</summary>
+        public bool AtChest => _step is 1 or 2;
+
         static PXSpacialOrientation Keys => PXInputManager.Input;
         static string Open => UIManager.Instance.current?.ID;
 

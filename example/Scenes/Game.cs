@@ -1,7 +1,8 @@
 // The game's scenes as the host holds them (Unity would load them from scene files): the persistent objects,
 // "Language" (the first scene: language and font menus), "Main Menu" (main menu, the tab bar's character menu, shops,
 // familiars and encyclopedia, map menu), "Heroes" (the gameplay scene: the hero picked, with his weapon, the spawner and
-// its mobs, the HUD's XP bar, the level-up, results, status and pause screens) and "Selective UIs".
+// its three waves of mobs, the HUD's XP bar, the level-up, results, chest, status and pause screens, the talent catalogue
+// in the database and the offers, GameManager's debug prefabs and World Eater) and "Selective UIs".
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -76,20 +77,21 @@ namespace GartaRel.Example
 
         static void Gameplay()
         {
-            var bolt = Skills.Bolt("Dagger");
-            Keyed(bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
-            var weapon = Skills.Weapon("dagger", Skills.Prefab("daggerbolt", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }),
-                bolt, damage: 25f, cooldown: 0.6f), w => w.castOnPlayerBasicAttack = true, new NonRegularSkill { baseDescription = "Throws a dagger at the foe ahead." });
-            weapon.rarity = AlmeTro.Currency.Rarity.Common;
-            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h, RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", weapon)));
+            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h, RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", TalentCatalogue.Get("dagger"))));
             foreach (var hero in heroes.Values) hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
             World.Scene<AffixHandler>("Affixes");
             World.Scene<ScarletSummonManager>("Summons");
             var pick = GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero;   // the hero picked on the character menu
-            RunScene.BuildGameplayScene(heroes[pick], pick, g => { foreach (var (h, prefab) in heroes) typeof(AlmeTro.GameManager).GetField(h.ToString().ToLowerInvariant()).SetValue(g, prefab); });
+            RunScene.BuildGameplayScene(heroes[pick], pick, g =>
+            {
+                foreach (var (h, prefab) in heroes) typeof(AlmeTro.GameManager).GetField(h.ToString().ToLowerInvariant()).SetValue(g, prefab);
+                ConsoleTargets.Inspect(g);
+            });
             ExportTalent.Instance.talents.AddRange(Shops.TierTalents());
-            Object.FindObjectOfType<GartaRel.Shuffler>().allRelics.Add(RunScene.Weapon("axe"));
-            World.Spawner(12, Mob("Ghoul", hp: 40f, damage: 6f));
+            TalentCatalogue.Stock(ScarletDatabase.Instance, Object.FindObjectOfType<GartaRel.Shuffler>());
+            var waves = World.Spawner(12, Mob("Ghoul", hp: 40f, damage: 6f)).nightpineFlows;   // three waves, each for 30 s
+            var brute = new PXSpawnSystem.MobConfig { mobPrefab = Mob("Brute", hp: 150f, damage: 12f).gameObject, chance = 25, poolsize = 8 };
+            waves.AddRange(new[] { RunScene.Wave(16, waves[0].mobConfig[0], brute), RunScene.Wave(24, waves[0].mobConfig[0], brute) });
             Mobs.Build(ScarletSpawner.Instance);
             WorldEvents.Build();
             WorldMap.Build(ScarletSpawner.Instance);
@@ -109,6 +111,7 @@ namespace GartaRel.Example
             });
             // the hit effects, the HUD, the chest and smuggler on the map with their screens, masteries, chambers, the mobs'
             // hurt effects, the dev canvas
+            var bolt = TalentCatalogue.Shot("dagger");
             Combat.HitEffects(bolt);   // the dagger's prefab
             bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
@@ -164,6 +167,16 @@ namespace GartaRel.Example
             if (card.talent == null || !card.Button.interactable) return false;
             log.WriteLine($"[run] {Time.time:0.0} s: takes the offer {card.talent.id}");
             Menus.Click(card.Button);
+            return true;
+        }
+
+        /// <summary>The player takes the drops of the chest screen (Interact) once they are in.</summary>
+        public static bool TakeChest(TextWriter log)
+        {
+            var chest = ChestUIController.Instance;
+            if (!(bool)World.Get(chest, "hasBack")) return false;
+            log.WriteLine($"[run] {Time.time:0.0} s: takes the chest's drops {string.Join(", ", chest.drops.Where(d => d.gameObject.activeSelf).Select(d => d.talent.id))}");
+            Menus.Tap(Keys.Player.Interact);
             return true;
         }
 

@@ -132,6 +132,12 @@ namespace GartaRel.Example
             World.Set(s, "talents", Many("tier", 2, n => Wired<TalentStatusViewer>(n)).ToList());
             World.Set(s, "equipped", Many("rune", 5, n => Wired<GartaRel.Enchant.RuneViewer>(n)));
             World.Set(s, "inGame", Go("hud", true));
+            var ally = Prefab<AllyViewer>("AllyViewer");
+            RunScene.Wire((Component)World.Get(ally, "juicyBar"));   // its health bar's images
+            World.Set(s, "allyViewerPrefab", ally);
+            World.Set(s, "allyContainers", Many("allies", 3, n => Scene<JALMEFEN.UI.Layout.PXLayout>(n)));   // one per AllyType: champions, summons, sentries
+            World.Set(s, "expandButtons", Many("expand", 3, n => Button(n)));
+            World.Set(s, "expandImage", Many("expand-image", 3, n => Image(n)));
             RunScene.Wire(s);
         });
 
