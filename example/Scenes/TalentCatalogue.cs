@@ -88,7 +88,11 @@ namespace GartaRel.Example
                          ("venom", Grade.Grade1, TalentSubtype.Elementalist), ("bloodshield", Grade.Grade2, TalentSubtype.Elementalist),
                          ("aegis", Grade.Grade1, TalentSubtype.Priest), ("thickskin", Grade.Grade2, TalentSubtype.Priest),
                          ("raiseskeleton", Grade.Grade1, TalentSubtype.Necromancer), ("feast", Grade.Grade2, TalentSubtype.Necromancer) })
+            {
                 (Get(id).talentGrade, Get(id).talentSubType) = (grade, family);
+                var scaling = Get(id).scaling;   // the offers level a family up to 4: a value per level, from its first
+                if (scaling.Count < 5) Get(id).scaling = Enumerable.Range(1, 5).Select(level => scaling[0] * level).ToList();
+            }
             foreach (var loyalty in Loyalties.Select(Get))   // a loyalty levels up to 99: its value by a curve from its first
             {
                 var first = loyalty.scaling[0];
