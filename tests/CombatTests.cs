@@ -39,8 +39,8 @@ namespace GartaRel.Tests
         [Fact]
         public void ASwordTouchingAnEnemyDamagesItThroughThePipeline()
         {
-            var hero = Combat.Fighter("Hero", Vector2.zero, 500f, ("PhysicalPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 50f));
-            var proxy = hero.gameObject.AddComponent<TOSTalentProxy>();
+            var hero = Combat.TalentFighter("Hero", Vector2.zero, 500f, ("PhysicalPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 50f));
+            var proxy = hero.GetComponent<TOSTalentProxy>();
             var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f), 500f, ("Armor", 10f));
             var sword = Combat.Weapon(hero, 20f, new Vector2(3f, 0f));
             proxy.RegisterHitbox(sword);
@@ -68,14 +68,10 @@ namespace GartaRel.Tests
         public void ShellsSoakHitsAndTheKillingHitGoesThroughADeathAction()
         {
             SettingsController.Data = new SettingsData();
-            var number = PlayerLoop.CreatePrefab("DamageNumber", typeof(TextMeshPro), typeof(ValueMeter));
-            GartaRel.Example.World.Scene<GameAssets>("Assets", a => { a.damagePrefabs = new[] { number }; a.shellPrefab = number; a.prePoolSize = 0; });
-            GartaRel.Example.World.Scene<DamageMeterQueue>("DamageMeters");
-            GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
+            RunScene.Services();
             var hero = GartaRel.Example.World.Hero(Vector2.zero);
             var game = Combat.Game();
-            var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f), 100f);
-            ghoul.gameObject.AddComponent<TOSTalentProxy>();
+            var ghoul = Combat.TalentFighter("Ghoul", new Vector2(3f, 0f), 100f);
             var sword = Combat.Weapon(hero.Health, 70f, new Vector2(9f, 0f));
             var kills = new List<IAction>();
             hero.TalentProxy.AddListener(TriggerType.OnDeath, p => kills.Add(p.action));
@@ -194,8 +190,8 @@ namespace GartaRel.Tests
             var ambulance = GartaRel.Example.World.Scene<Ambulance>("Ambulance");
             var tracker = GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
             var hero = GartaRel.Example.World.Hero(Vector2.zero);
-            var priest = Combat.Fighter("Priest", new Vector2(9f, 0f));
-            var priestProxy = priest.gameObject.AddComponent<TOSTalentProxy>();
+            var priest = Combat.TalentFighter("Priest", new Vector2(9f, 0f));
+            var priestProxy = priest.GetComponent<TOSTalentProxy>();
             var aura = Combat.Weapon(priest, 40f, new Vector2(-9f, 0f));
             (aura.isHealingHitbox, aura.alias) = (true, "aura");
             var ghoul = Combat.Fighter("Ghoul", new Vector2(0f, 3f));
@@ -300,8 +296,8 @@ namespace GartaRel.Tests
         public void ACancelledDamageActionIsRejected()
         {
             var hero = Combat.Fighter("Hero", Vector2.zero);
-            var knight = Combat.Fighter("Knight", new Vector2(9f, 0f), 100f);
-            var proxy = knight.gameObject.AddComponent<TOSTalentProxy>();
+            var knight = Combat.TalentFighter("Knight", new Vector2(9f, 0f), 100f);
+            var proxy = knight.GetComponent<TOSTalentProxy>();
             var block = Talents.Prefab("block", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnPreExecute, from: ActionPointOfView.Target);
             block.AddAction<CancelAction>();
             proxy.Give(block);

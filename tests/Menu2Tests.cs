@@ -86,7 +86,7 @@ namespace GartaRel.Tests
             var fusion = Weapon("spellblade", smith, TalentType.Fusion);
             (fusion.talentExtraType, fusion.fusionItem1, fusion.fusionItem2) = (alchemist, sword, flask);
             var mob = World.MobPrefab("ghoul", hp: 120f);
-            var rpg = mob.gameObject.AddComponent<AlmeTro.RPG.TOSRpg>();
+            var rpg = mob.GetComponent<AlmeTro.RPG.TOSRpg>();
             (rpg.armor, rpg.moveSpeed) = (4f, 1.5f);
             var book = Screens.Encyclopedia(new[]
             {

@@ -372,8 +372,7 @@ namespace GartaRel.Tests
             RunScene.BuildPersistent(corruption: 3);
             TextAndSettings();
             ScarletScale.Instance.SetCurrentMap("ocean");
-            var won = PlayerLoop.CreatePrefab("first-win", typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
-            (won.triggerName, won.defaultTitle) = ("first-win", "First Win");
+            var won = Menus.Unlockable("first-win", "First Win");
             var game = RunScene.BuildGameplayScene(RunScene.BuildHero(), inspector: g => g.unlockableDatabase.unlockables.Add(won));
             Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock");
             Scene<GartaRel.Allies.Mission.MissionManager>("Missions", m =>
@@ -450,8 +449,8 @@ namespace GartaRel.Tests
             var passives = new[] { Talents.Prefab("ninn-p1"), Talents.Prefab("ninn-p2") };
             foreach (var p in passives) (p.handlePassiveLoad, p.owners) = (true, Heroes.Ninn);
             var kit = RunScene.Kit("ninn-kit", passives[0], passives[1], Talents.Prefab("dagger", type: TalentType.Weapon));
-            var hunter = PlayerLoop.CreatePrefab("hunter", typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
-            (hunter.triggerName, hunter.amountToUnlock, hunter.incrementByEventAmount, hunter.givesGold, hunter.goldAmount) = ("kill-elite", 10, true, true, 50);
+            var hunter = Menus.Unlockable("kill-elite", "Hunter");
+            (hunter.amountToUnlock, hunter.incrementByEventAmount, hunter.givesGold, hunter.goldAmount) = (10, true, true, 50);
             hunter.steamStat = ScriptableObject.CreateInstance<HeathenEngineering.SteamworksIntegration.IntStatObject>();
             var game = RunScene.BuildGameplayScene(RunScene.BuildHero(starterKit: kit), inspector: g => g.unlockableDatabase.unlockables.Add(hunter));
             RunScene.Start();
@@ -549,7 +548,7 @@ namespace GartaRel.Tests
             Fonts();
             Profile();
             GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero = Heroes.Vylat;
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            MainCamera();
             var tooltips = Screens.Tooltips();
             PowerUps(Heroes.Vylat);
             var perk = StatPerk(ExistingStats.MagicArmor);

@@ -37,8 +37,8 @@ namespace GartaRel.Tests
         [Fact]
         public void GameManagerSpawnsTheChosenHeroAndSaveStuffKeepsTheRun()
         {
-            var mastery = PlayerLoop.CreatePrefab("WeaponMastery", typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
-            mastery.triggerName = "weapon-mastery"; mastery.givesGold = true; mastery.goldAmount = 50;
+            var mastery = Menus.Unlockable("weapon-mastery", "Weapon Mastery");
+            mastery.givesGold = true; mastery.goldAmount = 50;
             var ninn = BuildHero();
             var game = Play(BuildHero("Vylat", Heroes.Vylat), scene: g => { g.ninn = ninn; g.unlockableDatabase.unlockables.Add(mastery); }, start: false);
 
@@ -281,9 +281,6 @@ namespace GartaRel.Tests
         {
             var skill = Skills.Prefab("leap", Skills.Data<JALMEFEN.Skills.Data.AOEData>(d => { d.duration = 0.2f; d.tickRate = 1f; }), Skills.Area(2f, "LeapArea"), damage: 5f);
             var vylat = BuildHero("Vylat", Heroes.Vylat, Kit("vylat", Skills.Weapon("vampiricleap", skill, a => a.manualCast = true)));
-            var leap = vylat.AddComponent<VampiricLeap>();
-            leap.baseDrainingValue = 50f; leap.baseCd = 3f;
-            leap.vampiricLeapUp = PlayerLoop.CreatePrefab("LeapUp", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             Play(vylat, new SettingsData { autoAttack = 0 }, start: false);
             var enemy = Skills.Enemy(new Vector2(1f, 0f));
             Start();

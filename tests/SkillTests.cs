@@ -107,7 +107,7 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemy = Skills.Enemy(new Vector2(5f, 0f));
-            GameObject area = Skills.Area(1f), holy = Skills.Area(1f, "Holy"), field = PlayerLoop.CreatePrefab("Field", typeof(PXForce.ForceField));
+            GameObject area = Skills.Area(1f), holy = Skills.Area(1f, "Holy"), field = Skills.Field();
             var ticking = Skills.Prefab("consecration", Skills.Data<AOEData>(d => { d.amount = 2; d.range = 4f; d.duration = 0.8f; d.tickRate = 0.5f; }), area).Equip(hero);
             var lasting = Skills.Prefab("sanctuary", Skills.Data<AOEData>(d => { d.amount = 2; d.range = 4f; d.duration = 5f; d.tickRate = 1f; }), holy, cooldown: 0f).Equip(hero);
             var vortex = Skills.Prefab("vortex", Skills.Data<ForceFieldData>(d => { d.type = PXForce.FFType.Continuous; d.pull = true; d.range = 10f; d.duration = 5f; d.force = 20f; }), field, cooldown: 0f).Equip(hero);
@@ -169,7 +169,6 @@ namespace GartaRel.Tests
         {
             var hero = Talents.Owner("Hero");
             var enemies = new[] { 3f, 1f, 2f }.Select(x => Skills.Enemy(new Vector2(x, 0f), "Mob" + x)).ToList();
-            enemies.ForEach(e => e.gameObject.AddComponent<AlmeTro.RPG.TOSRpg>());
             var smite = Skills.Prefab("smite", Skills.Data<SensorData>(d => { d.range = 5f; d.maxHits = 2; }), null, damage: 30f, extra: typeof(Hitbox)).Equip(hero);
             Run(0.02f);
 
@@ -182,7 +181,7 @@ namespace GartaRel.Tests
         public void ALaserRunsToTheFirstEnemyInItsWayOrToItsRange()
         {
             var hero = Talents.Owner("Hero");
-            var beam = PlayerLoop.CreatePrefab("Beam", typeof(LineRenderer), typeof(SensorToolkit.RaySensor2D), typeof(Laser));
+            var beam = Skills.Beam();
             var laser = Skills.Prefab("ray", Skills.Data<LaserData>(d => d.range = 10f), beam, cooldown: 0f).Equip(hero);
 
             laser.Launch(Vector2.up, 90f, hero.transform);
@@ -354,7 +353,7 @@ namespace GartaRel.Tests
             var (hero, enemy) = MasteryRun("Faith", 0f);
             Mastery(typeof(Bleeding), ("bleedTalent", TalentCatalogue.Get("bleeding").gameObject), ("baseChanceToActivate", 100f));
             var mirror = Mastery(typeof(Bleeding).Assembly.GetType("GartaRel.Masteries.AlchemicalMirror"), ("charges", 1),
-                ("hitbox", new GameObject("MirrorShard").AddComponent<Hitbox>()), ("buffTalent", TalentCatalogue.Get("alchemicalmirrorbuffviewer").gameObject));
+                ("buffTalent", TalentCatalogue.Get("alchemicalmirrorbuffviewer").gameObject));
 
             Strike(hero, HitboxFaction.Smith, enemy);
             Run(0.6f);

@@ -18,22 +18,12 @@ namespace GartaRel.Tests
 
         static float HP(Component c) => c.GetComponent<Health>().Attribute.Current;
 
-        // The gameplay scene's services the actions call: damage numbers, damage tally, healing, summons, curses.
-        static void Services()
-        {
-            RunScene.Assets();
-            new GameObject("Tracker").AddComponent<ScarletTracker>();
-            new GameObject("Ambulance").AddComponent<Ambulance>();
-            new GameObject("DamageMeter").AddComponent<AlmeTro.Responses.DamageMeterQueue>();
-            new GameObject("Summons").AddComponent<ScarletSummonManager>();
-            new GameObject("Curses").AddComponent<AffixHandler>();
-        }
-
-        // The hero at rest with the gameplay scene's services.
+        // The hero at rest with the gameplay scene's services the actions call: damage numbers, damage tally, healing,
+        // summons, curses.
         static Hero Hero(float hp = 500f)
         {
             var hero = World.Hero(hp: hp);
-            Services();
+            RunScene.Services();
             return hero;
         }
 
@@ -293,7 +283,7 @@ namespace GartaRel.Tests
         public void DamageAndDecayOverTimeStopWithTheirTalent()
         {
             var hero = Hero();
-            new GameObject("Loyalty").AddComponent<GartaRel.Talents.LoyaltySystem>().enabled = false;
+            Companions.Loyalties().enabled = false;
             var enemy = Talents.Owner("Enemy");
             Talents.Wire();
             hero.Health.RemoveHealth(400f);

@@ -249,8 +249,7 @@ namespace GartaRel.Tests
         [Fact]
         public void OwnerStateFiltersReadHealthShellAndStats()
         {
-            RunScene.Assets();
-            new GameObject("DamageMeters").AddComponent<AlmeTro.Responses.DamageMeterQueue>();   // shows the shell gained
+            RunScene.Services();   // the damage meters show the shell gained
             var hero = Talents.Owner("Hero", hp: 100f);
             var enemy = Talents.Owner("Enemy");
             var talents = System.Array.ConvertAll(new[] { "laststand", "bare", "shielded", "mighty", "never" }, Prefab);
@@ -302,10 +301,14 @@ namespace GartaRel.Tests
         public void WorldStateFiltersReadTheEnemysKindAndTheTimeOfDay()
         {
             var hero = Talents.Owner("Hero");
-            var grunt = Talents.Owner("Grunt");
-            grunt.gameObject.AddComponent<Enemy>().tier = EnemyTier.Common;
-            var elite = Talents.Owner("Elite");
-            elite.gameObject.AddComponent<Enemy>().tier = EnemyTier.Elite;
+            TOSTalentProxy Mob(string name, EnemyTier tier)
+            {
+                var prefab = World.MobPrefab(name);
+                prefab.tier = tier;
+                return Object.Instantiate(prefab).GetComponent<TOSTalentProxy>();
+            }
+            var grunt = Mob("Grunt", EnemyTier.Common);
+            var elite = Mob("Elite", EnemyTier.Elite);
             var clock = GartaRel.Example.World.Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock", c => c.enabled = false);   // hours set by hand
             var slayer = Prefab("slayer");
             var stalker = Prefab("nightstalker");

@@ -181,9 +181,7 @@ namespace GartaRel.Tests
         {
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             hero.Give(Prefab("godtouch"));
-            var touch = new GameObject("GodTouch");
-            WorldTalents.Ray(touch);
-            touch.AddComponent<GodTouch>();
+            WorldTalents.GodTouch();
             var foe = WorldTalents.Foe(2f);
             int calls = 0;
             MessageDispatcher.AddListener("godtouchtrigger", m => calls++);
@@ -212,9 +210,7 @@ namespace GartaRel.Tests
         {
             var hero = GartaRel.Example.World.Hero(Away);
             hero.TalentProxy.Give(Prefab("holyencouragement"));
-            var glyph = new GameObject("Consecration");
-            WorldTalents.Ray(glyph);
-            glyph.AddComponent<ConsecrationGlyphHandler>();
+            WorldTalents.ConsecrationGlyph();
             var foe = WorldTalents.Foe(2f);
             var power = hero.Stats.GetFloatStat("PhysicalPower");
 
@@ -236,8 +232,7 @@ namespace GartaRel.Tests
             Scene<ScarletTracker>();
             var enemy = Talents.Owner("Enemy", 1000f);
             Talents.Wire();
-            var bolt = Talents.Weapon(hero, 10f, "jinnbolt");
-            bolt.gameObject.AddComponent<JinnSkillCalculatorInjector>();
+            var bolt = WorldTalents.JinnBolt(hero, 10f);
             PlayerLoop.Run(0.2f, 0.05f);
 
             bolt.Hit(enemy);
@@ -249,10 +244,8 @@ namespace GartaRel.Tests
         public void EndingTheDualGunHoldStopsItsEffects()
         {
             var hero = GartaRel.Example.World.Hero(Away);
-            var hold = LeanPool.Spawn(PlayerLoop.CreatePrefab("DualGunHold", typeof(MMFeedbacks), typeof(DualGunHoldDisabler)));
-            var polarisPrefab = PlayerLoop.CreatePrefab("Polaris", typeof(MMFeedbacks), typeof(Polaris));
-            polarisPrefab.GetComponent<Polaris>().stopFeedback = PlayerLoop.CreatePrefab("PolarisStop", typeof(MMFeedbacks));
-            var polaris = LeanPool.Spawn(polarisPrefab);
+            var hold = LeanPool.Spawn(WorldTalents.DualGunHold());
+            var polaris = LeanPool.Spawn(WorldTalents.Polaris());
 
             MessageDispatcher.SendMessage("EndDualGunHold");
             PlayerLoop.Step(0.1f);

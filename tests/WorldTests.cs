@@ -218,12 +218,9 @@ namespace GartaRel.Tests
         {
             var errors = World.Errors();
             var hero = World.Gameplay(corruption: 3);
-            World.Scene<AlmeTro.GameWinUnlockablesHandler>("WinUnlocks");
-            var heard = World.Listen("game-win", "unlock-boss", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-allure");
             var prefab = World.MobPrefab("Lord", LootTier.Boss);
-            var win = prefab.gameObject.AddComponent<KillAchievement>();
-            win.callGameOverScreenWhenEnd = true;
-            win.triggers.Add("unlock-boss");
+            ConsoleTargets.Win(prefab, "unlock-boss");
+            var heard = World.Listen("game-win", "unlock-boss", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-allure");
             var boss = Spawn(prefab, 5f);
             PlayerLoop.Run(0.2f, 0.02f);
 

@@ -22,14 +22,23 @@ namespace GartaRel.Example
             game.testChest = ChestPrefab();
             game.Dummy = World.AllyPrefab("Dummy", hp: 200f).gameObject;
 
-            World.Scene<GameWinUnlockablesHandler>("WinUnlocks");
             var eater = World.WorldEater("WorldEater", "Tentacle");   // it eats neither itself, its minions nor its tentacles
-            var win = eater.gameObject.AddComponent<KillAchievement>();
-            (win.isWorldEater, win.callGameOverScreenWhenEnd) = (true, true);
+            Win(eater).isWorldEater = true;
             foreach (var body in new[] { eater.gameObject, eater.GetComponent<DevourerManager>().tentacleMob })
                 body.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // the hero's weapons hit them
             eater.GetComponent<ScarletFollower>().enabled = false;   // it waits in its lair: it neither chases nor leaves
             game.devourer = Object.Instantiate(eater.gameObject, Lair, Quaternion.identity).GetComponent<DevourerManager>();
+        }
+
+        /// <summary>The scene's game-win unlocks handler and the last boss's KillAchievement: its death wins the run (the
+        /// results screen on its way) and sends `triggers`.</summary>
+        public static KillAchievement Win(AlmeTro.Talents.Enemy boss, params string[] triggers)
+        {
+            World.Scene<GameWinUnlockablesHandler>("WinUnlocks");
+            var win = boss.gameObject.AddComponent<KillAchievement>();
+            win.callGameOverScreenWhenEnd = true;
+            win.triggers.AddRange(triggers);
+            return win;
         }
 
         // A totem's art and body, blank.

@@ -60,7 +60,7 @@ namespace GartaRel.Example
 
         static void MainMenu()
         {
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            Menus.MainCamera();
             Menus.MainMenu();
             var heroes = (Heroes[])System.Enum.GetValues(typeof(Heroes));
             Menus.Characters(heroes);
@@ -79,8 +79,6 @@ namespace GartaRel.Example
         {
             var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h, RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", TalentCatalogue.Get("dagger"))));
             foreach (var hero in heroes.Values) hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
-            World.Scene<AffixHandler>("Affixes");
-            World.Scene<ScarletSummonManager>("Summons");
             var pick = GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero;   // the hero picked on the character menu
             RunScene.BuildGameplayScene(heroes[pick], pick, g =>
             {

@@ -131,6 +131,15 @@ namespace GartaRel.Example
         public static Image Image(string name = "image") => Scene<Image>(name);
         public static GameObject Go(string name, bool active = false) { var g = new GameObject(name); g.SetActive(active); return g; }
 
+        // The scene's main camera (tag MainCamera); in the gameplay scene under the rig that follows the hero.
+        public static Camera MainCamera(Transform rig = null)
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            if (rig != null) camera.transform.SetParent(rig, false);
+            return camera.GetComponent<Camera>();
+        }
+
         public static Slider Slider(string name, float value = 1f) => Scene<Slider>(name, s => s.SetValueWithoutNotify(value));
 
         // A +/- picker with options 0..count-1.
@@ -430,11 +439,15 @@ namespace GartaRel.Example
 
         // The persistent unlockable database: an unlockable prefab per trigger, unlocked by one message.
         public static UnlockableDatabase Unlockables() => Scene<UnlockableDatabase>("Unlockables", d => d.unlockables.AddRange(Triggers.Select(trigger =>
+            Unlockable(trigger, trigger.Substring(7).Replace('-', ' ').Replace('_', ' ')))));
+
+        // An unlockable prefab counting the messages named `trigger`, unlocked by one unless set otherwise.
+        public static ScarletUnlockable Unlockable(string trigger, string title)
         {
             var u = PlayerLoop.CreatePrefab(trigger, typeof(ScarletUnlockable)).GetComponent<ScarletUnlockable>();
-            (u.triggerName, u.defaultTitle, u.defaultDescription) = (trigger, trigger.Substring(7).Replace('-', ' ').Replace('_', ' '), "");
+            (u.triggerName, u.defaultTitle, u.defaultDescription) = (trigger, title, "");
             return u;
-        })));
+        }
 
         // ---- smuggler ----
 

@@ -141,7 +141,17 @@ namespace GartaRel.Example
             WorldMap.Underwater(hero);
             var level = hero.AddComponent<ScarletLevel>();
             level.levelUpFeedback = Child(hero, "LevelUpFeedback").AddComponent<MMFeedbacks>();
+            if (type == Heroes.Vylat) VampiricLeap(hero);
             return hero;
+        }
+
+        /// <summary>Vylat's passive: with the vampiricleap weapon, a dash once ready (10 s) leaps intangible and casts it,
+        /// its hits drain 50 %; then it cools down (3 s).</summary>
+        static void VampiricLeap(GameObject hero)
+        {
+            var leap = hero.AddComponent<VampiricLeap>();
+            leap.baseDrainingValue = 50f; leap.baseCd = 3f;
+            leap.vampiricLeapUp = PlayerLoop.CreatePrefab("LeapUp", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
 
         static PXAnimator Animator(GameObject hero, string name)
@@ -175,11 +185,9 @@ namespace GartaRel.Example
         {
             CharSelectionUIController.CurrentHero = hero;
             var cameraRig = new GameObject("CameraRig");
-            var camera = Child(cameraRig, "Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
+            Menus.MainCamera(cameraRig.transform);
             new GameObject("SkillHolder").tag = "SkillHolder";
-            Assets();
+            Services();
             Scene<LevelManager>("LevelManager", l => l.xpCurve = new AnimationCurve(new Keyframe(1f, 10f), new Keyframe(50f, 500f)));
             Scene<Shuffler>("Shuffler", s =>
             {
@@ -195,10 +203,7 @@ namespace GartaRel.Example
             Shops.RuneDatabase();
             Scene<ScarletDatabase>("ScarletDatabase");
             RunScreens.Smuggler();
-            Scene<AlmeTro.Responses.DamageMeterQueue>("DamageMeters");
             Scene<AlmeTro.Currency.WalletSystem>("Wallet", w => { World.Set(w, "goldMax", 99999); World.Set(w, "coreMax", 99999); World.Set(w, "tearsMax", 99999); });
-            Scene<Ambulance>("Ambulance");
-            Scene<ScarletTracker>("ScarletTracker");
             Scene<ScarletMusicChanger>("Music");
             var unlockables = UnlockableDatabase.Instance != null ? UnlockableDatabase.Instance : Scene<UnlockableDatabase>("Unlockables");   // the persistent one
 
@@ -222,18 +227,34 @@ namespace GartaRel.Example
             return manager;
         }
 
+        /// <summary>The gameplay scene's services the game's code calls: GameAssets, the damage numbers' queue, healing
+        /// (Ambulance), the damage tally (ScarletTracker), the summons and the curses.</summary>
+        public static void Services()
+        {
+            Assets();
+            Scene<AlmeTro.Responses.DamageMeterQueue>("DamageMeters");
+            Scene<Ambulance>("Ambulance");
+            Scene<ScarletTracker>("ScarletTracker");
+            Scene<ScarletSummonManager>("Summons");
+            Scene<AffixHandler>("Affixes");
+        }
+
         /// <summary>The gameplay scene's GameAssets: the in-game canvas, the floating numbers' and death FX prefabs, the caps.</summary>
         public static GameAssets Assets() => Scene<GameAssets>("GameAssets", a =>
         {
             a.ingameCanvas = new GameObject("IngameCanvas").AddComponent<Canvas>();
-            a.damagePrefabs = new[] { PlayerLoop.CreatePrefab("DamageNumber", typeof(RectTransform)) };
-            a.healPrefab = PlayerLoop.CreatePrefab("HealNumber", typeof(RectTransform));
-            a.shellPrefab = PlayerLoop.CreatePrefab("ShellNumber", typeof(RectTransform));
+            a.damagePrefabs = new[] { Number("DamageNumber") };
+            a.healPrefab = Number("HealNumber");
+            a.shellPrefab = Number("ShellNumber");
+            a.criticalPrefab = Number("CriticalNumber");
             a.deathFx = PlayerLoop.CreatePrefab("DeathFx", typeof(ParticleSystem));
             a.prePoolSize = 2;
             a.maxWeaponsCount = 6;
             a.maxRelicsCount = 10;
         });
+
+        /// <summary>A floating number prefab: the text a ValueMeter sets and fades.</summary>
+        static GameObject Number(string name) => PlayerLoop.CreatePrefab(name, typeof(TMPro.TextMeshPro), typeof(AlmeTro.Responses.ValueMeter));
 
         /// <summary>The in-run HUD's XP bar (LevelUIController on a PXJuicyBar).</summary>
         public static LevelUIController BuildXpBar() => Scene<LevelUIController>("XpBar", ui =>

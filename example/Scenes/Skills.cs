@@ -33,6 +33,13 @@ namespace GartaRel.Example
         /// <summary>An area prefab: a trigger circle of the given radius with a Hitbox, and the AOE.</summary>
         public static GameObject Area(float radius, string name = "Area") => Shape(name, radius, typeof(AOE));
 
+        /// <summary>A force field prefab: it pushes or pulls the bodies in its range.</summary>
+        public static GameObject Field(string name = "Field") => PlayerLoop.CreatePrefab(name, typeof(PXForce.ForceField));
+
+        /// <summary>A laser beam prefab: its ray sensor finds the first enemy in its way, its line is drawn to it.</summary>
+        public static GameObject Beam(string name = "Beam") =>
+            PlayerLoop.CreatePrefab(name, typeof(LineRenderer), typeof(SensorToolkit.RaySensor2D), typeof(Laser));
+
         static GameObject Shape(string name, float radius, params Type[] parts)
         {
             var go = PlayerLoop.CreatePrefab(name, new[] { typeof(CircleCollider2D), typeof(Hitbox) }.Concat(parts).ToArray());
@@ -66,7 +73,7 @@ namespace GartaRel.Example
             return skill;
         }
 
-        /// <summary>An enemy (Talents.Owner) at a point: body, collider, layer and tag "Enemy".</summary>
+        /// <summary>An enemy (Talents.Owner) at a point: body, collider, layer and tag "Enemy", its RPG sheet (TOSRpg).</summary>
         public static TOSTalentProxy Enemy(Vector2 at, string name = "Enemy", float hp = 500f)
         {
             var enemy = Talents.Owner(name, hp);
@@ -76,6 +83,7 @@ namespace GartaRel.Example
             go.tag = "Enemy";
             go.AddComponent<Rigidbody2D>().gravityScale = 0f;
             go.AddComponent<CircleCollider2D>().radius = 0.5f;
+            go.AddComponent<TOSRpg>();
             return enemy;
         }
 
