@@ -51,6 +51,7 @@ namespace GartaRel.Example
         {
             Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("GARTAREL_LOG") == "1";
             UnityEngine.Random.InitState(7);
+            GameScenes.ProjectSettings();
             var player = new Tour(tour, log);
             GameScenes.Register();
             GameScenes.BuildPersistent(folder);
@@ -130,6 +131,7 @@ namespace GartaRel.Example
         public static PXTestingSuit.Megatron RunMegatron()
         {
             Debug.unityLogger.logEnabled = false;
+            GameScenes.ProjectSettings();
             var megatron = MegatronSuite.Build();
             var tests = megatron.GetComponentsInChildren<PXTestingSuit.MegatronTest>().Length;
             for (var i = 0; i < 100000 && megatron.Diagnostics.Count < tests; i++) PlayerLoop.Step(0.02f);

@@ -29,7 +29,7 @@ namespace GartaRel.Tests
         readonly List<string> _errors;
         public CombatTests()
         {
-            _errors = World.Errors();
+            _errors = TestWorld.Errors();
             SettingsController.Data = null; // no Settings.json loaded unless a test loads one
         }
         void IDisposable.Dispose() { SettingsController.Data = null; Dispose(); }
@@ -39,7 +39,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ASwordTouchingAnEnemyDamagesItThroughThePipeline()
         {
-            var hero = Combat.TalentFighter("Hero", Vector2.zero, 500f, ("PhysicalPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 50f));
+            var hero = TestWorld.TalentFighter("Hero", Vector2.zero, 500f, ("PhysicalPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 50f));
             var proxy = hero.GetComponent<TOSTalentProxy>();
             var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f), 500f, ("Armor", 10f));
             var sword = Combat.Weapon(hero, 20f, new Vector2(3f, 0f));
@@ -59,7 +59,7 @@ namespace GartaRel.Tests
             Assert.Same(ghoul.GetComponent<Hurtbox>(), hit.target);
             Assert.False(hit.InUse); // back in the pool
             Assert.Equal(500f, hero.Attribute.Current);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J07: a shell soaks the first hit and the rest comes off the health, with a damage number; the killing hit goes
@@ -71,7 +71,7 @@ namespace GartaRel.Tests
             RunScene.Services();
             var hero = GartaRel.Example.World.Hero(Vector2.zero);
             var game = Combat.Game();
-            var ghoul = Combat.TalentFighter("Ghoul", new Vector2(3f, 0f), 100f);
+            var ghoul = TestWorld.TalentFighter("Ghoul", new Vector2(3f, 0f), 100f);
             var sword = Combat.Weapon(hero.Health, 70f, new Vector2(9f, 0f));
             var kills = new List<IAction>();
             hero.TalentProxy.AddListener(TriggerType.OnDeath, p => kills.Add(p.action));
@@ -95,7 +95,7 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { "pre-death", "death" }, events);
             Assert.Equal(1, game.commonKillCount);
             Assert.Contains(kills, k => k is DeathAction d && d._health == ghoul);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J07: the hero's heals: Spirit scales them, a heal reduction cuts them, regen ticks each
@@ -131,7 +131,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(0.8f, 0.02f);                         // heal block is checked at most every 0.85 s
             health.Add(50f);
             Assert.Equal(400f, health.Attribute.Current);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J09: the hero's sword hit (with the effects the start's weapons carry) pushes a ghoul (as the start's) away from the
@@ -175,7 +175,7 @@ namespace GartaRel.Tests
             Assert.Equal(1f, Time.timeScale);
             PlayerLoop.Run(0.08f, 0.02f);
             Assert.Same(hero.GetComponent<Flash>().flashMaterial, hero.transform.Find("Body").GetComponent<SpriteRenderer>().sharedMaterial);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J10: a priest's healing aura touching the hero heals it through the Ambulance (the hero's OnReceiveHealing and
@@ -190,7 +190,7 @@ namespace GartaRel.Tests
             var ambulance = GartaRel.Example.World.Scene<Ambulance>("Ambulance");
             var tracker = GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
             var hero = GartaRel.Example.World.Hero(Vector2.zero);
-            var priest = Combat.TalentFighter("Priest", new Vector2(9f, 0f));
+            var priest = TestWorld.TalentFighter("Priest", new Vector2(9f, 0f));
             var priestProxy = priest.GetComponent<TOSTalentProxy>();
             var aura = Combat.Weapon(priest, 40f, new Vector2(-9f, 0f));
             (aura.isHealingHitbox, aura.alias) = (true, "aura");
@@ -217,7 +217,7 @@ namespace GartaRel.Tests
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "aura" && r.Item3.StartsWith("<color=#E1C8A7>80</color>"));
             Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "potion");
             Assert.Equal(3, rows.Count);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J11: a hit taken puts the hero (its CombatCheck, as the start's hero holds it) in combat for combatCooldownMin
@@ -241,7 +241,7 @@ namespace GartaRel.Tests
             Assert.False(meteor.isPlaying);
             PlayerLoop.Run(3f, 0.02f);
             Assert.True(meteor.isPlaying);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J08: each calculator's rule (default Simple: magic power/armour; Pure: crit only; TOS: no element, magic armour).
@@ -264,7 +264,7 @@ namespace GartaRel.Tests
             bolt.element = HitboxElement.None;
             bolt.HitHurtbox(golem);
             Assert.Equal(10f * 2f * 2f * 0.5f, dealt, 3);       // TOS: physical power, crit, armour (no element bonus)
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
 
         // J08: a hitbox hits the same hurtbox once per tolerance window; a hurtbox made intangible by a hit takes none.
@@ -296,7 +296,7 @@ namespace GartaRel.Tests
         public void ACancelledDamageActionIsRejected()
         {
             var hero = Combat.Fighter("Hero", Vector2.zero);
-            var knight = Combat.TalentFighter("Knight", new Vector2(9f, 0f), 100f);
+            var knight = TestWorld.TalentFighter("Knight", new Vector2(9f, 0f), 100f);
             var proxy = knight.GetComponent<TOSTalentProxy>();
             var block = Talents.Prefab("block", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnPreExecute, from: ActionPointOfView.Target);
             block.AddAction<CancelAction>();
@@ -310,7 +310,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(100f, knight.Attribute.Current);
             Assert.Equal(10f, rejected);
-            World.None(_errors);
+            TestWorld.None(_errors);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EscapeOpensTheStatusScreenWithTheHerosStatsBuffsAndTalents()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var save = RunScene.BuildPersistent();
             save.SetSelectedCharacterPassive(Heroes.Ninn, "ninn-p1");
             save.SelectTalent("fury", true, 0);
@@ -65,7 +65,7 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { true, false }, Get<WeaponViewer[]>(status, "weapons").Select(w => w.button.interactable));
             var talents = Get<List<TalentStatusViewer>>(status, "talents").Prepend(Get<TalentStatusViewer>(status, "passive"));
             Assert.Equal(new[] { true, true, false }, talents.Select(t => Get<Image>(t, "icon").enabled));   // passive, fury, empty
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J47: the encyclopedia shows the first weapon; a fusion shows its parts and both classes' talents; the bestiary
@@ -73,7 +73,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EncyclopediaShowsWeaponsTheirFusionPartsAndUnlockedEnemies()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base(); Fonts(); Scene<ScarletSave>("ScarletSave"); Scale();
             Talent Weapon(string id, TalentSubtype type, TalentType kind = TalentType.Weapon)
             {
@@ -110,7 +110,7 @@ namespace GartaRel.Tests
             Assert.True(Get<GameObject[]>(book, "groups")[1].activeSelf);
             Assert.Equal(("120", "4", "3"), (Shown(book, "hpTmp"), Shown(book, "armorTmp"), Shown(book, "speedTmp")));
             Assert.False(Get<BiomeGroup[]>(book, "enemyData")[1].button.gameObject.activeSelf);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J50: IntlInstance.Add queues a new text; OpenAI's chat (the default) or Google's translate fill in the other
@@ -118,7 +118,7 @@ namespace GartaRel.Tests
         [Fact]
         public void AddedTextIsTranslatedByChatOrGoogleAndSaved()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             StreamingAssets(Folders());
             Language("pt-BR", "Português");
             ES3.Save("Token", new IntlData { token = "sk-test" }, Path.Combine(Path.GetDirectoryName(SettingsFile), "Token.json"), new ES3Settings(ES3.EncryptionType.None));
@@ -136,7 +136,7 @@ namespace GartaRel.Tests
             Assert.Equal(("[Português] Hello {name}", true), (pt.data["greeting"].text, pt.data["greeting"].auto));
             Assert.Equal("[pt-BR] Well done.", pt.data["well-done"].text);
             Assert.Equal("Hello {name}", Intl.MainLanguage.data["greeting"].text);
-            World.None(errors);
+            TestWorld.None(errors);
         }
     }
 }

@@ -90,7 +90,7 @@ namespace GartaRel.Tests
         [Fact]
         public void SettingsAreAppliedSavedAndLoadedOnTheNextStart()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var settings = Base();
             PlayerLoop.Step(0.1f);
             Assert.True(settings.loaded);
@@ -113,7 +113,7 @@ namespace GartaRel.Tests
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(0.5f, settings.master.value);
             Assert.True(settings.mixer.GetFloat("MasterVolume", out db) && Math.Abs(db + 6.02f) < 0.01f);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J49: in the demo build a hero unlocked by play stays locked even when earned: its click is refused.
@@ -141,7 +141,7 @@ namespace GartaRel.Tests
         {
             StreamingAssets(_root);
             Language("ja", "Japonês", ("ocean", "海"));
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var menu = false;
             Scenes.RegisterScene("Main Menu", () => menu = true);
             Base();
@@ -163,7 +163,7 @@ namespace GartaRel.Tests
             Assert.Equal("ja", SettingsController.Data.language);
             PlayerLoop.Run(0.3f, 0.1f);
             Assert.True(menu);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
@@ -216,11 +216,11 @@ namespace GartaRel.Tests
             Assert.Equal("Ninn-p1", save.characterSelectedPassives[Heroes.Ninn].selectedTalentId);
 
             var passives = Get<List<GartaRel.Talents.PassiveViewer>>(menu, "passives");
-            Click(ButtonOf(passives[1]));
+            Click(TestWorld.ButtonOf(passives[1]));
             Assert.Equal("Ninn-p2", save.characterSelectedPassives[Heroes.Ninn].selectedTalentId);
             Assert.Equal("Ninn-p2-g1", save.selectedGlyphs["Ninn-p2"]);
 
-            var ultimate = ButtonOf(Get<Component>(menu, "ultimate"));
+            var ultimate = TestWorld.ButtonOf(Get<Component>(menu, "ultimate"));
             EventSystem.current.SetSelectedGameObject(ultimate.gameObject);
             Assert.Equal("Ninn-ult", Shown(menu, "ultimateName"));
             Tap(Keys.UI.ActionOne);
@@ -241,7 +241,7 @@ namespace GartaRel.Tests
         [Fact]
         public void MapMenuStartsTheRunOnTheFirstMapAtCorruptionOneInTheDemo()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base();
             Profile().GetMapById("nightpine").unlockedCorruptionLevel = 3;
             Scale();
@@ -265,7 +265,7 @@ namespace GartaRel.Tests
             Assert.Equal("Heroes;Selective UIs;", loaded);
             Assert.Equal("nightpine", ScarletScale.CurrentMapId);
             Assert.Equal(1, ScarletScale.Instance.currentCorruptionLevel);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J41: the power-up shop sells a stat perk for gold, kept in the profile, and refuses it when the gold is short;
@@ -273,7 +273,7 @@ namespace GartaRel.Tests
         [Fact]
         public void PowerUpShopSellsPerksForGoldAndKeepsRacialsLockedInTheDemo()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base();
             var save = Profile();
             (save.gold, save.nightshard) = (15, 7);
@@ -294,7 +294,7 @@ namespace GartaRel.Tests
             Assert.Equal(7, save.nightshard);
             Assert.False(save.characterTalents.ContainsKey("Vylat-racial"));
             Assert.True(shop.demoLock.activeSelf);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J41: the talent shop levels a tier talent for gold (the first one picked), refuses it when the gold is short,
@@ -302,7 +302,7 @@ namespace GartaRel.Tests
         [Fact]
         public void TalentShopLevelsATierTalentAndKeepsLaterTiersLockedInTheDemo()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base();
             var save = Profile();
             (save.gold, save.nightshard) = (15, 500);
@@ -320,7 +320,7 @@ namespace GartaRel.Tests
             Click(shop.offensiveTier[1].unlockButton);
             Assert.Equal((500, 0), (save.nightshard, save.currentTalentOffensiveTier));
             Assert.True(shop.offensiveTier[1].demoLock.activeSelf);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J42: the HUD of the start's scene follows the hero: name, HP bar and text in the run's HP colour, XP bar,
@@ -328,7 +328,7 @@ namespace GartaRel.Tests
         [Fact]
         public void HudFollowsTheHerosHealthXpAndUltimate()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             RunScene.BuildPersistent(new SettingsData { damageMeter = 0 });
             var scythe = RunScene.Weapon("scythe");
             scythe.talentSubType = TalentSubtype.Necromancer;
@@ -361,16 +361,16 @@ namespace GartaRel.Tests
             Assert.Equal("rage", Assert.Single(UnityEngine.Object.FindObjectsOfType<BuffViewer>()).talent.id);
             Assert.Equal("3", UnityEngine.Object.FindObjectOfType<HunterPointsTextView>().GetComponent<TMP>().text);
             Assert.Same(masteries[TalentSubtype.Necromancer], World.Get(panel.Single(p => p.masteryViewer != null).masteryViewer, "_mastery"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J46: at the run's end the results screen shows the map, corruption, counters, time, damage rows and unlocks.
         [Fact]
         public void ResultsScreenSumsUpTheRun()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             RunScene.BuildPersistent(corruption: 3);
-            TextAndSettings();
+            TestWorld.TextAndSettings();
             ScarletScale.Instance.SetCurrentMap("ocean");
             var won = Menus.Unlockable("first-win", "First Win");
             var game = RunScene.BuildGameplayScene(RunScene.BuildHero(), inspector: g => g.unlockableDatabase.unlockables.Add(won));
@@ -402,14 +402,14 @@ namespace GartaRel.Tests
             Assert.StartsWith("<color=#E1C8A7>300</color> (", rows[0].value.text);
             var unlocks = Get<RectTransform>(results, "unlockableParent").GetComponentsInChildren<GartaRel.Unlockables.UnlockableGOViewer>();
             Assert.Equal("First Win", Get<TMP>(unlocks.Single(), "title").text);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J38: the main menu plays its intro until a key is pressed, then Start leads to the character menu.
         [Fact]
         public void MainMenuIntroWaitsForAKeyThenStartOpensCharacterSelect()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base();
             Profile();
             var menu = MainMenu();
@@ -435,7 +435,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(2f, 0.1f);
             Assert.Equal("char-selection", Ui.current.ID);
             InputSystem.RemoveDevice(keyboard);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J52: the starter kit gives only the passive picked for the hero; an unlockable counts its trigger, rewards once
@@ -443,7 +443,7 @@ namespace GartaRel.Tests
         [Fact]
         public void KitsGiveThePickedPassiveAndUnlockablesCountTheirTrigger()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var save = RunScene.BuildPersistent();
             save.SetSelectedCharacterPassive(Heroes.Ninn, "ninn-p2");
             var passives = new[] { Talents.Prefab("ninn-p1"), Talents.Prefab("ninn-p2") };
@@ -467,7 +467,7 @@ namespace GartaRel.Tests
             game.SaveStuff();
             Assert.Equal(10, save.unlockableState["kill-elite"].currentAmount);
             Assert.Equal(0, hunter.steamStat.Value);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J45: the smuggler of the start's scene, met on the map, offers the map's two stat deals; a shining coin buys one
@@ -475,16 +475,16 @@ namespace GartaRel.Tests
         [Fact]
         public void SmugglerSellsAStatDealForAShiningCoin()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var save = RunScene.BuildPersistent();
             save.shiningCoin = 1;
-            TextAndSettings();
+            TestWorld.TextAndSettings();
             ScarletScale.Instance.SetCurrentMap("nightpine");
             RunScene.BuildGameplayScene(RunScene.BuildHero());
             var smuggler = SmugglerUIController.Instance;
             var npc = RunScreens.SmugglerAt(new Vector2(1.5f, 0f));
             var viewers = Get<DealViewer[]>(smuggler, "viewers");
-            var heard = World.Listen("smuggler-exit");
+            var heard = TestWorld.Listen("smuggler-exit");
             RunScene.Start();
 
             PlayerLoop.Run(0.2f, 0.02f);
@@ -505,14 +505,14 @@ namespace GartaRel.Tests
             PlayerLoop.Run(1f, 0.1f);
             Tap(Keys.UI.SelectionTwo);
             Assert.Equal(0, save.deals[(int)ExistingStats.MoveSpeed]);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J51: with a gamepad the prompts turn to its buttons and an open UI gets a virtual mouse moved by the stick.
         [Fact]
         public void GamepadDrivesAVirtualCursorAndButtonPrompts()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base();
             var refs = ScriptableObject.CreateInstance<ButtonReferences>();
             (refs.buttonXbox, refs.keyboardKey) = (Toggle(), Toggle());
@@ -534,7 +534,7 @@ namespace GartaRel.Tests
             Ui.Close();
             Assert.False(mouse.added);
             InputSystem.RemoveDevice(pad);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         static JALMEFEN.Utility.SpriteToggle Toggle() => new() { enable = true, sprite = Sprite.Create(null, default, default) };
@@ -543,7 +543,7 @@ namespace GartaRel.Tests
         [Fact]
         public void HoveringAStatOpensItsTooltip()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             Base();
             Fonts();
             Profile();
@@ -560,7 +560,7 @@ namespace GartaRel.Tests
             Assert.Equal("Magic Armor", tooltip.statName.GetComponent<TMP>().text);
             PlayerLoop.Step(0.02f);
             Assert.False(tooltip.tooltip.activeSelf);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J53: the dev panel of the start's scene finds talents the hero lacks and adds them, raises a picked stat, levels
@@ -568,7 +568,7 @@ namespace GartaRel.Tests
         [Fact]
         public void DevPanelAddsTalentsStatsAndLevels()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             RunScene.BuildPersistent();
             RunScene.BuildGameplayScene(RunScene.BuildHero());
             var dev = RunScreens.DevPanel(new[] { Talents.Prefab("bloodlust"), Talents.Prefab("frostbite") }, World.MobPrefab("Ghoul").gameObject);
@@ -601,7 +601,7 @@ namespace GartaRel.Tests
             JALMEFEN.ActionPipelineSystem.ActionPipeline.Instance.DeclareMessage(new AlmeTro.RPG.ClearChamberAction(hero.gameObject,
                 UnityEngine.Object.FindObjectOfType<Simulators.ClearSimulator>().talentActionHandler));
             Assert.Equal((1, false), (chambers.clearedChambers, chambers.tookDamage));
-            World.None(errors);
+            TestWorld.None(errors);
         }
     }
 }

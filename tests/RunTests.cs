@@ -25,7 +25,7 @@ namespace GartaRel.Tests
     public class RunTests : WorldTest
     {
         readonly List<string> errors;
-        public RunTests() => errors = World.Errors();
+        public RunTests() => errors = TestWorld.Errors();
 
         static void Run(float seconds) => PlayerLoop.Run(seconds, 0.02f);
         static UIController Current => UIManager.Instance.current;
@@ -54,7 +54,7 @@ namespace GartaRel.Tests
             Assert.Equal(61, save.gold); // ceil(10.2) + the unlockable's 50, once
             Assert.Equal(1, save.unlockableState["weapon-mastery"].currentAmount);
             Assert.Equal(61, ES3.Load<int>("gold"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J02: timed and open freezes; sfx anti-spam; hunter-point buys; the World Eater fight starts once.
@@ -130,7 +130,7 @@ namespace GartaRel.Tests
             Assert.True(RuntimeConsole.ExecuteCommand("SpawnChest 1"));
             Run(1f);
             Assert.Same(ChestUIController.Instance, Current);
-            World.None(errors);
+            TestWorld.None(errors);
 
             foreach (var line in new[] { "AddTalent nosuchtalent", "AddKit nosuchkit", "SpawnChest two", "StartWE now" })
                 Assert.False(RuntimeConsole.ExecuteCommand(line), line);
@@ -171,7 +171,7 @@ namespace GartaRel.Tests
             Assert.Equal(330f, Stat("MoveSpeed").Current, 3);
             Assert.Equal(Hero.Instance.Health.Attribute.Max, Hero.Instance.Health.Attribute.Current);
             Assert.Single(GameAssets.Instance.ingameCanvas.GetComponentsInChildren<AlmeTro.UI.MiniHealthBarManager>());
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J04: the purification rune cleanses heal-block (checked every 0.2 s), also after a long frame.
@@ -200,7 +200,7 @@ namespace GartaRel.Tests
             var bolt = Skills.Bolt("ClawBolt");
             hero.GetComponent<ScarletSkillCaster>().basicAttackPrefab =
                 Skills.Prefab("claw", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 10f; d.duration = 1f; }), bolt).gameObject;
-            var attacks = World.Listen("PlayerBasicAttack");
+            var attacks = TestWorld.Listen("PlayerBasicAttack");
             var game = Play(hero);
             var dashes = 0;
             HeroProxy.AddListener(TriggerType.OnDash, p => dashes += p.hook == LifeCycleHook.OnPublish ? 1 : 0);
@@ -213,7 +213,7 @@ namespace GartaRel.Tests
             Assert.InRange(walked, 4.5f, 5.5f); // MoveSpeed 300 = 5 u/s
             Assert.InRange(game.cameraRig.position.x, 1f, walked);
             Assert.Equal(2, attacks.Count); // at 0 s and 1 s
-            Assert.NotEmpty(Skills.Spawned(bolt));
+            Assert.NotEmpty(TestWorld.Spawned(bolt));
 
             Input.Dash.Press(); Input.Dash.Release();
             Run(0.3f);
@@ -221,14 +221,14 @@ namespace GartaRel.Tests
             Run(0.2f);
             Assert.Equal(1, dashes);
             Assert.InRange(Hero.Instance.transform.position.x - walked, 4.5f, 6.5f); // 0.3 s at 1.4 x 600 x dt, then walking
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J04/J05: hits fill the ultimate meter (max 100); full, Ult spends it, immune until "ultimateCast" is out.
         [Fact]
         public void HitsFillTheUltimateMeterThatUltSpends()
         {
-            var casts = World.Listen("ultimateCast");
+            var casts = TestWorld.Listen("ultimateCast");
             Play(settings: new SettingsData { autoAttack = 0 }, start: false);
             var enemy = Talents.Owner("Enemy");
             Start();
@@ -272,7 +272,7 @@ namespace GartaRel.Tests
             Assert.Same(results, Current);
             Assert.Equal(7, ScarletSave.Instance.gold);
             Assert.True(((GameObject)World.Get(results, "defeat")).activeSelf);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J05: once ready (10 s) a dash leaps intangible, casting a skill whose hits drain 50 %; then it cools down.
@@ -298,7 +298,7 @@ namespace GartaRel.Tests
             Assert.False(hero.Hurtbox.intangible);
             Input.Dash.Press(); Input.Dash.Release();
             Assert.False(hero.Hurtbox.intangible);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J23: XP fills the bar; a level up grows the stats (TOSRpg), keeps the excess and opens the offers, frozen.
@@ -324,7 +324,7 @@ namespace GartaRel.Tests
             Assert.Same(offers, Current);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal("goldbag", offers.talents[0].talent.id); // nothing else to offer
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J23: xpRate and corruption XP scale; excess of 1 kept; max level; manual mode waits for ManualLevelUP.
@@ -361,7 +361,7 @@ namespace GartaRel.Tests
         {
             var game = Play(start: false);
             World.Set(ScarletScale.Instance, "goldScale", new AnimationCurve(new Keyframe(0f, 50f), new Keyframe(11f, 50f)));
-            var pickups = World.Listen("PickUpXP");
+            var pickups = TestWorld.Listen("PickUpXP");
             Start();
             LevelManager.Instance.xpCurve = new AnimationCurve(new Keyframe(1f, 100f), new Keyframe(50f, 100f));
             Stat("Greed").AddModifier(new AttributeModifier(20f, "ring"));
@@ -373,7 +373,7 @@ namespace GartaRel.Tests
             Assert.Equal((15 + 8 + 3) * 2f, game.gold); // +50 % gold scale, +20 % Greed, x2 at corruption 1
             Assert.Equal(4, pickups.Count);   // each orb: its own feedback, then the closing one
             Assert.False(xp.gameObject.activeSelf || gold.gameObject.activeSelf);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J24: touched die, power-up and coins (by collect rate); a wallet spend takes the amount spent.
@@ -411,12 +411,12 @@ namespace GartaRel.Tests
             Talents.Weapon(HeroProxy, 100f).Hit(enemy);
             PlayerLoop.Step(0.02f);
 
-            var drops = Skills.Spawned(xpOrb);
+            var drops = TestWorld.Spawned(xpOrb);
             Assert.Equal(2, drops.Count);
             Assert.All(drops, d => Assert.True(d.GetComponent<XPPickUp>().activated && Vector2.Distance(d.transform.position, enemy.transform.position) <= 1f));
-            Assert.Empty(Skills.Spawned(goldOrb));
+            Assert.Empty(TestWorld.Spawned(goldOrb));
             Assert.Equal(1, GameManager.Instance.commonKillCount);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J25: Luck 60 doubles chances; the tier's shared table adds drops; shards only at night.
@@ -438,12 +438,12 @@ namespace GartaRel.Tests
             var sword = Talents.Weapon(HeroProxy, 100f);
 
             sword.Hit(first);
-            Assert.Single(Skills.Spawned(gold));
-            Assert.Empty(Skills.Spawned(shard));
+            Assert.Single(TestWorld.Spawned(gold));
+            Assert.Empty(TestWorld.Spawned(shard));
             JALMEFEN.DayCycle.Time.TimeCounter.Instance.timeInFloat = 20f;
             sword.Hit(second);
-            Assert.Equal(2, Skills.Spawned(gold).Count);
-            Assert.Single(Skills.Spawned(shard));
+            Assert.Equal(2, TestWorld.Spawned(gold).Count);
+            Assert.Single(TestWorld.Spawned(shard));
         }
 
         // J26: a pick adds the offered talent, spends the last point, closes the offers and unfreezes.
@@ -465,7 +465,7 @@ namespace GartaRel.Tests
             Assert.Equal(0, ScarletLevel.Instance.points);
             Assert.Null(Current);
             Assert.Equal(1f, Time.timeScale);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J26: the hero's own weapons are offered, banished ones not; picking an owned one levels it.
@@ -509,7 +509,7 @@ namespace GartaRel.Tests
             PlayerLoop.Step(0.02f);
             Assert.Null(Current);
             Assert.All(drops, id => Assert.True(HeroProxy.HasTalent(id)));
-            World.None(errors);
+            TestWorld.None(errors);
         }
     }
 }

@@ -9,7 +9,97 @@ namespace GartaRel.Tests
 {
     public abstract class WorldTest : IDisposable
     {
-        protected WorldTest() { PlayerLoop.Reset(); UnityEngine.Random.InitState(1); Debug.unityLogger.logEnabled = false; }
+        protected WorldTest()
+        {
+            PlayerLoop.Reset();
+            GartaRel.Example.GameScenes.ProjectSettings();   // the game's layers and collision matrix, as the start loads them
+            UnityEngine.Random.InitState(1);
+            Debug.unityLogger.logEnabled = false;
+        }
         public void Dispose() => PlayerLoop.Reset();
+    }
+}
+
+namespace GartaRel.Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using AlmeTro.Talents;
+    using com.ootii.Messages;
+    using GartaRel.Example;
+    using JALMEFEN.HitboxSystem;
+    using JALMEFEN.Skills;
+    using JALMEFEN.UI;
+    using TalvoNo;
+    using Object = UnityEngine.Object;
+
+    /// <summary>What the tests do and read beside the scenes' builders: give, hit, equip; the living clones, the messages
+    /// heard and the errors logged.</summary>
+    public static class TestWorld
+    {
+        /// <summary>Gives the talent to the owner the way the game does (TalentProxy.AddTalent) and returns the held copy.</summary>
+        public static Talent Give(this TalentProxy owner, Talent prefab, GameObject giftSender = null)
+        {
+            owner.AddTalent(prefab.gameObject, giftSender);
+            return owner.talents.FindLast(t => t != null && t.id == prefab.id);
+        }
+
+        /// <summary>One hit of the weapon on the target's hurtbox (as OnTriggerEnter2D does).</summary>
+        public static void Hit(this Hitbox weapon, Component target) => weapon.HitHurtbox(target.GetComponent<Hurtbox>());
+
+        /// <summary>The skill instantiated under its caster and started (one frame), ready to Launch.</summary>
+        public static Skill Equip(this Skill prefab, TOSTalentProxy caster)
+        {
+            var skill = Object.Instantiate(prefab.gameObject, caster.transform).GetComponent<Skill>();
+            skill.owner = caster.gameObject;
+            PlayerLoop.Step(0.02f);
+            return skill;
+        }
+
+        public static float Hp(this Component creature) => creature.GetComponent<AlmeTro.RPG.Health>().Attribute.Current;
+
+        /// <summary>A fighter (Combat.Fighter) that holds talents, as the hero's and the mobs' prefabs do.</summary>
+        public static AlmeTro.RPG.Health TalentFighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats)
+        {
+            var fighter = Combat.Fighter(name, at, hp, stats);
+            fighter.gameObject.AddComponent<TOSTalentProxy>();
+            return fighter;
+        }
+
+        /// <summary>Language, settings and fonts, beside RunScene.BuildPersistent's objects.</summary>
+        public static void TextAndSettings()
+        {
+            Menus.Scene<JALMEFEN.Language.IntlInstance>("Intl");
+            Menus.Settings();
+            Menus.Fonts();
+        }
+
+        public static PXButton ButtonOf(Component card) => (PXButton)World.Get(card, "button");
+
+        /// <summary>The live clones of a prefab (LeanPool names them as the prefab).</summary>
+        public static List<GameObject> Spawned(GameObject prefab) =>
+            Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .Where(g => g.activeInHierarchy && (g.name == prefab.name || g.name == prefab.name + "(Clone)")).ToList();
+
+        /// <summary>Records the ootii messages of the given types.</summary>
+        public static List<string> Listen(params string[] types)
+        {
+            var heard = new List<string>();
+            foreach (var type in types) MessageDispatcher.AddListener(type, m => heard.Add(m.Type));
+            return heard;
+        }
+
+        /// <summary>Fails the test on an exception the loop swallowed or an error the game logged (like Unity logs them).</summary>
+        public static List<string> Errors()
+        {
+            var errors = new List<string>();
+            Application.logMessageReceived += (msg, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(msg + "\n" + trace); };
+            return errors;
+        }
+
+        public static void None(List<string> errors)
+        {
+            if (errors.Count > 0) throw new InvalidOperationException(string.Join("\n---\n", errors));
+        }
     }
 }

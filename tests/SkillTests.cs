@@ -37,7 +37,7 @@ namespace GartaRel.Tests
                 .Equip(hero);
 
             skill.Launch(Vector2.right, 0f, hero.transform);
-            var shot = Skills.Spawned(bolt).Single();
+            var shot = TestWorld.Spawned(bolt).Single();
             var hitbox = shot.GetComponent<Hitbox>();
             Assert.Equal((25f, "firebolt", hero.gameObject), (hitbox.baseDamage, hitbox.alias, hitbox.Owner));
             Assert.Contains(hitbox, hero.hitboxes);
@@ -47,7 +47,7 @@ namespace GartaRel.Tests
             Run(0.5f);
 
             Assert.Equal(475f, enemy.Hp());
-            Assert.Empty(Skills.Spawned(bolt));
+            Assert.Empty(TestWorld.Spawned(bolt));
         }
 
         [Fact]
@@ -63,11 +63,11 @@ namespace GartaRel.Tests
             ringSkill.Launch(Vector2.right, 0f, hero.transform);
             rainSkill.Launch(Vector2.right, 0f, hero.transform);
 
-            var rings = Skills.Spawned(ring);
+            var rings = TestWorld.Spawned(ring);
             Assert.Equal(4, rings.Count);
             Assert.All(rings, r => Assert.Equal(1f, Vector2.Distance(r.transform.position, at), 3));
             Assert.All(rings, r => Assert.True(Vector2.Dot((Vector2)r.transform.position - at, r.GetComponent<Rigidbody2D>().velocity) > 4.9f));
-            var drops = Skills.Spawned(rain).OrderBy(r => r.transform.position.y).ToList();
+            var drops = TestWorld.Spawned(rain).OrderBy(r => r.transform.position.y).ToList();
             Assert.Equal(new[] { -1f, 1f, 3f }, drops.Select(r => (float)System.Math.Round(r.transform.position.y, 3)));
             Assert.Single(drops.Select(r => r.GetComponent<Rigidbody2D>().velocity).Distinct());
 
@@ -77,7 +77,7 @@ namespace GartaRel.Tests
             orbitSkill.Launch(Vector2.zero, 0f, hero.transform);
             hero.transform.position = new Vector3(5f, 5f);
             Run(0.6f);
-            var orbs = Skills.Spawned(orbit);
+            var orbs = TestWorld.Spawned(orbit);
             Assert.Equal(2, orbs.Count);
             Assert.All(orbs, o => Assert.Equal(2f, Vector2.Distance(o.transform.position, hero.transform.position), 3));
         }
@@ -93,7 +93,7 @@ namespace GartaRel.Tests
             skill.subSkills.Add(new SubSkill { type = SubType.OnEnd, delay = 0.05f, skill = explosion });
 
             skill.Launch(new Vector2(4f, 2f), 0f, hero.transform);
-            var shell = Skills.Spawned(grenade).Single();
+            var shell = TestWorld.Spawned(grenade).Single();
             Run(0.3f);
             Assert.Equal(500f, enemy.Hp());
             Run(0.3f);
@@ -113,18 +113,18 @@ namespace GartaRel.Tests
             var vortex = Skills.Prefab("vortex", Skills.Data<ForceFieldData>(d => { d.type = PXForce.FFType.Continuous; d.pull = true; d.range = 10f; d.duration = 5f; d.force = 20f; }), field, cooldown: 0f).Equip(hero);
 
             ticking.Launch(Vector2.zero, 0f, null, new Vector2(5f, 0f));
-            Assert.Equal(new[] { 0f, 4f }, Skills.Spawned(area).Select(a => a.transform.position.y).OrderBy(y => y));
+            Assert.Equal(new[] { 0f, 4f }, TestWorld.Spawned(area).Select(a => a.transform.position.y).OrderBy(y => y));
             Run(1.2f);
             Assert.Equal(480f, enemy.Hp());
-            Assert.Empty(Skills.Spawned(area));
+            Assert.Empty(TestWorld.Spawned(area));
 
             lasting.Launch(Vector2.zero, 0f, null, new Vector2(-5f, 0f));
             lasting.Launch(Vector2.zero, 0f, null, new Vector2(-5f, 0f));
-            Assert.Equal(2, Skills.Spawned(holy).Count);
+            Assert.Equal(2, TestWorld.Spawned(holy).Count);
             vortex.Launch(Vector2.zero, 0f, null, Vector2.zero);
             Run(0.5f);
             vortex.Launch(Vector2.zero, 0f, null, Vector2.zero);
-            Assert.Single(Skills.Spawned(field));
+            Assert.Single(TestWorld.Spawned(field));
             Assert.True(enemy.transform.position.x < 4.5f);
         }
 
@@ -143,7 +143,7 @@ namespace GartaRel.Tests
             Run(2f);
 
             Assert.Equal(new[] { 489f, 489f, 500f, 100f }, new[] { first.Hp(), second.Hp(), third.Hp(), hero.Hp() });   // 10 and the hero's power
-            Assert.Empty(Skills.Spawned(spark));
+            Assert.Empty(TestWorld.Spawned(spark));
         }
 
         [Fact]
@@ -157,11 +157,11 @@ namespace GartaRel.Tests
 
             guided.Launch(Vector2.right, 0f, hero.transform);
             Run(0.1f);   // idling where they spawned
-            Assert.Equal(new[] { -1f, 1f }, Skills.Spawned(seeker).Select(g => (float)System.Math.Round(g.transform.position.y, 3)).OrderBy(y => y));
+            Assert.Equal(new[] { -1f, 1f }, TestWorld.Spawned(seeker).Select(g => (float)System.Math.Round(g.transform.position.y, 3)).OrderBy(y => y));
             Run(1.5f);
 
             Assert.Equal(new[] { 478f, 500f }, new[] { near.Hp(), far.Hp() });
-            Assert.Empty(Skills.Spawned(seeker));
+            Assert.Empty(TestWorld.Spawned(seeker));
         }
 
         [Fact]
@@ -189,7 +189,7 @@ namespace GartaRel.Tests
             laser.Launch(Vector2.right, 0f, hero.transform);
             Run(0.02f);
 
-            var ends = Skills.Spawned(beam).Select(b => b.GetComponent<LineRenderer>().GetPosition(1)).ToList();
+            var ends = TestWorld.Spawned(beam).Select(b => b.GetComponent<LineRenderer>().GetPosition(1)).ToList();
             Near(new Vector2(0f, 10f), ends[0]);
             Near(new Vector2(3.5f, 0f), ends[1]);
         }
@@ -231,13 +231,13 @@ namespace GartaRel.Tests
 
             MessageDispatcher.SendMessage("PlayerBasicAttack");
             MessageDispatcher.SendMessage("PlayerBasicAttack");
-            var shot = Skills.Spawned(bolt).Single();
+            var shot = TestWorld.Spawned(bolt).Single();
             var hitbox = shot.GetComponent<Hitbox>();
             Assert.Equal(("firestaff", 10f, hero.gameObject), (hitbox.alias, hitbox.baseDamage, hitbox.Owner));
             Assert.Equal(Vector2.left * 10f, shot.GetComponent<Rigidbody2D>().velocity);
             Run(0.5f);
             MessageDispatcher.SendMessage("PlayerBasicAttack");
-            Assert.Equal(2, Skills.Spawned(bolt).Count);
+            Assert.Equal(2, TestWorld.Spawned(bolt).Count);
         }
 
         [Fact]
@@ -254,7 +254,7 @@ namespace GartaRel.Tests
             Run(0.02f);
             MessageDispatcher.SendMessage("PlayerBasicAttack");
 
-            Assert.Equal(25f, Skills.Spawned(bolt).Single().GetComponent<Hitbox>().baseDamage);
+            Assert.Equal(25f, TestWorld.Spawned(bolt).Single().GetComponent<Hitbox>().baseDamage);
             Assert.Equal("Bolts deal 40.", held.ToString());
         }
 
@@ -267,9 +267,9 @@ namespace GartaRel.Tests
             hero.TalentProxy.Give(TalentCatalogue.Get("bible"));
 
             Run(3.9f);
-            Assert.Empty(Skills.Spawned(page));
+            Assert.Empty(TestWorld.Spawned(page));
             Run(5.2f);
-            Assert.Equal(3, Skills.Spawned(page).Count);
+            Assert.Equal(3, TestWorld.Spawned(page).Count);
         }
 
         [Fact]
@@ -285,7 +285,7 @@ namespace GartaRel.Tests
 
             Talents.Weapon(hero.TalentProxy, 600f).Hit(enemy);
 
-            Assert.Equal(new Vector3(3f, 2f), Skills.Spawned(burst).Single().transform.position);
+            Assert.Equal(new Vector3(3f, 2f), TestWorld.Spawned(burst).Single().transform.position);
         }
 
         // Masteries: the hero with the start's masteries, their loyalty system and the damage tally, a target; a test sets a mastery's inspector values.
@@ -321,7 +321,7 @@ namespace GartaRel.Tests
             var (hero, enemy) = MasteryRun("Faith", 10f);
             var bleed = TalentCatalogue.Get("bleeding");
             Mastery(typeof(Bleeding), ("bleedTalent", bleed.gameObject), ("baseChanceToActivate", 100f), ("faithScaling", new MasteryScaling { unit = 5, perUnitIncrease = 1f }));
-            var heard = World.Listen("MasteryActivated");
+            var heard = TestWorld.Listen("MasteryActivated");
 
             Strike(hero, HitboxFaction.Smith, enemy);
             Assert.True(enemy.HasTalent("bleeding"));

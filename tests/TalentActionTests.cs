@@ -14,7 +14,7 @@ namespace GartaRel.Tests
     public class TalentActionTests : WorldTest
     {
         readonly List<string> errors;
-        public TalentActionTests() => errors = World.Errors();
+        public TalentActionTests() => errors = TestWorld.Errors();
 
         static float HP(Component c) => c.GetComponent<Health>().Attribute.Current;
 
@@ -50,7 +50,7 @@ namespace GartaRel.Tests
             Talents.Weapon(hero, 20f).Hit(enemy);
 
             Assert.Equal(470f, HP(enemy));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J14: DamageExtra and BrothersInBlood declare an extra hit on the enemy; BrothersInBlood pays for it with the
@@ -73,7 +73,7 @@ namespace GartaRel.Tests
             // 20 + 15 extra, and (20 + level value 1) x 20 HP drained / 100 = 4.2 from the ally's blood
             Assert.Equal(465f - 35f - 4f, HP(enemy));
             Assert.Equal(200f - 3 * 20f, HP(bloodmancer));   // each hit drains the ally, the two extra hits too
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J14: flat bonuses grow with the hero's lost health, the curse level, the summons, the stacks on the target and
@@ -100,7 +100,7 @@ namespace GartaRel.Tests
             Assert.Equal(500f - 110f, HP(enemy));
             Assert.Equal(240f, HP(hero));
             Assert.False(enemy.HasTalent("ward"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J14: hits taken are answered: Retaliation and the Templar Core strike back at the attacker, Divine Ties heals
@@ -123,7 +123,7 @@ namespace GartaRel.Tests
             // retaliation 40 x 50 %; templar 40 x 50 % + 20 faith x (1 + 2 x 10 %)
             Assert.Equal(500f - 20f - 44f, HP(enemy));
             Assert.Equal(160f, HP(squire));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J15: a stat talent converts a share of one of its owner's stats into another, follows the talent's level and is
@@ -141,7 +141,7 @@ namespace GartaRel.Tests
             Assert.Equal(20f, stats.GetFloatStat("PhysicalPower").Current);
             talent.Dispose();
             Assert.Equal(0f, stats.GetFloatStat("PhysicalPower").Current);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J15: modifiers tied to the owner's health are worked out again on each act (replaced, not stacked) and
@@ -173,7 +173,7 @@ namespace GartaRel.Tests
             limiarHeld.Dispose();
             hero.TalentProxy.Give(Prefab("glasscannon"));
             Assert.Equal(250f, hero.Health.Attribute.Max);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J15: one-shot talents on the hero's controller, ultimate meter, armour and summon-scaled power.
@@ -198,7 +198,7 @@ namespace GartaRel.Tests
             Assert.Equal(0f, hero.Stats.GetFloatStat("Armor").Current);
             Assert.Equal(6f + 6f, hero.Stats.GetFloatStat("MagicPower").Current);  // 2 summons x 3 twice
             Assert.Equal((10f + 6f) * 1.3f, hero.Stats.GetFloatStat("PhysicalPower").Current, 3);  // + the 30 armour as %
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J16: a drain talent heals the hero by a share of each hit's damage and echoes "drainecho".
@@ -210,13 +210,13 @@ namespace GartaRel.Tests
             hero.Health.RemoveHealth(200f);
             hero.TalentProxy.Give(Prefab("vampirism"));
             Talents.Wire();
-            var echoes = World.Listen("drainecho");
+            var echoes = TestWorld.Listen("drainecho");
 
             Talents.Weapon(hero.TalentProxy, 40f).Hit(enemy);
 
             Assert.Equal(310f, HP(hero));
             Assert.Single(echoes);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J16: heals that answer events: a delayed share of the damage taken, max HP every second kill, max HP filled.
@@ -248,7 +248,7 @@ namespace GartaRel.Tests
             hero.TalentProxy.Give(Prefab("vigor"));
             Assert.Equal(660f, hero.Health.Attribute.Max);
             Assert.Equal(660f, HP(hero));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J16: shells: a bonus on every shell, a shell of 20 % max HP, a shell from the damage dealt, half of each shell
@@ -274,7 +274,7 @@ namespace GartaRel.Tests
 
             PlayerLoop.Run(5.1f, 0.1f);
             Assert.Equal(0f, hero.Health.Shell);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J16: a burn gifted by the hero ticks its damage through its hitbox, an adrenaline shot fills the HP and lets
@@ -301,7 +301,7 @@ namespace GartaRel.Tests
             Assert.Equal(480f, HP(enemy));
             Assert.Equal(300f, HP(hero));
             Assert.Empty(enemy.talents);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J16: losses: max HP cut, heals reduced by half, a dying ally traded for the owner's health, skeletons dismissed.
@@ -325,7 +325,7 @@ namespace GartaRel.Tests
 
             hero.TalentProxy.Give(Prefab("dismiss"));
             Assert.True(skeleton.GetComponent<Health>().isDead);
-            World.None(errors);
+            TestWorld.None(errors);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace GartaRel.Tests
     public class TalentTests : WorldTest
     {
         readonly List<string> errors;
-        public TalentTests() => errors = World.Errors();
+        public TalentTests() => errors = TestWorld.Errors();
 
         static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
@@ -50,7 +50,7 @@ namespace GartaRel.Tests
             Assert.False(talent);
             Talents.Weapon(hero, 10f, "axe").Hit(enemy);
             Assert.Equal(1, echoes());
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -71,7 +71,7 @@ namespace GartaRel.Tests
             Assert.Equal(2, hero.HasTalentFromWeakReference("ward"));
             PlayerLoop.Run(1.2f, 0.1f);
             Assert.False(hero.HasTalent("ward"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -95,7 +95,7 @@ namespace GartaRel.Tests
             Assert.Equal(2, onces());   // as written: acts while the count is not past the limit, then goes
             Assert.False(limited);
             Assert.False(hero.HasTalent("once"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -109,7 +109,7 @@ namespace GartaRel.Tests
             hero.Give(pulse);
             PlayerLoop.Run(2.05f, 0.05f);
 
-            World.None(errors);
+            TestWorld.None(errors);
             Assert.Equal(6, pulses());
         }
 
@@ -132,7 +132,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(1, thunders());
             Assert.Equal(2, storms());
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -153,7 +153,7 @@ namespace GartaRel.Tests
 
             Assert.False(talent);
             Assert.Equal(2, greeds());
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -181,7 +181,7 @@ namespace GartaRel.Tests
 
             Assert.True(enemy.GetComponent<Health>().isDead);
             Assert.Equal(1, reaps());
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -201,7 +201,7 @@ namespace GartaRel.Tests
             Assert.True(unlocks() > 0);
             Assert.Equal("Strikes 5 foes", held.ToString());
             Assert.Equal("Strikes 2 foes", held.GetDescription(1));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J13: Filter.Validate from the talent decides between the actions' Act and Deny.
@@ -218,7 +218,7 @@ namespace GartaRel.Tests
             Assert.Equal(10f, armor.Current);
             Talents.Weapon(hero, 1f, "bow").Hit(enemy);
             Assert.Equal(0f, armor.Current);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -243,7 +243,7 @@ namespace GartaRel.Tests
             Assert.Equal(3, stacked());   // 30, 30 (+150)
             Assert.Equal(2, thirds());
             Assert.Equal(1, heavies());   // more than the hero's own HP
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -270,7 +270,7 @@ namespace GartaRel.Tests
             sword.Hit(enemy);
 
             Assert.Equal(new[] { 1, 1, 1, 1, 0 }, System.Array.ConvertAll(acts, a => a()));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -294,7 +294,7 @@ namespace GartaRel.Tests
             sword.Hit(foes[2]);
 
             Assert.Equal(new[] { 1, 1, 1 }, System.Array.ConvertAll(acts, a => a()));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         [Fact]
@@ -328,7 +328,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(1, slain());
             Assert.Equal(1, stalked());
-            World.None(errors);
+            TestWorld.None(errors);
         }
     }
 }

@@ -19,11 +19,11 @@ namespace GartaRel.Tests
         [Fact]
         public void ClockTurnsToNightAtItsNightHour()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var clock = World.Clock(17, 58);
             var (sun, moon) = WorldMap.DayAndNight();
             var dial = WorldMap.ClockUi();
-            var heard = World.Listen("OnDayStart", "OnNightStart");
+            var heard = TestWorld.Listen("OnDayStart", "OnNightStart");
 
             PlayerLoop.Run(1f, 0.1f);
             Assert.True(clock.IsDay);
@@ -33,14 +33,14 @@ namespace GartaRel.Tests
             Assert.Equal("night", EventManager.Instance.currentEvent);
             Assert.Equal((false, true), (sun.gameObject.activeSelf, moon.gameObject.activeSelf));
             Assert.Same(dial.moon, dial.timer.sprite);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J32: AI.Start -> AIData.Init puts a ChargerInstance on the mob: near the hero it stops chasing, winds up and charges.
         [Fact]
         public void ChargerChargesAtTheHeroInRange()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay();
             var mob = Spawn(Mobs.Charger(d => { d.startDelay = 0.2f; d.preChargeDuration = 0.2f; d.chargeDuration = 0.5f; }), 5f);
             var animator = mob.GetComponentInChildren<Animator>();
@@ -54,7 +54,7 @@ namespace GartaRel.Tests
             Assert.InRange(mob.transform.position.x, -1f, 3.5f);
             Assert.Equal(Vector2.zero, mob.GetComponent<Rigidbody2D>().velocity);
             Assert.False(animator.GetBool("Cast"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J32 rules: the summoner keeps to its limit; the thief takes its share of the gold and runs off; the tentacle
@@ -91,7 +91,7 @@ namespace GartaRel.Tests
         [Fact]
         public void VorgronRisesFromBelowTheHero()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay(map: "scarletbridge");
             World.Missions();
             var spawner = World.Spawner(0);
@@ -101,7 +101,7 @@ namespace GartaRel.Tests
             var bar = ((GameObject)World.Get(VoraxHealthBar.Instance, "obj"));
 
             PlayerLoop.Run(0.1f, 0.05f);
-            World.None(errors);
+            TestWorld.None(errors);
             var vorgron = spawner.bridgeMission.vorgron;
             Assert.Equal(-200f, vorgron.transform.position.y, 0);
             PlayerLoop.Run(3.4f, 0.05f);
@@ -111,7 +111,7 @@ namespace GartaRel.Tests
             Assert.InRange(vorgron.transform.position.y, -20.5f, -18f);        // 5 below its start distance
             PlayerLoop.Run(3f, 0.05f);
             Assert.InRange(vorgron.transform.position.y, -18.5f, -5f);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J32 rules: on the tower the spawner brings Vorax above the hero, petrified, with its mission; brought below 60 %
@@ -119,7 +119,7 @@ namespace GartaRel.Tests
         [Fact]
         public void VoraxWakesFromStoneIntoTheBossFight()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay(map: "gartarel1");
             var missions = World.Missions();
             var spawner = World.Spawner(0);
@@ -138,7 +138,7 @@ namespace GartaRel.Tests
             Assert.Equal("Vorax, The Immortal", ((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text);
             PlayerLoop.Run(1.5f, 0.05f);
             Assert.True(vorax.transform.Find("Shadow").GetComponent<SpriteRenderer>().enabled);   // on air
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J31: the world events keep their corruption gates: the arena trap rings the hero with walls at its second; the
@@ -148,7 +148,7 @@ namespace GartaRel.Tests
         [InlineData(9)]
         public void WorldEventsKeepTheirCorruptionGates(int corruption)
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var hero = World.Gameplay(corruption: corruption);
             World.Spawner(0);
             WorldEvents.Build();
@@ -164,14 +164,14 @@ namespace GartaRel.Tests
             PlayerLoop.Run(60f, 0.1f);                                          // the blood rain comes after a minute
             Assert.Equal(corruption > 8, BloodRainEvent.Instance.IsBloodRainHappening);
             Assert.Equal(corruption > 8 ? 279f : 300f, hero.Stats.GetFloatStat("MoveSpeed").Current, 1);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J30: a mob scales with the corruption level, chases the hero and, killed with no spawner, is removed.
         [Fact]
         public void MobScalesWithCorruptionChasesAndDiesAway()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay();
             ScarletScale.Instance.Common.hpScale = new AnimationCurve(new Keyframe(1, 0), new Keyframe(5, 100));
             ScarletScale.Instance.Common.damageScale = new AnimationCurve(new Keyframe(0, 10), new Keyframe(11, 10));
@@ -186,14 +186,14 @@ namespace GartaRel.Tests
             mob.Health.Kill();
             PlayerLoop.Step(0.02f);
             Assert.True(mob == null);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J31: the spawner keeps its flow's mobs around the hero up to the desired amount, reusing its pool.
         [Fact]
         public void SpawnerKeepsTheFlowsMobsAroundTheHero()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay();
             var spawner = World.Spawner(desired: 3);
             Enemy[] Mobs() => Object.FindObjectsOfType<Enemy>();
@@ -208,7 +208,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(0.5f, 0.02f);
             Assert.Equal(3, Mobs().Length);
             Assert.Equal(4, Object.FindObjectsOfType<Enemy>(true).Length);      // the pool's 4, reused
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J33: the last boss dies: "game-win", its achievements, flawless-win unlocks, next corruption level and map
@@ -216,11 +216,11 @@ namespace GartaRel.Tests
         [Fact]
         public void KillingTheLastBossWinsTheRun()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var hero = World.Gameplay(corruption: 3);
             var prefab = World.MobPrefab("Lord", LootTier.Boss);
             ConsoleTargets.Win(prefab, "unlock-boss");
-            var heard = World.Listen("game-win", "unlock-boss", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-allure");
+            var heard = TestWorld.Listen("game-win", "unlock-boss", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-allure");
             var boss = Spawn(prefab, 5f);
             PlayerLoop.Run(0.2f, 0.02f);
 
@@ -229,14 +229,14 @@ namespace GartaRel.Tests
             Assert.Equal(4, ScarletSave.Instance.GetMapById("nightpine").unlockedCorruptionLevel);
             Assert.True(ScarletSave.Instance.GetMapById("plaguelands").unlocked);
             Assert.True(hero.ScarletController.IsInvoking("LoadGameOverScreen"));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J33 rules: the World Eater eats the mobs its sensor finds (not those it ignores), heals and grows.
         [Fact]
         public void WorldEaterEatsMobsAndGrows()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay(heroAt: new Vector2(50f, 0f));
             var eater = Spawn(World.WorldEater("WorldEater", "Tentacle"), 0f).GetComponent<DevourerManager>();
             var food = new[] { Spawn(World.MobPrefab("Ghoul"), 1f), Spawn(World.MobPrefab("Ghoul"), -1f, 1f) };
@@ -249,7 +249,7 @@ namespace GartaRel.Tests
             Assert.Equal(1000f, eater.health.Attribute.Current);
             Assert.Equal(DevourerManager.EvolutionStage.Medium, eater.currentEvolutionStage);
             Assert.Equal((true, false), (eater.MediumContainer.activeSelf, eater.SmallContainer.activeSelf));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J28: a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
@@ -257,7 +257,7 @@ namespace GartaRel.Tests
         [Fact]
         public void SummonedAllyJoinsFollowsAndFightsUpToTheCap()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var hero = World.Gameplay();
             var summons = ScarletSummonManager.Instance;
             summons.MaxSize(AllyType.Summon).SetBase(1f);
@@ -285,7 +285,7 @@ namespace GartaRel.Tests
             hero.TalentProxy.AddTalent(Summon("raise-skeleton-2"));
             Assert.Single(summons.allies);
             Assert.Same(ally.gameObject, summons.lastRemovedAlly);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J27: a Templar weapon activates the Templar loyalty; its mission NPC comes; reached, it calls its demons; when
@@ -293,14 +293,14 @@ namespace GartaRel.Tests
         [Fact]
         public void TemplarWeaponBringsTheTemplarMission()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var hero = World.Gameplay();
             var missions = World.Missions();
             WorldMap.Minimap();
             var loyalties = Companions.Loyalties();
             loyalties.Loyalties[0].NpcPrefab = Companions.TemplarMission(demons: 2, npcAt: 8f);
             World.Set(loyalties, "minimumNpcDelay", 0.01f); World.Set(loyalties, "maximumNpcDelay", 0.01f);   // minutes
-            var heard = World.Listen("unlock-templar-mission");
+            var heard = TestWorld.Listen("unlock-templar-mission");
             var sword = Companions.Weapon("holy-sword", TalvoNo.TalentSubtype.Templar);
             PlayerLoop.Step(0.02f);
 
@@ -320,7 +320,7 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { "unlock-templar-mission" }, heard);
             Assert.Equal(1, missions.count);
             Assert.Contains(npc.GetComponent<Ally>(), ScarletSummonManager.Instance.allies);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J29: the familiar picked on the menu comes at the stage of its saved XP, gives the hero its stage's skill and
@@ -328,7 +328,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ChosenFamiliarFollowsAtItsStageAndGainsXp()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var hero = World.Gameplay(menus: () =>
             {
                 Shops.Familiars().Select("wisp");
@@ -349,7 +349,7 @@ namespace GartaRel.Tests
             Object.FindObjectOfType<LevelManager>().SendXP(40);
             AlmeTro.GameManager.Instance.SaveStuff();
             Assert.Equal(190, ScarletSave.Instance.familiarsState["wisp"].currentXp);
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J34: the map streams 3x3 chunks around the hero, each dressing itself (a shrine on its spot, a tree shown only
@@ -358,7 +358,7 @@ namespace GartaRel.Tests
         [Fact]
         public void MapStreamsChunksAroundTheHero()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             var hero = World.Gameplay();
             WorldMap.Map();
             List<Chunk> Chunks() => Object.FindObjectsOfType<Chunk>().ToList();
@@ -377,7 +377,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(0.2f, 0.02f);
             Assert.Equal((9, 9), (Chunks().Count, Shrines()));
             Assert.All(Chunks(), c => Assert.InRange(c.transform.position.x, 3 * 24f, 7 * 24f));
-            World.None(errors);
+            TestWorld.None(errors);
         }
 
         // J36: the minimap keeps the world's spots (the vendor the map placed; switched off, it drops out), opens after
@@ -385,10 +385,10 @@ namespace GartaRel.Tests
         [Fact]
         public void MinimapSpotsAndPointersFollowTheWorld()
         {
-            var errors = World.Errors();
+            var errors = TestWorld.Errors();
             World.Gameplay();
             var map = WorldMap.Minimap();
-            var heard = World.Listen("MiniMapInit", "MiniMapToggle");
+            var heard = TestWorld.Listen("MiniMapInit", "MiniMapToggle");
             WorldMap.Map();
             var pointers = World.Pointers();
             PlayerLoop.Run(0.1f, 0.02f);
@@ -410,7 +410,7 @@ namespace GartaRel.Tests
             PlayerLoop.Step(0.02f);
             Assert.True(arrow == null);                                         // its target is gone
             Assert.Equal(new[] { "MiniMapInit", "MiniMapToggle" }, heard);
-            World.None(errors);
+            TestWorld.None(errors);
         }
     }
 }

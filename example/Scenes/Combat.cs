@@ -20,14 +20,7 @@ namespace GartaRel.Example
         // The stats the damage calculators and Health read; 0 unless given.
         static readonly string[] StatNames = { "PhysicalPower", "MagicPower", "CriticalChance", "CriticalDamage", "Armor", "MagicArmor", "HPRegen", "Spirit" };
 
-        public static Health Fighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats) =>
-            Fighter(name, at, hp, false, stats);
-
-        /// <summary>A fighter that holds talents (TOSTalentProxy), as the hero's and the mobs' prefabs do.</summary>
-        public static Health TalentFighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats) =>
-            Fighter(name, at, hp, true, stats);
-
-        static Health Fighter(string name, Vector2 at, float hp, bool talents, (string stat, float value)[] stats)
+        public static Health Fighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats)
         {
             var go = new GameObject(name);
             go.SetActive(false); // fields set as the inspector would, before Awake
@@ -37,7 +30,6 @@ namespace GartaRel.Example
             go.AddComponent<BoxCollider2D>();
             go.AddComponent<Hurtbox>();
             go.AddComponent<Health>().baseValue = hp;
-            if (talents) go.AddComponent<AlmeTro.Talents.TOSTalentProxy>();
             go.SetActive(true);
             return go.GetComponent<Health>();
         }

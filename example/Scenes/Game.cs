@@ -32,6 +32,15 @@ namespace GartaRel.Example
 
         public static PXSpacialOrientation Keys => PXInputManager.Input;
 
+        /// <summary>The project's settings, which Unity loads before any scene: the game's layers and its 2D collision
+        /// matrix. A skill's shapes go on the layer of the side they hit (SkillInstance.Launch), so "Ally" and "Enemy"
+        /// don't meet and a caster's own shapes pass it by; every other pair meets.</summary>
+        public static void ProjectSettings()
+        {
+            LayerMask.RegisterLayer(6, "Ground"); LayerMask.RegisterLayer(7, "Enemy"); LayerMask.RegisterLayer(8, "Ally");
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Ally"), LayerMask.NameToLayer("Enemy"));
+        }
+
         public static void Register()
         {
             SceneManager.RegisterScene("Language", () => Screens.LanguageScene());

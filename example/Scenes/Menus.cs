@@ -176,14 +176,6 @@ namespace GartaRel.Example
             return Settings();
         }
 
-        // Language, settings and fonts, beside RunScene.BuildPersistent's objects.
-        public static void TextAndSettings()
-        {
-            Scene<IntlInstance>("Intl");
-            Settings();
-            Fonts();
-        }
-
         // The gamepad cursor's prefab: an image with its two tips and the sensor that finds what it hovers.
         static GameObject Crosshair()
         {
@@ -235,8 +227,6 @@ namespace GartaRel.Example
             World.Set(v, "fade", v.gameObject.AddComponent<CanvasGroup>());
             World.Set(v, "button", Button(name + "-button", v.transform));
         });
-
-        public static PXButton ButtonOf(Component card) => (PXButton)World.Get(card, "button");
 
         // The heroes' talents: per hero a weapon, an ultimate and two passives with two glyphs each; every price 5.
         public static CharacterDatabase Characters(params Heroes[] heroes) => Scene<CharacterDatabase>("Characters", db =>

@@ -204,7 +204,12 @@ namespace GartaRel.Example
             Scene<ScarletDatabase>("ScarletDatabase");
             RunScreens.Smuggler();
             Scene<AlmeTro.Currency.WalletSystem>("Wallet", w => { World.Set(w, "goldMax", 99999); World.Set(w, "coreMax", 99999); World.Set(w, "tearsMax", 99999); });
-            Scene<ScarletMusicChanger>("Music");
+            Scene<ScarletMusicChanger>("Music", m =>   // the map's music, a silent looping clip: no audio here
+            {
+                var music = m.gameObject.AddComponent<AudioSource>();
+                (music.clip, music.loop) = (AudioClip.Create("Music", 60 * 44100, 1, 44100, false), true);
+                World.Set(m, "music", music);
+            });
             var unlockables = UnlockableDatabase.Instance != null ? UnlockableDatabase.Instance : Scene<UnlockableDatabase>("Unlockables");   // the persistent one
 
             GameManager manager = null;

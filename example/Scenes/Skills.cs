@@ -64,15 +64,6 @@ namespace GartaRel.Example
             return skill;
         }
 
-        /// <summary>The skill instantiated under its caster and started (one frame), ready to Launch.</summary>
-        public static Skill Equip(this Skill prefab, TOSTalentProxy caster)
-        {
-            var skill = Object.Instantiate(prefab.gameObject, caster.transform).GetComponent<Skill>();
-            skill.owner = caster.gameObject;
-            PlayerLoop.Step(0.02f);
-            return skill;
-        }
-
         /// <summary>An enemy (Talents.Owner) at a point: body, collider, layer and tag "Enemy", its RPG sheet (TOSRpg).</summary>
         public static TOSTalentProxy Enemy(Vector2 at, string name = "Enemy", float hp = 500f)
         {
@@ -86,13 +77,6 @@ namespace GartaRel.Example
             go.AddComponent<TOSRpg>();
             return enemy;
         }
-
-        public static float Hp(this Component creature) => creature.GetComponent<AlmeTro.RPG.Health>().Attribute.Current;
-
-        /// <summary>The live clones of a prefab (LeanPool names them as the prefab).</summary>
-        public static List<GameObject> Spawned(GameObject prefab) =>
-            Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .Where(g => g.activeInHierarchy && (g.name == prefab.name || g.name == prefab.name + "(Clone)")).ToList();
 
         /// <summary>A weapon talent prefab: its SkillNonRegular holds the skill prefab and one entry per level; currentMamata
         /// holds an empty entry, as Unity's serializer fills every [Serializable] field of an asset.</summary>

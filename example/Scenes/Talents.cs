@@ -77,14 +77,6 @@ namespace GartaRel.Example
             return child.AddComponent<T>();
         }
 
-        /// <summary>Gives the talent to the owner the way the game does (TalentProxy.AddTalent) and returns the held copy.</summary>
-        public static Talent Give(this TalentProxy owner, Talent prefab, GameObject giftSender = null)
-        {
-            owner.AddTalent(prefab.gameObject, giftSender);
-            var held = owner.talents.FindLast(t => t != null && t.id == prefab.id);
-            return held;
-        }
-
         /// <summary>A weapon hitbox on the attacker, registered on its proxy the way SkillInstance.SetHitbox does.</summary>
         public static Hitbox Weapon(TOSTalentProxy attacker, float damage, string alias = "sword")
         {
@@ -95,12 +87,6 @@ namespace GartaRel.Example
             hitbox.alias = alias;
             attacker.RegisterHitbox(hitbox);
             return hitbox;
-        }
-
-        /// <summary>One hit of the weapon on the target's hurtbox (as OnTriggerEnter2D does).</summary>
-        public static void Hit(this Hitbox weapon, Component target)
-        {
-            weapon.HitHurtbox(target.GetComponent<Hurtbox>());
         }
     }
 }

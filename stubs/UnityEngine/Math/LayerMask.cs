@@ -1,15 +1,18 @@
-// Stand-in for UnityEngine.LayerMask: a 32-bit layer bit mask over a fixed layer table (Unity's built-in layers plus the game's).
+// Stand-in for UnityEngine.LayerMask: a 32-bit layer bit mask over the layer table: Unity's built-in layers, and the user
+// layers of the project's settings, which the host registers (RegisterLayer) as Unity loads them.
 namespace UnityEngine
 {
     public struct LayerMask
     {
-        // Unity's built-in layers (0,1,2,4,5) and the user layers the game's scripts name.
+        // Unity's built-in layers (0,1,2,4,5); the user layers (3, 6-31) are the project's.
         static readonly string[] Layers = new string[32];
         static LayerMask()
         {
             Layers[0] = "Default"; Layers[1] = "TransparentFX"; Layers[2] = "Ignore Raycast"; Layers[4] = "Water"; Layers[5] = "UI";
-            Layers[6] = "Ground"; Layers[7] = "Enemy"; Layers[8] = "Ally";
         }
+
+        /// <summary>Host: names a user layer, as the project's tag and layer settings do.</summary>
+        public static void RegisterLayer(int layer, string layerName) => Layers[layer] = layerName;
 
         int m_Mask;
         public int value { get => m_Mask; set => m_Mask = value; }

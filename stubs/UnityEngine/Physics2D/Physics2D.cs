@@ -91,11 +91,16 @@ namespace UnityEngine
                 }
         }
 
-        // The project's layer collision matrix (its Physics 2D settings, as LayerMask holds its layers): a skill's shapes go
-        // on the layer of the side they hit (SkillInstance.Launch), so "Ally" and "Enemy" don't meet and a caster's own
-        // shapes pass it by. Every other pair of layers meets, as in a new Unity project.
-        static readonly int Ally = LayerMask.NameToLayer("Ally"), Enemy = LayerMask.NameToLayer("Enemy");
-        static bool LayersMeet(int a, int b) => !(a == Ally && b == Enemy || a == Enemy && b == Ally);
+        // The layer collision matrix of the project's Physics 2D settings: every pair of layers meets, as in a new Unity
+        // project, until the host (loading the project's settings) or a script makes it ignore one.
+        static readonly int[] ignored = new int[32];
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignored[layer1] |= 1 << layer2; ignored[layer2] |= 1 << layer1; }
+            else { ignored[layer1] &= ~(1 << layer2); ignored[layer2] &= ~(1 << layer1); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (ignored[layer1] & 1 << layer2) != 0;
+        static bool LayersMeet(int a, int b) => !GetIgnoreLayerCollision(a, b);
 
         static (int, int) Key(Collider2D a, Collider2D b)
         {
