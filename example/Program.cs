@@ -83,6 +83,7 @@ namespace GartaRel.Example
             com.ootii.Messages.MessageDispatcher.AddListener("game-win", m => log.WriteLine($"[run] {Time.time:0.0} s: game-win: the run counts as won"));
             var world = new WorldLog(log);
             var level = ScarletLevel.Instance.current;
+            var written = File.Exists(SaveFile) ? File.GetLastWriteTimeUtc(SaveFile) : DateTime.MinValue;   // the profile as the run found it
             var errands = new Errands(log);   // the walks to the chest and the smuggler; the HUD, combat and masteries every 10 s
             for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results"; t += Step)
             {
@@ -113,17 +114,31 @@ namespace GartaRel.Example
                 GameScenes.EndRun();
             }
             else if (Hero.Instance.Health.isDead) log.WriteLine($"[run] {Time.time:0.0} s: the hero fell");
-            Frames(4f);
+            for (var t = 0f; t < 4f || t < 30f && UIManager.Instance.current?.ID != "results"; t += Step)   // a level-up or chest that opens meanwhile is taken first, as the player would
+            {
+                PlayerLoop.Step(Step);
+                if (UIManager.Instance.current?.ID == "levelUp") GameScenes.TakeFirstOffer(log);
+                else if (UIManager.Instance.current?.ID == "chest") GameScenes.TakeChest(log);
+            }
 
             var outcome = new Outcome
             {
                 Kills = GameManager.Instance.Kills, Level = ScarletLevel.Instance.current, Xp = ScarletLevel.Instance.currentXp,
                 ResultsShown = UIManager.Instance.current?.ID == "results",
-                Saved = File.Exists(Path.Combine(Application.persistentDataPath, "SaveFile.es3")),
+                Saved = File.Exists(SaveFile) && File.GetLastWriteTimeUtc(SaveFile) != written && Reads(ScarletSave.Instance.gold),   // the run's write went through
             };
             log.WriteLine($"[results] {(outcome.ResultsShown ? "shown" : "not shown")}: kills {outcome.Kills}, level {outcome.Level}, " +
                           $"gold {GameManager.Instance.gold:0}; profile {(outcome.Saved ? "saved" : "not saved")} in {Application.persistentDataPath}");
             return outcome;
+        }
+
+        static string SaveFile => Path.Combine(Application.persistentDataPath, "SaveFile.es3");
+
+        /// <summary>Whether the profile file reads back with this gold.</summary>
+        static bool Reads(int gold)
+        {
+            try { return ES3.Load("gold", -1) == gold; }
+            catch (Exception) { return false; }
         }
 
         /// <summary>The in-game test suite: Megatron.Start runs each MegatronTest against its talent and a dummy.</summary>

@@ -93,7 +93,7 @@ namespace GartaRel.Tests
                 new WeaponGroup { type = smith, weapons = new[] { sword, fusion }, mastery = Screens.Mastery(smith), talents = new[] { Weapon("anvil", smith) } },
                 new WeaponGroup { type = alchemist, weapons = new[] { flask }, mastery = Screens.Mastery(alchemist), talents = new[] { Weapon("brew", alchemist), Weapon("fumes", alchemist) } },
             }, new[] { new BiomeGroup { biomeId = "nightpine", enemies = new[] { mob } }, new BiomeGroup { biomeId = "ocean", enemies = new Enemy[0] } });
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
 
             UIManager.Instance.Open("encyclopedia");
             Assert.Equal(("sword", "Physical Damage", "sword hits"), (Shown(book, "weaponNameTmp"), Shown(book, "weaponDamageTypeTmp"), Get<TMP[]>(book, "weaponLevelTmps")[1].text));

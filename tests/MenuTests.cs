@@ -92,7 +92,7 @@ namespace GartaRel.Tests
         {
             var errors = World.Errors();
             var settings = Base();
-            PlayerLoop.Step(0.1f);
+            PlayerLoop.Run(0.2f, 0.1f);
             Assert.True(settings.loaded);
             settings.master.value = 0.5f;
             Click(settings.vsyncSetter.minus);
@@ -109,7 +109,7 @@ namespace GartaRel.Tests
             Reload();
             QualitySettings.vSyncCount = 1;
             settings = Base();
-            PlayerLoop.Step(0.1f);
+            PlayerLoop.Run(0.2f, 0.1f);
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(0.5f, settings.master.value);
             Assert.True(settings.mixer.GetFloat("MasterVolume", out db) && Math.Abs(db + 6.02f) < 0.01f);
@@ -176,7 +176,7 @@ namespace GartaRel.Tests
             var map = Ui<FadeUIController>("map", u => World.Set(u, "hasBack", true));
             var closed = 0;
             ui.OnCloseUI += () => closed++;
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
 
             Tap(Keys.Player.Escape);
             Assert.Same(status, ui.current);
@@ -205,7 +205,7 @@ namespace GartaRel.Tests
             save.bloodgem = 7;
             Characters(Heroes.Vylat, Heroes.Ninn);
             var menu = CharacterMenu(Heroes.Vylat, Heroes.Ninn);
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Ui.Open("char-selection");
             Assert.Equal("Vylat-weapon", Shown(menu, "weaponName"));
 
@@ -250,7 +250,7 @@ namespace GartaRel.Tests
             var loaded = "";
             Scenes.RegisterScene("Heroes", () => loaded += "Heroes;");
             Scenes.RegisterScene("Selective UIs", () => loaded += "Selective UIs;");
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Ui.Open("maps");
 
             var slider = Get<UnityEngine.UI.Slider>(menu, "corruptionSlider");
@@ -308,8 +308,9 @@ namespace GartaRel.Tests
             (save.gold, save.nightshard) = (15, 500);
             MainMenu();
             var shop = Shops.TalentShop();
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Assert.Equal("fury", save.offensiveTierSelection[0]);
+            UIManager.Instance.Open("talents");
 
             EventSystem.current.SetSelectedGameObject(shop.offensiveTalents[0].button.gameObject);
             Tap(Keys.UI.ActionOne);
@@ -518,7 +519,7 @@ namespace GartaRel.Tests
             (refs.buttonXbox, refs.keyboardKey) = (Toggle(), Toggle());
             var prompt = Scene<ButtonGetter>("Prompt", b => (b.button, b.buttonReferences) = (Image("prompt"), refs));
             Ui<FadeUIController>("status");
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Assert.Same(refs.keyboardKey.sprite, prompt.button.sprite);
 
             var pad = InputSystem.AddDevice<Gamepad>();

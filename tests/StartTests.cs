@@ -40,5 +40,31 @@ namespace GartaRel.Tests
                 Assert.Contains(bought, text);
             Assert.Contains("Ninn(Clone) spawned with 110 HP", text);
         }
+
+        // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show and the
+        // profile is saved; Menu on the results loads the main menu on the character menu. A profile whose write fails
+        // is not reported saved.
+        [Fact]
+        public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenu()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+            var log = new StringWriter();
+            var run = Program.Play(1.4f, new ConcurrentQueue<string>(new[] { "AddXP 100" }), log, folder);   // the offers open as the run ends
+            var text = log.ToString();
+            Assert.True(run.ResultsShown && run.Saved, text);
+            Assert.True(text.IndexOf("pauses and ends the run") < text.LastIndexOf("takes the offer"), text);
+
+            Menus.Click((JALMEFEN.UI.PXButton)World.Get(JALMEFEN.UI.UIManager.Instance.current, "menu"));
+            Program.Frames(1f);
+            Assert.Equal("char-selection", JALMEFEN.UI.UIManager.Instance.current?.ID);
+
+            PlayerLoop.Reset();   // the next start, its profile unreadable: its run's write fails
+            File.WriteAllText(Path.Combine(folder, "save", "SaveFile.es3"), "garbage");
+            File.Delete(Path.Combine(folder, "save", "001"));
+            File.Delete(Path.Combine(folder, "save", "002"));
+            run = Program.Play(0.5f, new ConcurrentQueue<string>(), log = new StringWriter(), folder);
+            Assert.False(run.Saved);
+            Assert.Contains("profile not saved", log.ToString());
+        }
     }
 }

@@ -302,7 +302,7 @@ namespace GartaRel.Tests
             World.Set(loyalties, "minimumNpcDelay", 0.01f); World.Set(loyalties, "maximumNpcDelay", 0.01f);   // minutes
             var heard = World.Listen("unlock-templar-mission");
             var sword = Companions.Weapon("holy-sword", TalvoNo.TalentSubtype.Templar);
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.04f, 0.02f);   // LoyaltySystem's Start waits a frame for the hero
 
             hero.TalentProxy.AddTalent(sword.gameObject);
             Assert.True(loyalties.CheckLoyalty(TalvoNo.TalentSubtype.Templar));

@@ -28,7 +28,7 @@ namespace GartaRel.Example
         public static PXButton MapButton;
         static PXButton _endRun;
         static LevelUPUIController _levelUp;
-        public static readonly Vector2 ChestAt = new Vector2(2.5f, 0f), SmugglerAt = new Vector2(0f, 2.5f);
+        public static readonly Vector2 ChestAt = new Vector2(2.5f, 0f), SmugglerAt = new Vector2(0f, 4f);   // the smuggler out of its sensor's reach of the spawn point: the Interact that takes a chest there opens no smuggler too
 
         public static PXSpacialOrientation Keys => PXInputManager.Input;
 

@@ -31,6 +31,7 @@ namespace GartaRel.Example
             typeof(Intl).GetField(nameof(Intl.OnLanguageChange), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(MenuUIController).GetField("_first", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
             typeof(MenuUIController).GetField("_jump", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            MenuUIController.Restart = false;
         });
 
         // The save folders under `root`: Application.persistentDataPath (profile) and HOME/Documents (Settings.json), so

@@ -16,8 +16,8 @@ namespace GartaRel.Example
         public static T Prefab<T>(string name, string data = null) where T : Component =>
             Wire(PlayerLoop.CreatePrefab(name, typeof(RectTransform), typeof(T)).GetComponent<T>(), data);
 
-        public static T Wired<T>(string name, System.Action<T> inspector = null, string data = null) where T : Component =>
-            Scene<T>(name, c => { Wire(c, data); inspector?.Invoke(c); });
+        public static T Wired<T>(string name, System.Action<T> inspector = null, string data = null, Transform parent = null) where T : Component =>
+            Scene<T>(name, c => { Wire(c, data); inspector?.Invoke(c); }, parent);
 
         static T Wire<T>(T c, string data) where T : Component
         {
@@ -119,18 +119,19 @@ namespace GartaRel.Example
             World.Set(s, "hasBack", true);
             World.Set(s, "buffPrefab", Prefab<BuffViewer>("Buff", "talent"));
             World.Set(s, "buffContainer", Go("buffs", true).transform);
-            World.Set(s, "stats", stats.Select(st => Wired<StatViewer>(st.ToString(), v => (v.stat, v.isHp) = (st, st == ExistingStats.HP))).ToArray());
-            World.Set(s, "weapons", Many("weapon", 2, n => Wired<WeaponViewer>(n, w => w.levelSprites = Many("level", 6, _ => Sprite.Create(null, default, default)))));
+            var panel = ((GameObject)World.Get(s, "obj")).transform;   // its viewers show and hide with it
+            World.Set(s, "stats", stats.Select(st => Wired<StatViewer>(st.ToString(), v => (v.stat, v.isHp) = (st, st == ExistingStats.HP), parent: panel)).ToArray());
+            World.Set(s, "weapons", Many("weapon", 2, n => Wired<WeaponViewer>(n, w => w.levelSprites = Many("level", 6, _ => Sprite.Create(null, default, default)), parent: panel)));
             World.Set(s, "familiarViewer", Scene<GartaRel.Familiars.FamiliarViewer>("familiar", f =>
             {
                 World.Set(f, "icon", Image("familiar-icon"));
                 World.Set(f, "button", Button("familiar-button", f.transform));
                 World.Set(f, "hasEquip", false);
                 World.Set(f, "hasTooltip", true);
-            }));
-            World.Set(s, "passive", Wired<TalentStatusViewer>("passive"));
-            World.Set(s, "talents", Many("tier", 2, n => Wired<TalentStatusViewer>(n)).ToList());
-            World.Set(s, "equipped", Many("rune", 5, n => Wired<GartaRel.Enchant.RuneViewer>(n)));
+            }, panel));
+            World.Set(s, "passive", Wired<TalentStatusViewer>("passive", parent: panel));
+            World.Set(s, "talents", Many("tier", 2, n => Wired<TalentStatusViewer>(n, parent: panel)).ToList());
+            World.Set(s, "equipped", Many("rune", 5, n => Wired<GartaRel.Enchant.RuneViewer>(n, parent: panel)));
             World.Set(s, "inGame", Go("hud", true));
             var ally = Prefab<AllyViewer>("AllyViewer");
             RunScene.Wire((Component)World.Get(ally, "juicyBar"));   // its health bar's images

@@ -37,7 +37,8 @@ namespace GartaRel.Example
             {
                 foreach (var side in new[] { "offensive", "defensive" })
                 {
-                    World.Set(ui, side + "Talents", Many(side, 5, n => Wired<TalentViewer>(n, v => (v.levelSprites, v.levelSpritesSelected) = (Many("level", 6, _ => NewSprite()).ToList(), Many("level", 6, _ => NewSprite()).ToList()))).ToList());
+                    World.Set(ui, side + "Talents", Many(side, 5, n => Wired<TalentViewer>(n, v => (v.levelSprites, v.levelSpritesSelected) = (Many("level", 6, _ => NewSprite()).ToList(), Many("level", 6, _ => NewSprite()).ToList()),
+                        parent: ((GameObject)World.Get(ui, "obj")).transform)).ToList());   // on the shop's panel: they start when it opens
                     World.Set(ui, side + "Tier", Many(side + "-tier", 5, n => new TierViewer { unlockButton = Button(n, ui.transform), priceText = Text(n + "-price"), demoLock = Go(n + "-demoLock") }).ToList());
                 }
                 RunScene.Wire(ui);

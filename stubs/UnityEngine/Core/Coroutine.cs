@@ -142,7 +142,7 @@ namespace UnityEngine
                 case Coroutine c:
                     if (c.done) return false;
                     phase = Phase.Other; c.waiters.Add(this); return true;
-                case CustomYieldInstruction cy: return cy.keepWaiting;
+                case CustomYieldInstruction cy: _ = cy.keepWaiting; return true;   // queried each frame after Update: resumes no earlier than the next frame (this first query starts a realtime wait's clock)
                 case IEnumerator e: stack.Push(e); return false;
                 default: return true;   // null, AsyncOperation and anything else: checked each frame
             }
