@@ -129,6 +129,10 @@ namespace GartaRel.Example
             };
             log.WriteLine($"[results] {(outcome.ResultsShown ? "shown" : "not shown")}: kills {outcome.Kills}, level {outcome.Level}, " +
                           $"gold {GameManager.Instance.gold:0}; profile {(outcome.Saved ? "saved" : "not saved")} in {Application.persistentDataPath}");
+            if (outcome.ResultsShown)   // the time label and the cards of what the run unlocked
+                log.WriteLine($"[results] {((Component)World.Get(UIManager.Instance.current, "timeText")).GetComponent<TMPro.TextMeshProUGUI>().text}; unlocked: " +
+                              string.Join(", ", ((RectTransform)World.Get(UIManager.Instance.current, "unlockableParent")).GetComponentsInChildren<GartaRel.Unlockables.UnlockableGOViewer>()
+                                  .Select(u => ((TMPro.TextMeshProUGUI)World.Get(u, "title")).text).DefaultIfEmpty("none")));
             return outcome;
         }
 

@@ -186,7 +186,7 @@ namespace GartaRel.Tests
         {
             Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");                                      // as SettingsController picks the language
-            var results = RunScene.ResultsScreen();
+            var results = Menus.Results();
             var ambulance = GartaRel.Example.World.Scene<Ambulance>("Ambulance");
             var tracker = GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
             var hero = GartaRel.Example.World.Hero(Vector2.zero);
@@ -213,9 +213,9 @@ namespace GartaRel.Tests
             tracker.Populate();
             ambulance.Populate();
             var rows = UnityEngine.Object.FindObjectsOfType<GameplayStatsViewer>().Select(r => (r.transform.parent.name, r.id.text, r.value.text)).ToList();
-            Assert.Contains(rows, r => r.Item1 == "damage" && r.Item2 == "sword" && r.Item3.StartsWith("<color=#E1C8A7>20</color>"));
-            Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "aura" && r.Item3.StartsWith("<color=#E1C8A7>80</color>"));
-            Assert.Contains(rows, r => r.Item1 == "healing" && r.Item2 == "potion");
+            Assert.Contains(rows, r => r.Item1 == "damageStatsContainer" && r.Item2 == "sword" && r.Item3.StartsWith("<color=#E1C8A7>20</color>"));
+            Assert.Contains(rows, r => r.Item1 == "healingStatsContainer" && r.Item2 == "aura" && r.Item3.StartsWith("<color=#E1C8A7>80</color>"));
+            Assert.Contains(rows, r => r.Item1 == "healingStatsContainer" && r.Item2 == "potion");
             Assert.Equal(3, rows.Count);
             World.None(_errors);
         }

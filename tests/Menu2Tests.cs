@@ -65,6 +65,8 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { true, false }, Get<WeaponViewer[]>(status, "weapons").Select(w => w.button.interactable));
             var talents = Get<List<TalentStatusViewer>>(status, "talents").Prepend(Get<TalentStatusViewer>(status, "passive"));
             Assert.Equal(new[] { true, true, false }, talents.Select(t => Get<Image>(t, "icon").enabled));   // passive, fury, empty
+            Tap(PXInputManager.Input.UI.Back);
+            Assert.DoesNotContain(Get<WeaponViewer[]>(status, "weapons"), w => w.isActiveAndEnabled);   // they go with its panel
             World.None(errors);
         }
 

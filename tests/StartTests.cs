@@ -41,18 +41,19 @@ namespace GartaRel.Tests
             Assert.Contains("Ninn(Clone) spawned with 110 HP", text);
         }
 
-        // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show and the
-        // profile is saved; Menu on the results loads the main menu on the character menu. A profile whose write fails
-        // is not reported saved.
+        // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
+        // label, the card of what was unlocked) and the profile is saved; Menu on the results loads the main menu on the
+        // character menu. A profile whose write fails is not reported saved.
         [Fact]
         public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenu()
         {
             var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
             var log = new StringWriter();
-            var run = Program.Play(1.4f, new ConcurrentQueue<string>(new[] { "AddXP 100" }), log, folder);   // the offers open as the run ends
+            var run = Program.Play(1.4f, new ConcurrentQueue<string>(new[] { "AddXP 100", "at unlock-2m 1" }), log, folder);   // the offers open as the run ends
             var text = log.ToString();
             Assert.True(run.ResultsShown && run.Saved, text);
             Assert.True(text.IndexOf("pauses and ends the run") < text.LastIndexOf("takes the offer"), text);
+            Assert.Matches(@"\[results\] Time 00:0\d; unlocked: 2m", text);
 
             Menus.Click((JALMEFEN.UI.PXButton)World.Get(JALMEFEN.UI.UIManager.Instance.current, "menu"));
             Program.Frames(1f);

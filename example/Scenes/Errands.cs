@@ -89,7 +89,7 @@ namespace GartaRel.Example
         public string Report()
         {
             var hp = Object.FindObjectOfType<GartaRel.HPUIController>();
-            var weapons = Object.FindObjectsOfType<WeaponViewer>().OrderBy(w => w.transform.GetSiblingIndex()).Select(w => (Talent)World.Get(w, "_talent")).Where(t => t != null).Select(t => $"{t.id} {t.talentLevel + 1}");
+            var weapons = Object.FindObjectOfType<WeaponUIController>().weapons.Select(w => (Talent)World.Get(w, "_talent")).Where(t => t != null).Select(t => $"{t.id} {t.talentLevel + 1}");
             var ultimate = (UnityEngine.UI.Image)World.Get(Object.FindObjectOfType<UltimateUIController>(), "progressBar");
             var combat = Hero.Instance.GetComponent<CombatCheck>();
             var bleeding = Object.FindObjectOfType<GartaRel.Masteries.Bleeding>();   // the mastery of the dagger's blacksmith hits

@@ -370,13 +370,13 @@ namespace GartaRel.Example
             foreach (var f in new[] { "bar", "bgBar" }) World.Set(row, f, Child<Image>(row, f));
             r.statsPrefab = row;
             var card = PlayerLoop.CreatePrefab("UnlockableCard", typeof(GartaRel.Unlockables.UnlockableGOViewer)).GetComponent<GartaRel.Unlockables.UnlockableGOViewer>();
-            World.Set(card, "title", Child<TextMeshProUGUI>(card, "title"));
+            foreach (var f in new[] { "title", "description" }) World.Set(card, f, Child<TextMeshProUGUI>(card, f));
             World.Set(r, "unlockableViewer", card);
             World.Set(r, "unlockableParent", new GameObject("unlockables").AddComponent<RectTransform>());
             foreach (var f in new[] { "damageStatsContainer", "healingStatsContainer", "protectionStatsContainer", "victory", "defeat" }) World.Set(r, f, Go(f, true));
             foreach (var f in new[] { "mapNameTMP", "corruptionTMP", "chestsCollectedText", "enemiesSlayedText", "elitesSlayedText", "bossesSlayedText",
                          "goldText", "darkGemText", "bloodGemText", "rerollText", "missionText" }) World.Set(r, f, Text(f));
-            var time = IntlText("time");
+            var time = IntlText("time", ((GameObject)World.Get(r, "obj")).transform);   // on the panel: it starts when the results open
             (time.key, time.fallback) = ("time", "Time");
             World.Set(r, "timeText", time);
             World.Set(r, "menu", Button("menu"));

@@ -268,32 +268,11 @@ namespace GartaRel.Example
                 .Select(i => Menus.Scene<GartaRel.Talents.LevelTalentViewer>("Card" + i, v => { v.gameObject.AddComponent<RectTransform>(); Wire(v); }, ui.transform)).ToList();
         });
 
-        /// <summary>The results screen (UIManager id "results") and the mission list it counts.</summary>
+        /// <summary>The results screen (UIManager id "results", Menus.Results) and the mission list it counts.</summary>
         public static GartaRel.Results.ResultsUIController BuildResultsUi()
         {
             World.Missions();
-            return ResultsScreen(Wire);
-        }
-
-        /// <summary>The results screen as the scene holds it: a row prefab, the damage/healing/protection containers and
-        /// its buttons; `inspector` sets the rest.</summary>
-        public static GartaRel.Results.ResultsUIController ResultsScreen(Action<GartaRel.Results.ResultsUIController> inspector = null)
-        {
-            var row = PlayerLoop.CreatePrefab("StatRow", typeof(GameplayStatsViewer)).GetComponent<GameplayStatsViewer>();
-            row.id = Menus.Text("id", row.transform);
-            row.value = Menus.Text("value", row.transform);
-            (row.bar, row.bgBar) = (Menus.Image("bar"), Menus.Image("bgBar"));
-            row.bar.transform.SetParent(row.transform);
-            row.bgBar.transform.SetParent(row.transform);
-            return Menus.Ui<GartaRel.Results.ResultsUIController>("results", ui =>
-            {
-                ui.statsPrefab = row;
-                foreach (var c in new[] { "damage", "healing", "protection" }) World.Set(ui, c + "StatsContainer", Menus.Go(c, true));
-                var panel = ((GameObject)World.Get(ui, "obj")).transform; // closed during the run
-                World.Set(ui, "menu", Menus.Button("menu", panel));
-                World.Set(ui, "restart", Menus.Button("restart", panel));
-                inspector?.Invoke(ui);
-            });
+            return Menus.Results();
         }
 
         /// <summary>The chest screen (UIManager id "chest") with five drop cards; chests add off-screen pointers (World.Pointers).</summary>
