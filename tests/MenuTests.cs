@@ -166,6 +166,20 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
+        // J50, J49: each language the options' setter offers ships its file, so the game's texts read in it.
+        [Fact]
+        public void EveryOfferedLanguageLoads()
+        {
+            var settings = Base();
+            PlayerLoop.Run(0.2f, 0.1f);
+            for (var i = 0; i < Screens.Languages.Length; i++)
+            {
+                settings.LanguageSetterOnValueChanged(i);
+                Assert.Equal(SettingsController.Data.language, JALMEFEN.Language.Intl.currentLanguage?.id);
+                Assert.Equal("GartaRel", JALMEFEN.Language.Intl.Get("gartarel1", ""));
+            }
+        }
+
         // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
         [Fact]
         public void UIManagerOpensSwitchesAndClosesUIsFromInput()
