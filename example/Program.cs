@@ -133,6 +133,7 @@ namespace GartaRel.Example
                 log.WriteLine($"[results] {((Component)World.Get(UIManager.Instance.current, "timeText")).GetComponent<TMPro.TextMeshProUGUI>().text}; unlocked: " +
                               string.Join(", ", ((RectTransform)World.Get(UIManager.Instance.current, "unlockableParent")).GetComponentsInChildren<GartaRel.Unlockables.UnlockableGOViewer>()
                                   .Select(u => ((TMPro.TextMeshProUGUI)World.Get(u, "title")).text).DefaultIfEmpty("none")));
+            log.WriteLine($"[sound] played: {string.Join(", ", ((System.Collections.Generic.Dictionary<string, float>)World.Get(UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>(), "_lastPlayed")).Keys)}");
             return outcome;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -43,7 +44,7 @@ namespace GartaRel.Tests
 
         // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
         // label, the card of what was unlocked) and the profile is saved; Menu on the results loads the main menu on the
-        // character menu. A profile whose write fails is not reported saved.
+        // character menu and its music. A profile whose write fails is not reported saved.
         [Fact]
         public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenu()
         {
@@ -58,6 +59,8 @@ namespace GartaRel.Tests
             Menus.Click((JALMEFEN.UI.PXButton)World.Get(JALMEFEN.UI.UIManager.Instance.current, "menu"));
             Program.Frames(1f);
             Assert.Equal("char-selection", JALMEFEN.UI.UIManager.Instance.current?.ID);
+            var music = UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>().GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "menu-music");
+            Assert.Equal("music", music.outputAudioMixerGroup.name);   // the persistent sound manager plays the menu's music
 
             PlayerLoop.Reset();   // the next start, its profile unreadable: its run's write fails
             File.WriteAllText(Path.Combine(folder, "save", "SaveFile.es3"), "garbage");

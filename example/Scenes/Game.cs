@@ -50,6 +50,7 @@ namespace GartaRel.Example
             InputSystem.AddDevice<Mouse>();
             Menus.Base();   // the demo build: its locks hold (the heroes not unlocked by play and the first map are open in it)
             Menus.Fonts();
+            Sound();
             Menus.Scene<ScarletSave>("ScarletSave");
             Menus.Scale();
             Menus.Unlockables();
@@ -57,6 +58,24 @@ namespace GartaRel.Example
             Shops.Familiars();
             foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Object.DontDestroyOnLoad(root);
         }
+
+        /// <summary>The sounds the game's calls name (AudioManager.Play / Stop), each a blank clip of the sound manager.</summary>
+        public static readonly string[] Sounds =
+        {
+            "click", "drop", "error", "switch-tab", "burning", "unlock-tier", "talent-upgrade", "talent-upgrade-max", "enchant-start", "enchant-success",
+            "enchant-failed", "enchant-double", "hold-charge", "castle-enter", "castle-exit", "menu-bat", "menu-music", "menu-ambient",
+            "vorax-music", "vorax-laugh", "vorax-death", "vorax-stone-1", "vorax-stone-2", "vorgron-scream", "vorgron-death",
+        };
+
+        /// <summary>The persistent sound manager: its AudioSets (blank clips, a minute of music or ambience, a second else) and
+        /// the groups of the settings' mixer it plays through ("sfx", "ui", "music", "ambient").</summary>
+        public static JALMEFEN.Audio.AudioManager Sound() => Menus.Scene<JALMEFEN.Audio.AudioManager>("Audio", a =>
+        {
+            World.Set(a, "sets", Sounds.Select(id => new JALMEFEN.Audio.AudioSet
+                { id = id, clip = AudioClip.Create(id, (id.EndsWith("music") || id.EndsWith("ambient") ? 60 : 1) * 44100, 1, 44100, false) }).ToList());
+            World.Set(a, "mixers", new[] { "sfx", "ui", "music", "ambient" }.Select(g => new JALMEFEN.Audio.AudioMixerSet
+                { id = g, mixer = new UnityEngine.Audio.AudioMixerGroup { name = g, audioMixer = JALMEFEN.Settings.SettingsController.Instance.mixer } }).ToList());
+        });
 
         static void MainMenu()
         {
