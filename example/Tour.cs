@@ -7,6 +7,7 @@
 //                  UI Next / Previous along the tab bar to that screen, then a buy or a pick there (and its tooltips)
 //   maps           the map menu's locked map selected (its tooltip)
 //   status         in the run, Escape opens the status screen (its tooltips), Back closes it
+//   dev            in the run, the developers' panel: a talent searched, added and levelled, a stat bonus, a level, a dummy
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -32,7 +33,7 @@ namespace GartaRel.Example
         static readonly string[] TabScreens = { "powerup", "talents", "runes", "exchange", "familiars", "encyclopedia" };
         readonly string[] _words;
         readonly TextWriter _log;
-        bool _statusSeen;
+        bool _statusSeen, _devSeen;
 
         public Tour(string[] words, TextWriter log) => (_words, _log) = (words ?? new string[0], log);
 
@@ -195,6 +196,7 @@ namespace GartaRel.Example
         /// <summary>In the run: Escape opens the status screen once; its weapon, stat, familiar and first ally show their tooltips; Back closes it.</summary>
         public void InRun()
         {
+            if (Has("dev") && !_devSeen && !Ui.UIIsActive && (_statusSeen || !Has("status"))) Dev();   // after the status screen
             if (!Has("status") || _statusSeen || Time.time < 5f || Ui.UIIsActive) return;
             _statusSeen = true;
             Menus.Tap(GameScenes.Keys.Player.Escape);
@@ -209,6 +211,43 @@ namespace GartaRel.Example
             Menus.Tap(GameScenes.Keys.UI.Back);
             _log.WriteLine($"[status] Back: {(Ui.current == null ? "closed" : Ui.current.ID)}");
         }
+
+        /// <summary>In the run: the developers' panel (DevCanvas), shown as the developer shows it (no input of the game
+        /// opens it); a talent searched, added (the search cleared, the panel then lists the hero's talents) and levelled,
+        /// an Armor bonus, a level and a dummy by the hero.</summary>
+        void Dev()
+        {
+            _devSeen = true;
+            var dev = UnityEngine.Object.FindObjectOfType<DevCanvas>();
+            dev.objInstance.SetActive(true);
+            var hero = AlmeTro.RPG.Hero.Instance;
+            dev.searchField.text = "thorns";
+            Press(dev, "Search");
+            var found = dev.talentContainer.GetComponentsInChildren<DEVTalentView>();
+            var talents = hero.TalentProxy.talents.Count;
+            dev.searchField.text = "";
+            Press(found[0].addButton);
+            PlayerLoop.Step(0.02f);   // the rows the click cleared are gone
+            var row = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().First(r => r.talent.id == found[0].talent.id);
+            var before = row.talent.talentLevel;
+            Press(row.levelUpButton);
+            _log.WriteLine($"[dev] search 'thorns': {string.Join(", ", found.Select(r => r.uiTitle.text))}; add: talents {talents} -> {hero.TalentProxy.talents.Count}; " +
+                           $"level up: {row.talent.id} level {before} -> {row.talent.talentLevel}");
+            var armor = hero.Stats.GetFloatStat("Armor").Current;
+            (dev.dropdown.value, dev.attrBonus.text) = (dev.dropdown.options.FindIndex(o => o.text == "Armor"), "5");
+            Press(dev, "AddAttr");
+            var (level, mobs) = (ScarletLevel.Instance.current, UnityEngine.Object.FindObjectsOfType<JALMEFEN.Stats.Stats>());
+            Press(dev, "LevelUP");
+            PlayerLoop.Step(0.02f);   // the level counts its XP on the hero's next frame
+            Press(dev, "SpawnDummy");
+            var dummy = UnityEngine.Object.FindObjectsOfType<JALMEFEN.Stats.Stats>().Except(mobs).Single();
+            _log.WriteLine($"[dev] Armor {armor} -> {hero.Stats.GetFloatStat("Armor").Current}; level {level} -> {ScarletLevel.Instance.current}; dummy {dummy.name} " +
+                           $"{Vector2.Distance(dummy.transform.position, hero.transform.position):0.0} m away, move speed {dummy.GetFloatStat("MoveSpeed").Current}");
+            dev.objInstance.SetActive(false);
+        }
+
+        static void Press(DevCanvas dev, string button) => Press(dev.objInstance.transform.Find(button).GetComponent<UnityEngine.UI.Button>());
+        static void Press(UnityEngine.UI.Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
 
         /// <summary>The pointer over a button, and the tooltip it opens.</summary>
         void Hover(PXButton button)

@@ -578,8 +578,9 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
-        // J53: the dev panel of the start's scene finds talents the hero lacks and adds them, raises a picked stat, levels
-        // the hero up and spawns a standing dummy of a mob; a chamber cleared is counted and its damage flag reset.
+        // J53: the dev panel of the start's scene, by its buttons, finds talents the hero lacks, adds and levels them, raises
+        // a picked stat, levels the hero up and spawns a standing dummy of a mob; a chamber cleared is counted and its
+        // damage flag reset.
         [Fact]
         public void DevPanelAddsTalentsStatsAndLevels()
         {
@@ -591,25 +592,31 @@ namespace GartaRel.Tests
             RunScene.Start();
             var hero = Hero.Instance;
 
+            dev.objInstance.SetActive(true);   // as the developer shows it
+            void Press(UnityEngine.UI.Button b) => b.OnPointerClick(new PointerEventData(EventSystem.current));
+            UnityEngine.UI.Button Button(string name) => dev.objInstance.transform.Find(name).GetComponent<UnityEngine.UI.Button>();
             dev.searchField.text = "blood";
-            dev.Search();
+            Press(Button("Search"));
             var found = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().Single();
             Assert.Equal("bloodlust", found.uiTitle.text);
-            found.AddTalent();
+            dev.searchField.text = "";   // cleared: the panel then lists the hero's talents
+            Press(found.addButton);
             PlayerLoop.Step(0.02f);
             Assert.Contains(hero.TalentProxy.talents, t => t.id == "bloodlust");
-            Assert.Empty(dev.talentContainer.GetComponentsInChildren<DEVTalentView>());
+            var held = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().Single(v => v.talent.id == "bloodlust");
+            Press(held.levelUpButton);
+            Assert.Equal(1, held.talent.talentLevel);
 
             dev.dropdown.value = (int)ExistingStats.Armor;
             dev.attrBonus.text = "10";
-            dev.AddAttr();
+            Press(Button("AddAttr"));
             Assert.Equal(10f, hero.Stats.GetFloatStat("Armor").Current);
             var level = ScarletLevel.Instance.current;
-            dev.LevelUP(2);
+            Press(Button("LevelUP"));
             PlayerLoop.Run(0.5f, 0.02f);
-            Assert.Equal(level + 2, ScarletLevel.Instance.current);
+            Assert.Equal(level + 1, ScarletLevel.Instance.current);
             dev.inputField.text = "ghoul";
-            dev.SpawnDummy();
+            Press(Button("SpawnDummy"));
             Assert.Equal(0f, GameObject.Find("Ghoul(Clone)").GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("MoveSpeed").Current);
 
             chambers.DamageChange();

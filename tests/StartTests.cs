@@ -31,6 +31,7 @@ namespace GartaRel.Tests
                          "[runes] enchant stone for 10 gold: refused", "[exchange] a shining coin for 25 gold: refused" })
                 Assert.Contains(refused, text);
             Assert.Contains("[status] status: HP 100/100", text);
+            Assert.Matches(@"\[dev\] search 'thorns': thorns; add: talents (\d+) -> (\d+); level up: thorns level 0 -> 1\n\[dev\] Armor 0 -> 5; level", text.Replace("\r", ""));
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();

@@ -53,10 +53,11 @@ namespace GartaRel.Example
         }, typeof(SpriteRenderer), typeof(FadeInOut));
 
         /// <summary>The developers' canvas (hidden panel): talent search among `talents`, a stat bonus, level-ups and
-        /// dummies (a mob of `enemies` by name, the first by default).</summary>
+        /// dummies (a mob of `enemies` by name, the first by default), each with its button as the prefab's inspector joins
+        /// it (LevelUP one level a click); the result rows' add, level and delete buttons join their row (DevRowCalls).</summary>
         public static DevCanvas DevPanel(IEnumerable<Talent> talents, params GameObject[] enemies)
         {
-            var view = PlayerLoop.CreatePrefab("TalentView", typeof(DEVTalentView)).GetComponent<DEVTalentView>();
+            var view = PlayerLoop.CreatePrefab("TalentView", typeof(DEVTalentView), typeof(DevRowCalls)).GetComponent<DEVTalentView>();
             (view.uiTitle, view.levelText) = (Menus.Text("title", view.transform), Menus.Text("level", view.transform));
             (view.addButton, view.levelUpButton, view.deleteButton) = (Menus.Scene<UnityEngine.UI.Button>("add", null, view.transform),
                 Menus.Scene<UnityEngine.UI.Button>("up", null, view.transform), Menus.Scene<UnityEngine.UI.Button>("delete", null, view.transform));
@@ -64,13 +65,30 @@ namespace GartaRel.Example
             {
                 d.objInstance = RunScene.Child(d.gameObject, "Panel");
                 d.objInstance.SetActive(false);
-                (d.inputField, d.defaultDummy) = (Menus.Scene<TMPro.TMP_InputField>("mob", null, d.transform), enemies.FirstOrDefault());
+                var panel = d.objInstance.transform;
+                (d.inputField, d.defaultDummy) = (Menus.Scene<TMPro.TMP_InputField>("mob", null, panel), enemies.FirstOrDefault());
                 d.Enemies.AddRange(enemies);
-                (d.searchField, d.attrBonus) = (Menus.Scene<TMPro.TMP_InputField>("search", null, d.transform), Menus.Scene<TMPro.TMP_InputField>("bonus", null, d.transform));
-                (d.dropdown, d.damageText, d.talentSearchResult) = (Menus.Scene<TMPro.TMP_Dropdown>("stat", null, d.transform), Menus.Text("damage", d.transform), view);
-                d.talentContainer = RunScene.Child(d.gameObject, "results");
+                (d.searchField, d.attrBonus) = (Menus.Scene<TMPro.TMP_InputField>("search", null, panel), Menus.Scene<TMPro.TMP_InputField>("bonus", null, panel));
+                (d.dropdown, d.damageText, d.talentSearchResult) = (Menus.Scene<TMPro.TMP_Dropdown>("stat", null, panel), Menus.Text("damage", panel), view);
+                d.talentContainer = RunScene.Child(d.objInstance, "results");
+                foreach (var (name, call) in new (string, UnityEngine.Events.UnityAction)[]
+                             { ("Search", d.Search), ("AddAttr", d.AddAttr), ("LevelUP", () => d.LevelUP(1)), ("SpawnDummy", d.SpawnDummy), ("ClearDamage", d.ClearDamage) })
+                    Menus.Scene<UnityEngine.UI.Button>(name, b => b.onClick.AddListener(call), panel);
                 d.Talents.AddRange(talents);
             });
+        }
+
+        /// <summary>The dev panel's result row's inspector calls: add, level and delete on its own buttons (the stand-in's
+        /// UnityEvent carries no persistent call through Instantiate, so each row joins them when it wakes).</summary>
+        public sealed class DevRowCalls : MonoBehaviour
+        {
+            void Awake()
+            {
+                var row = GetComponent<DEVTalentView>();
+                row.addButton.onClick.AddListener(row.AddTalent);
+                row.levelUpButton.onClick.AddListener(row.UpTalent);
+                row.deleteButton.onClick.AddListener(row.DeleteTalent);
+            }
         }
 
         /// <summary>The chamber system (chambers cleared, damage taken in this one) and the simulators that declare the
