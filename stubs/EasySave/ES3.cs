@@ -145,7 +145,8 @@ public static class ES3
             bytes = output.ToArray();
         }
         var text = Encoding.UTF8.GetString(bytes);
-        return string.IsNullOrWhiteSpace(text) ? new JObject() : JObject.Parse(text);
+        try { return string.IsNullOrWhiteSpace(text) ? new JObject() : JObject.Parse(text); }
+        catch (JsonReaderException) { throw new FormatException($"\"{settings.FullPath}\" holds no JSON data (or is encrypted): it cannot be read."); }   // as Easy Save's reader, on Load and on the Save that merges into the file
     }
 
     private static void WriteFile(ES3Settings settings, JObject root)
