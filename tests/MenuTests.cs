@@ -92,7 +92,7 @@ namespace GartaRel.Tests
         {
             var errors = TestWorld.Errors();
             var settings = Base();
-            PlayerLoop.Step(0.1f);
+            PlayerLoop.Run(0.2f, 0.1f);
             Assert.True(settings.loaded);
             settings.master.value = 0.5f;
             Click(settings.vsyncSetter.minus);
@@ -109,7 +109,7 @@ namespace GartaRel.Tests
             Reload();
             QualitySettings.vSyncCount = 1;
             settings = Base();
-            PlayerLoop.Step(0.1f);
+            PlayerLoop.Run(0.2f, 0.1f);
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(0.5f, settings.master.value);
             Assert.True(settings.mixer.GetFloat("MasterVolume", out db) && Math.Abs(db + 6.02f) < 0.01f);
@@ -166,6 +166,20 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
+        // J50, J49: each language the options' setter offers ships its file, so the game's texts read in it.
+        [Fact]
+        public void EveryOfferedLanguageLoads()
+        {
+            var settings = Base();
+            PlayerLoop.Run(0.2f, 0.1f);
+            for (var i = 0; i < Screens.Languages.Length; i++)
+            {
+                settings.LanguageSetterOnValueChanged(i);
+                Assert.Equal(SettingsController.Data.language, JALMEFEN.Language.Intl.currentLanguage?.id);
+                Assert.Equal("GartaRel", JALMEFEN.Language.Intl.Get("gartarel1", ""));
+            }
+        }
+
         // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
         [Fact]
         public void UIManagerOpensSwitchesAndClosesUIsFromInput()
@@ -176,7 +190,7 @@ namespace GartaRel.Tests
             var map = Ui<FadeUIController>("map", u => World.Set(u, "hasBack", true));
             var closed = 0;
             ui.OnCloseUI += () => closed++;
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
 
             Tap(Keys.Player.Escape);
             Assert.Same(status, ui.current);
@@ -205,7 +219,7 @@ namespace GartaRel.Tests
             save.bloodgem = 7;
             Characters(Heroes.Vylat, Heroes.Ninn);
             var menu = CharacterMenu(Heroes.Vylat, Heroes.Ninn);
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Ui.Open("char-selection");
             Assert.Equal("Vylat-weapon", Shown(menu, "weaponName"));
 
@@ -250,7 +264,7 @@ namespace GartaRel.Tests
             var loaded = "";
             Scenes.RegisterScene("Heroes", () => loaded += "Heroes;");
             Scenes.RegisterScene("Selective UIs", () => loaded += "Selective UIs;");
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Ui.Open("maps");
 
             var slider = Get<UnityEngine.UI.Slider>(menu, "corruptionSlider");
@@ -308,8 +322,9 @@ namespace GartaRel.Tests
             (save.gold, save.nightshard) = (15, 500);
             MainMenu();
             var shop = Shops.TalentShop();
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Assert.Equal("fury", save.offensiveTierSelection[0]);
+            UIManager.Instance.Open("talents");
 
             EventSystem.current.SetSelectedGameObject(shop.offensiveTalents[0].button.gameObject);
             Tap(Keys.UI.ActionOne);
@@ -518,7 +533,7 @@ namespace GartaRel.Tests
             (refs.buttonXbox, refs.keyboardKey) = (Toggle(), Toggle());
             var prompt = Scene<ButtonGetter>("Prompt", b => (b.button, b.buttonReferences) = (Image("prompt"), refs));
             Ui<FadeUIController>("status");
-            PlayerLoop.Step(0.02f);
+            PlayerLoop.Run(0.1f, 0.02f);   // the UIs' Start waits its frames
             Assert.Same(refs.keyboardKey.sprite, prompt.button.sprite);
 
             var pad = InputSystem.AddDevice<Gamepad>();
@@ -563,8 +578,9 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J53: the dev panel of the start's scene finds talents the hero lacks and adds them, raises a picked stat, levels
-        // the hero up and spawns a standing dummy of a mob; a chamber cleared is counted and its damage flag reset.
+        // J53: the dev panel of the start's scene, by its buttons, finds talents the hero lacks, adds and levels them, raises
+        // a picked stat, levels the hero up and spawns a standing dummy of a mob; a chamber cleared is counted and its
+        // damage flag reset.
         [Fact]
         public void DevPanelAddsTalentsStatsAndLevels()
         {
@@ -576,25 +592,31 @@ namespace GartaRel.Tests
             RunScene.Start();
             var hero = Hero.Instance;
 
+            dev.objInstance.SetActive(true);   // as the developer shows it
+            void Press(UnityEngine.UI.Button b) => b.OnPointerClick(new PointerEventData(EventSystem.current));
+            UnityEngine.UI.Button Button(string name) => dev.objInstance.transform.Find(name).GetComponent<UnityEngine.UI.Button>();
             dev.searchField.text = "blood";
-            dev.Search();
+            Press(Button("Search"));
             var found = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().Single();
             Assert.Equal("bloodlust", found.uiTitle.text);
-            found.AddTalent();
+            dev.searchField.text = "";   // cleared: the panel then lists the hero's talents
+            Press(found.addButton);
             PlayerLoop.Step(0.02f);
             Assert.Contains(hero.TalentProxy.talents, t => t.id == "bloodlust");
-            Assert.Empty(dev.talentContainer.GetComponentsInChildren<DEVTalentView>());
+            var held = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().Single(v => v.talent.id == "bloodlust");
+            Press(held.levelUpButton);
+            Assert.Equal(1, held.talent.talentLevel);
 
             dev.dropdown.value = (int)ExistingStats.Armor;
             dev.attrBonus.text = "10";
-            dev.AddAttr();
+            Press(Button("AddAttr"));
             Assert.Equal(10f, hero.Stats.GetFloatStat("Armor").Current);
             var level = ScarletLevel.Instance.current;
-            dev.LevelUP(2);
+            Press(Button("LevelUP"));
             PlayerLoop.Run(0.5f, 0.02f);
-            Assert.Equal(level + 2, ScarletLevel.Instance.current);
+            Assert.Equal(level + 1, ScarletLevel.Instance.current);
             dev.inputField.text = "ghoul";
-            dev.SpawnDummy();
+            Press(Button("SpawnDummy"));
             Assert.Equal(0f, GameObject.Find("Ghoul(Clone)").GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("MoveSpeed").Current);
 
             chambers.DamageChange();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +31,7 @@ namespace GartaRel.Tests
                          "[runes] enchant stone for 10 gold: refused", "[exchange] a shining coin for 25 gold: refused" })
                 Assert.Contains(refused, text);
             Assert.Contains("[status] status: HP 100/100", text);
+            Assert.Matches(@"\[dev\] search 'thorns': thorns; add: talents (\d+) -> (\d+); level up: thorns level 0 -> 1\n\[dev\] Armor 0 -> 5; level", text.Replace("\r", ""));
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();
@@ -39,6 +41,35 @@ namespace GartaRel.Tests
             foreach (var bought in new[] { "[powerup] HP perk for 10 gold: bought", "[talents] fury (tier 1) level 0 -> 1 for 10 gold", "[familiars] picks wisp" })
                 Assert.Contains(bought, text);
             Assert.Contains("Ninn(Clone) spawned with 110 HP", text);
+        }
+
+        // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
+        // label, the card of what was unlocked) and the profile is saved; Menu on the results loads the main menu on the
+        // character menu and its music. A profile whose write fails is not reported saved.
+        [Fact]
+        public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenu()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+            var log = new StringWriter();
+            var run = Program.Play(1.4f, new ConcurrentQueue<string>(new[] { "AddXP 100", "at unlock-2m 1" }), log, folder);   // the offers open as the run ends
+            var text = log.ToString();
+            Assert.True(run.ResultsShown && run.Saved, text);
+            Assert.True(text.IndexOf("pauses and ends the run") < text.LastIndexOf("takes the offer"), text);
+            Assert.Matches(@"\[results\] Time 00:0\d; unlocked: 2m", text);
+
+            Menus.Click((JALMEFEN.UI.PXButton)World.Get(JALMEFEN.UI.UIManager.Instance.current, "menu"));
+            Program.Frames(1f);
+            Assert.Equal("char-selection", JALMEFEN.UI.UIManager.Instance.current?.ID);
+            var music = UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>().GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "menu-music");
+            Assert.Equal("music", music.outputAudioMixerGroup.name);   // the persistent sound manager plays the menu's music
+
+            PlayerLoop.Reset();   // the next start, its profile unreadable: its run's write fails
+            File.WriteAllText(Path.Combine(folder, "save", "SaveFile.es3"), "garbage");
+            File.Delete(Path.Combine(folder, "save", "001"));
+            File.Delete(Path.Combine(folder, "save", "002"));
+            run = Program.Play(0.5f, new ConcurrentQueue<string>(), log = new StringWriter(), folder);
+            Assert.False(run.Saved);
+            Assert.Contains("profile not saved", log.ToString());
         }
     }
 }
