@@ -61,7 +61,7 @@ namespace GartaRel.Tests
             Assert.Equal(4, save.GetMapById("ocean").unlockedCorruptionLevel);
         }
 
-        // J48: a broken save file is read from its backup, a lost map table from the map string; all copies broken: a new slot.
+        // J48: a broken save file is read from its backup and written anew, a lost map table from the map string; all copies broken: a new slot.
         [Fact]
         public void BrokenSaveIsRecoveredFromItsBackups()
         {
@@ -78,7 +78,10 @@ namespace GartaRel.Tests
 
             var file = (string name) => Path.Combine(Application.persistentDataPath, name);
             File.WriteAllText(file("SaveFile.es3"), "{ broken");
-            Assert.Equal(42, Profile().nightshard);
+            save = Profile();
+            Assert.Equal(42, save.nightshard);
+            save.Write();
+            Assert.Equal(42, ES3.Load<int>("nightshard"));   // the next write makes the unreadable slot anew
             Reload();
             foreach (var name in new[] { "SaveFile.es3", "001", "002" }) File.WriteAllText(file(name), "{ broken");
             save = Profile();

@@ -63,10 +63,9 @@ namespace GartaRel.Tests
             var music = UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>().GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "menu-music");
             Assert.Equal("music", music.outputAudioMixerGroup.name);   // the persistent sound manager plays the menu's music
 
-            PlayerLoop.Reset();   // the next start, its profile unreadable: its run's write fails
-            File.WriteAllText(Path.Combine(folder, "save", "SaveFile.es3"), "garbage");
-            File.Delete(Path.Combine(folder, "save", "001"));
-            File.Delete(Path.Combine(folder, "save", "002"));
+            PlayerLoop.Reset();   // the next start, its save slot unwritable (a folder in its place): its run's write fails
+            File.Delete(Path.Combine(folder, "save", "SaveFile.es3"));
+            Directory.CreateDirectory(Path.Combine(folder, "save", "SaveFile.es3"));
             run = Program.Play(0.5f, new ConcurrentQueue<string>(), log = new StringWriter(), folder);
             Assert.False(run.Saved);
             Assert.Contains("profile not saved", log.ToString());

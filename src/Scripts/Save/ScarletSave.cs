@@ -263,13 +263,15 @@ namespace GartaRel
         public void Load()
         {
             if (!LoadFromSettings())
+            {
+                ES3.DeleteFile(); //else delete saveslot: the next write makes it anew
                 if (!LoadFromSettings(backup01settings))
                     if (!LoadFromSettings(backup02settings))
                     {
-                        ES3.DeleteFile(); //else delete saveslot
                         ES3.DeleteFile(backup01settings);
                         ES3.DeleteFile(backup02settings);
                     }
+            }
         }
 
         private bool LoadFromSettings(ES3Settings settings = null)
