@@ -192,7 +192,7 @@ namespace GartaRel.Example
             if (Has("maps")) Hover(Get<System.Collections.Generic.List<PXButton>>(GartaRel.UI.Maps.MapUIController.Instance, "lockButtons")[1]);
         }
 
-        /// <summary>In the run: Escape opens the status screen once; its weapon, stat, familiar and first ally show their tooltips; Back closes it.</summary>
+        /// <summary>In the run: Escape opens the status screen once; its weapon, stat, familiar, first ally and first buff show their tooltips; Back closes it.</summary>
         public void InRun()
         {
             if (!Has("status") || _statusSeen || Time.time < 5f || Ui.UIIsActive) return;
@@ -206,6 +206,7 @@ namespace GartaRel.Example
             Hover(stats[0].button);
             Hover(Get<PXButton>(Get<FamiliarViewer>(status, "familiarViewer"), "button"));
             foreach (var ally in Get<List<AllyViewer>>(status, "_allyViewers").Take(1)) Hover(ally.Button);   // an ally of the run (`MockSummon`)
+            foreach (var buff in Get<List<BuffViewer>>(status, "_buffViewers").Take(1)) Hover(Get<PXButton>(buff, "button"));   // a buff the hero holds
             Menus.Tap(GameScenes.Keys.UI.Back);
             _log.WriteLine($"[status] Back: {(Ui.current == null ? "closed" : Ui.current.ID)}");
         }

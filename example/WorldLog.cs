@@ -10,6 +10,7 @@ using GartaRel.Talents;
 using JALMEFEN.DayCycle.DayCycle;
 using JALMEFEN.DayCycle.Time;
 using TALSAREL;
+using TalvoNo;
 using UnityEngine;
 
 namespace GartaRel.Example
@@ -23,6 +24,8 @@ namespace GartaRel.Example
         bool _day, _rainArmed = true;
         float _arena, _scan;
         int _allies, _missions;
+        readonly List<string> _heroParts;
+        List<string> _effects = new List<string>();
 
         public WorldLog(TextWriter log)
         {
@@ -38,7 +41,11 @@ namespace GartaRel.Example
             _day = TimeCounter.Instance.IsDay;
             _event = EventManager.Instance.currentEvent;
             _arena = ArenaEvent.Instance._timer;
+            _heroParts = Effects();
         }
+
+        // The feedbacks playing on the hero (its prefab's own and those spawned on it).
+        static List<string> Effects() => AlmeTro.RPG.Hero.Instance.GetComponentsInChildren<MoreMountains.Feedbacks.MMFeedbacks>().Select(f => f.name.Replace("(Clone)", "")).ToList();
 
         /// <summary>Prints what changed in the world since the last frame.</summary>
         public void Watch()
@@ -77,6 +84,13 @@ namespace GartaRel.Example
             if (MissionManager.Instance.count != _missions) Line($"missions done: {_missions = MissionManager.Instance.count}");
             var allies = ScarletSummonManager.Instance.allies.Where(a => a != null).ToList();
             if (allies.Count != _allies) Line($"allies: {_allies = allies.Count} ({string.Join(", ", allies.Select(a => a.name))})");
+            var effects = Effects().Except(_heroParts).ToList();   // what the talents spawn on the hero, what they sound, the hero's immunity
+            foreach (var fx in effects.Except(_effects)) Once($"{fx} shows on the hero");
+            foreach (var fx in _effects.Except(effects)) Once($"{fx} ends on the hero");
+            _effects = effects;
+            foreach (var sound in Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.GetComponentInParent<Talent>() != null)) Once($"sound {sound.clip.name} plays");
+            if (AlmeTro.RPG.Hero.Instance.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().intangible) Once("the hero turns intangible");
+            if (LoyaltySystem.Instance.temporalFlaw) Once("temporal flaw: the next damage over time lands at once");
             if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)
                 Once($"boss bar: {((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text}");
         }

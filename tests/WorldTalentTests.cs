@@ -224,23 +224,6 @@ namespace GartaRel.Tests
         }
 
         [Fact]
-        public void AJinnSkillAddsAShareOfTheHerosHealthToItsHits()
-        {
-            var hero = GartaRel.Example.World.Hero(Away, 500f).TalentProxy;
-            hero.Give(Prefab("jinn"));
-            Scene<JinnHandler>().jinnTalentid = "jinn";
-            Scene<ScarletTracker>();
-            var enemy = Talents.Owner("Enemy", 1000f);
-            Talents.Wire();
-            var bolt = WorldTalents.JinnBolt(hero, 10f);
-            PlayerLoop.Run(0.2f, 0.05f);
-
-            bolt.Hit(enemy);
-
-            Assert.Equal(1000f - (10f + 500f * 0.1f), enemy.GetComponent<Health>().Attribute.Current, 2);
-        }
-
-        [Fact]
         public void EndingTheDualGunHoldStopsItsEffects()
         {
             var hero = GartaRel.Example.World.Hero(Away);

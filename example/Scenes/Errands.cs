@@ -89,17 +89,37 @@ namespace GartaRel.Example
         public string Report()
         {
             var hp = Object.FindObjectOfType<GartaRel.HPUIController>();
-            var weapons = Object.FindObjectsOfType<WeaponViewer>().OrderBy(w => w.transform.GetSiblingIndex()).Select(w => (Talent)World.Get(w, "_talent")).Where(t => t != null).Select(t => $"{t.id} {t.talentLevel + 1}");
+            var slots = Object.FindObjectsOfType<WeaponViewer>().OrderBy(w => w.transform.GetSiblingIndex()).ToList();   // each with its cooldown as the slot fills
+            var weapons = slots.Select(w => (t: (Talent)World.Get(w, "_talent"), cd: ((SkillNonRegular)World.Get(w, "_skill"))?.cooldownTimerHandler)).Where(w => w.t != null)
+                .Select(w => $"{w.t.id} {w.t.talentLevel + 1}" + (w.cd != null && w.cd.IsRunning && !w.t.GetComponentInChildren<SkillNonRegular>().castOnPlayerBasicAttack ? $" ({w.cd.RemainTime / w.cd.Countdown:0.#} s)" : ""));
+            var corrupted = slots.Count(w => ((UnityEngine.UI.Image)World.Get(w, "bg")).sprite == (Sprite)World.Get(w, "corruptedBg"));
             var ultimate = (UnityEngine.UI.Image)World.Get(Object.FindObjectOfType<UltimateUIController>(), "progressBar");
             var combat = Hero.Instance.GetComponent<CombatCheck>();
             var bleeding = Object.FindObjectOfType<GartaRel.Masteries.Bleeding>();   // the mastery of the dagger's blacksmith hits
             var panel = ((List<MasteryUISet>)World.Get(Object.FindObjectOfType<MasteryUIController>(), "loyaltyList"))
                 .Where(l => l.masteryViewer != null).Select(l => $"{l.type} ({LoyaltySystem.Instance.Loyalties.First(m => m.type == l.type).Mastery.defaultName})").DefaultIfEmpty("empty");
-            return $"[hud] {Text(hp, "heroNameText")} level {Text(hp, "levelText")}, {Text(hp, "hpText")}</color>, ultimate {ultimate.fillAmount:P0}, " +
-                   $"weapons {string.Join(", ", weapons)}, buffs {Object.FindObjectsOfType<BuffViewer>().Length}, hunter points {Object.FindObjectOfType<GartaRel.HunterPointsTextView>().GetComponent<TextMeshProUGUI>().text}\n" +
+            var shell = Hero.Instance.Health.Shell;   // the HP bar's shell bar
+            return $"[hud] {Text(hp, "heroNameText")} level {Text(hp, "levelText")}, {Text(hp, "hpText")}</color>{(shell > 0f ? $", shell {shell:0}" : "")}, ultimate {ultimate.fillAmount:P0}, " +
+                   $"weapons {string.Join(", ", weapons)}{(corrupted > 0 ? $", {corrupted} slots corrupted" : "")}, buffs {Object.FindObjectsOfType<BuffViewer>().Length}, hunter points {Object.FindObjectOfType<GartaRel.HunterPointsTextView>().GetComponent<TextMeshProUGUI>().text}\n" +
                    $"[combat] {(combat.isOnCombat ? "in combat" : $"out of combat for {combat.outOfCombatTime:0.0} s")}\n" +
                    $"[masteries] {bleeding.defaultName}: {Regex.Replace(bleeding.ToString(), "<[^>]+>", "").TrimEnd('.')}; activated " +
-                   $"{(_masteries.Count == 0 ? "none" : string.Join(", ", _masteries.GroupBy(m => m).Select(g => $"{g.Key} x{g.Count()}")))}; panel {string.Join(", ", panel)}";
+                   $"{(_masteries.Count == 0 ? "none" : string.Join(", ", _masteries.GroupBy(m => m).Select(g => $"{g.Key} x{g.Count()}")))}; panel {string.Join(", ", panel)}\n" + HeroReport();
+        }
+
+        /// <summary>What the status screen tells of the hero: the talents held (level, stacks, time left), the stats off
+        /// their base; and the healing by source (as the results count it), the summon slots and the wallet.</summary>
+        static string HeroReport()
+        {
+            var hero = Hero.Instance;
+            var talents = hero.TalentProxy.talents.Where(t => t != null).GroupBy(t => t.id).Select(g => $"{g.Key} {g.Max(t => t.talentLevel) + 1}" +
+                (g.Count() > 1 ? $" x{g.Count()}" : "") + (g.First().enableTimeLimit ? $" ({g.Max(t => t.buffClock.RemainTime):0.0} s)" : ""));
+            var stats = RunScene.HeroStats.Select(s => (s.name, stat: hero.Stats.GetFloatStat(s.name)))
+                .Where(s => System.Math.Abs(s.stat.Current - s.stat.Base) > 0.01f).Select(s => $"{s.name} {s.stat.Current:0} ({s.stat.Base:0})");
+            var healed = ((Dictionary<string, float>)World.Get(GartaRel.Ambulance.Instance, "_healSources")).Select(h => $"{h.Key} {h.Value:0}");
+            var summons = GartaRel.ScarletSummonManager.Instance;
+            return $"[hero] talents {string.Join(", ", talents)}; stats off base: {string.Join(", ", stats.DefaultIfEmpty("none"))}; " +
+                   $"healed by {string.Join(", ", healed.DefaultIfEmpty("none"))}; summon slots {summons.CurrentSize(GartaRel.AllyType.Summon).Current}/" +
+                   $"{summons.MaxSize(GartaRel.AllyType.Summon).Current:0}; wallet {AlmeTro.Currency.WalletSystem.Instance.Gold} gold";
         }
     }
 }

@@ -122,6 +122,7 @@ namespace GartaRel.Example
             Masteries.Join(masteries);
             Masteries.Panel(masteries.Keys);
             RunScreens.Chambers();
+            WorldTalents.InScene();   // the world's talent helpers, after the masteries (the elemental rising reads Frostfire's)
             var mobs = Object.FindObjectOfType<ScarletSpawner>().nightpineFlows.SelectMany(f => f.mobConfig).Select(m => m.mobPrefab).Distinct().ToArray();
             foreach (var mob in mobs) Combat.HurtEffects(mob, mob.GetComponentInChildren<SpriteRenderer>());
             RunScreens.DevPanel(ScarletDatabase.Instance.talents.Concat(Object.FindObjectOfType<GartaRel.Shuffler>().allRelics), mobs);

@@ -111,6 +111,7 @@ namespace GartaRel.Example
 
             hero.AddComponent<ScarletSkillCaster>();
             Combat.Check(hero);
+            WorldTalents.OnHero(hero);
 
             var h = hero.AddComponent<Hero>();
             h.heroName = name;

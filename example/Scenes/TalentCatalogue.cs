@@ -99,6 +99,9 @@ namespace GartaRel.Example
                 (loyalty.talentSubType, loyalty.curveScaling, loyalty.curve) = (TalentSubtype.Loyalty, true, new AnimationCurve(new Keyframe(0f, first, 1f, 1f), new Keyframe(99f, first + 99f, 1f, 1f)));
             }
             foreach (var id in Families.Concat(Loyalties)) Get(id).rarity = Rarity.Uncommon;
+            (Get("stormaxe").fusionItem1, Get("stormaxe").fusionItem2) = (Get("axe"), Get("firestaff"));   // a fusion takes its recipe's weapons
+            foreach (var gated in _talents.Values.Where(t => t.filters.Count > 0 && t.actions.All(a => a is EchoAction)))
+                gated.AddAction<HealOverTimeAction>(a => { a.healValue = 5f; a.overTime = 1f; });   // what its filter lets through shows: it heals the hero
 
             _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()) };
         }
@@ -175,6 +178,23 @@ namespace GartaRel.Example
             Add("marked");
             Echoing("slayer", TriggerType.OnHit).AddFilter<EnemyFilter>(f => f.enemyTier = EnemyTier.Elite);
             Echoing("nightstalker", TriggerType.OnHit).AddFilter<DaytimeFilter>(f => f.checkNight = true);
+            var respite = Echoing("respite", TriggerType.OnInterval);
+            respite.interval = 1f;
+            respite.AddFilter<CombatCheckFilter>(f => { f.checkType = AlmeTro.Talents.CheckType.OutCombatTimer; f.minimumOutCombatTime = 2f; });
+            var lifebloom = Add("lifebloom", TriggerType.OnReceiveHealing, hook: LifeCycleHook.OnPublish);
+            lifebloom.AddFilter<HealStackerFilter>(f => f.amountToTrigger = 20f);
+            lifebloom.AddAction<GainShellAction>(a => { a.shellGain = 10f; a.duration = 5f; });
+            Echoing("guardian", TriggerType.OnTakeDamage, ActionPointOfView.Target).AddFilter<HitHeroCheck>();
+            Echoing("massacre", TriggerType.OnDeath).AddFilter<KillCountFilter>(f => f.killCount = 10);
+            Echoing("devotion", TriggerType.OnHit).AddFilter<LoyaltyChanceFilter>(f => { f.baseChance = 10f; f.increase = 10f; f.loyaltyAmount = 10; f.targetStat = ExistingStats.PhysicalPower; });
+            Echoing("oath", TriggerType.OnHit).AddFilter<LoyaltyCheckFilter>(f => f.faction = new List<HitboxFaction> { HitboxFaction.Smith });
+            var stride = Echoing("stride", TriggerType.OnInterval);
+            stride.interval = 1f;
+            stride.AddFilter<MovementCheckFilter>(f => { f.checkType = MoveCheck.MovingTimer; f.minimumMovingTime = 1f; });
+            var flawless = Echoing("flawless", TriggerType.OnInterval);
+            flawless.interval = 2f;
+            flawless.AddFilter<PerfectClearFilter>();
+            Echoing("reverberation", TriggerType.OnHit).AddFilter<AlchemicalMirrorFilter>(f => f.solarReverberation = true);
         }
 
         // ---------------- J14 damage-modifying actions ----------------
@@ -274,6 +294,22 @@ namespace GartaRel.Example
             toll.AddAction<ReduceHealingAction>(a => a.amount = 50f);
             Add("darkpurpose", scaling: 40).AddAction<DarkPurposeAction>();
             Add("dismiss").AddAction<Game.Scripts.RemoveSkeletons>();
+
+            Add("chemicalflux").AddAction<ChemicalFlux>(a => { a.value = 10f; a.targetStat = ExistingStats.PhysicalPower; a.targetStat2 = ExistingStats.MagicPower; a.type = AttributeType.Flat; });
+            Add("elfracial", type: TalentType.Racial, scaling: 5).AddAction<ElfRacialAction>(a => a.minutes = 1);
+            Add("humanracial", TriggerType.OnTakeDamage, TalentType.Racial, from: ActionPointOfView.Target, scaling: 5).AddAction<HumanRacialAction>();
+            Add("familiarblessing", scaling: 20).AddAction<FamiliarBlessingAction>(a => { a.time = 5f; a.secondsWithEffect = 7f; a.Stat = ExistingStats.MoveSpeed; a.type = AttributeType.FlatPercentage; });
+            Add("familyties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 10).AddAction<FamilyTiesAction>();
+            Add("staticfury", TriggerType.OnHit, scaling: 5).AddAction<StaticFuryAction>();
+            Add("fraudsinpage").AddAction<FraudSinPage>(a => a.value = 10f);
+            var scent = Add("bloodscent", TriggerType.OnHit);
+            (scent.hasCooldown, scent.cdAmount) = (true, 2f);
+            scent.AddAction<GiftEffectAction>(a => { a.talent = Get("poison").gameObject; a.receiver = ActionPointOfView.Target; a.isMaleficent = true; });
+            var near = scent.AddAction<ProximityCheckAction>(a => { a.talentID = "poison"; a.enemies = new List<GameObject>(); });
+            scent.AddAction<HealerAction>(a => { a.canScale = a.talentScale = a.useProximity = true; a.modify = HealerAction.ModifierType.Max; a.type = AttributeType.Flat; a.proximityAction = near; });
+            var intangible = Add("intangible", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
+            (intangible.hasCooldown, intangible.cdAmount) = (true, 5f);
+            intangible.AddAction<IntangibleTime>(a => a.time = 2f);
         }
 
         // ---------------- J17 progression actions ----------------
@@ -297,6 +333,25 @@ namespace GartaRel.Example
             tithe.triggerLimit = 1;
             tithe.AddAction<TriggerLimitCurseModifierAction>();
             Add("goldbag", type: TalentType.Artifact).AddAction<LootGoldAction>(a => { a.isGold = true; a.changeValue = 50f; });
+
+            var insight = Add("insight", type: TalentType.Ability, scaling: Enumerable.Range(1, 20).ToArray());
+            insight.talentGrade = Grade.Grade1;
+            insight.AddAction<StackToStatModifierAction>(a => { a.canScale = true; a.targetStat = ExistingStats.MagicPower; a.type = AttributeType.Flat; });
+            Add("training").AddAction<AbilityUpgradeAction>(a => { a.levelCount = 2; a.talentGrade = Grade.Grade1; });
+            Add("greedbook").AddAction<GreedBookAction>();
+            var pages = Add("quickpages", TriggerType.OnInterval);
+            pages.interval = 1f;
+            pages.AddAction<CooldownModifierAction>(a => { a.skillTalentID = "bible"; a.modifier = -2f; });
+            pages.AddAction<Game.Scripts.SkillDataModifierAction>();
+            Add("coinpurse").AddAction<CurrencyModifierAction>(a => { a.changeValue = 100f; a.currencyChangeType = CurrencyChange.Add; a.currency = Currencies.Gold; });
+            var flaw = Add("temporalflaw", TriggerType.OnHit);
+            (flaw.hasCooldown, flaw.cdAmount) = (true, 5f);
+            flaw.AddAction<ElementalistHandler>(a => a.temporalFlaw = true);
+            Add("epiphany").AddAction<LevelUpAction>(a => a.amountToLevelUp = 2);
+            Add("loyalranks").AddAction<LoyaltyMaxStacksModifierAction>(a =>
+                { a.talentObj = Get("rage").gameObject; a.newStacks = 2; a.loyaltyAmount = 10; a.targetStat = ExistingStats.PhysicalPower; });
+            Add("stormaxe", type: TalentType.Fusion).AddAction<RemoveRecipeAction>();   // its recipe: Build
+            Add("burden").AddAction<WeaponSlotReduce>(a => a.value = 1);
         }
 
         // ---------------- J18 summon, skill and effect actions ----------------
@@ -312,17 +367,87 @@ namespace GartaRel.Example
             var aura = Add("holyaura");
             Add("blessing").AddAction<GiftEffectAction>(a => { a.talent = aura.gameObject; a.propagation = JALMEFEN.ActionPipelineSystem.PropagationType.Replica; });
             Add("halo").AddAction<ControlFxAction>(a => { a.fxPrefab = PlayerLoop.CreatePrefab("HaloFx", typeof(MMFeedbacks)); a.endDelay = true; a.timing = 1f; });
+
+            Add("fraudbook").AddAction<FraudBookAction>();
+            var mend = Add("alliedmend", TriggerType.OnInterval);
+            mend.interval = 2f;
+            mend.AddAction<HealOverTimeAction>(a => { a.healValue = 4f; a.overTime = 1f; });
+            Add("warbanner", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish).AddAction<GiftAllChildren>(a => World.Set(a, "gift", mend.gameObject));
+            var frostward = Timed("frostward", 2f);
+            frostward.showAsBuff = true;
+            var glacial = Add("glacialreckoning", TriggerType.OnInterval, scaling: 10);
+            glacial.interval = 3f;
+            glacial.AddAction<GlacialReckoning>(a => { a.talentObj = frostward.gameObject; a.newDuration = 1f; });
+            glacial.AddAction<GiftEffectAction>(a => a.talent = frostward.gameObject);
+            Add("outburst", TriggerType.OnDeath).AddAction<OutburstCast>();
+            var omen = Add("omen", TriggerType.OnDeath);
+            (omen.hasCooldown, omen.cdAmount) = (true, 5f);
+            omen.AddAction<LogAction>(a => a.msg = "omen: a soul slips away");
+            var chime = Add("chime", TriggerType.OnHit);
+            (chime.hasCooldown, chime.cdAmount) = (true, 2f);
+            chime.AddAction<PlaySfxAction>(a => (a.audioFX = a.gameObject.AddComponent<AudioSource>()).clip = AudioClip.Create("Chime", 2 * 44100, 1, 44100, false));
+            Add("anomaly", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish).AddAction<TheAnomaly>(a =>
+                { a.anomalyPrefab = World.AllyPrefab("anomaly", hp: 300f, slots: 2).gameObject; a.amountToTrigger = 3; a.slotCost = 2; a.curseBonus = 5; });
+            var transplanted = Add("transplantgift");
+            transplanted.showAsBuff = true;
+            var transplant = Add("transplant", TriggerType.OnInterval);
+            transplant.interval = 1f;
+            transplant.AddAction<TransplantAction>(a => { a.lifeThreshold = 50f; a.giftTalent = transplanted.gameObject; });
         }
 
         // ---------------- J19 talents the world's helpers read ----------------
 
         static void Helpers()
         {
-            Add("soulenhancement");
-            Add("godtouch", scaling: 3);
-            Add("godtouchgift");
+            var soul = Add("soulenhancement");
+            soul.showAsBuff = true;
+            soul.AddAction<StackToStatModifierAction>(a => { a.value = 5f; a.targetStat = ExistingStats.MagicPower; a.type = AttributeType.Flat; });
+            var touched = Timed("godtouchgift", 2f);
+            touched.showAsBuff = true;
+            touched.AddAction<StackToStatModifierAction>(a => { a.value = 10f; a.targetStat = ExistingStats.PhysicalPower; a.type = AttributeType.Flat; });
+            var touch = Add("godtouch", TriggerType.OnEcho, scaling: 3);   // its level's value: God Touch's cooldown
+            touch.echo = "godtouchtrigger";
+            touch.AddAction<GiftEffectAction>(a => a.talent = touched.gameObject);
+            touch.AddAction<EchoAction>(a => a.eventName = "godtouchsave");
             Add("holyencouragement", scaling: 15).AddAction<HolyEncouragementAction>();
-            Add("jinn", scaling: 10);
+            Caster("jinn", Skills.Prefab("jinnbolt", Skills.Data<ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }), WorldTalents.JinnBolt(), cooldown: 2f),
+                w => w.autoCastByCd = true).scaling = new List<int> { 10, 15, 20, 25, 30 };   // its level's value: the share of the hero's HP its bolts add
+
+            Add("exorcism", TriggerType.OnDeath, TalentType.Glyph).AddAction<RacialTraitAction>(a => a.echo = "onexorcismproc");
+            var release = Add("dualgunrelease", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
+            (release.enableTriggerLimit, release.autoDestructOnReachTriggerLimit) = (true, true);
+            release.AddAction<EchoAction>(a => a.eventName = "EndDualGunHold");
+            var guns = Add("dualguns");
+            guns.AddAction<InstantiateAction>(a => { a.prefab = WorldTalents.DualGunHold(); a.spawn = SpawnPoint.Caster; });
+            guns.AddAction<InstantiateAction>(a => { a.prefab = WorldTalents.Polaris(); a.spawn = SpawnPoint.Caster; });
+            guns.AddAction<GiftEffectAction>(a => a.talent = release.gameObject);
+            Add("pertinentstar", TriggerType.OnDeath).AddAction<InstantiateAction>(a => { a.prefab = WorldTalents.StarMark(); a.spawn = SpawnPoint.Target; });
+            var rising = Caster("elementalrising", Skills.Prefab("elementalrising", Skills.Data<AOEData>(d => d.tickRate = 0.5f), Skills.Area(2f, "ElementalRising"), damage: 8f),
+                w => { w.castTriggedByTalent = true; w.aim = AimType.Owner; }, TriggerType.OnHit);
+            (rising.hasCooldown, rising.cdAmount) = (true, 3f);
+            var lit = Timed("holylightheal", 3f);
+            lit.showAsBuff = true;
+            var holy = Add("holylight", TriggerType.OnEcho);
+            holy.echo = "holylighttrigger";
+            holy.AddAction<GiftEffectAction>(a => a.talent = lit.gameObject);
+            holy.AddAction<HealOverTimeAction>(a => { a.healValue = 15f; a.overTime = 3f; });
+            var lunar = Caster("lunarshield", Skills.Prefab("moon", Skills.Data<AOEData>(d => d.endDelay = 2.5f), WorldTalents.Moon(), cooldown: 4f), w => w.autoCastByCd = true, TriggerType.OnEcho);
+            lunar.echo = "lunarshield";
+            lunar.AddAction<GainShellAction>(a => { a.shellGain = 20f; a.duration = 3f; });
+            var embrace = Add("lunarembrace", TriggerType.OnEcho);
+            embrace.echo = "lunarembraceheal";
+            embrace.AddAction<HealOverTimeAction>(a => { a.healValue = 10f; a.overTime = 2f; });
+            Add("searingring").AddAction<InstantiateAction>(a => { a.prefab = WorldTalents.SearingRing(Get("marked").gameObject); a.spawn = SpawnPoint.Caster; });
+        }
+
+        // A talent (no weapon) whose SkillNonRegular casts `skill`, whose hitbox hits only the mobs' hurtboxes; `cast` says when.
+        static Talent Caster(string id, Skill skill, System.Action<SkillNonRegular> cast, TriggerType trigger = TriggerType.None)
+        {
+            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
+            var talent = Skills.Weapon(id, skill, cast, new NonRegularSkill { damage = skill.damage, skillData = skill.data });
+            (talent.talentType, talent.trigger) = (TalentType.Effect, trigger);
+            _talents.Add(id, talent);
+            return talent;
         }
 
         // ---------------- J20 weapons, J22 the masteries' talents ----------------
@@ -349,7 +474,9 @@ namespace GartaRel.Example
             Add("bleeding");
             Add("freeze");
             Add("frostfire");
-            Add("alchemicalmirrorbuffviewer");
+            var mirror = Add("alchemicalmirrorbuffviewer");   // the mirror's buff: its description tells the mirror's damage
+            mirror.showAsBuff = true;
+            mirror.AddAction<AlchemicalMirrorDescription>();
         }
 
         // A weapon of common rarity: its SkillNonRegular casts `skill` (whose hitbox hits only the mobs' hurtboxes) and
