@@ -3,6 +3,7 @@
 // the hero kept up with `Immortal` and his gathering off (no level-up stops the play).
 using System.Collections.Generic;
 using System.Linq;
+using AlmeTro;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
 using com.ootii.Messages;
@@ -45,6 +46,117 @@ namespace GartaRel.Tests
                 each?.Invoke();
             }
         }
+
+        // J13: each filter lets its talent heal the hero (the healing it counts) when its condition holds: out of combat
+        // for 2 s, walking, no damage taken in the chamber, a hit the hero takes, 5 kills, its chance (Physical Power),
+        // a Smith weapon held, the alchemical mirror's three charges; 20 HP healed bring a shell.
+        [Fact]
+        public void EachFilterLetsItsTalentActWhenItsConditionHolds()
+        {
+            Play("AddKit arsenal", "AddTalent respite", "AddTalent stride", "AddTalent flawless", "AddTalent guardian", "AddTalent massacre", "AddTalent devotion",
+                "AddTalent oath", "AddTalent reverberation", "AddTalent lifebloom");
+            var shelled = false;
+            JALMEFEN.Input.PXInputManager.Input.Player.Move.SetValue(Vector2.left);
+            Run(2.5f);
+            JALMEFEN.Input.PXInputManager.Input.Player.Move.SetValue(Vector2.zero);
+            Assert.Equal(new[] { "flawless", "respite", "stride" }, Healed.Keys.OrderBy(k => k));
+            Run(12f, () => shelled |= Hero.Instance.Health.Shell > 0f);
+
+            Assert.True(GameManager.Instance.Kills > 5);
+            Assert.All(new[] { "guardian", "massacre", "devotion", "oath" }, id => Assert.True(Healed.ContainsKey(id), id));
+            Assert.True(shelled);
+            Assert.False(Healed.ContainsKey("reverberation"));
+            World.Set(GartaRel.Talents.LoyaltySystem.Instance.Loyalties.First(l => l.type == TalvoNo.TalentSubtype.Alchemist).Mastery, "charges", 3);
+            Run(3f);
+            Assert.True(Healed.ContainsKey("reverberation"));
+        }
+
+        // J15, J16: the flux adds power, the blessing speed after 5 s, static fury critical damage on hits, family ties a
+        // summon slot for each tenth of HP lost, the human racial heals once hurt, the blood scent adds max HP for each
+        // poisoned foe near, intangible time makes the hurtbox immune.
+        [Fact]
+        public void StatAndHealthTalentsShowOnTheHerosStatsAndHealth()
+        {
+            Play("AddTalent chemicalflux", "AddTalent familiarblessing", "AddTalent staticfury", "AddTalent familyties", "AddTalent humanracial",
+                "AddTalent bloodscent", "AddTalent intangible", "AddKit arsenal");
+            var health = Hero.Instance.Health.Attribute;
+            var max = health.Max;
+            Assert.Equal(new[] { 20f, 20f }, new[] { Stat("PhysicalPower"), Stat("MagicPower") });
+            health.Remove(max / 2f);
+            var intangible = false;
+
+            Run(8f, () => intangible |= Hero.Instance.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().intangible);
+
+            Assert.Equal(360f, Stat("MoveSpeed"));
+            Assert.True(Stat("CriticalDamage") > 50f);
+            Assert.True(ScarletSummonManager.Instance.MaxSize(AllyType.Summon).Current > 3f);
+            Assert.True(health.Current > max / 2f);
+            Assert.True(health.Max > max);
+            Assert.True(intangible);
+        }
+
+        // J17: the ability's levels, the bible's cooldown, the wallet, a weapon slot less, the rage's stacks by Physical
+        // Power, the temporal flaw armed by a hit taken, a fusion taking its recipe's weapons, two level-ups.
+        [Fact]
+        public void ProgressionTalentsChangeLevelsCooldownsSlotsAndTheWallet()
+        {
+            Play("AddKit arsenal", "AddTalent insight", "AddTalent training", "AddTalent quickpages", "AddTalent coinpurse", "AddTalent burden",
+                "AddTalent loyalranks", "AddTalent temporalflaw");
+            Type(Enumerable.Repeat("AddTalent rage", 5).ToArray());
+            Assert.Equal(2, Held("insight").talentLevel);
+            Assert.Equal(100, AlmeTro.Currency.WalletSystem.Instance.Gold);
+            Assert.Equal(5, Shuffler.Instance.maxWeapons);
+            Assert.Equal(4, HeroProxy.talents.Count(t => t != null && t.id == "rage"));
+            var flawed = false;
+
+            Run(6f, () => flawed |= GartaRel.Talents.LoyaltySystem.Instance.temporalFlaw);
+
+            var pages = Held("bible").GetComponentInChildren<SkillNonRegular>().cooldownTimerHandler;
+            Assert.Equal(2f, pages.RemainTime / pages.Countdown, 2);
+            Assert.True(flawed);
+            Type("AddTalent stormaxe", "AddTalent epiphany");
+            Assert.False(HeroProxy.HasTalent("axe") || HeroProxy.HasTalent("firestaff"));
+            Assert.Equal(3, ScarletLevel.Instance.current);
+        }
+
+        // J18: three dark servants become the anomaly; the banner gives each ally its mending; the fraud book takes the
+        // champions; the transplant takes a hurt ally for a gift; the glacial reckoning lengthens the frost ward by the HP
+        // lost; slain foes set off the outburst and the omen's log; hits ring the chime; the mirror's buff tells its damage.
+        [Fact]
+        public void SummonAndEffectTalentsActOnTheAlliesAndTheWorld()
+        {
+            var logged = new List<string>();
+            Application.logMessageReceived += (message, trace, type) => logged.Add(message);
+            Play("AddTalent anomaly");
+            Ally Join(string id, AllyType type = AllyType.Summon)
+            {
+                var ally = Object.Instantiate(World.AllyPrefab(id, type));
+                ScarletSummonManager.Instance.AddSummon(ally);
+                return ally;
+            }
+            for (var i = 0; i < 3; i++) Join("darkservant");
+            Assert.Equal("anomaly", ScarletSummonManager.Instance.allies.Single().intlID);
+            var champion = Join("templar", AllyType.Champion);
+            Type("AddKit arsenal", "AddTalent fraudbook", "AddTalent warbanner", "MockSummon", "AddTalent transplant", "AddTalent glacialreckoning", "AddTalent outburst",
+                "AddTalent omen", "AddTalent chime", "AddTalent alchemicalmirrorbuffviewer");
+            Assert.True(champion.health.isDead);
+            var dummy = ScarletSummonManager.Instance.allies.Last();
+            Assert.True(dummy.GetComponent<TOSTalentProxy>().HasTalent("alliedmend"));
+            Assert.Contains("500 Magical Damage", Held("alchemicalmirrorbuffviewer").description);
+            dummy.health.Attribute.Remove(dummy.health.Attribute.Max * 0.6f);
+            Hero.Instance.Health.Attribute.Remove(Hero.Instance.Health.Attribute.Max / 2f);
+            var rang = false;
+
+            Run(8f, () => rang |= Held("chime").GetComponentInChildren<AudioSource>().isPlaying);
+
+            Assert.True(dummy.health.isDead);
+            Assert.True(HeroProxy.HasTalent("transplantgift"));
+            Assert.True(Held("frostward").time > 2f);   // and 1 s for each tenth of HP lost
+            Assert.True(Healed.ContainsKey("alliedmend") && Dealt.ContainsKey("outburst") && rang);
+            Assert.Contains("omen: a soul slips away", logged);
+        }
+
+        static TalvoNo.Talent Held(string id) => HeroProxy.talents.Last(t => t != null && t.id == id);
 
         // J19: each helper of the hero prefab and the gameplay scene acts for the talent it reads: God Touch blesses,
         // the consecration glyph encourages, the Jinn's bolts add a tenth of the hero's HP, every third exorcism brings

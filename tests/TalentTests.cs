@@ -20,6 +20,13 @@ namespace GartaRel.Tests
 
         static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
+        // The hero holding filtered talents: what they let through heals him (Ambulance, the hero's Spirit).
+        static TOSTalentProxy Healable(float hp = 500f)
+        {
+            RunScene.Services();
+            return World.Hero(hp: hp).GetComponent<TOSTalentProxy>();
+        }
+
         // how many times the talent's echo (a message named after it) was heard
         static System.Func<int> Echoes(Talent prefab) => Counter(prefab.id);
 
@@ -159,7 +166,7 @@ namespace GartaRel.Tests
         [Fact]
         public void GiftsAndKillsRaiseTheGiftAndDeathTriggersOfBothSides()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = Healable();
             var enemy = Talents.Owner("Enemy", hp: 15f);
             var venom = Prefab("venom");
             var gifted = Prefab("gifted");
@@ -224,7 +231,7 @@ namespace GartaRel.Tests
         [Fact]
         public void DamageFiltersReadTheHit()
         {
-            var hero = Talents.Owner("Hero", hp: 100f);
+            var hero = Healable(100f);
             var enemy = Talents.Owner("Enemy", hp: 1000f);
             var stacker = Prefab("stacker");
             var stacked = Echoes(stacker);
@@ -249,8 +256,7 @@ namespace GartaRel.Tests
         [Fact]
         public void OwnerStateFiltersReadHealthShellAndStats()
         {
-            RunScene.Services();   // the damage meters show the shell gained
-            var hero = Talents.Owner("Hero", hp: 100f);
+            var hero = Healable(100f);
             var enemy = Talents.Owner("Enemy");
             var talents = System.Array.ConvertAll(new[] { "laststand", "bare", "shielded", "mighty", "never" }, Prefab);
             var acts = System.Array.ConvertAll(talents, Echoes);
@@ -276,7 +282,7 @@ namespace GartaRel.Tests
         [Fact]
         public void KillFiltersCountKillsInTheirWindowAndCheckTheVictimsTalents()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = Healable();
             var talents = System.Array.ConvertAll(new[] { "bloodrush", "frenzy", "hunter" }, Prefab);
             var acts = System.Array.ConvertAll(talents, Echoes);
             foreach (var t in talents) hero.Give(t);
@@ -300,7 +306,7 @@ namespace GartaRel.Tests
         [Fact]
         public void WorldStateFiltersReadTheEnemysKindAndTheTimeOfDay()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = Healable();
             TOSTalentProxy Mob(string name, EnemyTier tier)
             {
                 var prefab = World.MobPrefab(name);

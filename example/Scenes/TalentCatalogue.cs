@@ -185,7 +185,7 @@ namespace GartaRel.Example
             lifebloom.AddFilter<HealStackerFilter>(f => f.amountToTrigger = 20f);
             lifebloom.AddAction<GainShellAction>(a => { a.shellGain = 10f; a.duration = 5f; });
             Echoing("guardian", TriggerType.OnTakeDamage, ActionPointOfView.Target).AddFilter<HitHeroCheck>();
-            Echoing("massacre", TriggerType.OnDeath).AddFilter<KillCountFilter>(f => f.killCount = 10);
+            Echoing("massacre", TriggerType.OnDeath).AddFilter<KillCountFilter>(f => f.killCount = 5);
             Echoing("devotion", TriggerType.OnHit).AddFilter<LoyaltyChanceFilter>(f => { f.baseChance = 10f; f.increase = 10f; f.loyaltyAmount = 10; f.targetStat = ExistingStats.PhysicalPower; });
             Echoing("oath", TriggerType.OnHit).AddFilter<LoyaltyCheckFilter>(f => f.faction = new List<HitboxFaction> { HitboxFaction.Smith });
             var stride = Echoing("stride", TriggerType.OnInterval);
@@ -302,8 +302,8 @@ namespace GartaRel.Example
             Add("familyties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 10).AddAction<FamilyTiesAction>();
             Add("staticfury", TriggerType.OnHit, scaling: 5).AddAction<StaticFuryAction>();
             Add("fraudsinpage").AddAction<FraudSinPage>(a => a.value = 10f);
-            var scent = Add("bloodscent", TriggerType.OnHit);
-            (scent.hasCooldown, scent.cdAmount) = (true, 2f);
+            var scent = Add("bloodscent", TriggerType.OnHit);   // the foe hit poisoned, max HP for each poisoned foe near
+            (scent.hasCooldown, scent.cdAmount) = (true, 1f);
             scent.AddAction<GiftEffectAction>(a => { a.talent = Get("poison").gameObject; a.receiver = ActionPointOfView.Target; a.isMaleficent = true; });
             var near = scent.AddAction<ProximityCheckAction>(a => { a.talentID = "poison"; a.enemies = new List<GameObject>(); });
             scent.AddAction<HealerAction>(a => { a.canScale = a.talentScale = a.useProximity = true; a.modify = HealerAction.ModifierType.Max; a.type = AttributeType.Flat; a.proximityAction = near; });
@@ -344,7 +344,7 @@ namespace GartaRel.Example
             pages.AddAction<CooldownModifierAction>(a => { a.skillTalentID = "bible"; a.modifier = -2f; });
             pages.AddAction<Game.Scripts.SkillDataModifierAction>();
             Add("coinpurse").AddAction<CurrencyModifierAction>(a => { a.changeValue = 100f; a.currencyChangeType = CurrencyChange.Add; a.currency = Currencies.Gold; });
-            var flaw = Add("temporalflaw", TriggerType.OnHit);
+            var flaw = Add("temporalflaw", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
             (flaw.hasCooldown, flaw.cdAmount) = (true, 5f);
             flaw.AddAction<ElementalistHandler>(a => a.temporalFlaw = true);
             Add("epiphany").AddAction<LevelUpAction>(a => a.amountToLevelUp = 2);
