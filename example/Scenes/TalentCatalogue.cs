@@ -189,8 +189,8 @@ namespace GartaRel.Example
             Echoing("devotion", TriggerType.OnHit).AddFilter<LoyaltyChanceFilter>(f => { f.baseChance = 10f; f.increase = 10f; f.loyaltyAmount = 10; f.targetStat = ExistingStats.PhysicalPower; });
             Echoing("oath", TriggerType.OnHit).AddFilter<LoyaltyCheckFilter>(f => f.faction = new List<HitboxFaction> { HitboxFaction.Smith });
             var stride = Echoing("stride", TriggerType.OnInterval);
-            stride.interval = 1f;
-            stride.AddFilter<MovementCheckFilter>(f => { f.checkType = MoveCheck.MovingTimer; f.minimumMovingTime = 1f; });
+            stride.interval = 0.5f;
+            stride.AddFilter<MovementCheckFilter>(f => { f.checkType = MoveCheck.MovingTimer; f.minimumMovingTime = 0.5f; });
             var flawless = Echoing("flawless", TriggerType.OnInterval);
             flawless.interval = 2f;
             flawless.AddFilter<PerfectClearFilter>();
