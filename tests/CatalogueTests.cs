@@ -171,15 +171,16 @@ namespace GartaRel.Tests
             var hero = Hero.Instance.transform;
             Assert.NotNull(hero.Find("DualGunHold(Clone)"));
             Assert.NotNull(hero.Find("Polaris(Clone)"));
-            bool encouraged = false, blessed = false;
+            bool encouraged = false, blessed = false, shielded = false;
 
-            Run(20f, () => (encouraged, blessed) = (encouraged || Hero.Instance.Stats.GetFloatStat("PhysicalPower").HasModifier("hea"), blessed || HeroProxy.HasTalent("godtouchgift")));
+            Run(20f, () => (encouraged, blessed, shielded) = (encouraged || Hero.Instance.Stats.GetFloatStat("PhysicalPower").HasModifier("hea"),
+                blessed || HeroProxy.HasTalent("godtouchgift"), shielded || Hero.Instance.Health.Shell > 0f));
 
             Assert.Equal(new[] { "EndDualGunHold", "godtouchsave", "godtouchtrigger", "holylighttrigger", "lunarembraceheal", "lunarshield", "onexorcismproc" }, heard.Distinct().OrderBy(m => m));
-            Assert.True(encouraged && blessed);
+            Assert.True(encouraged && blessed && shielded);
             Assert.True(HeroProxy.HasTalent("soulenhancement"));
             Assert.Null(hero.Find("DualGunHold(Clone)"));
-            Assert.All(new[] { "jinn", "pertinentstar", "elementalrising", "lunarshield" }, id => Assert.True(Dealt.ContainsKey(id), id));
+            Assert.All(new[] { "jinn", "pertinentstar", "elementalrising" }, id => Assert.True(Dealt.ContainsKey(id), id));
             Assert.True(Dealt["jinn"] > 3000f);   // 10 % of the hero's 30100 HP a bolt
             Assert.All(new[] { "holylight", "lunarembrace", "hunter" }, id => Assert.True(Healed.ContainsKey(id), id));
             var rising = (JALMEFEN.Skills.Data.AOEData)TalentCatalogue.Get("elementalrising").GetComponentInChildren<SkillNonRegular>().prefab.GetComponent<JALMEFEN.Skills.Skill>().data;

@@ -411,7 +411,7 @@ namespace GartaRel.Example
             touch.AddAction<EchoAction>(a => a.eventName = "godtouchsave");
             Add("holyencouragement", scaling: 15).AddAction<HolyEncouragementAction>();
             Caster("jinn", Skills.Prefab("jinnbolt", Skills.Data<ProjectileData>(d => { d.speed = 12f; d.duration = 1f; }), WorldTalents.JinnBolt(), cooldown: 2f),
-                w => w.autoCastByCd = true).scaling = new List<int> { 10, 15, 20, 25, 30 };   // its level's value: the share of the hero's HP its bolts add
+                w => { w.autoCastByCd = true; w.aim = AimType.Target; }).scaling = new List<int> { 10, 15, 20, 25, 30 };   // its level's value: the share of the hero's HP its bolts add
 
             Add("exorcism", TriggerType.OnDeath, TalentType.Glyph).AddAction<RacialTraitAction>(a => a.echo = "onexorcismproc");
             var release = Add("dualgunrelease", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
