@@ -814,7 +814,6 @@ namespace TalvoNo {
 
 		public void Refresh(TalentProxy proxy, GameObject giftSender = null) {
 			CancelInvoke("TimedAutoDestruction");
-			CancelInvoke("OnInterval");
 
 			if (incrementTriggerLimitWheneverRefreshed) {
 				Debug.Log("Refreshou!");
@@ -822,6 +821,7 @@ namespace TalvoNo {
 			}
 
 			if (refreshStackEveryTimeANewStackIsAdded) {
+				CancelInvoke("OnInterval");
 				Init(proxy, giftSender);
 			}
 		}
