@@ -22,7 +22,7 @@ namespace GartaRel.Example
         string _event;
         bool _day, _rainArmed = true;
         float _arena, _scan;
-        int _allies, _missions;
+        int _allies, _missions, _curses;
 
         public WorldLog(TextWriter log)
         {
@@ -71,10 +71,12 @@ namespace GartaRel.Example
                 _chunks.UnionWith(chunks);
             }
             if (VendorManager.Instance.HasVendor) Once($"a vendor stands at {((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position}");
-            foreach (var loyalty in LoyaltySystem.Instance.Loyalties.Where(l => l.Active)) Once($"{loyalty.type} loyalty: its {loyalty.NpcPrefab.name} is on the way");
+            foreach (var loyalty in LoyaltySystem.Instance.Loyalties.Where(l => l.Active && l.NpcPrefab != null)) Once($"{loyalty.type} loyalty: its {loyalty.NpcPrefab.name} is on the way");
             foreach (var npc in Object.FindObjectsOfType<AllyMission>().Where(n => _seen.Add(n.GetInstanceID().ToString())))
                 Line($"{npc.name} waits {Vector2.Distance(npc.transform.position, AlmeTro.RPG.Hero.Instance.transform.position):0} u away with its mission");
             if (MissionManager.Instance.count != _missions) Line($"missions done: {_missions = MissionManager.Instance.count}");
+            if (AffixHandler.Instance.currentCurseLevel != _curses)
+                Line($"curses: {string.Join(", ", AffixHandler.Instance.currentCurses.Select(c => c.curseID))}; curse level {_curses = AffixHandler.Instance.currentCurseLevel}");
             var allies = ScarletSummonManager.Instance.allies.Where(a => a != null).ToList();
             if (allies.Count != _allies) Line($"allies: {_allies = allies.Count} ({string.Join(", ", allies.Select(a => a.name))})");
             if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)

@@ -225,17 +225,17 @@ namespace GartaRel.Tests
         public void AWeaponCastsItsSkillTheWayTheHeroFacesOnEachBasicAttack()
         {
             var hero = Armed();
-            var bolt = TalentCatalogue.Shot("firestaff");
-            hero.TalentProxy.Give(TalentCatalogue.Get("firestaff"));
+            var bolt = TalentCatalogue.Shot("dagger");
+            hero.TalentProxy.Give(TalentCatalogue.Get("dagger"));
             Run(0.02f);
 
             MessageDispatcher.SendMessage("PlayerBasicAttack");
             MessageDispatcher.SendMessage("PlayerBasicAttack");
             var shot = Skills.Spawned(bolt).Single();
             var hitbox = shot.GetComponent<Hitbox>();
-            Assert.Equal(("firestaff", 10f, hero.gameObject), (hitbox.alias, hitbox.baseDamage, hitbox.Owner));
-            Assert.Equal(Vector2.left * 10f, shot.GetComponent<Rigidbody2D>().velocity);
-            Run(0.5f);
+            Assert.Equal(("dagger", 25f, hero.gameObject), (hitbox.alias, hitbox.baseDamage, hitbox.Owner));
+            Assert.Equal(Vector2.left * 12f, shot.GetComponent<Rigidbody2D>().velocity);
+            Run(0.7f);
             MessageDispatcher.SendMessage("PlayerBasicAttack");
             Assert.Equal(2, Skills.Spawned(bolt).Count);
         }
@@ -245,23 +245,25 @@ namespace GartaRel.Tests
         {
             Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
             var hero = Armed();
-            var bolt = TalentCatalogue.Shot("firestaff");
-            var weapon = TalentCatalogue.Get("firestaff");
-            Assert.Equal("Bolts deal 25.", weapon.GetDescription(1));
+            var bolt = TalentCatalogue.Shot("dagger");
+            var weapon = TalentCatalogue.Get("dagger");
+            Assert.Equal("Throws a dagger for 30.", weapon.GetDescription(1));
 
             var held = hero.TalentProxy.Give(weapon);
             held.LevelUp();
             Run(0.02f);
             MessageDispatcher.SendMessage("PlayerBasicAttack");
 
-            Assert.Equal(25f, Skills.Spawned(bolt).Single().GetComponent<Hitbox>().baseDamage);
-            Assert.Equal("Bolts deal 40.", held.ToString());
+            Assert.Equal(30f, Skills.Spawned(bolt).Single().GetComponent<Hitbox>().baseDamage);
+            Assert.Equal("Throws a dagger for 35.", held.ToString());
         }
 
+        // The run's hero (its target system), a mob to drop the pages on.
         [Fact]
         public void AnAutoCastWeaponCastsOnItsCooldownCutBySpellAcceleration()
         {
-            var hero = Armed();
+            var hero = World.Gameplay();
+            Skills.Enemy(new Vector2(3f, 0f));
             hero.Stats.GetFloatStat("SpellAcceleration").AddModifier(new AttributeModifier(50f, "test", type: AttributeType.Flat));
             var page = TalentCatalogue.Shot("bible");
             hero.TalentProxy.Give(TalentCatalogue.Get("bible"));
@@ -270,6 +272,7 @@ namespace GartaRel.Tests
             Assert.Empty(Skills.Spawned(page));
             Run(5.2f);
             Assert.Equal(3, Skills.Spawned(page).Count);
+            Assert.All(Skills.Spawned(page), p => Assert.Equal(new Vector3(3f, 0f), p.transform.position));   // on the target
         }
 
         [Fact]

@@ -278,7 +278,7 @@ namespace GartaRel.Tests
             Assert.InRange(ally.transform.position.x - from, 7f, 9f);           // after the hero at 4 u/s
             hero.transform.position = ally.transform.position + new Vector3(4f, 0f);
             var mob = Spawn(World.MobPrefab("Ghoul"), ally.transform.position.x, ally.transform.position.y + 6f);
-            mob.gameObject.layer = LayerMask.NameToLayer("Enemy");
+            (mob.gameObject.layer, mob.tag) = (LayerMask.NameToLayer("Enemy"), "Enemy");
             PlayerLoop.Run(1.2f, 0.02f);                                        // the hero's enemy sensor pulses each second
             Assert.Same(mob.transform, ally.follower.target);
 
@@ -341,7 +341,8 @@ namespace GartaRel.Tests
             PlayerLoop.Run(1.5f, 0.02f);
             Assert.True(hero.TalentProxy.HasTalent("GreatWisp-bolt") && hero.TalentProxy.HasTalent("GreatWisp-blessing"));
             hero.transform.position = new Vector3(30f, 0f);
-            Spawn(World.MobPrefab("Ghoul"), 35f).gameObject.layer = LayerMask.NameToLayer("Enemy");
+            var ghoul = Spawn(World.MobPrefab("Ghoul"), 35f);
+            (ghoul.gameObject.layer, ghoul.tag) = (LayerMask.NameToLayer("Enemy"), "Enemy");
             PlayerLoop.Run(3f, 0.02f);
             Assert.InRange(Vector2.Distance(familiar.transform.position, hero.transform.position), 0f, 7f);
             Assert.Contains(Object.FindObjectsOfType<JALMEFEN.Skills.Projectile>(), p => p.name == "WispBolt");   // cast at the hero's target

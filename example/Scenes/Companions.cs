@@ -61,10 +61,11 @@ namespace GartaRel.Example
         public static TemplarMission TemplarMission(int demons, float npcAt) => Npc<TemplarMission>("templar", "templar-mission", "Templar's Trial", npcAt,
             ("demonAmount", demons), ("demonSpawnMinimumDistance", 20f), ("demonSpawnMaximumDistance", 25f), ("demonPrefab", Mobs.Mob("Demon", hp: 60f, damage: 8f)));
 
-        /// <summary>The Vampire's mission NPC: reached, it marks the enemies near it and drinks the blood potions they drop.</summary>
+        /// <summary>The Vampire's mission NPC: reached, it marks the enemies near it and drinks the blood potions they drop; it
+        /// joins as the Bloodmancer ally ("bloodmancer", whose blood Brothers in Blood spends).</summary>
         public static VampireMission VampireMission()
         {
-            var npc = Npc<VampireMission>("vampire", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", Talents.Prefab("blood-mark")));
+            var npc = Npc<VampireMission>("bloodmancer", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", Talents.Prefab("blood-mark")));
             foreach (var part in new[] { "barPoint", "stayArea" }) World.Set(npc, part, part == "barPoint" ? RunScene.Child(npc.gameObject, part).transform : RunScene.Child(npc.gameObject, part));
             foreach (var sensor in new[] { "enemySensor", "bloodSensor" }) World.Set(npc, sensor, RunScene.Child(npc.gameObject, sensor).AddComponent<RangeSensor2D>());
             return npc;

@@ -111,7 +111,6 @@ namespace GartaRel.Example
             // hurt effects, the dev canvas
             var bolt = TalentCatalogue.Shot("dagger");
             Combat.HitEffects(bolt);   // the dagger's prefab
-            bolt.GetComponent<JALMEFEN.HitboxSystem.Hitbox>().faction = JALMEFEN.HitboxSystem.HitboxFaction.Smith;   // its hits call the blacksmiths' mastery
             Combat.HeroHurt(AlmeTro.RPG.Hero.Instance.gameObject);   // the spawned hero, before its first frame
             Combat.Fx();
             Hud.Build();

@@ -160,9 +160,9 @@ namespace GartaRel.Example
             action.Release();
         }
 
-        // A left click on a PXButton, as the EventSystem sends it.
+        // A left click on a PXButton, as the EventSystem sends it (an exception its handler throws is logged).
         public static void Click(PXButton button) =>
-            button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+            ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
 
         // The persistent objects the menus lean on: language, input, cursor, event system, UI manager, settings.
         public static SettingsController Base()

@@ -42,6 +42,7 @@ namespace GartaRel.Example
             ("HPRegen", 0f), ("Armor", 0f), ("MagicArmor", 0f), ("MoveSpeed", 300f), ("PhysicalPower", 10f), ("MagicPower", 10f),
             ("AttackSpeed", 0f), ("CriticalChance", 0f), ("CriticalDamage", 50f), ("SpellAcceleration", 0f), ("Gathering", 3f),
             ("Luck", 0f), ("Greed", 0f), ("Spirit", 0f), ("Faith", 0f), ("Perseverance", 0f), ("Occultism", 0f), ("SummonLimit", 3f), ("SentryLimit", 3f),
+            ("Damage", 10f),   // what SkillActionTemp scales its skill by (StatList)
         };
 
         public const string Idle = "idle", Walk = "walk", Attack = "attack", Dash = "dash", Death = "death";
@@ -84,6 +85,7 @@ namespace GartaRel.Example
             var enemySensor = hero.AddComponent<RangeSensor2D>();
             enemySensor.SensorRange = 12f;
             enemySensor.DetectsOnLayers = LayerMask.GetMask("Enemy");
+            (enemySensor.EnableTagFilter, enemySensor.AllowedTags) = (true, new[] { "Enemy" });   // the mobs, not the hero's shots on their layer
             hero.AddComponent<TargetSystem>();
             hero.AddComponent<SuperSpriteTrail>();
 
@@ -113,6 +115,7 @@ namespace GartaRel.Example
             Combat.Check(hero);
 
             var h = hero.AddComponent<Hero>();
+            hero.GetComponent<TOSTalentProxy>().hero = h;   // as the prefab holds it: TOSTalentProxy's Start hides the one of TalentProxy that sets it
             h.heroName = name;
             h.heroType = type;
             h.enemySensor = enemySensor;
@@ -236,7 +239,7 @@ namespace GartaRel.Example
             Scene<Ambulance>("Ambulance");
             Scene<ScarletTracker>("ScarletTracker");
             Scene<ScarletSummonManager>("Summons");
-            Scene<AffixHandler>("Affixes");
+            Scene<AffixHandler>("Affixes", a => a.curses.AddRange(TalentCatalogue.Curses()));
         }
 
         /// <summary>The gameplay scene's GameAssets: the in-game canvas, the floating numbers' and death FX prefabs, the caps.</summary>
@@ -265,7 +268,13 @@ namespace GartaRel.Example
         {
             Wire(ui);
             ui.talents = Enumerable.Range(0, 3)
-                .Select(i => Menus.Scene<GartaRel.Talents.LevelTalentViewer>("Card" + i, v => { v.gameObject.AddComponent<RectTransform>(); Wire(v); }, ui.transform)).ToList();
+                .Select(i => Menus.Scene<GartaRel.Talents.LevelTalentViewer>("Card" + i, v =>
+                {
+                    v.gameObject.AddComponent<RectTransform>();
+                    // a weapon level sprite for each level the card reads: 0 (new) to 5 (the upgrade of a held level-4 copy)
+                    World.Set(v, "levels", Enumerable.Range(0, 6).Select(_ => Sprite.Create(null, default, default)).ToList());
+                    Wire(v);
+                }, ui.transform)).ToList();
         });
 
         /// <summary>The results screen (UIManager id "results") and the mission list it counts.</summary>

@@ -10,6 +10,7 @@ using System.Linq;
 using AlmeTro.Currency;
 using AlmeTro.RPG;
 using AlmeTro.Talents;
+using GartaRel;
 using Game.Scripts.Talents.Actions;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Skills;
@@ -51,6 +52,13 @@ namespace GartaRel.Example
         }
 
         public static ScarletKit Kit(string id) => Kits.First(k => k.id == id);
+
+        /// <summary>The run's curses (AffixHandler's): a curse talent on the hero, or an affix on each mob spawned while it holds.</summary>
+        public static AffixConfig[] Curses() => new[]
+        {
+            new AffixConfig { curseID = "frailty", curseLevel = 1, curse = Get("frailty") },
+            new AffixConfig { curseID = "hardened", curseLevel = 2, mobAffix = Get("hardened") },
+        };
 
         /// <summary>The prefab a weapon's skill spawns (its bolt, page or burst).</summary>
         public static GameObject Shot(string weapon) => Get(weapon).GetComponentInChildren<SkillNonRegular>().prefab.GetComponent<Skill>().prefab;
@@ -100,7 +108,8 @@ namespace GartaRel.Example
             }
             foreach (var id in Families.Concat(Loyalties)) Get(id).rarity = Rarity.Uncommon;
 
-            _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()) };
+            _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()),
+                RunScene.Kit("masteries", new[] { "axe", "bloodring", "froststaff", "judgement", "flask" }.Select(Get).ToArray()) };
         }
 
         static Talent Add(string id, TriggerType trigger = TriggerType.None, TalentType type = TalentType.Effect,
@@ -213,6 +222,7 @@ namespace GartaRel.Example
                 a.faithDmgIncrement = 10f;
                 a.perChanceIncrease = 10f;
             });
+            thorns.AddAction<StackToStatModifierAction>(a => { a.targetStat = ExistingStats.Faith; a.value = 10f; a.type = AttributeType.Flat; });   // its loyalty: Faith, which the core needs
             Add("divineties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 25).AddAction<DivineTies>();
         }
 
@@ -290,6 +300,9 @@ namespace GartaRel.Example
             var wand = Add("wand", TriggerType.OnHit, TalentType.Weapon);
             wand.AddAction<EchoAction>(a => a.eventName = "wandproc");
             Add("sacrifice").AddAction<DestroyWeaponsAction>(a => a.destroyLeastDamage = true);
+            Add("frailty").AddAction<HealthModifierAction>(a => { a.value = -20f; a.type = AttributeType.Percentage; a.ignoreNegativeValueCheck = true; });   // the curses' (Curses)
+            Add("hardened").AddAction<HealthModifierAction>(a => { a.value = 50f; a.type = AttributeType.Percentage; a.fillHp = a.getHealthFromTalentOwner = true; });
+            foreach (var curse in new[] { "frailty", "hardened" }) Get(curse).talentSubType = TalentSubtype.Cursed;
             var pact = Add("pact");
             pact.AddAction<RandomCurseHandler>(a => { a.actionType = RandomCurseHandler.Type.Add; a.persistCurseLvl = true; });
             pact.AddAction<CurseLevelModifierAction>(a => { a.value = 1; a.type = AttributeType.Flat; });
@@ -312,6 +325,38 @@ namespace GartaRel.Example
             var aura = Add("holyaura");
             Add("blessing").AddAction<GiftEffectAction>(a => { a.talent = aura.gameObject; a.propagation = JALMEFEN.ActionPipelineSystem.PropagationType.Replica; });
             Add("halo").AddAction<ControlFxAction>(a => { a.fxPrefab = PlayerLoop.CreatePrefab("HaloFx", typeof(MMFeedbacks)); a.endDelay = true; a.timing = 1f; });
+
+            // skills a talent casts (J21): SkillAction holds its skill under the SkillHolder, SkillActionTemp makes one a cast
+            var seekers = Add("seekers", TriggerType.OnInterval);
+            (seekers.interval, seekers.maxStacks, seekers.refreshStackEveryTimeANewStackIsAdded) = (3f, 3, false);   // each stack keeps its own interval
+            seekers.AddAction<SkillAction>(a => a.skillPrefab = Keyed(Skills.Prefab("seekers", Skills.Data<GuidedData>(d =>
+                { d.amount = 2; d.speed = 10f; d.detectRange = 8f; d.timeIdle = 0.3f; d.spawnRadius = 1f; d.duration = 3f; }), Skills.Bolt("Seeker"), cooldown: 0f)));
+            var smite = Add("smite", TriggerType.OnHit);
+            (smite.hasCooldown, smite.cdAmount) = (true, 2f);
+            smite.AddAction<SkillAction>(a => a.skillPrefab = Keyed(Skills.Prefab("smite", Skills.Data<SensorData>(d => { d.range = 6f; d.maxHits = 3; }),
+                Skills.Area(0.5f, "SmiteMark"), damage: 20f, extra: typeof(Hitbox))));   // the strike hits with its own hitbox
+            var repulse = Add("repulse", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
+            (repulse.hasCooldown, repulse.cdAmount) = (true, 5f);
+            repulse.AddAction<SkillActionTemp>(a => Casts(a, Skills.Prefab("repulse", Skills.Data<ForceFieldData>(d =>
+                { d.type = PXForce.FFType.Continuous; d.range = 4f; d.duration = 0.5f; d.force = 30f; }), Skills.Field("Repulse"))));
+            var sunray = Add("sunray", TriggerType.OnInterval);
+            sunray.interval = 5f;
+            sunray.AddAction<SkillActionTemp>(a => Casts(a, Skills.Prefab("sunray", Skills.Data<LaserData>(d => d.range = 8f), Skills.Beam("Sunray"))));
+        }
+
+        // A skill whose shots hit only the mobs' hurtboxes.
+        static GameObject Keyed(Skill skill)
+        {
+            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
+            return skill.gameObject;
+        }
+
+        // The skill SkillActionTemp instantiates for each cast, scaled by the hero's Damage: it launches once started (its delay).
+        static void Casts(SkillActionTemp action, Skill skill)
+        {
+            skill.delayToCast = 0.1f;
+            World.Set(action, "skillPrefab", skill);
+            World.Set(action, "scaleStat", JALMEFEN.Utility.StatList.Damage);
         }
 
         // ---------------- J19 talents the world's helpers read ----------------
@@ -335,29 +380,58 @@ namespace GartaRel.Example
             var dagger = Weapon("dagger", "Throws a dagger for {d}.", Skills.Prefab("daggerbolt", Shot(12f, 1f), Skills.Bolt("Dagger"), damage: 25f, cooldown: 0.6f),
                 TalentSubtype.Duelist, w => w.castOnPlayerBasicAttack = true, 25f, 30f, 35f, 40f, 50f);
             dagger.possibleHeroes = PossibleHeroes.Ninn;
-            Weapon("axe", "Two axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 1.5f; d.speed = 180f; d.duration = 3f; }),
-                Skills.Bolt("SpinningAxe"), damage: 20f, cooldown: 4f), TalentSubtype.Smith, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 20f, 25f, 30f, 35f, 45f);
+            var axes = Skills.Bolt("SpinningAxe");
+            axes.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;   // the orbit places its axes: its speed (degrees) moves no body
+            Weapon("axe", "Two axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 2f; d.speed = 180f; d.duration = 3f; d.maxCollisions = 0; }),
+                axes, damage: 20f, cooldown: 3f), TalentSubtype.Smith, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 20f, 25f, 30f, 35f, 45f);
             Weapon("firestaff", "Bolts deal {d}.", Skills.Prefab("staffbolt", Shot(10f, 10f), Skills.Bolt("StaffBolt"), damage: 10f, cooldown: 0.5f),
-                TalentSubtype.Elementalist, w => w.castOnPlayerBasicAttack = true, 10f, 25f, 40f, 55f, 70f);
+                TalentSubtype.Elementalist, w => { w.castOnPlayerBasicAttack = true; w.aim = AimType.Target; }, 10f, 25f, 40f, 55f, 70f);
             var bible = Weapon("bible", "Pages deal {d}.", Skills.Prefab("page", Shot(0f, 10f), Skills.Bolt("Page")),
-                TalentSubtype.Priest, w => { w.autoCastByCd = true; w.usesCDR = true; }, 10f, 15f, 20f, 25f, 30f);
+                TalentSubtype.Priest, w => { w.autoCastByCd = true; w.usesCDR = true; w.aim = AimType.TargetAOE; }, 10f, 15f, 20f, 25f, 30f);
             foreach (var level in bible.GetComponentInChildren<SkillNonRegular>()._nonRegularSkills) level.cd = 4f;
-            var soulburst = Weapon("soulburst", "Slain foes burst for {d}.", Skills.Prefab("burst", Skills.Data<AOEData>(d => d.duration = 1f), Skills.Area(1f, "Burst")),
+            var soulburst = Weapon("soulburst", "Slain foes burst for {d}.", Skills.Prefab("burst", Skills.Data<AOEData>(d => d.duration = 1f), Skills.Area(2f, "Burst"), cooldown: 0f),
                 TalentSubtype.Necromancer, w => { w.castTriggedByTalent = true; w.aim = AimType.DeathPoint; }, 10f, 15f, 20f, 25f, 30f);
-            (soulburst.trigger, soulburst.hook) = (TriggerType.OnDeath, LifeCycleHook.OnComplete);
+            soulburst.trigger = TriggerType.OnDeath;
 
             Add("bleeding");
-            Add("freeze");
+            var freeze = Add("freeze");
             Add("frostfire");
             Add("alchemicalmirrorbuffviewer");
+
+            // the other classes' weapons (AddTalent, AddKit masteries), each with a shape of its own; their hits call their class's mastery
+            Weapon("bloodring", "A ring of blood bolts deals {d}.", Skills.Prefab("bloodring", Skills.Data<CircleData>(d =>
+                { d.amount = 12; d.radius = 0.5f; d.speed = 6f; d.duration = 1f; d.maxCollisions = 0; }), Skills.Bolt("BloodBolt"), damage: 15f, cooldown: 3f),
+                TalentSubtype.Bloodmancer, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 15f, 20f, 25f, 30f, 40f);
+            var frost = Skills.Prefab("froststaff", Skills.Data<ChainData>(d => { d.speed = 10f; d.detectRange = 5f; d.maxChain = 3; d.duration = 2f; }),
+                Skills.Bolt("FrostSpark"), damage: 12f, cooldown: 2f);
+            (frost.giftOnHit, frost.giftIsMaleficent) = (freeze.gameObject, true);
+            Weapon("froststaff", "A frost spark leaps from foe to foe for {d} and freezes them.", frost, TalentSubtype.Elementalist,
+                w => { w.autoCastByCd = true; w.aim = AimType.Target; }, 12f, 16f, 20f, 24f, 30f);
+            Weapon("judgement", "Hammers sweep ahead for {d}.", Skills.Prefab("judgement", Skills.Data<RainData>(d =>
+                { d.amount = 5; d.distance = 1f; d.speed = 6f; d.duration = 1.5f; d.maxCollisions = 0; }), Skills.Bolt("Hammer"), damage: 15f, cooldown: 3f),
+                TalentSubtype.Paladin, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 15f, 20f, 25f, 30f, 40f);
+            var flask = Skills.Prefab("flask", Skills.Data<GrenadeData>(d => { d.amount = 3; d.randomRadius = 2.5f; d.duration = 0.6f; }), Skills.Bolt("Flask"), cooldown: 3f);
+            flask.subSkills.Add(new SubSkill { type = SubType.OnEnd, skill = Skills.Prefab("flask", Skills.Data<AOEData>(d => d.duration = 0.2f), Skills.Area(1.5f, "FlaskBlast"), damage: 20f) });
+            Weapon("flask", "Thrown flasks burst where they land.", flask, TalentSubtype.Alchemist, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 10f, 15f, 20f, 25f, 30f);
+            var valor = Timed("valor", 4f);
+            valor.showAsBuff = true;
+            valor.AddAction<StackToStatModifierAction>(a => { a.targetStat = ExistingStats.PhysicalPower; a.value = 20f; a.type = AttributeType.Flat; });
+            Weapon("warbanner", "Raises the hero's valor for 4 s.", Skills.Prefab("warbanner", Skills.Data<BuffSkillData>(), valor.gameObject, cooldown: 6f),
+                TalentSubtype.Templar, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 0f, 0f, 0f, 0f, 0f);
         }
 
-        // A weapon of common rarity: its SkillNonRegular casts `skill` (whose hitbox hits only the mobs' hurtboxes) and
-        // sets its damage per level, each level with its skill data and description.
+        // A weapon of common rarity: its SkillNonRegular casts `skill` (whose hitboxes hit only the mobs' hurtboxes, with the
+        // weapon's class) and sets its damage per level, each level with its skill data and description.
         static Talent Weapon(string id, string text, Skill skill, TalentSubtype family, System.Action<SkillNonRegular> cast, params float[] damage)
         {
-            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
-            var weapon = Skills.Weapon(id, skill, cast, damage.Select(d => new NonRegularSkill
+            foreach (var hitbox in skill.subSkills.Select(s => s.skill).Prepend(skill).Select(s => s.prefab.GetComponent<Hitbox>()).Where(h => h != null))
+            {
+                GameScenes.Keyed(hitbox, "enemy");
+                // the class of its hits, as SkillNonRegular.SetHitboxFaction maps it (no faction for the Duelist's)
+                hitbox.faction = System.Enum.TryParse(family.ToString(), out HitboxFaction faction) ? faction : HitboxFaction.DontApply;
+            }
+            // an entry per level, 0 to 4, and one past the last: the description an offer of a held level-4 copy reads (level 5)
+            var weapon = Skills.Weapon(id, skill, cast, damage.Append(damage[^1]).Select(d => new NonRegularSkill
             {
                 damage = d, skillData = skill.data, baseDescription = text,
                 variables = new List<DescriptionVariable> { new DescriptionVariable { value = d.ToString(System.Globalization.CultureInfo.InvariantCulture) } },

@@ -63,14 +63,17 @@ namespace UnityEngine.EventSystems
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
 
-        // Calls functor on every active and enabled component of target implementing T; true if any was called.
+        // Calls functor on every active and enabled component of target implementing T; true if any was called. An
+        // exception a handler throws is logged and the others still run, as Unity's EventSystem does.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null || !target.activeInHierarchy) return false;
             var handlers = new List<T>();
             foreach (var c in target.GetComponents<Component>())
                 if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(h);
-            foreach (var h in handlers) functor(h, eventData);
+            foreach (var h in handlers)
+                try { functor(h, eventData); }
+                catch (System.Exception e) { Debug.LogException(e); }
             return handlers.Count > 0;
         }
     }
