@@ -53,13 +53,14 @@ namespace GartaRel.Tests
         [Fact]
         public void EachFilterLetsItsTalentActWhenItsConditionHolds()
         {
-            Play("AddKit arsenal", "AddTalent respite", "AddTalent stride", "AddTalent flawless", "AddTalent guardian", "AddTalent massacre", "AddTalent devotion",
+            Play("AddTalent respite", "AddTalent stride", "AddTalent flawless", "AddTalent guardian", "AddTalent massacre", "AddTalent devotion",
                 "AddTalent oath", "AddTalent reverberation", "AddTalent lifebloom");
             var shelled = false;
             JALMEFEN.Input.PXInputManager.Input.Player.Move.SetValue(Vector2.left);
             Run(2.5f);
             JALMEFEN.Input.PXInputManager.Input.Player.Move.SetValue(Vector2.zero);
             Assert.Equal(new[] { "flawless", "respite", "stride" }, Healed.Keys.OrderBy(k => k));
+            Type("AddKit arsenal");   // a Smith weapon, and the kills
             Run(12f, () => shelled |= Hero.Instance.Health.Shell > 0f);
 
             Assert.True(GameManager.Instance.Kills > 5);
@@ -78,7 +79,7 @@ namespace GartaRel.Tests
         public void StatAndHealthTalentsShowOnTheHerosStatsAndHealth()
         {
             Play("AddTalent chemicalflux", "AddTalent familiarblessing", "AddTalent staticfury", "AddTalent familyties", "AddTalent humanracial",
-                "AddTalent bloodscent", "AddTalent intangible", "AddKit arsenal");
+                "AddTalent bloodscent", "AddTalent intangible");
             var health = Hero.Instance.Health.Attribute;
             var max = health.Max;
             Assert.Equal(new[] { 20f, 20f }, new[] { Stat("PhysicalPower"), Stat("MagicPower") });
@@ -91,8 +92,9 @@ namespace GartaRel.Tests
             Assert.True(Stat("CriticalDamage") > 50f);
             Assert.True(ScarletSummonManager.Instance.MaxSize(AllyType.Summon).Current > 3f);
             Assert.True(health.Current > max / 2f);
-            Assert.True(health.Max > max);
             Assert.True(intangible);
+            Run(4f);   // the foes the dagger poisoned come near
+            Assert.True(health.Max > max);
         }
 
         // J17: the ability's levels, the bible's cooldown, the wallet, a weapon slot less, the rage's stacks by Physical
@@ -137,7 +139,7 @@ namespace GartaRel.Tests
             for (var i = 0; i < 3; i++) Join("darkservant");
             Assert.Equal("anomaly", ScarletSummonManager.Instance.allies.Single().intlID);
             var champion = Join("templar", AllyType.Champion);
-            Type("AddKit arsenal", "AddTalent fraudbook", "AddTalent warbanner", "MockSummon", "AddTalent transplant", "AddTalent glacialreckoning", "AddTalent outburst",
+            Type("AddKit arsenal", "AddTalent fraudbook", "AddTalent rallybanner", "MockSummon", "AddTalent transplant", "AddTalent glacialreckoning", "AddTalent outburst",
                 "AddTalent omen", "AddTalent chime", "AddTalent alchemicalmirrorbuffviewer");
             Assert.True(champion.health.isDead);
             var dummy = ScarletSummonManager.Instance.allies.Last();
