@@ -84,7 +84,8 @@ namespace GartaRel.Example
             var world = new WorldLog(log);
             var level = ScarletLevel.Instance.current;
             var errands = new Errands(log);   // the walks to the chest and the smuggler; the HUD, combat and masteries every 10 s
-            for (float t = 0f, report = 10f; t < seconds && !Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results"; t += Step)
+            var start = Time.time;   // the run's game time: it stands still while a screen freezes it (timeScale 0)
+            for (float t = 0f, report = 10f; Time.time - start < seconds && t < 3f * seconds + 60f && !Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results"; t += Step)
             {
                 while (typed.TryDequeue(out var line))
                     if (line.Trim().Length > 0) log.WriteLine($"[console] {line} -> {(RuntimeConsole.ExecuteCommand(line) ? "done" : "refused")}");
@@ -93,10 +94,10 @@ namespace GartaRel.Example
                 world.Watch();
                 if (ScarletLevel.Instance.current != level)
                     log.WriteLine($"[run] {Time.time:0.0} s: level {level = ScarletLevel.Instance.current}");
-                if (UIManager.Instance.current?.ID == "levelUp" && GameScenes.TakeFirstOffer(log)) continue;
+                if (UIManager.Instance.current?.ID == "levelUp" && !GartaRel.Relics.LevelUPUIController.Instance.VendorMode && GameScenes.TakeFirstOffer(log)) continue;
                 if (UIManager.Instance.current?.ID == "chest" && !errands.AtChest && GameScenes.TakeChest(log)) continue;
                 player.InRun();
-                if (t >= report)
+                if (Time.time - start >= report)
                 {
                     report += 10f;
                     log.WriteLine($"[run] {Time.time:0.0} s: HP {Hero.Instance.Health.Attribute.Current:0}, kills {GameManager.Instance.Kills}, " +

@@ -77,6 +77,7 @@ namespace GartaRel.Example
             if (MissionManager.Instance.count != _missions) Line($"missions done: {_missions = MissionManager.Instance.count}");
             var allies = ScarletSummonManager.Instance.allies.Where(a => a != null).ToList();
             if (allies.Count != _allies) Line($"allies: {_allies = allies.Count} ({string.Join(", ", allies.Select(a => a.name))})");
+            if (AlmeTro.GameManager.Instance.worldEaterLoopMusic.isPlaying) Once("the World Eater's loop music plays");
             if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)
                 Once($"boss bar: {((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text}");
         }

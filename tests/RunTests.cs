@@ -488,6 +488,46 @@ namespace GartaRel.Tests
             Assert.Equal(1, HeroProxy.talents.Single(t => t.id == "sword").talentLevel);
         }
 
+        // J26: the vendor on the start's map: by it, Interact opens its shop (the level-up screen in vendor mode) with the
+        // vendor offers priced in hunter points; an offer dearer than the points held is refused, one within them is sold.
+        [Fact]
+        public void VendorSellsItsOffersForHunterPoints()
+        {
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            ScarletSpawner.Instance.gameObject.SetActive(false);   // no mobs, no level-ups on the way
+            Object.FindObjectOfType<Chest>().gameObject.SetActive(false);   // nor the map's chest
+            Run(0.5f);
+            Vector2 way;
+            for (var t = 0; t < 300 && (way = ((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position - Hero.Instance.transform.position).magnitude > 1f; t++)
+            {
+                Input.Move.SetValue(way.normalized);   // he walks to it (the map streams in around him)
+                Run(0.1f);
+            }
+            Input.Move.SetValue(Vector2.zero);
+            Run(0.3f);
+            Input.Interact.Press();
+            Run(2f);
+            var shop = Relics.LevelUPUIController.Instance;
+            Assert.True(Current == shop && shop.VendorMode && VendorManager.Instance.vendorOpen);
+            int Price(GartaRel.Talents.LevelTalentViewer card) => int.Parse(((TMPro.TextMeshProUGUI)World.Get(card, "price")).text);
+            var card = shop.talents.First(c => Price(c) > 0);
+            Assert.True(card.talent.vendorOnly);
+
+            Menus.Click(card.Button);                                           // no hunter points yet
+            Assert.Same(shop, Current);
+            Assert.False(HeroProxy.HasTalent(card.talent.id));
+            GameManager.Instance.hunterPoints = 200;
+            Menus.Click(card.Button);
+            Assert.True(HeroProxy.HasTalent(card.talent.id));
+            Assert.Equal(200 - Price(card), GameManager.Instance.hunterPoints);
+            Assert.Null(Current);
+            Assert.False(VendorManager.Instance.vendorOpen);
+            World.None(errors);
+        }
+
         // J26: the loot sensor opens a chest: drops shown, gold added; Interact closes and gives the drops.
         [Fact]
         public void ChestOpensDropsAndConfirmGivesThem()

@@ -252,8 +252,43 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
+        // J33: StartWE in the start's gameplay scene: the fight's music starts with it; out of the arena the hero takes
+        // its tick, in it the minions' claws and the tentacles' strikes.
+        [Fact]
+        public void WorldEaterArenaTentaclesAndMinionsHurtTheHero()
+        {
+            var errors = World.Errors();
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            ScarletSpawner.Instance.gameObject.SetActive(false);   // only the World Eater's own come
+            PlayerLoop.Run(1f, 0.02f);
+            var game = AlmeTro.GameManager.Instance;
+            var hero = AlmeTro.RPG.Hero.Instance;
+            Assert.False(game.worldEaterIntroMusic.isPlaying || game.worldEaterLoopMusic.isPlaying);
+            Assert.True(DebuggingEssentials.RuntimeConsole.ExecuteCommand("StartWE"));
+            PlayerLoop.Run(6f, 0.02f);                                          // past its 5 s of immunity
+            Assert.True(game.worldEaterLoopMusic.isPlaying);
+            float Hurt(Vector3 at, float seconds)
+            {
+                var hp = hero.Health.Attribute.Current;
+                hero.transform.position = at;
+                PlayerLoop.Run(seconds, 0.02f);
+                return hp - hero.Health.Attribute.Current;
+            }
+            Assert.Equal(0f, Hurt(game.devourer.playerSpawnPoint.position, 1f));
+            Assert.True(Hurt(game.devourer.transform.position + new Vector3(30f, 0f), 1.1f) >= 20f);   // out of the arena
+            hero.Health.Add(1000f);
+            Assert.Equal(0f, Hurt(game.devourer.playerSpawnPoint.position, 5f));   // its first minions come
+            Assert.True(Hurt(Object.FindObjectOfType<WorldEaterMinion>().transform.position, 0.5f) > 0f);
+            var tentacle = Object.FindObjectsOfType<Enemy>().First(e => e.name == "Tentacle(Clone)");
+            Assert.True(Hurt(tentacle.transform.position + new Vector3(0.5f, 0f), 3f) > 0f);
+            World.None(errors);
+        }
+
         // J28: a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
-        // goes for the closest enemy; at the cap the oldest ally dies for the new one.
+        // goes for the closest enemy and fights it with its weapon (in the damage tally); at the cap the oldest ally dies for the new one.
         [Fact]
         public void SummonedAllyJoinsFollowsAndFightsUpToTheCap()
         {
@@ -279,8 +314,12 @@ namespace GartaRel.Tests
             hero.transform.position = ally.transform.position + new Vector3(4f, 0f);
             var mob = Spawn(World.MobPrefab("Ghoul"), ally.transform.position.x, ally.transform.position.y + 6f);
             mob.gameObject.layer = LayerMask.NameToLayer("Enemy");
+            mob.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
             PlayerLoop.Run(1.2f, 0.02f);                                        // the hero's enemy sensor pulses each second
             Assert.Same(mob.transform, ally.follower.target);
+            PlayerLoop.Run(2f, 0.02f);                                          // it comes within reach and its claw strikes
+            Assert.True(mob.Health.Attribute.Current < 100f);
+            Assert.True(ScarletTracker.Instance.damageByWeapon["skeletonAlly-claw"] > 0f);
 
             hero.TalentProxy.AddTalent(Summon("raise-skeleton-2"));
             Assert.Single(summons.allies);

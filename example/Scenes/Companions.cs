@@ -34,7 +34,7 @@ namespace GartaRel.Example
         }
 
         /// <summary>The loyalty system: a weapon of a class with a mission (Templar, Bloodmancer, Smith, Elementalist,
-        /// Necromancer) calls its mission NPC 3 to 5 minutes later.</summary>
+        /// Necromancer, Paladin, Priest, Engineer, Alchemist) calls its mission NPC 3 to 5 minutes later.</summary>
         public static LoyaltySystem Loyalties() => World.Scene<LoyaltySystem>("Loyalties", l =>
         {
             l.Loyalties.Add(new Loyalty { type = TalentSubtype.Templar, NpcPrefab = TemplarMission(demons: 5, npcAt: 50f) });
@@ -42,6 +42,10 @@ namespace GartaRel.Example
             l.Loyalties.Add(new Loyalty { type = TalentSubtype.Smith, NpcPrefab = BlacksmithMission() });
             l.Loyalties.Add(new Loyalty { type = TalentSubtype.Elementalist, NpcPrefab = ElementalistMission() });
             l.Loyalties.Add(new Loyalty { type = TalentSubtype.Necromancer, NpcPrefab = NecromancerMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Paladin, NpcPrefab = PaladinMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Priest, NpcPrefab = PriestMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Engineer, NpcPrefab = EngineerMission() });
+            l.Loyalties.Add(new Loyalty { type = TalentSubtype.Alchemist, NpcPrefab = AlchemistMission() });
         });
 
         // A mission NPC prefab: a champion ally with its mission, appearing npcAt away.
@@ -53,7 +57,8 @@ namespace GartaRel.Example
             foreach (var (f, v) in new (string, object)[] { ("defaultId", title), ("minimumStartDistance", npcAt), ("maximumStartDistance", npcAt + 1f),
                          ("waterSensor", Sensor()), ("treeSensor", Sensor()) })
                 World.Set(mission, f, v);
-            foreach (var (f, v) in fields) World.Set(mission, f, v);
+            foreach (var (f, v) in fields)   // a null value: a child of the prefab (a point, or an area shown while the mission runs)
+                World.Set(mission, f, v ?? (f.EndsWith("Point") ? RunScene.Child(mission.gameObject, f).transform : Area(mission.gameObject, f)));
             return mission;
         }
 
@@ -61,12 +66,22 @@ namespace GartaRel.Example
         public static TemplarMission TemplarMission(int demons, float npcAt) => Npc<TemplarMission>("templar", "templar-mission", "Templar's Trial", npcAt,
             ("demonAmount", demons), ("demonSpawnMinimumDistance", 20f), ("demonSpawnMaximumDistance", 25f), ("demonPrefab", Mobs.Mob("Demon", hp: 60f, damage: 8f)));
 
-        /// <summary>The Vampire's mission NPC: reached, it marks the enemies near it and drinks the blood potions they drop.</summary>
+        /// <summary>The Vampire's mission NPC: reached, it marks the enemies near it (blood-mark: one slain within 10 of
+        /// it drops a blood potion) and drinks the blood potions that come near it; twelve end its thirst.</summary>
         public static VampireMission VampireMission()
         {
-            var npc = Npc<VampireMission>("vampire", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", Talents.Prefab("blood-mark")));
+            var potion = RunScene.Orb(CurrencyType.BloodPotion, "BloodPotion").gameObject;
+            var mark = Talents.Prefab("blood-mark", TriggerType.OnDeath, from: ActionPointOfView.Target);   // on the marked enemy
+            mark.AddAction<BloodmancerKill>(a => a.prefab = potion);
+            var npc = Npc<VampireMission>("vampire", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", mark), ("potionAmount", 12));
             foreach (var part in new[] { "barPoint", "stayArea" }) World.Set(npc, part, part == "barPoint" ? RunScene.Child(npc.gameObject, part).transform : RunScene.Child(npc.gameObject, part));
-            foreach (var sensor in new[] { "enemySensor", "bloodSensor" }) World.Set(npc, sensor, RunScene.Child(npc.gameObject, sensor).AddComponent<RangeSensor2D>());
+            foreach (var (sensor, layer) in new[] { ("enemySensor", "Enemy"), ("bloodSensor", "Default") })
+            {
+                var range = RunScene.Child(npc.gameObject, sensor).AddComponent<RangeSensor2D>();
+                (range.DetectsOnLayers, range.CheckInterval) = (LayerMask.GetMask(layer), 0.2f);   // the enemies; the potions
+                range.gameObject.SetActive(false);   // the mission shows them when it starts
+                World.Set(npc, sensor, range);
+            }
             return npc;
         }
 
@@ -104,6 +119,49 @@ namespace GartaRel.Example
         /// <summary>The Necromancer's mission NPC: reached, it follows the hero to a graveyard 100-150 away.</summary>
         public static NecromancerMission NecromancerMission() => Npc<NecromancerMission>("necromancer", "necromancer-mission", "Necromancer's Graveyard", 50f,
             ("graveyardPrefab", PlayerLoop.CreatePrefab("Graveyard", typeof(SpriteRenderer), typeof(GartaRel.Minimap.MiniMapSpot))));
+
+        /// <summary>The Paladin's mission NPC: reached, it calls three corrupted souls 25-50 apart; the hero purifies each
+        /// by staying 5 s by it.</summary>
+        public static PaladinMission PaladinMission()
+        {
+            PaladinNPC Soul(int i)
+            {
+                var soul = PlayerLoop.CreatePrefab("CorruptedSoul" + i, typeof(Animator), typeof(SpriteRenderer)).AddComponent<PaladinNPC>();
+                foreach (var shadow in new[] { "normalShadow", "corruptedShadow" }) World.Set(soul, shadow, RunScene.Child(soul.gameObject, shadow).AddComponent<SpriteRenderer>());
+                World.Set(soul, "progressBarPoint", RunScene.Child(soul.gameObject, "barPoint").transform);
+                World.Set(soul, "progressBarPrefab", Bar("SoulBar"));
+                return soul;
+            }
+            return Npc<PaladinMission>("paladin", "paladin-mission", "Paladin's Souls", 50f, ("npcPrefabs", new[] { Soul(1), Soul(2), Soul(3) }));
+        }
+
+        /// <summary>The Priest's mission NPC: reached, it walks to its cross 50-75 away while the hero stays near it.</summary>
+        public static PriestMission PriestMission() => Npc<PriestMission>("priest", "priest-mission", "Priest's Cross", 50f,
+            ("crossPrefab", PlayerLoop.CreatePrefab("Cross", typeof(SpriteRenderer))), ("stayArea", null));
+
+        /// <summary>The Engineer's mission NPC (three fusions call it first): reached, it mends its machine for a minute
+        /// while the hero stays near.</summary>
+        public static EngineerMission EngineerMission() => Npc<EngineerMission>("engineer", "engineer-mission", "Engineer's Machine", 50f,
+            ("progressBarPrefab", Bar("FixBar")), ("progressBarPoint", null), ("stayArea", null));
+
+        /// <summary>The Alchemist's mission NPC: reached, it sends the hero for a moon and a sun potion 50-75 away, then
+        /// brews them while he stays near.</summary>
+        public static AlchemistMission AlchemistMission()
+        {
+            var tip = PlayerLoop.CreatePrefab("AlchemistTip", typeof(RectTransform), typeof(CanvasGroup));
+            foreach (var potion in new[] { "Sun", "Moon" })   // children 0 and 1, shown as each is collected
+                RunScene.Child(tip, potion).AddComponent<UnityEngine.UI.Image>().gameObject.SetActive(false);
+            return Npc<AlchemistMission>("alchemist", "alchemist-mission", "Alchemist's Potions", 50f, ("sunMoonSprite", Sprite.Create(null, default, default)),
+                ("moonPotionPrefab", RunScene.Orb(CurrencyType.MoonPotion, "MoonPotion").gameObject), ("sunPotionPrefab", RunScene.Orb(CurrencyType.SunPotion, "SunPotion").gameObject),
+                ("tipPrefab", tip), ("barPrefab", Bar("BrewBar")), ("barPoint", null), ("stayArea", null));
+        }
+
+        static GameObject Area(GameObject npc, string name)
+        {
+            var area = RunScene.Child(npc, name);
+            area.SetActive(false);
+            return area;
+        }
 
         // A mission's progress bar prefab (PXJuicyBar).
         static JALMEFEN.UI.PXJuicyBar Bar(string name)

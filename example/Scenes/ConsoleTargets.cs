@@ -27,6 +27,11 @@ namespace GartaRel.Example
             foreach (var body in new[] { eater.gameObject, eater.GetComponent<DevourerManager>().tentacleMob })
                 body.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // the hero's weapons hit them
             eater.GetComponent<ScarletFollower>().enabled = false;   // it waits in its lair: it neither chases nor leaves
+            var devourer = eater.GetComponent<DevourerManager>();
+            devourer.tentacleMob = Mobs.Tentacle().gameObject;   // its tentacles rise and strike the hero near them
+            var minion = devourer.worldEaterMinion.AddComponent<JALMEFEN.Stats.Stats>();   // its minions claw the hero on their way to it
+            foreach (var stat in Talents.CombatStats) minion.inspectorStats.Add(new JALMEFEN.Stats.FloatStat(stat, 0f));
+            Mobs.Claws(minion, 4f);
             game.devourer = Object.Instantiate(eater.gameObject, Lair, Quaternion.identity).GetComponent<DevourerManager>();
         }
 

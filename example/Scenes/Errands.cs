@@ -1,6 +1,9 @@
 // What the player does in a run besides fighting, one step a frame, with the player's own keys: walk to the chest on
 // the map, look at its drops and take them (Interact); walk to the smuggler, open its screen (Interact), read its two
-// deals, try the first (Selection One) and leave (Back). Report() reads the HUD, the hero's combat state and the masteries.
+// deals, try the first (Selection One) and leave (Back); walk to the vendor, open its shop (Interact), try an offer
+// dearer than his hunter points and buy one within them; walk to each mission NPC that comes and do what its mission
+// asks. He dashes now and then and casts the ultimate when its meter is full; in the World Eater's fight he stays in
+// its arena and fights what comes there. Report() reads the HUD, the hero's combat state and the masteries.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -8,6 +11,9 @@ using System.Text.RegularExpressions;
 using AlmeTro;
 using AlmeTro.RPG;
 using com.ootii.Messages;
+using Game.Scripts.The_GartaRel.UI.Menu;
+using GartaRel.Allies.Mission;
+using GartaRel.Relics;
 using GartaRel.Talents;
 using GartaRel.UI;
 using JALMEFEN.Input;
@@ -24,6 +30,12 @@ namespace GartaRel.Example
         readonly List<string> _masteries = new List<string>();
         int _step;
         float _since;
+        float _dashIn = 5f, _vendorAt, _look;
+        bool _refused, _bought, _shopSeen;
+        AllyMission _npc;
+        Transform _foe;
+        bool _npcStarted;
+        int _dashes, _leaps, _ultimates;   // the moves made
 
         public Errands(TextWriter log)
         {
@@ -36,11 +48,18 @@ namespace GartaRel.Example
 
         static PXSpacialOrientation Keys => PXInputManager.Input;
         static string Open => UIManager.Instance.current?.ID;
+        static bool Busy => UIManager.Instance.UIIsActive;   // a screen is open (`current` may be the menus' gone loading screen)
 
         public void Step(float dt)
         {
             _since += dt;
+            Moves(dt);
             var hero = Hero.Instance.transform.position;
+            if (GameManager.Instance.bossFightIsHappening && !Busy)
+            {
+                Arena();
+                return;
+            }
             switch (_step)
             {
                 case 0 when _since > 3f:
@@ -75,10 +94,142 @@ namespace GartaRel.Example
                     _log.WriteLine($"[run] {Time.time:0.0} s: {(bought ? "buys the first deal" : "has no shining coin for it and leaves")}; " +
                                    $"Armor {Hero.Instance.Stats.GetFloatStat("Armor").Current:0}");
                     break;
-                default: return;
+                default:
+                    if (!Vendor()) Mission();
+                    return;
             }
             _step++;
             _since = 0f;
+        }
+
+        /// <summary>A dash every 6 s (Vylat's leaps with it when ready) and the ultimate whenever its meter is full.</summary>
+        void Moves(float dt)
+        {
+            var hero = Hero.Instance;
+            if (Busy || hero.Health.isDead) return;
+            if (hero.CanUseUltimate && !ScarletController.Instance.CastingUlt)
+            {
+                Menus.Tap(Keys.Player.Ult);
+                if (!hero.CanUseUltimate) _log.WriteLine($"[run] {Time.time:0.0} s: casts the ultimate (cast {++_ultimates})");
+            }
+            if ((_dashIn -= dt) > 0f) return;
+            _dashIn = 6f;
+            Menus.Tap(Keys.Player.Dash);
+            if (++_dashes == 1) _log.WriteLine($"[run] {Time.time:0.0} s: dashes (Dash, every 6 s)");
+            if (hero.GetComponent<GartaRel.VampiricLeap>() != null && hero.TalentProxy.HasTalent("vampiricleap") && hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().intangible && ++_leaps <= 3)
+                _log.WriteLine($"[run] {Time.time:0.0} s: dashes and leaps (vampiricleap, intangible): leap {_leaps}");
+        }
+
+        /// <summary>The World Eater's fight: he keeps in its arena, going for the nearest tentacle or minion in it.</summary>
+        void Arena()
+        {
+            var eater = GameManager.Instance.devourer;
+            var hero = (Vector2)Hero.Instance.transform.position;
+            var spot = (Vector2)eater.playerSpawnPoint.position;
+            if (Time.time >= _look)   // a look around now and then
+            {
+                _look = Time.time + 0.25f;
+                _foe = Object.FindObjectsOfType<WorldEaterMinion>().Select(m => m.transform)
+                    .Concat(Object.FindObjectsOfType<AlmeTro.Talents.Enemy>().Where(e => e.name.StartsWith("Tentacle")).Select(e => e.transform))
+                    .Where(f => Vector2.Distance(f.position, eater.transform.position) < 14f).OrderBy(f => Vector2.Distance(f.position, hero)).FirstOrDefault();
+            }
+            var way = (_foe != null && _foe.gameObject.activeInHierarchy ? (Vector2)_foe.position : spot) - hero;
+            Walk(way.magnitude > 1f ? way : Vector2.zero);
+        }
+
+        /// <summary>The vendor's shop: he walks to the vendor, opens it, tries an offer dearer than his hunter points
+        /// (refused) and buys one within them, coming back every 20 s until both happened.</summary>
+        bool Vendor()
+        {
+            if (_refused && _bought || Time.time < _vendorAt) return false;
+            var shop = LevelUPUIController.Instance;
+            if (!(Open == "levelUp" && shop.VendorMode))
+            {
+                if (Busy || !VendorManager.Instance.HasVendor) return false;
+                var way = (Vector2)((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position - (Vector2)Hero.Instance.transform.position;
+                Walk(way.magnitude > 1f ? way : Vector2.zero);
+                if (way.magnitude <= 1f && _since > 0.5f)
+                {
+                    Menus.Tap(Keys.Player.Interact);
+                    _since = 0f;
+                }
+                return true;
+            }
+            Walk(Vector2.zero);
+            var cards = shop.talents.Where(c => c.gameObject.activeSelf && c.talent != null && c.Button.interactable).ToList();
+            if (cards.Count < shop.talents.Count || _since < 0.5f) return true;   // the cards come in
+            _since = 0f;
+            int Price(LevelTalentViewer card) => int.Parse(((TextMeshProUGUI)World.Get(card, "price")).text);
+            var points = GameManager.Instance.hunterPoints;
+            if (!_shopSeen)
+                _log.WriteLine($"[run] {Time.time:0.0} s: the vendor offers {string.Join(", ", cards.Select(c => $"{c.talent.id} for {Price(c)}"))}; hunter points {points}");
+            _shopSeen = true;
+            var dear = cards.Where(c => Price(c) > points).OrderByDescending(Price).FirstOrDefault();
+            var within = cards.Where(c => Price(c) > 0 && Price(c) <= points).OrderByDescending(Price).FirstOrDefault();   // not a free gold bag
+            if (!_refused && dear != null)
+            {
+                Menus.Click(dear.Button);
+                _refused = Open == "levelUp";
+                _log.WriteLine($"[run] {Time.time:0.0} s: tries {dear.talent.id} for {Price(dear)}: {(_refused ? "refused" : "sold")}, hunter points {GameManager.Instance.hunterPoints}");
+            }
+            else if (!_bought && within != null)
+            {
+                var talents = Hero.Instance.TalentProxy.talents.Count;
+                Menus.Click(within.Button);
+                _bought = !Busy;
+                _log.WriteLine($"[run] {Time.time:0.0} s: buys {within.talent.id} for {Price(within)} hunter points: {GameManager.Instance.hunterPoints} left, " +
+                               $"talents {talents} -> {Hero.Instance.TalentProxy.talents.Count}");
+            }
+            else
+            {
+                Menus.Tap(Keys.UI.Back);
+                _vendorAt = Time.time + 20f;
+                _shopSeen = false;
+                _log.WriteLine($"[run] {Time.time:0.0} s: leaves the vendor; back in 20 s");
+            }
+            if (_refused && _bought) _log.WriteLine($"[run] {Time.time:0.0} s: done with the vendor");
+            return true;
+        }
+
+        /// <summary>The mission NPC that came: he walks to it (the mission starts within 5 u), then does what it asks.</summary>
+        void Mission()
+        {
+            if (Busy) return;
+            var hero = (Vector2)Hero.Instance.transform.position;
+            var npc = _npc;
+            if ((npc == null || !npc.enabled) && Time.time >= _look)   // a look around now and then
+            {
+                _look = Time.time + 0.5f;
+                npc = Object.FindObjectsOfType<AllyMission>().FirstOrDefault(m => m.enabled);
+            }
+            if (npc == null || !npc.enabled)
+            {
+                if (_npc != null) Walk(Vector2.zero);
+                _npc = null;
+                return;
+            }
+            if (npc != _npc)
+                _log.WriteLine($"[run] {Time.time:0.0} s: walks to the {npc.name} ({Vector2.Distance(npc.transform.position, hero):0} u away)");
+            (_npc, var started) = (npc, (bool)World.Get(npc, "Started"));
+            if (started && !_npcStarted)
+                _log.WriteLine($"[run] {Time.time:0.0} s: the {npc.name}'s mission starts: {Regex.Replace(npc.ToString(), "<[^>]+>", "").Replace("\n", " ")}");
+            _npcStarted = started;
+            var goal = (Vector2)npc.transform.position;
+            Transform To(object part) => part as Transform ?? (part as Component)?.transform ?? (part as GameObject)?.transform;
+            if (started)
+            {
+                var target = npc switch
+                {
+                    TemplarMission => ((List<AlmeTro.Talents.Enemy>)World.Get(npc, "_demonInstances")).Where(d => d != null).OrderBy(d => Vector2.Distance(d.transform.position, hero)).FirstOrDefault()?.transform,
+                    NecromancerMission => To(World.Get(npc, "_graveyardInstance")),
+                    PaladinMission => ((List<PaladinNPC>)World.Get(npc, "_npcInstances")).FirstOrDefault()?.transform,
+                    AlchemistMission => To(!(bool)World.Get(npc, "_moonCollected") ? World.Get(npc, "_moonPickupInstance") : !(bool)World.Get(npc, "_sunCollected") ? World.Get(npc, "_sunPickupInstance") : null),
+                    _ => null,   // the others want him by the NPC
+                };
+                if (target != null) goal = target.position;
+            }
+            var way = goal - hero;
+            Walk(way.magnitude > 1.5f ? way : Vector2.zero);
         }
 
         static void Walk(Vector2 way) => Keys.Player.Move.SetValue(way.normalized);

@@ -77,7 +77,8 @@ namespace GartaRel.Example
 
         static void Gameplay()
         {
-            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h, RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", TalentCatalogue.Get("dagger"))));
+            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h,
+                TalentCatalogue.Kits.FirstOrDefault(k => k.id == h.ToString().ToLowerInvariant() + "-kit") ?? RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", TalentCatalogue.Get("dagger"))));
             foreach (var hero in heroes.Values) hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
             var pick = GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero;   // the hero picked on the character menu
             RunScene.BuildGameplayScene(heroes[pick], pick, g =>

@@ -24,13 +24,26 @@ namespace GartaRel.Example
         }
 
         /// <summary>The map generator with a chunk per map (a tree, a prop on its spot, and a vendor spot), and the vendor
-        /// manager keeping the map's one vendor.</summary>
+        /// manager keeping the map's one vendor, whose shop opens near it.</summary>
         public static MapGenerator Map()
         {
             World.Scene<VendorManager>("VendorManager");
             var vendor = PlayerLoop.CreatePrefab("Vendor", typeof(SpriteRenderer), typeof(GartaRel.Minimap.MiniMapSpot));
+            Vendor(vendor);
             Chunk Chunk(string name, string prop) => World.ChunkPrefab(name, PlayerLoop.CreatePrefab(prop, typeof(SpriteRenderer)), 30f, vendor);
             return World.Map(Chunk("Pines", "Shrine"), Chunk("Swamp", "Totem"), Chunk("Reef", "Bubbles"), Chunk("Tower", "Pillar"), Chunk("Planks", "Lamp"));
+        }
+
+        /// <summary>The vendor's shop on its prefab: near the hero it shows its prompt, and Interact opens the level-up
+        /// screen in vendor mode.</summary>
+        static void Vendor(GameObject vendor)
+        {
+            var shop = vendor.AddComponent<GartaRel.UI.VendorInstance>();
+            World.Set(shop, "interactionPrefab", PlayerLoop.CreatePrefab("VendorPrompt", typeof(RectTransform)));
+            var sensor = RunScene.Child(vendor, "Sensor").AddComponent<RangeSensor2D>();
+            (sensor.SensorRange, sensor.DetectsOnLayers, sensor.CheckInterval) = (2f, LayerMask.GetMask("Ally"), 0.1f);
+            World.Set(shop, "sensor", sensor);
+            World.Set(shop, "interactionPoint", RunScene.Child(vendor, "InteractionPoint").transform);
         }
 
         /// <summary>The bridge (scarletbridge): its column of chunks north to its end, whose sensor ends the run when the

@@ -39,7 +39,7 @@ namespace GartaRel.Example
         }
 
         /// <summary>The mob's claws: a trigger child reaching past its body, with a hitbox keyed on the hero.</summary>
-        static Hitbox Claws(Enemy mob, float damage)
+        public static Hitbox Claws(Component mob, float damage)
         {
             var body = new GameObject(mob.name + "Body");
             body.transform.SetParent(mob.transform, false);

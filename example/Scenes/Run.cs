@@ -220,6 +220,7 @@ namespace GartaRel.Example
                 g.worldEaterLoopMusic = Child(g.gameObject, "WorldEaterLoop").AddComponent<AudioSource>();
                 g.worldEaterIntroMusic.clip = AudioClip.Create("WorldEaterIntro", 2 * 44100, 1, 44100, false);   // silent clips: no audio here
                 g.worldEaterLoopMusic.clip = AudioClip.Create("WorldEaterLoop", 60 * 44100, 1, 44100, false);
+                g.worldEaterIntroMusic.playOnAwake = g.worldEaterLoopMusic.playOnAwake = false;   // they play with the World Eater's fight
                 var field = typeof(GameManager).GetField(hero.ToString().ToLowerInvariant());
                 field.SetValue(g, heroPrefab);
                 inspector?.Invoke(g);

@@ -61,6 +61,9 @@ namespace GartaRel.Example
             Families = { "sharpedge", "vampirism", "fury", "brothersinblood", "venom", "bloodshield", "aegis", "thickskin", "raiseskeleton", "feast" },
             Loyalties = { "thorns", "divineties" };
 
+        /// <summary>The vendor's flasks (vendor-only, priced in hunter points).</summary>
+        public static readonly string[] Flasks = { "healthflask", "greaterflask" };
+
         /// <summary>ScarletDatabase holds every talent and kit; the Shuffler's pools hold what a run offers.</summary>
         public static void Stock(ScarletDatabase database, Shuffler shuffler)
         {
@@ -70,6 +73,7 @@ namespace GartaRel.Example
             shuffler.heroesRelics.AddRange(HeroWeapons.Select(Get));
             shuffler.families.AddRange(Families.Select(Get));
             shuffler.loyalties.AddRange(Loyalties.Select(Get));
+            shuffler.allRelics.AddRange(Flasks.Select(Get));
         }
 
         static void Build()
@@ -101,6 +105,7 @@ namespace GartaRel.Example
             foreach (var id in Families.Concat(Loyalties)) Get(id).rarity = Rarity.Uncommon;
 
             _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()) };
+            _kits.Add(RunScene.Kit("vylat-kit", Get("dagger"), Get("vampiricleap")));
         }
 
         static Talent Add(string id, TriggerType trigger = TriggerType.None, TalentType type = TalentType.Effect,
@@ -297,6 +302,12 @@ namespace GartaRel.Example
             tithe.triggerLimit = 1;
             tithe.AddAction<TriggerLimitCurseModifierAction>();
             Add("goldbag", type: TalentType.Artifact).AddAction<LootGoldAction>(a => { a.isGold = true; a.changeValue = 50f; });
+            foreach (var (id, price) in new[] { ("healthflask", 10), ("greaterflask", 150) })
+            {
+                var flask = Add(id, type: TalentType.Hidden);
+                (flask.vendorOnly, flask.goldAmount) = (true, price);   // the vendor sells it for hunter points
+                flask.AddAction<HealthModifierAction>(a => { a.value = price / 5f; a.type = AttributeType.Percentage; a.fillHp = true; });
+            }
         }
 
         // ---------------- J18 summon, skill and effect actions ----------------
@@ -345,6 +356,9 @@ namespace GartaRel.Example
             var soulburst = Weapon("soulburst", "Slain foes burst for {d}.", Skills.Prefab("burst", Skills.Data<AOEData>(d => d.duration = 1f), Skills.Area(1f, "Burst")),
                 TalentSubtype.Necromancer, w => { w.castTriggedByTalent = true; w.aim = AimType.DeathPoint; }, 10f, 15f, 20f, 25f, 30f);
             (soulburst.trigger, soulburst.hook) = (TriggerType.OnDeath, LifeCycleHook.OnComplete);
+            var leap = Weapon("vampiricleap", "Vylat's leap bites for {d}, draining half of it.", Skills.Prefab("vampiricleap", Skills.Data<AOEData>(d => d.duration = 0.5f),
+                Skills.Area(2f, "Leap"), damage: 30f, cooldown: 0f), TalentSubtype.Duelist, w => { w.manualCast = true; w.aim = AimType.Hero; }, 30f, 40f, 50f, 60f, 75f);
+            leap.possibleHeroes = PossibleHeroes.Vylat;   // cast by Vylat's VampiricLeap when he dashes
 
             Add("bleeding");
             Add("freeze");

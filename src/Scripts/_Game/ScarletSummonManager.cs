@@ -78,6 +78,7 @@ namespace GartaRel
             var hero = Hero.Instance;
             ally.hero = hero;
             allies.Add(ally);
+            ally.UseWeapon(null, 0f);   // a summon fights the enemy its follower chases from the start
 
             var proxy = ally.GetComponent<TalentProxy>();
             if (proxy != null && !hero.TalentProxy.children.Contains(proxy))
