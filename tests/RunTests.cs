@@ -275,14 +275,14 @@ namespace GartaRel.Tests
             World.None(errors);
         }
 
-        // J05: once ready (10 s) a dash leaps intangible, casting a skill whose hits drain 50 %; then it cools down.
+        // J05: Vylat's kit holds vampiricleap: once ready (10 s) a dash leaps intangible, casting it; its hits drain 50 %; then it cools down.
         [Fact]
         public void VampiricLeapDashDrainsAndCoolsDown()
         {
-            var skill = Skills.Prefab("leap", Skills.Data<JALMEFEN.Skills.Data.AOEData>(d => { d.duration = 0.2f; d.tickRate = 1f; }), Skills.Area(2f, "LeapArea"), damage: 5f);
-            var vylat = BuildHero("Vylat", Heroes.Vylat, Kit("vylat", Skills.Weapon("vampiricleap", skill, a => a.manualCast = true)));
+            var vylat = BuildHero("Vylat", Heroes.Vylat, TalentCatalogue.Kit("vylat-kit"));   // his kit as the start gives it
             Play(vylat, new SettingsData { autoAttack = 0 }, start: false);
             var enemy = Skills.Enemy(new Vector2(1f, 0f));
+            enemy.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // a mob the hero's weapons hit
             Start();
             var hero = Hero.Instance;
 
@@ -293,7 +293,7 @@ namespace GartaRel.Tests
             Run(0.5f);
             var dealt = 500f - enemy.Hp();
             Assert.True(dealt > 0f);
-            Assert.Equal(10f + dealt * 0.5f, hero.Health.Attribute.Current, 1);
+            Assert.InRange(hero.Health.Attribute.Current, 9.5f + dealt * 0.5f, 10.5f + dealt * 0.5f);   // whole points healed
             Run(1f);
             Assert.False(hero.Hurtbox.intangible);
             Input.Dash.Press(); Input.Dash.Release();

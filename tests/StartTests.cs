@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +31,9 @@ namespace GartaRel.Tests
                          "[runes] enchant stone for 10 gold: refused", "[exchange] a shining coin for 25 gold: refused" })
                 Assert.Contains(refused, text);
             Assert.Contains("[status] status: HP 100/100", text);
+            Assert.Contains("dashes and leaps (vampiricleap", text);   // Vylat's kit
+            float At(string line) => float.Parse(Regex.Match(text, $@"\[\w+\] ([\d.]+) s: {line}").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            if (text.Contains("the player pauses")) Assert.True(At("the player pauses") - At("spawner on") >= 30f, text);   // 30 s of game time
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.Talents;
+using TalvoNo;
 using TALSAREL;
 using UnityEngine;
 using Xunit;
@@ -359,6 +360,52 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { "unlock-templar-mission" }, heard);
             Assert.Equal(1, missions.count);
             Assert.Contains(npc.GetComponent<Ally>(), ScarletSummonManager.Instance.allies);
+            World.None(errors);
+        }
+
+        // J27: in the start's gameplay scene every loyalty calls its mission NPC. The Vampire's: reached, it marks the
+        // enemies near it; those slain by it drop blood potions it drinks, twelve end the mission and it joins. The
+        // Blacksmith's: reached, it puts its path sensors away and walks to the first of its three ores. The Paladin's,
+        // Priest's, Engineer's and Alchemist's start as theirs.
+        [Fact]
+        public void EveryLoyaltyCallsItsNpcAndTheVampireAndBlacksmithMissionsRun()
+        {
+            var errors = World.Errors();
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            ScarletSpawner.Instance.gameObject.SetActive(false);
+            PlayerLoop.Run(0.5f, 0.02f);
+            var hero = AlmeTro.RPG.Hero.Instance;
+            var loyalties = GartaRel.Talents.LoyaltySystem.Instance.Loyalties;
+            Assert.Equal(9, loyalties.Count);
+            Assert.All(loyalties, l => Assert.NotNull(l.NpcPrefab));
+            T Come<T>() where T : GartaRel.Allies.Mission.AllyMission   // as LoyaltySystem calls it; the hero reaches it
+            {
+                var npc = Object.Instantiate(loyalties.Select(l => l.NpcPrefab).OfType<T>().Single());
+                PlayerLoop.Step(0.02f);
+                hero.transform.position = npc.transform.position + new Vector3(2f, 0f);
+                PlayerLoop.Run(0.5f, 0.02f);
+                return npc;
+            }
+
+            var vampire = Come<GartaRel.Allies.Mission.VampireMission>();
+            var ghoul = ScarletSpawner.Instance.nightpineFlows[0].mobConfig[0].mobPrefab.GetComponent<Enemy>();
+            var prey = Enumerable.Range(0, 12).Select(i => Spawn(ghoul, vampire.transform.position.x + 5f, vampire.transform.position.y + i * 0.5f)).ToList();
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.All(prey, p => Assert.True(p.GetComponent<TalentProxy>().HasTalent("blood-mark")));
+            foreach (var p in prey) p.Health.ManualCallOnDamage(9999f, null, AlmeTro.GameManager.Instance.devourer.hitbox);   // slain by a bite
+            PlayerLoop.Run(3f, 0.02f);
+            Assert.Equal(1, GartaRel.Allies.Mission.MissionManager.Instance.count);
+            Assert.Contains(vampire.GetComponent<Ally>(), ScarletSummonManager.Instance.allies);
+
+            var smith = Come<GartaRel.Allies.Mission.BlacksmithMission>();
+            Assert.False(smith.GetComponent<GartaRel.Allies.AllyFollower>().sensorContainer.activeSelf);
+            Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Ore(Clone)"));
+            foreach (var npc in new GartaRel.Allies.Mission.AllyMission[] { Come<GartaRel.Allies.Mission.PaladinMission>(), Come<GartaRel.Allies.Mission.PriestMission>(),
+                         Come<GartaRel.Allies.Mission.EngineerMission>(), Come<GartaRel.Allies.Mission.AlchemistMission>() })
+                Assert.True((bool)World.Get(npc, "Started"), npc.name);   // the NPCs the world lacked: each mission starts
             World.None(errors);
         }
 

@@ -70,9 +70,10 @@ namespace GartaRel.Example
         /// it drops a blood potion) and drinks the blood potions that come near it; twelve end its thirst.</summary>
         public static VampireMission VampireMission()
         {
-            var potion = RunScene.Orb(CurrencyType.BloodPotion, "BloodPotion").gameObject;
+            var potion = RunScene.Orb(CurrencyType.BloodPotion, "BloodPotion");
+            potion.timeGoingToHero = 8f;   // its speed to the vampire that calls it
             var mark = Talents.Prefab("blood-mark", TriggerType.OnDeath, from: ActionPointOfView.Target);   // on the marked enemy
-            mark.AddAction<BloodmancerKill>(a => a.prefab = potion);
+            mark.AddAction<BloodmancerKill>(a => a.prefab = potion.gameObject);
             var npc = Npc<VampireMission>("vampire", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", mark), ("potionAmount", 12));
             foreach (var part in new[] { "barPoint", "stayArea" }) World.Set(npc, part, part == "barPoint" ? RunScene.Child(npc.gameObject, part).transform : RunScene.Child(npc.gameObject, part));
             foreach (var (sensor, layer) in new[] { ("enemySensor", "Enemy"), ("bloodSensor", "Default") })
