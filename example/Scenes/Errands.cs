@@ -94,8 +94,9 @@ namespace GartaRel.Example
                     _log.WriteLine($"[run] {Time.time:0.0} s: {(bought ? "buys the first deal" : "has no shining coin for it and leaves")}; " +
                                    $"Armor {Hero.Instance.Stats.GetFloatStat("Armor").Current:0}");
                     break;
-                default:
-                    if (!Vendor()) Mission();
+                default:   // no step's turn yet: after the smuggler, the vendor and the missions
+                    if (_step == 1 && _since > 15f) (_step, _since) = (3, 0f);   // the chest opened on his way (a push): on to the smuggler
+                    if (_step > 6 && !Vendor()) Mission();
                     return;
             }
             _step++;
