@@ -15,6 +15,16 @@ namespace GartaRel.Tests
     {
         static Enemy Spawn(Enemy prefab, float x, float y = 0f) => Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);
 
+        // The start's gameplay scene "Heroes" as the menus load it, its spawner off (no mobs come but those a test brings).
+        static void QuietHeroes()
+        {
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            ScarletSpawner.Instance.gameObject.SetActive(false);
+        }
+
         // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap, the
         // HUD's dial shows the moon).
         [Fact]
@@ -259,11 +269,7 @@ namespace GartaRel.Tests
         public void WorldEaterArenaTentaclesAndMinionsHurtTheHero()
         {
             var errors = World.Errors();
-            GameScenes.Register();
-            GameScenes.BuildPersistent();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
-            PlayerLoop.Step(0.02f);
-            ScarletSpawner.Instance.gameObject.SetActive(false);   // only the World Eater's own come
+            QuietHeroes();
             PlayerLoop.Run(1f, 0.02f);
             var game = AlmeTro.GameManager.Instance;
             var hero = AlmeTro.RPG.Hero.Instance;
@@ -371,11 +377,7 @@ namespace GartaRel.Tests
         public void EveryLoyaltyCallsItsNpcAndTheVampireAndBlacksmithMissionsRun()
         {
             var errors = World.Errors();
-            GameScenes.Register();
-            GameScenes.BuildPersistent();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
-            PlayerLoop.Step(0.02f);
-            ScarletSpawner.Instance.gameObject.SetActive(false);
+            QuietHeroes();
             PlayerLoop.Run(0.5f, 0.02f);
             var hero = AlmeTro.RPG.Hero.Instance;
             var loyalties = GartaRel.Talents.LoyaltySystem.Instance.Loyalties;
