@@ -1,6 +1,7 @@
 // What a run of the start meets of the world, for its log: the spawner's mobs and the AI of each kind at work, the
 // events and their corruption gates, the chunks streamed and the vendor, day and night, the loyalty missions, the
-// allies and the familiar. It only reads the scene; each change is printed once, in the log's style.
+// allies and the familiar, the minimap's spots, the off-screen pointers and the parallax. It only reads the scene;
+// each change is printed once, in the log's style.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -77,10 +78,19 @@ namespace GartaRel.Example
             if (MissionManager.Instance.count != _missions) Line($"missions done: {_missions = MissionManager.Instance.count}");
             var allies = ScarletSummonManager.Instance.allies.Where(a => a != null).ToList();
             if (allies.Count != _allies) Line($"allies: {_allies = allies.Count} ({string.Join(", ", allies.Select(a => a.name))})");
+            foreach (var spot in global::MiniMap.Instance.spots.Where(m => m != null)) Once($"minimap: a spot for the {Plain(spot)}");
+            foreach (var pointer in JALMEFEN.Utility.PXObjectPointer.Instance.parent.GetComponentsInChildren<JALMEFEN.Utility.PXObjectViewer>().Where(p => p.target != null))
+                Once($"pointers: one points to the {Plain(pointer.target)} off screen");
+            foreach (var layer in Object.FindObjectsOfType<JALMEFEN.Parallax.PXParallax>().Where(l => l.transform.position != Vector3.zero))
+                Once($"parallax: the {layer.name} layer drifts behind the camera");
+            const string leaves = "parallax: leaves drift around the hero";
+            if (!_seen.Contains(leaves) && Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("Leaf"))) Once(leaves);
             if (AlmeTro.GameManager.Instance.worldEaterLoopMusic.isPlaying) Once("the World Eater's loop music plays");
             if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)
                 Once($"boss bar: {((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text}");
         }
+
+        static string Plain(Component c) => c.name.Replace("(Clone)", "");
 
         void Once(string what)
         {

@@ -49,6 +49,7 @@ namespace GartaRel.Example
         static PXSpacialOrientation Keys => PXInputManager.Input;
         static string Open => UIManager.Instance.current?.ID;
         static bool Busy => UIManager.Instance.UIIsActive;   // a screen is open (`current` may be the menus' gone loading screen)
+        static bool Shopping => Open == "levelUp" && LevelUPUIController.Instance.VendorMode;
 
         public void Step(float dt)
         {
@@ -96,7 +97,7 @@ namespace GartaRel.Example
                     break;
                 default:   // no step's turn yet: after the smuggler, the vendor and the missions
                     if (_step == 1 && _since > 15f) (_step, _since) = (3, 0f);   // the chest opened on his way (a push): on to the smuggler
-                    if (_step > 6 && !Vendor()) Mission();
+                    if (_step > 6 && (Shopping || !Mission())) Vendor();   // a mission's NPC first
                     return;
             }
             _step++;
@@ -144,7 +145,7 @@ namespace GartaRel.Example
         {
             if (_refused && _bought || Time.time < _vendorAt) return false;
             var shop = LevelUPUIController.Instance;
-            if (!(Open == "levelUp" && shop.VendorMode))
+            if (!Shopping)
             {
                 if (Busy || !VendorManager.Instance.HasVendor) return false;
                 var way = (Vector2)((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position - (Vector2)Hero.Instance.transform.position;
@@ -193,9 +194,9 @@ namespace GartaRel.Example
         }
 
         /// <summary>The mission NPC that came: he walks to it (the mission starts within 5 u), then does what it asks.</summary>
-        void Mission()
+        bool Mission()
         {
-            if (Busy) return;
+            if (Busy) return _npc != null;
             var hero = (Vector2)Hero.Instance.transform.position;
             var npc = _npc;
             if ((npc == null || !npc.enabled) && Time.time >= _look)   // a look around now and then
@@ -207,13 +208,13 @@ namespace GartaRel.Example
             {
                 if (_npc != null) Walk(Vector2.zero);
                 _npc = null;
-                return;
+                return false;
             }
             if (npc != _npc)
-                _log.WriteLine($"[run] {Time.time:0.0} s: walks to the {npc.name} ({Vector2.Distance(npc.transform.position, hero):0} u away)");
+                _log.WriteLine($"[run] {Time.time:0.0} s: walks to the {Name(npc)} ({Vector2.Distance(npc.transform.position, hero):0} u away)");
             (_npc, var started) = (npc, (bool)World.Get(npc, "Started"));
             if (started && !_npcStarted)
-                _log.WriteLine($"[run] {Time.time:0.0} s: the {npc.name}'s mission starts: {Regex.Replace(npc.ToString(), "<[^>]+>", "").Replace("\n", " ")}");
+                _log.WriteLine($"[run] {Time.time:0.0} s: the {Name(npc)}'s mission starts: {Regex.Replace(npc.ToString(), "<[^>]+>", "").Replace("\n", " ")}");
             _npcStarted = started;
             var goal = (Vector2)npc.transform.position;
             Transform To(object part) => part as Transform ?? (part as Component)?.transform ?? (part as GameObject)?.transform;
@@ -231,7 +232,10 @@ namespace GartaRel.Example
             }
             var way = goal - hero;
             Walk(way.magnitude > 1.5f ? way : Vector2.zero);
+            return true;
         }
+
+        static string Name(Object o) => o.name.Replace("(Clone)", "");
 
         static void Walk(Vector2 way) => Keys.Player.Move.SetValue(way.normalized);
 
