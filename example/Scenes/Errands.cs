@@ -141,13 +141,13 @@ namespace GartaRel.Example
 
         /// <summary>The vendor's shop: he walks to the vendor, opens it, tries an offer dearer than his hunter points
         /// (refused) and buys one within them, coming back every 20 s until both happened.</summary>
-        bool Vendor()
+        void Vendor()
         {
-            if (_refused && _bought || Time.time < _vendorAt) return false;
+            if (_refused && _bought || Time.time < _vendorAt) return;
             var shop = LevelUPUIController.Instance;
             if (!Shopping)
             {
-                if (Busy || !VendorManager.Instance.HasVendor) return false;
+                if (Busy || !VendorManager.Instance.HasVendor) return;
                 var way = (Vector2)((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position - (Vector2)Hero.Instance.transform.position;
                 Walk(way.magnitude > 1f ? way : Vector2.zero);
                 if (way.magnitude <= 1f && _since > 0.5f)
@@ -155,11 +155,11 @@ namespace GartaRel.Example
                     Menus.Tap(Keys.Player.Interact);
                     _since = 0f;
                 }
-                return true;
+                return;
             }
             Walk(Vector2.zero);
             var cards = shop.talents.Where(c => c.gameObject.activeSelf && c.talent != null && c.Button.interactable).ToList();
-            if (cards.Count < shop.talents.Count || _since < 0.5f) return true;   // the cards come in
+            if (cards.Count < shop.talents.Count || _since < 0.5f) return;   // the cards come in
             _since = 0f;
             int Price(LevelTalentViewer card) => int.Parse(((TextMeshProUGUI)World.Get(card, "price")).text);
             var points = GameManager.Instance.hunterPoints;
@@ -190,7 +190,7 @@ namespace GartaRel.Example
                 _log.WriteLine($"[run] {Time.time:0.0} s: leaves the vendor; back in 20 s");
             }
             if (_refused && _bought) _log.WriteLine($"[run] {Time.time:0.0} s: done with the vendor");
-            return true;
+            return;
         }
 
         /// <summary>The mission NPC that came: he walks to it (the mission starts within 5 u), then does what it asks.</summary>
