@@ -275,14 +275,14 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J05: once ready (10 s) a dash leaps intangible, casting a skill whose hits drain 50 %; then it cools down.
+        // J05: Vylat's kit holds vampiricleap: once ready (10 s) a dash leaps intangible, casting it; its hits drain 50 %; then it cools down.
         [Fact]
         public void VampiricLeapDashDrainsAndCoolsDown()
         {
-            var skill = Skills.Prefab("leap", Skills.Data<JALMEFEN.Skills.Data.AOEData>(d => { d.duration = 0.2f; d.tickRate = 1f; }), Skills.Area(2f, "LeapArea"), damage: 5f);
-            var vylat = BuildHero("Vylat", Heroes.Vylat, Kit("vylat", Skills.Weapon("vampiricleap", skill, a => a.manualCast = true)));
+            var vylat = BuildHero("Vylat", Heroes.Vylat, TalentCatalogue.Kit("vylat-kit"));   // his kit as the start gives it
             Play(vylat, new SettingsData { autoAttack = 0 }, start: false);
             var enemy = Skills.Enemy(new Vector2(1f, 0f));
+            enemy.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // a mob the hero's weapons hit
             Start();
             var hero = Hero.Instance;
 
@@ -293,7 +293,7 @@ namespace GartaRel.Tests
             Run(0.5f);
             var dealt = 500f - enemy.Hp();
             Assert.True(dealt > 0f);
-            Assert.Equal(10f + dealt * 0.5f, hero.Health.Attribute.Current, 1);
+            Assert.InRange(hero.Health.Attribute.Current, 9.5f + dealt * 0.5f, 10.5f + dealt * 0.5f);   // whole points healed
             Run(1f);
             Assert.False(hero.Hurtbox.intangible);
             Input.Dash.Press(); Input.Dash.Release();
@@ -486,6 +486,46 @@ namespace GartaRel.Tests
             offers.Init(new[] { Weapon("sword") });
             Menus.Click(offers.talents[0].Button);
             Assert.Equal(1, HeroProxy.talents.Single(t => t.id == "sword").talentLevel);
+        }
+
+        // J26: the vendor on the start's map: by it, Interact opens its shop (the level-up screen in vendor mode) with the
+        // vendor offers priced in hunter points; an offer dearer than the points held is refused, one within them is sold.
+        [Fact]
+        public void VendorSellsItsOffersForHunterPoints()
+        {
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            ScarletSpawner.Instance.gameObject.SetActive(false);   // no mobs, no level-ups on the way
+            Object.FindObjectOfType<Chest>().gameObject.SetActive(false);   // nor the map's chest
+            Run(0.5f);
+            Vector2 way;
+            for (var t = 0; t < 300 && (way = ((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position - Hero.Instance.transform.position).magnitude > 1f; t++)
+            {
+                Input.Move.SetValue(way.normalized);   // he walks to it (the map streams in around him)
+                Run(0.1f);
+            }
+            Input.Move.SetValue(Vector2.zero);
+            Run(0.3f);
+            Input.Interact.Press();
+            Run(2f);
+            var shop = Relics.LevelUPUIController.Instance;
+            Assert.True(Current == shop && shop.VendorMode && VendorManager.Instance.vendorOpen);
+            int Price(GartaRel.Talents.LevelTalentViewer card) => int.Parse(((TMPro.TextMeshProUGUI)World.Get(card, "price")).text);
+            var card = shop.talents.First(c => Price(c) > 0);
+            Assert.True(card.talent.vendorOnly);
+
+            Menus.Click(card.Button);                                           // no hunter points yet
+            Assert.Same(shop, Current);
+            Assert.False(HeroProxy.HasTalent(card.talent.id));
+            GameManager.Instance.hunterPoints = 200;
+            Menus.Click(card.Button);
+            Assert.True(HeroProxy.HasTalent(card.talent.id));
+            Assert.Equal(200 - Price(card), GameManager.Instance.hunterPoints);
+            Assert.Null(Current);
+            Assert.False(VendorManager.Instance.vendorOpen);
+            TestWorld.None(errors);
         }
 
         // J26: the loot sensor opens a chest: drops shown, gold added; Interact closes and gives the drops.

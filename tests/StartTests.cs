@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,9 @@ namespace GartaRel.Tests
                 Assert.Contains(refused, text);
             Assert.Contains("[status] status: HP 100/100", text);
             Assert.Matches(@"\[dev\] search 'thorns': thorns; add: talents (\d+) -> (\d+); level up: thorns level 0 -> 1\n\[dev\] Armor 0 -> 5; level", text.Replace("\r", ""));
+            Assert.Contains("dashes and leaps (vampiricleap", text);   // Vylat's kit
+            float At(string line) => float.Parse(Regex.Match(text, $@"\[\w+\] ([\d.]+) s: {line}").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            if (text.Contains("the player pauses")) Assert.True(At("the player pauses") - At("spawner on") >= 30f, text);   // 30 s of game time
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.Talents;
+using TalvoNo;
 using TALSAREL;
 using UnityEngine;
 using Xunit;
@@ -13,6 +14,16 @@ namespace GartaRel.Tests
     public class WorldTests : WorldTest
     {
         static Enemy Spawn(Enemy prefab, float x, float y = 0f) => Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);
+
+        // The start's gameplay scene "Heroes" as the menus load it, its spawner off (no mobs come but those a test brings).
+        static void QuietHeroes()
+        {
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            ScarletSpawner.Instance.gameObject.SetActive(false);
+        }
 
         // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap, the
         // HUD's dial shows the moon).
@@ -252,8 +263,39 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
+        // J33: StartWE in the start's gameplay scene: the fight's music starts with it; out of the arena the hero takes
+        // its tick, in it the minions' claws and the tentacles' strikes.
+        [Fact]
+        public void WorldEaterArenaTentaclesAndMinionsHurtTheHero()
+        {
+            var errors = TestWorld.Errors();
+            QuietHeroes();
+            PlayerLoop.Run(1f, 0.02f);
+            var game = AlmeTro.GameManager.Instance;
+            var hero = AlmeTro.RPG.Hero.Instance;
+            Assert.False(game.worldEaterIntroMusic.isPlaying || game.worldEaterLoopMusic.isPlaying);
+            Assert.True(DebuggingEssentials.RuntimeConsole.ExecuteCommand("StartWE"));
+            PlayerLoop.Run(6f, 0.02f);                                          // past its 5 s of immunity
+            Assert.True(game.worldEaterLoopMusic.isPlaying);
+            float Hurt(Vector3 at, float seconds)
+            {
+                var hp = hero.Health.Attribute.Current;
+                hero.transform.position = at;
+                PlayerLoop.Run(seconds, 0.02f);
+                return hp - hero.Health.Attribute.Current;
+            }
+            Assert.Equal(0f, Hurt(game.devourer.playerSpawnPoint.position, 1f));
+            Assert.True(Hurt(game.devourer.transform.position + new Vector3(30f, 0f), 1.1f) >= 20f);   // out of the arena
+            hero.Health.Add(1000f);
+            Assert.Equal(0f, Hurt(game.devourer.playerSpawnPoint.position, 5f));   // its first minions come
+            Assert.True(Hurt(Object.FindObjectOfType<WorldEaterMinion>().transform.position, 0.5f) > 0f);
+            var tentacle = Object.FindObjectsOfType<Enemy>().First(e => e.name == "Tentacle(Clone)");
+            Assert.True(Hurt(tentacle.transform.position + new Vector3(0.5f, 0f), 3f) > 0f);
+            TestWorld.None(errors);
+        }
+
         // J28: a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
-        // goes for the closest enemy; at the cap the oldest ally dies for the new one.
+        // goes for the closest enemy and fights it with its weapon (in the damage tally); at the cap the oldest ally dies for the new one.
         [Fact]
         public void SummonedAllyJoinsFollowsAndFightsUpToTheCap()
         {
@@ -279,8 +321,12 @@ namespace GartaRel.Tests
             hero.transform.position = ally.transform.position + new Vector3(4f, 0f);
             var mob = Spawn(World.MobPrefab("Ghoul"), ally.transform.position.x, ally.transform.position.y + 6f);
             (mob.gameObject.layer, mob.tag) = (LayerMask.NameToLayer("Enemy"), "Enemy");
+            mob.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
             PlayerLoop.Run(1.2f, 0.02f);                                        // the hero's enemy sensor pulses each second
             Assert.Same(mob.transform, ally.follower.target);
+            PlayerLoop.Run(2f, 0.02f);                                          // it comes within reach and its claw strikes
+            Assert.True(mob.Health.Attribute.Current < 100f);
+            Assert.True(ScarletTracker.Instance.damageByWeapon["skeletonAlly-claw"] > 0f);
 
             hero.TalentProxy.AddTalent(Summon("raise-skeleton-2"));
             Assert.Single(summons.allies);
@@ -320,6 +366,48 @@ namespace GartaRel.Tests
             Assert.Equal(new[] { "unlock-templar-mission" }, heard);
             Assert.Equal(1, missions.count);
             Assert.Contains(npc.GetComponent<Ally>(), ScarletSummonManager.Instance.allies);
+            TestWorld.None(errors);
+        }
+
+        // J27: in the start's gameplay scene every loyalty calls its mission NPC. The Vampire's: reached, it marks the
+        // enemies near it; those slain by it drop blood potions it drinks, twelve end the mission and it joins. The
+        // Blacksmith's: reached, it puts its path sensors away and walks to the first of its three ores. The Paladin's,
+        // Priest's, Engineer's and Alchemist's start as theirs.
+        [Fact]
+        public void EveryLoyaltyCallsItsNpcAndTheVampireAndBlacksmithMissionsRun()
+        {
+            var errors = TestWorld.Errors();
+            QuietHeroes();
+            PlayerLoop.Run(0.5f, 0.02f);
+            var hero = AlmeTro.RPG.Hero.Instance;
+            var loyalties = GartaRel.Talents.LoyaltySystem.Instance.Loyalties;
+            Assert.Equal(9, loyalties.Count);
+            Assert.All(loyalties, l => Assert.NotNull(l.NpcPrefab));
+            T Come<T>() where T : GartaRel.Allies.Mission.AllyMission   // as LoyaltySystem calls it; the hero reaches it
+            {
+                var npc = Object.Instantiate(loyalties.Select(l => l.NpcPrefab).OfType<T>().Single());
+                PlayerLoop.Step(0.02f);
+                hero.transform.position = npc.transform.position + new Vector3(2f, 0f);
+                PlayerLoop.Run(0.5f, 0.02f);
+                return npc;
+            }
+
+            var vampire = Come<GartaRel.Allies.Mission.VampireMission>();
+            var ghoul = ScarletSpawner.Instance.nightpineFlows[0].mobConfig[0].mobPrefab.GetComponent<Enemy>();
+            var prey = Enumerable.Range(0, 12).Select(i => Spawn(ghoul, vampire.transform.position.x + 5f, vampire.transform.position.y + i * 0.5f)).ToList();
+            PlayerLoop.Run(0.5f, 0.02f);
+            Assert.All(prey, p => Assert.True(p.GetComponent<TalentProxy>().HasTalent("blood-mark")));
+            foreach (var p in prey) p.Health.ManualCallOnDamage(9999f, null, AlmeTro.GameManager.Instance.devourer.hitbox);   // slain by a bite
+            PlayerLoop.Run(3f, 0.02f);
+            Assert.Equal(1, GartaRel.Allies.Mission.MissionManager.Instance.count);
+            Assert.Contains(vampire.GetComponent<Ally>(), ScarletSummonManager.Instance.allies);
+
+            var smith = Come<GartaRel.Allies.Mission.BlacksmithMission>();
+            Assert.False(smith.GetComponent<GartaRel.Allies.AllyFollower>().sensorContainer.activeSelf);
+            Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Ore(Clone)"));
+            foreach (var npc in new GartaRel.Allies.Mission.AllyMission[] { Come<GartaRel.Allies.Mission.PaladinMission>(), Come<GartaRel.Allies.Mission.PriestMission>(),
+                         Come<GartaRel.Allies.Mission.EngineerMission>(), Come<GartaRel.Allies.Mission.AlchemistMission>() })
+                Assert.True((bool)World.Get(npc, "Started"), npc.name);   // the NPCs the world lacked: each mission starts
             TestWorld.None(errors);
         }
 
