@@ -123,7 +123,7 @@ namespace GartaRel.Tests
             var errors = TestWorld.Errors();
             StreamingAssets(Folders());
             Language("pt-BR", "Português");
-            ES3.Save("Token", new IntlData { token = "sk-test" }, Path.Combine(Path.GetDirectoryName(SettingsFile), "Token.json"), new ES3Settings(ES3.EncryptionType.None));
+            ES3.Save("Token", new IntlData { token = "sk-test" }, Path.Combine(Path.GetDirectoryName(TestWorld.SettingsFile), "Token.json"), new ES3Settings(ES3.EncryptionType.None));
             using var chat = new OpenAIServer.ChatServer();
             using var google = new GoogleTranslate.TranslateServer();
             (Intl.apiUrlFormat, Intl.googleUrl, Intl.chat) = (chat.UrlFormat, google.Url, null);   // a new game process: no chat yet

@@ -107,7 +107,7 @@ namespace GartaRel.Tests
             Assert.Equal((1600, 900), (Screen.width, Screen.height));
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.True(settings.mixer.GetFloat("MasterVolume", out var db) && Math.Abs(db + 6.02f) < 0.01f);
-            Assert.Contains("\"masterVolume\": 0.5", File.ReadAllText(SettingsFile));
+            Assert.Contains("\"masterVolume\": 0.5", File.ReadAllText(TestWorld.SettingsFile));
 
             Reload();
             QualitySettings.vSyncCount = 1;

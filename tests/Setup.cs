@@ -74,6 +74,9 @@ namespace GartaRel.Tests
             Menus.Fonts();
         }
 
+        /// <summary>Settings.json, where the game's SettingsController keeps it (the Documents path, HOME as Menus.Folders sets it).</summary>
+        public static string SettingsFile => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "My Games", "GartaRel", "Settings.json");
+
         public static PXButton ButtonOf(Component card) => (PXButton)World.Get(card, "button");
 
         /// <summary>The live clones of a prefab (LeanPool names them as the prefab).</summary>

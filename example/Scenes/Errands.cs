@@ -149,7 +149,7 @@ namespace GartaRel.Example
             {
                 if (Busy || !VendorManager.Instance.HasVendor) return;
                 var way = (Vector2)((GameObject)World.Get(VendorManager.Instance, "_vendor")).transform.position - (Vector2)Hero.Instance.transform.position;
-                Walk(way.magnitude > 1f ? way : Vector2.zero);
+                Walk(way.magnitude > 1f && Time.time % 6f < 3f ? way : Vector2.zero);   // a long way: he stops to fight what follows him
                 if (way.magnitude <= 1f && _since > 0.5f)
                 {
                     Menus.Tap(Keys.Player.Interact);

@@ -45,8 +45,6 @@ namespace GartaRel.Example
             return root;
         }
 
-        public static string SettingsFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "My Games", "GartaRel", "Settings.json");
-
         // A scene object: built inactive, its serialized fields as the inspector holds them, `inspector` applied, then activated.
         public static T Scene<T>(string name, Action<T> inspector = null, Transform parent = null) where T : Component
         {

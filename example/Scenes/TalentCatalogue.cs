@@ -518,7 +518,7 @@ namespace GartaRel.Example
             dagger.possibleHeroes = PossibleHeroes.Ninn;
             var axes = Skills.Bolt("SpinningAxe");
             axes.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;   // the orbit places its axes: its speed (degrees) moves no body
-            Weapon("axe", "Two axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 2; d.radius = 2f; d.speed = 180f; d.duration = 3f; d.maxCollisions = 0; }),
+            Weapon("axe", "Three axes spin around the hero for {d}.", Skills.Prefab("axespin", Skills.Data<OrbitData>(d => { d.amount = 3; d.radius = 2.5f; d.speed = 180f; d.duration = 3f; d.maxCollisions = 0; }),
                 axes, damage: 20f, cooldown: 3f), TalentSubtype.Smith, w => { w.autoCastByCd = true; w.aim = AimType.Owner; }, 20f, 25f, 30f, 35f, 45f);
             Weapon("firestaff", "Bolts deal {d}.", Skills.Prefab("staffbolt", Shot(10f, 10f), Skills.Bolt("StaffBolt"), damage: 10f, cooldown: 0.5f),
                 TalentSubtype.Elementalist, w => { w.castOnPlayerBasicAttack = true; w.aim = AimType.Target; }, 10f, 25f, 40f, 55f, 70f);

@@ -62,13 +62,14 @@ namespace UnityEngine
             foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>()) rb.Step(dt, gravity);
 
             var cols = LiveColliders();
+            var bodies = cols.ConvertAll(c => c.attachedRigidbody);   // once a step: nothing in the pass below changes them
             var now = new Dictionary<(int, int), (Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider2D a = cols[i], b = cols[j];
-                    if (!a.Live || !b.Live || a.gameObject == b.gameObject || !LayersMeet(a.gameObject.layer, b.gameObject.layer)) continue;
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    if (a.gameObject == b.gameObject || !LayersMeet(a.gameObject.layer, b.gameObject.layer)) continue;
+                    Rigidbody2D ra = bodies[i], rb = bodies[j];
                     if (ra == null && rb == null || ra != null && ra == rb) continue; // Unity needs a body, and not the same one
                     if (!Overlap(ShapeOf(a), ShapeOf(b), out var n, out var depth) || depth <= 0f) continue;
                     if (a.isTrigger || b.isTrigger) now[Key(a, b)] = (a, b);
