@@ -57,16 +57,19 @@ namespace UnityEngine
         }
 
         // ---- the fixed step ----
+        static readonly Vector2 Slack = new Vector2(1f, 1f);
         static void Simulate(float dt)
         {
             foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>()) rb.Step(dt, gravity);
 
             var cols = LiveColliders();
             var bodies = cols.ConvertAll(c => c.attachedRigidbody);   // once a step: nothing in the pass below changes them
+            var boxes = cols.ConvertAll(c => { var s = ShapeOf(c); return (min: s.c - s.h - Slack, max: s.c + s.h + Slack); });   // with room for the pushes below
             var now = new Dictionary<(int, int), (Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
+                    if (boxes[i].max.x < boxes[j].min.x || boxes[j].max.x < boxes[i].min.x || boxes[i].max.y < boxes[j].min.y || boxes[j].max.y < boxes[i].min.y) continue;
                     Collider2D a = cols[i], b = cols[j];
                     if (a.gameObject == b.gameObject || !LayersMeet(a.gameObject.layer, b.gameObject.layer)) continue;
                     Rigidbody2D ra = bodies[i], rb = bodies[j];
