@@ -97,6 +97,7 @@ namespace GartaRel.Example
                     break;
                 default:   // no step's turn yet: after the smuggler, the vendor and the missions
                     if (_step == 1 && _since > 15f) (_step, _since) = (3, 0f);   // the chest opened on his way (a push): on to the smuggler
+                    if (_step == 5 && _since > 3f && !Busy) (_step, _since) = (3, 0f);   // his Interact met another screen (a level-up): again
                     if (_step > 6 && (Shopping || !Mission())) Vendor();   // a mission's NPC first
                     return;
             }
