@@ -227,11 +227,11 @@ namespace GartaRel.Example
             var found = dev.talentContainer.GetComponentsInChildren<DEVTalentView>();
             var talents = hero.TalentProxy.talents.Count;
             dev.searchField.text = "";
-            Press(found[0].addButton);
+            Menus.Click(found[0].addButton);
             PlayerLoop.Step(0.02f);   // the rows the click cleared are gone
             var row = dev.talentContainer.GetComponentsInChildren<DEVTalentView>().First(r => r.talent.id == found[0].talent.id);
             var before = row.talent.talentLevel;
-            Press(row.levelUpButton);
+            Menus.Click(row.levelUpButton);
             _log.WriteLine($"[dev] search 'thorns': {string.Join(", ", found.Select(r => r.uiTitle.text))}; add: talents {talents} -> {hero.TalentProxy.talents.Count}; " +
                            $"level up: {row.talent.id} level {before} -> {row.talent.talentLevel}");
             var armor = hero.Stats.GetFloatStat("Armor").Current;
@@ -247,8 +247,7 @@ namespace GartaRel.Example
             dev.objInstance.SetActive(false);
         }
 
-        static void Press(DevCanvas dev, string button) => Press(dev.objInstance.transform.Find(button).GetComponent<UnityEngine.UI.Button>());
-        static void Press(UnityEngine.UI.Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
+        static void Press(DevCanvas dev, string button) => Menus.Click(dev.objInstance.transform.Find(button));
 
         /// <summary>The pointer over a button, and the tooltip it opens.</summary>
         void Hover(PXButton button)

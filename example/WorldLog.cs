@@ -46,7 +46,7 @@ namespace GartaRel.Example
         }
 
         // The feedbacks playing on the hero (its prefab's own and those spawned on it).
-        static List<string> Effects() => AlmeTro.RPG.Hero.Instance.GetComponentsInChildren<MoreMountains.Feedbacks.MMFeedbacks>().Select(f => f.name.Replace("(Clone)", "")).ToList();
+        static List<string> Effects() => AlmeTro.RPG.Hero.Instance.GetComponentsInChildren<MoreMountains.Feedbacks.MMFeedbacks>().Select(Plain).ToList();
 
         /// <summary>Prints what changed in the world since the last frame.</summary>
         public void Watch()
@@ -106,7 +106,8 @@ namespace GartaRel.Example
                 Once($"boss bar: {((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text}");
         }
 
-        static string Plain(Component c) => c.name.Replace("(Clone)", "");
+        /// <summary>A scene object's name as its prefab has it.</summary>
+        internal static string Plain(Object o) => o.name.Replace("(Clone)", "");
 
         void Once(string what)
         {

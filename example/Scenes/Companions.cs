@@ -75,8 +75,8 @@ namespace GartaRel.Example
             potion.timeGoingToHero = 8f;   // its speed to the vampire that calls it
             var mark = Talents.Prefab("blood-mark", TriggerType.OnDeath, from: ActionPointOfView.Target);   // on the marked enemy
             mark.AddAction<BloodmancerKill>(a => a.prefab = potion.gameObject);
-            var npc = Npc<VampireMission>("bloodmancer", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", mark), ("potionAmount", 12));
-            foreach (var part in new[] { "barPoint", "stayArea" }) World.Set(npc, part, part == "barPoint" ? RunScene.Child(npc.gameObject, part).transform : RunScene.Child(npc.gameObject, part));
+            var npc = Npc<VampireMission>("bloodmancer", "vampire-mission", "Vampire's Thirst", 50f, ("barPrefab", Bar("VampireBar")), ("talent", mark), ("potionAmount", 12),
+                ("barPoint", null), ("stayArea", null));
             foreach (var (sensor, layer) in new[] { ("enemySensor", "Enemy"), ("bloodSensor", "Default") })
             {
                 var range = RunScene.Child(npc.gameObject, sensor).AddComponent<RangeSensor2D>();

@@ -213,10 +213,10 @@ namespace GartaRel.Example
                 return false;
             }
             if (npc != _npc)
-                _log.WriteLine($"[run] {Time.time:0.0} s: walks to the {Name(npc)} ({Vector2.Distance(npc.transform.position, hero):0} u away)");
+                _log.WriteLine($"[run] {Time.time:0.0} s: walks to the {WorldLog.Plain(npc)} ({Vector2.Distance(npc.transform.position, hero):0} u away)");
             (_npc, var started) = (npc, (bool)World.Get(npc, "Started"));
             if (started && !_npcStarted)
-                _log.WriteLine($"[run] {Time.time:0.0} s: the {Name(npc)}'s mission starts: {Regex.Replace(npc.ToString(), "<[^>]+>", "").Replace("\n", " ")}");
+                _log.WriteLine($"[run] {Time.time:0.0} s: the {WorldLog.Plain(npc)}'s mission starts: {Regex.Replace(npc.ToString(), "<[^>]+>", "").Replace("\n", " ")}");
             _npcStarted = started;
             var goal = (Vector2)npc.transform.position;
             Transform To(object part) => part as Transform ?? (part as Component)?.transform ?? (part as GameObject)?.transform;
@@ -236,8 +236,6 @@ namespace GartaRel.Example
             Walk(way.magnitude > 1.5f ? way : Vector2.zero);
             return true;
         }
-
-        static string Name(Object o) => o.name.Replace("(Clone)", "");
 
         static void Walk(Vector2 way) => Keys.Player.Move.SetValue(way.normalized);
 

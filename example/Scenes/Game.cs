@@ -105,8 +105,12 @@ namespace GartaRel.Example
 
         static void Gameplay()
         {
-            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h,
-                TalentCatalogue.Kits.FirstOrDefault(k => k.id == h.ToString().ToLowerInvariant() + "-kit") ?? RunScene.Kit(h.ToString().ToLowerInvariant() + "-kit", TalentCatalogue.Get("dagger"))));
+            ScarletKit KitOf(Heroes h)   // the catalogue's kit of the hero, else the dagger alone
+            {
+                var id = h.ToString().ToLowerInvariant() + "-kit";
+                return TalentCatalogue.Kits.FirstOrDefault(k => k.id == id) ?? RunScene.Kit(id, TalentCatalogue.Get("dagger"));
+            }
+            var heroes = ((Heroes[])System.Enum.GetValues(typeof(Heroes))).ToDictionary(h => h, h => RunScene.BuildHero(h.ToString(), h, KitOf(h)));
             foreach (var hero in heroes.Values) hero.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("hero");
             var pick = GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero;   // the hero picked on the character menu
             RunScene.BuildGameplayScene(heroes[pick], pick, g =>
@@ -162,6 +166,13 @@ namespace GartaRel.Example
         {
             hitbox.enableKeyFilter = true;
             hitbox.keys.Add(key);
+        }
+
+        /// <summary>A skill whose shots hit only the mobs' hurtboxes.</summary>
+        public static GameObject Keyed(JALMEFEN.Skills.Skill skill)
+        {
+            Keyed(skill.prefab.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
+            return skill.gameObject;
         }
 
         /// <summary>The tab bar of the menus (MainTabController) over `screens`: UI Start opens the map menu; in a run, its End run button.</summary>

@@ -159,8 +159,8 @@ namespace GartaRel.Example
             action.Release();
         }
 
-        // A left click on a PXButton, as the EventSystem sends it (an exception its handler throws is logged).
-        public static void Click(PXButton button) =>
+        // A left click on a button (a PXButton or a Button), as the EventSystem sends it (an exception its handler throws is logged).
+        public static void Click(Component button) =>
             ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
 
         // The persistent objects the menus lean on: language, input, cursor, event system, UI manager, settings.

@@ -116,8 +116,7 @@ namespace GartaRel.Example
                 gated.AddAction<HealOverTimeAction>(a => { a.healValue = 5f; a.overTime = 1f; });   // what its filter lets through shows: it heals the hero
 
             _kits = new List<ScarletKit> { RunScene.Kit("ninn-kit", Get("dagger")), RunScene.Kit("arsenal", Weapons.Select(Get).ToArray()),
-                RunScene.Kit("masteries", new[] { "axe", "bloodring", "froststaff", "judgement", "flask" }.Select(Get).ToArray()) };
-            _kits.Add(RunScene.Kit("vylat-kit", Get("dagger"), Get("vampiricleap")));
+                RunScene.Kit("masteries", new[] { "axe", "bloodring", "froststaff", "judgement", "flask" }.Select(Get).ToArray()), RunScene.Kit("vylat-kit", Get("dagger"), Get("vampiricleap")) };
         }
 
         static Talent Add(string id, TriggerType trigger = TriggerType.None, TalentType type = TalentType.Effect,
@@ -421,11 +420,11 @@ namespace GartaRel.Example
             // skills a talent casts (J21): SkillAction holds its skill under the SkillHolder, SkillActionTemp makes one a cast
             var seekers = Add("seekers", TriggerType.OnInterval);
             (seekers.interval, seekers.maxStacks, seekers.refreshStackEveryTimeANewStackIsAdded) = (3f, 3, false);   // each stack keeps its own interval
-            seekers.AddAction<SkillAction>(a => a.skillPrefab = Keyed(Skills.Prefab("seekers", Skills.Data<GuidedData>(d =>
+            seekers.AddAction<SkillAction>(a => a.skillPrefab = GameScenes.Keyed(Skills.Prefab("seekers", Skills.Data<GuidedData>(d =>
                 { d.amount = 2; d.speed = 10f; d.detectRange = 8f; d.timeIdle = 0.3f; d.spawnRadius = 1f; d.duration = 3f; }), Skills.Bolt("Seeker"), cooldown: 0f)));
             var smite = Add("smite", TriggerType.OnHit);
             (smite.hasCooldown, smite.cdAmount) = (true, 2f);
-            smite.AddAction<SkillAction>(a => a.skillPrefab = Keyed(Skills.Prefab("smite", Skills.Data<SensorData>(d => { d.range = 6f; d.maxHits = 3; }),
+            smite.AddAction<SkillAction>(a => a.skillPrefab = GameScenes.Keyed(Skills.Prefab("smite", Skills.Data<SensorData>(d => { d.range = 6f; d.maxHits = 3; }),
                 Skills.Area(0.5f, "SmiteMark"), damage: 20f, extra: typeof(Hitbox))));   // the strike hits with its own hitbox
             var repulse = Add("repulse", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
             (repulse.hasCooldown, repulse.cdAmount) = (true, 5f);
@@ -434,13 +433,6 @@ namespace GartaRel.Example
             var sunray = Add("sunray", TriggerType.OnInterval);
             sunray.interval = 5f;
             sunray.AddAction<SkillActionTemp>(a => Casts(a, Skills.Prefab("sunray", Skills.Data<LaserData>(d => d.range = 8f), Skills.Beam("Sunray"))));
-        }
-
-        // A skill whose shots hit only the mobs' hurtboxes.
-        static GameObject Keyed(Skill skill)
-        {
-            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
-            return skill.gameObject;
         }
 
         // The skill SkillActionTemp instantiates for each cast, scaled by the hero's Damage: it launches once started (its delay).
@@ -499,7 +491,7 @@ namespace GartaRel.Example
         // A talent (no weapon) whose SkillNonRegular casts `skill`, whose hitbox hits only the mobs' hurtboxes; `cast` says when.
         static Talent Caster(string id, Skill skill, System.Action<SkillNonRegular> cast, TriggerType trigger = TriggerType.None)
         {
-            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
+            GameScenes.Keyed(skill);
             var talent = Skills.Weapon(id, skill, cast, new NonRegularSkill { damage = skill.damage, skillData = skill.data });
             (talent.talentType, talent.trigger) = (TalentType.Effect, trigger);
             _talents.Add(id, talent);

@@ -62,7 +62,7 @@ namespace GartaRel.Example
 
             var star = RunScene.Child(hero, "PertinentStar");
             var skill = Skills.Prefab("pertinentstar", Skills.Data<AOEData>(d => d.duration = 0.5f), Skills.Area(1.5f, "Star"), damage: 30f);
-            GameScenes.Keyed(skill.prefab.GetComponent<Hitbox>(), "enemy");
+            GameScenes.Keyed(skill);
             skill.transform.SetParent(star.transform, false);   // part of the hero prefab
             skill.owner = hero;
             star.AddComponent<SkillNonRegular>().skill = skill;
@@ -85,7 +85,7 @@ namespace GartaRel.Example
             World.Scene<ExorcismGlyphHandler>("ExorcismGlyph", g => (g.maxStacks, g.SoulEnhancementPrefab) = (3, TalentCatalogue.Get("soulenhancement").gameObject));
             World.Scene<JinnHandler>("Jinn", j => j.jinnTalentid = "jinn");
             var outburst = Skills.Prefab("outburst", Skills.Data<AOEData>(d => d.duration = 0.5f), Skills.Area(2f, "Outburst"), damage: 20f);
-            GameScenes.Keyed(outburst.prefab.GetComponent<Hitbox>(), "enemy");
+            GameScenes.Keyed(outburst);
             World.Scene<OutburstManager>("Outburst", o => o.outburstSkill = outburst.gameObject);
             World.Scene<ElementalRisingControl>("ElementalRising", e =>
                 e.aoeData = (AOEData)TalentCatalogue.Get("elementalrising").GetComponentInChildren<SkillNonRegular>().prefab.GetComponent<Skill>().data);
