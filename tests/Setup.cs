@@ -12,6 +12,7 @@ namespace GartaRel.Tests
         protected WorldTest()
         {
             PlayerLoop.Reset();
+            GartaRel.ScarletScale.CurrentMapId = GartaRel.UI.Maps.MapList.nightpine.ToString();   // a static: as a new game process has it
             GartaRel.Example.GameScenes.ProjectSettings();   // the game's layers and collision matrix, as the start loads them
             UnityEngine.Random.InitState(1);
             Debug.unityLogger.logEnabled = false;
