@@ -1,6 +1,6 @@
 // What a run of the start meets of the world, for its log: the spawner's mobs and the AI of each kind at work, the
 // events and their corruption gates, the chunks streamed and the vendor, day and night, the loyalty missions, the
-// allies and the familiar, the minimap's spots, the off-screen pointers and the parallax. It only reads the scene;
+// allies and the familiar, the World Eater's minions that fall, the minimap's spots, the off-screen pointers and the parallax. It only reads the scene;
 // each change is printed once, in the log's style.
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +24,7 @@ namespace GartaRel.Example
         string _event;
         bool _day, _rainArmed = true;
         float _arena, _scan;
-        int _allies, _missions, _curses;
+        int _allies, _missions, _curses, _minions;
         readonly List<string> _heroParts;
         List<string> _effects = new List<string>();
 
@@ -102,6 +102,8 @@ namespace GartaRel.Example
             const string leaves = "parallax: leaves drift around the hero";
             if (!_seen.Contains(leaves) && Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("Leaf"))) Once(leaves);
             if (AlmeTro.GameManager.Instance.worldEaterLoopMusic.isPlaying) Once("the World Eater's loop music plays");
+            foreach (var minion in Object.FindObjectsOfType<WorldEaterMinion>().Where(m => _seen.Add(m.GetInstanceID().ToString())))
+                minion.GetComponent<AlmeTro.RPG.Health>().OnDeath += () => Line($"a World Eater's minion falls ({++_minions} so far)");
             if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)
                 Once($"boss bar: {((TMPro.TextMeshProUGUI)World.Get(VoraxHealthBar.Instance, "tmp")).text}");
         }

@@ -74,5 +74,33 @@ namespace GartaRel.Tests
             Assert.False(run.Saved);
             Assert.Contains("profile not saved", log.ToString());
         }
+
+        // J26: a chest taken by the vendor: the Interact that takes it opens the vendor's shop too; the start's player,
+        // done with the vendor, leaves the shop and the run goes on to its end.
+        [Fact]
+        public void AShopOpenedByAnotherErrandIsLeftAndTheRunGoesOn()
+        {
+            var typed = new ConcurrentQueue<string>(new[] { "Immortal" });
+            var log = new Cue("done with the vendor", () => typed.Enqueue("SpawnChest 2"));
+            Program.Play(40f, typed, log, Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")));
+            var text = log.ToString();
+            Assert.Contains("leaves the vendor's shop, which he did not come for", text);
+            Assert.Matches(@"\[results\] Time 00:4\d", text);
+        }
+
+        /// <summary>The log, which types a line on the console once it has printed `cue`, as the player reads and types.</summary>
+        sealed class Cue : StringWriter
+        {
+            readonly string _cue;
+            System.Action _type;
+            public Cue(string cue, System.Action type) => (_cue, _type) = (cue, type);
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (_type == null || !value.Contains(_cue)) return;
+                _type();
+                _type = null;
+            }
+        }
     }
 }

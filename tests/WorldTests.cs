@@ -264,7 +264,7 @@ namespace GartaRel.Tests
         }
 
         // J33: StartWE in the start's gameplay scene: the fight's music starts with it; out of the arena the hero takes
-        // its tick, in it the minions' claws and the tentacles' strikes.
+        // its tick, in it the minions' claws (thorns strikes back at them; his hits bring them down) and the tentacles' strikes.
         [Fact]
         public void WorldEaterArenaTentaclesAndMinionsHurtTheHero()
         {
@@ -288,7 +288,13 @@ namespace GartaRel.Tests
             Assert.True(Hurt(game.devourer.transform.position + new Vector3(30f, 0f), 1.1f) >= 20f);   // out of the arena
             hero.Health.Add(1000f);
             Assert.Equal(0f, Hurt(game.devourer.playerSpawnPoint.position, 5f));   // its first minions come
-            Assert.True(Hurt(Object.FindObjectOfType<WorldEaterMinion>().transform.position, 0.5f) > 0f);
+            Assert.True(DebuggingEssentials.RuntimeConsole.ExecuteCommand("AddTalent thorns"));
+            var minion = Object.FindObjectOfType<WorldEaterMinion>();
+            Assert.True(Hurt(minion.transform.position, 0.5f) > 0f);
+            Assert.True(minion.Hp() < 30f);
+            Talents.Weapon(hero.TalentProxy, 100f).Hit(minion);
+            PlayerLoop.Step(0.02f);
+            Assert.True(minion == null);                                        // fallen and gone
             var tentacle = Object.FindObjectsOfType<Enemy>().First(e => e.name == "Tentacle(Clone)");
             Assert.True(Hurt(tentacle.transform.position + new Vector3(0.5f, 0f), 3f) > 0f);
             TestWorld.None(errors);

@@ -31,6 +31,10 @@ namespace GartaRel.Example
             devourer.tentacleMob = Mobs.Tentacle().gameObject;   // its tentacles rise and strike the hero near them
             var minion = devourer.worldEaterMinion.AddComponent<JALMEFEN.Stats.Stats>();   // its minions claw the hero on their way to it
             foreach (var stat in Talents.CombatStats) minion.inspectorStats.Add(new JALMEFEN.Stats.FloatStat(stat, 0f));
+            minion.gameObject.AddComponent<Health>().baseValue = 30f;   // and fall to his hits, as a mob does (Enemy: gone when it dies)
+            minion.gameObject.AddComponent<JALMEFEN.HitboxSystem.Hurtbox>();
+            minion.gameObject.AddComponent<AlmeTro.Talents.TOSTalentProxy>();
+            Mobs.Hostile(minion.gameObject.AddComponent<AlmeTro.Talents.Enemy>());
             Mobs.Claws(minion, 4f);
             game.devourer = Object.Instantiate(eater.gameObject, Lair, Quaternion.identity).GetComponent<DevourerManager>();
         }

@@ -2,7 +2,7 @@
 // the map, look at its drops and take them (Interact); walk to the smuggler, open its screen (Interact), read its two
 // deals, try the first (Selection One) and leave (Back); walk to the vendor, open its shop (Interact), try an offer
 // dearer than his hunter points and buy one within them; walk to each mission NPC that comes and do what its mission
-// asks. He dashes now and then and casts the ultimate when its meter is full; in the World Eater's fight he stays in
+// asks; a shop he did not come for, he leaves. He dashes now and then and casts the ultimate when its meter is full; in the World Eater's fight he stays in
 // its arena and fights what comes there. Report() reads the HUD, the hero's combat state and the masteries.
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +56,12 @@ namespace GartaRel.Example
             _since += dt;
             Moves(dt);
             var hero = Hero.Instance.transform.position;
+            if (Shopping && (_step <= 6 || _refused && _bought || Time.time < _vendorAt))   // an Interact meant for another thing opened the vendor's shop
+            {
+                Menus.Tap(Keys.UI.Back);
+                _log.WriteLine($"[run] {Time.time:0.0} s: leaves the vendor's shop, which he did not come for");
+                return;
+            }
             if (GameManager.Instance.bossFightIsHappening && !Busy)
             {
                 Arena();

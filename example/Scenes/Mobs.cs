@@ -31,7 +31,7 @@ namespace GartaRel.Example
         }
 
         /// <summary>A mob on the "Enemy" layer whose hurtbox the hero's side hits.</summary>
-        static Enemy Hostile(Enemy mob)
+        public static Enemy Hostile(Enemy mob)
         {
             (mob.tag, mob.gameObject.layer) = ("Enemy", LayerMask.NameToLayer("Enemy"));
             mob.GetComponent<Hurtbox>().keys.Add("enemy");
