@@ -86,18 +86,30 @@ namespace GartaRel.Tests
         {
             var hero = World.Gameplay();
             var mobs = Mobs((2f, 0f), (-2f, 0f), (0f, 2.5f), (2f, -2f));
-            foreach (var id in new[] { "bloodring", "froststaff", "judgement", "flask", "warbanner", "seekers", "smite", "sunray", "repulse" })
+            foreach (var id in new[] { "bloodring", "froststaff", "judgement", "flask", "warbanner", "seekers", "smite", "repulse" })
                 hero.TalentProxy.Give(TalentCatalogue.Get(id));
             Run(4f);
             var at = mobs.Select(m => m.transform.position.magnitude).ToList();
             Talents.Weapon(mobs[0], 1f).Hit(hero);   // repulse answers a hit taken
             Run(2.5f);
 
-            // circle, chain, rain, grenade (its blast), guided and sensor strike hit; the buff is held; the laser's beam is drawn
+            // circle, chain, rain, grenade (its blast), guided and sensor strike hit; the buff is held
             Assert.Empty(new[] { "bloodring", "froststaff", "judgement", "flask", "seekers", "smite" }.Except(Tally.Keys));
             Assert.True(hero.TalentProxy.HasTalent("valor"));
-            Assert.NotEmpty(Object.FindObjectsOfType<JALMEFEN.Skills.Laser>());
             Assert.True(mobs[0].transform.position.magnitude > at[0] + 0.5f);   // the force field pushed it away
+        }
+
+        [Fact]
+        public void SunrayDrawsItsBeamToTheFoeItAimsAtAndTheBeamGoesAway()
+        {
+            var hero = World.Gameplay();
+            var mob = Mobs((3f, 4f))[0];   // 5 u away: within the beam's 8
+            hero.TalentProxy.Give(TalentCatalogue.Get("sunray"));
+            Run(5.2f);   // its first beam, a cooldown on
+            var beam = Object.FindObjectsOfType<JALMEFEN.Skills.Laser>().Single().GetComponent<LineRenderer>();
+            Assert.True(Vector3.Distance(beam.GetPosition(1), mob.transform.position) < 0.6f, beam.GetPosition(1).ToString());   // on its edge
+            Run(1.5f);
+            Assert.Empty(Object.FindObjectsOfType<JALMEFEN.Skills.Laser>());
         }
 
         [Fact]

@@ -168,10 +168,10 @@ namespace GartaRel.Example
             hitbox.keys.Add(key);
         }
 
-        /// <summary>A skill whose shots hit only the mobs' hurtboxes.</summary>
+        /// <summary>A skill whose shots hit only the mobs' hurtboxes (a laser's beam holds no hitbox).</summary>
         public static GameObject Keyed(JALMEFEN.Skills.Skill skill)
         {
-            Keyed(skill.prefab.GetComponent<JALMEFEN.HitboxSystem.Hitbox>(), "enemy");
+            if (skill.prefab.GetComponent<JALMEFEN.HitboxSystem.Hitbox>() is { } hitbox) Keyed(hitbox, "enemy");
             return skill.gameObject;
         }
 

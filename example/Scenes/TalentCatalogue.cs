@@ -430,9 +430,10 @@ namespace GartaRel.Example
             (repulse.hasCooldown, repulse.cdAmount) = (true, 5f);
             repulse.AddAction<SkillActionTemp>(a => Casts(a, Skills.Prefab("repulse", Skills.Data<ForceFieldData>(d =>
                 { d.type = PXForce.FFType.Continuous; d.range = 4f; d.duration = 0.5f; d.force = 30f; }), Skills.Field("Repulse"))));
-            var sunray = Add("sunray", TriggerType.OnInterval);
-            sunray.interval = 5f;
-            sunray.AddAction<SkillActionTemp>(a => Casts(a, Skills.Prefab("sunray", Skills.Data<LaserData>(d => d.range = 8f), Skills.Beam("Sunray"))));
+            // sunray aims its laser at the hero's target as a weapon does (SkillActionTemp would give it the hero's position for a direction)
+            var beam = Skills.Beam("Sunray");
+            beam.AddComponent<JALMEFEN.Utility.PXDespawner>().duration = 1f;   // a beam lasts a second
+            Caster("sunray", Skills.Prefab("sunray", Skills.Data<LaserData>(d => d.range = 8f), beam, cooldown: 5f), w => { w.autoCastByCd = true; w.aim = AimType.Target; });
         }
 
         // The skill SkillActionTemp instantiates for each cast, scaled by the hero's Damage: it launches once started (its delay).
