@@ -4,7 +4,7 @@
 // language on the first start, any key, Start, a hero, a map, Start; and the menu tour the words after the game time
 // name, see Tour.cs) so that the menus themselves load the gameplay scene; then it runs the player loop at a fixed step
 // for the given game time, takes the first offer of each level-up, passes each line read from standard input to the
-// console, ends the run from the pause screen and prints what happened.
+// console, ends the run from the pause screen, leaves the results with Menu and prints what happened.
 // `megatron` as the first argument runs the game's in-game test suite instead.
 using System;
 using System.Collections.Concurrent;
@@ -131,10 +131,15 @@ namespace GartaRel.Example
             };
             log.WriteLine($"[results] {(outcome.ResultsShown ? "shown" : "not shown")}: kills {outcome.Kills}, level {outcome.Level}, " +
                           $"gold {GameManager.Instance.gold:0}; profile {(outcome.Saved ? "saved" : "not saved")} in {Application.persistentDataPath}");
-            if (outcome.ResultsShown)   // the time label and the cards of what the run unlocked
+            if (outcome.ResultsShown)   // the time label and the cards of what the run unlocked; the player leaves with Menu
+            {
                 log.WriteLine($"[results] {((Component)World.Get(UIManager.Instance.current, "timeText")).GetComponent<TMPro.TextMeshProUGUI>().text}; unlocked: " +
                               string.Join(", ", ((RectTransform)World.Get(UIManager.Instance.current, "unlockableParent")).GetComponentsInChildren<GartaRel.Unlockables.UnlockableGOViewer>()
                                   .Select(u => ((TMPro.TextMeshProUGUI)World.Get(u, "title")).text).DefaultIfEmpty("none")));
+                Menus.Click((PXButton)World.Get(UIManager.Instance.current, "menu"));
+                Frames(1f);
+                log.WriteLine($"[menu] Menu on the results: scene {SceneManager.GetActiveScene().name}, {UIManager.Instance.current?.ID} shown");
+            }
             log.WriteLine($"[sound] played: {string.Join(", ", ((System.Collections.Generic.Dictionary<string, float>)World.Get(UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>(), "_lastPlayed")).Keys)}");
             return outcome;
         }

@@ -1,6 +1,7 @@
 // The player's menu tour from the start: the words after the game time name what the player presses and clicks on the
 // way to the run (and in it), and each step prints what the screens show. `tour` names every step.
-//   language=<id>  on the first start, the language picked (English else); then Play on the font menu
+//   language=<id>  on the first start, the language picked (English else; one the menu lacks is refused); then Play
+//                  on the font menu
 //   options        the main menu's Settings: the resolution's +, Apply, Back
 //   hero=<Name>    the hero clicked on the character menu (Ninn else); a hero locked in the demo build is refused
 //   powerup talents runes exchange familiars encyclopedia
@@ -34,6 +35,7 @@ namespace GartaRel.Example
         readonly string[] _words;
         readonly TextWriter _log;
         bool _statusSeen, _devSeen;
+        PXButton _pointed;   // the button the pointer is over
 
         public Tour(string[] words, TextWriter log) => (_words, _log) = (words ?? new string[0], log);
 
@@ -56,9 +58,12 @@ namespace GartaRel.Example
         public void Language()
         {
             if (Ui.current?.ID != "language") return;
-            var id = Value("language", "en");
-            _log.WriteLine($"[menu] language (first start): picks {id}");
-            Menus.Click(Get<PXButton>(UnityEngine.Object.FindObjectsOfType<LanguageViewer>().Single(v => v.langID == id), "button"));
+            var (id, offered) = (Value("language", "en"), UnityEngine.Object.FindObjectsOfType<LanguageViewer>());
+            var viewer = offered.FirstOrDefault(v => v.langID == id);
+            if (viewer == null) _log.WriteLine($"[menu] language (first start): {id} refused (not on the menu: {string.Join(" ", offered.Select(v => v.langID))})");
+            viewer ??= offered.Single(v => v.langID == "en");
+            _log.WriteLine($"[menu] language (first start): picks {viewer.langID}");
+            Menus.Click(Get<PXButton>(viewer, "button"));
             Program.Frames(0.5f);
             if (Ui.current is FontUIController font)
             {
@@ -249,11 +254,17 @@ namespace GartaRel.Example
 
         static void Press(DevCanvas dev, string button) => Menus.Click(dev.objInstance.transform.Find(button));
 
-        /// <summary>The pointer over a button, and the tooltip it opens.</summary>
+        /// <summary>The pointer over a button, and the tooltip it opens. It leaves the last button first: on the next frame
+        /// the tooltip manager, its pointer over nothing, closes that one's tooltip.</summary>
         void Hover(PXButton button)
         {
+            if (TooltipManager.Instance.current != null)
+            {
+                _pointed?.OnPointerExit(new PointerEventData(EventSystem.current));
+                PlayerLoop.Step(0.02f);
+            }
             EventSystem.current.SetSelectedGameObject(null);
-            button.OnPointerEnter(new PointerEventData(EventSystem.current));
+            (_pointed = button).OnPointerEnter(new PointerEventData(EventSystem.current));
             var tooltip = TooltipManager.Instance.current;
             if (tooltip != null)
                 _log.WriteLine($"[tooltip] {tooltip.id}: {string.Join(" / ", tooltip.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).Where(t => t != ""))}");

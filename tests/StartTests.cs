@@ -48,31 +48,33 @@ namespace GartaRel.Tests
         }
 
         // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
-        // label, the card of what was unlocked) and the profile is saved; Menu on the results loads the main menu on the
-        // character menu and its music. A profile whose write fails is not reported saved.
+        // label, the card of what was unlocked) and the profile is saved; the player's Menu on the results loads the main
+        // menu on the character menu and its music. A profile whose write fails is not reported saved.
+        // J50, J43, J44: a language the menu doesn't offer is refused, English picked; in the status screen the weapon's
+        // hover opens its tooltip, the familiar's (none picked) none.
         [Fact]
         public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenu()
         {
             var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
             var log = new StringWriter();
-            var run = Program.Play(1.4f, new ConcurrentQueue<string>(new[] { "AddXP 100", "at unlock-2m 1" }), log, folder);   // the offers open as the run ends
+            var run = Program.Play(1.4f, new ConcurrentQueue<string>(new[] { "AddXP 100", "at unlock-2m 1" }), log, folder, "language=xx");   // the offers open as the run ends
             var text = log.ToString();
             Assert.True(run.ResultsShown && run.Saved, text);
             Assert.True(text.IndexOf("pauses and ends the run") < text.LastIndexOf("takes the offer"), text);
             Assert.Matches(@"\[results\] Time 00:0\d; unlocked: 2m", text);
+            Assert.Contains("xx refused (not on the menu: en pt", text);
 
-            Menus.Click((JALMEFEN.UI.PXButton)World.Get(JALMEFEN.UI.UIManager.Instance.current, "menu"));
-            Program.Frames(1f);
-            Assert.Equal("char-selection", JALMEFEN.UI.UIManager.Instance.current?.ID);
+            Assert.Contains("[menu] Menu on the results: scene Main Menu, char-selection shown", text);
             var music = UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>().GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "menu-music");
             Assert.Equal("music", music.outputAudioMixerGroup.name);   // the persistent sound manager plays the menu's music
 
             PlayerLoop.Reset();   // the next start, its save slot unwritable (a folder in its place): its run's write fails
             File.Delete(Path.Combine(folder, "save", "SaveFile.es3"));
             Directory.CreateDirectory(Path.Combine(folder, "save", "SaveFile.es3"));
-            run = Program.Play(0.5f, new ConcurrentQueue<string>(), log = new StringWriter(), folder);
+            run = Program.Play(0.5f, new ConcurrentQueue<string>(), log = new StringWriter(), folder, "status");
             Assert.False(run.Saved);
-            Assert.Contains("profile not saved", log.ToString());
+            Assert.Contains("profile not saved", text = log.ToString());
+            Assert.Matches(@"\[tooltip\] weapon: dagger / .*\n\[tooltip\] stat: HP / HP\n\[status\] Back", text.Replace("\r", ""));
         }
     }
 }

@@ -121,7 +121,8 @@ namespace GartaRel.Example
             World.Set(s, "buffContainer", Go("buffs", true).transform);
             var panel = ((GameObject)World.Get(s, "obj")).transform;   // its viewers show and hide with it
             World.Set(s, "stats", stats.Select(st => Wired<StatViewer>(st.ToString(), v => (v.stat, v.isHp) = (st, st == ExistingStats.HP), parent: panel)).ToArray());
-            World.Set(s, "weapons", Many("weapon", 2, n => Wired<WeaponViewer>(n, w => w.levelSprites = Many("level", 6, _ => Sprite.Create(null, default, default)), parent: panel)));
+            var armory = RunScene.Child(panel.gameObject, "weapons").transform;   // their own row: a slot's place in it is its weapon slot
+            World.Set(s, "weapons", Many("weapon", 2, n => Wired<WeaponViewer>(n, w => w.levelSprites = Many("level", 6, _ => Sprite.Create(null, default, default)), parent: armory)));
             World.Set(s, "familiarViewer", Scene<GartaRel.Familiars.FamiliarViewer>("familiar", f =>
             {
                 World.Set(f, "icon", Image("familiar-icon"));

@@ -77,7 +77,7 @@ namespace JALMEFEN.Skills.Instances
 
         private void OnDestroy()
         {
-            foreach (var child in _childs) child.Despawn();
+            foreach (var child in _childs.ToArray()) child.Despawn();
             _childs.Clear();
         }
     }
