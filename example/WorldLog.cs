@@ -1,7 +1,8 @@
 // What a run of the start meets of the world, for its log: the spawner's mobs and the AI of each kind at work, the
 // events and their corruption gates, the chunks streamed and the vendor, day and night, the loyalty missions, the
-// allies and the familiar, the World Eater's minions that fall, the minimap's spots, the off-screen pointers and the parallax. It only reads the scene;
-// each change is printed once, in the log's style.
+// allies (and what their hits take from the foes) and the familiar, the World Eater's minions that fall, the minimap's
+// spots, the off-screen pointers and the parallax. It only reads the scene; each change is printed once, in the log's
+// style.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -23,7 +24,9 @@ namespace GartaRel.Example
         readonly HashSet<Chunk> _chunks = new HashSet<Chunk>();
         string _event;
         bool _day, _rainArmed = true;
-        float _arena, _scan;
+        float _arena, _scan, _alliesAt;
+        string _fights;
+        readonly Dictionary<GartaRel.Ally, float> _hits = new Dictionary<GartaRel.Ally, float>();   // what each ally's hits took from the foes
         int _allies, _missions, _curses, _minions;
         readonly List<string> _heroParts;
         List<string> _effects = new List<string>();
@@ -86,7 +89,18 @@ namespace GartaRel.Example
             if (AffixHandler.Instance.currentCurseLevel != _curses)
                 Line($"curses: {string.Join(", ", AffixHandler.Instance.currentCurses.Select(c => c.curseID))}; curse level {_curses = AffixHandler.Instance.currentCurseLevel}");
             var allies = ScarletSummonManager.Instance.allies.Where(a => a != null).ToList();
-            if (allies.Count != _allies) Line($"allies: {_allies = allies.Count} ({string.Join(", ", allies.Select(a => a.name))})");
+            foreach (var ally in allies.Where(a => !_hits.ContainsKey(a)))   // its hits, as its talents hear them
+            {
+                _hits[ally] = 0f;
+                ally.GetComponent<TalentProxy>().AddListener(TriggerType.OnHit, p =>
+                    { if (p.hook == LifeCycleHook.OnComplete && p.action is JALMEFEN.HitboxSystem.DamageAction hit) _hits[ally] += hit.damage.Current; });
+            }
+            var fights = $"allies: {allies.Count} ({string.Join(", ", allies.Select(a => $"{a.name} took {_hits[a]:0} HP from the foes"))})";
+            if (allies.Count != _allies || Time.time >= _alliesAt && fights != _fights)   // at most every 10 s while they fight
+            {
+                Line(_fights = fights);
+                (_allies, _alliesAt) = (allies.Count, Time.time + 10f);
+            }
             var effects = Effects().Except(_heroParts).ToList();   // what the talents spawn on the hero, what they sound, the hero's immunity
             foreach (var fx in effects.Except(_effects)) Once($"{fx} shows on the hero");
             foreach (var fx in _effects.Except(effects)) Once($"{fx} ends on the hero");

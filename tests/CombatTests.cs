@@ -41,7 +41,7 @@ namespace GartaRel.Tests
         {
             var hero = TestWorld.TalentFighter("Hero", Vector2.zero, 500f, ("PhysicalPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 50f));
             var proxy = hero.GetComponent<TOSTalentProxy>();
-            var ghoul = Combat.Fighter("Ghoul", new Vector2(3f, 0f), 500f, ("Armor", 10f));
+            var ghoul = TestWorld.Fighter("Ghoul", new Vector2(3f, 0f), 500f, ("Armor", 10f));
             var sword = Combat.Weapon(hero, 20f, new Vector2(3f, 0f));
             proxy.RegisterHitbox(sword);
             var hits = new List<DamageAction>();
@@ -194,7 +194,7 @@ namespace GartaRel.Tests
             var priestProxy = priest.GetComponent<TOSTalentProxy>();
             var aura = Combat.Weapon(priest, 40f, new Vector2(-9f, 0f));
             (aura.isHealingHitbox, aura.alias) = (true, "aura");
-            var ghoul = Combat.Fighter("Ghoul", new Vector2(0f, 3f));
+            var ghoul = TestWorld.Fighter("Ghoul", new Vector2(0f, 3f));
             var sword = Combat.Weapon(hero.Health, 10f, new Vector2(0f, 3f));
             float received = 0f, dealt = 0f;
             hero.TalentProxy.AddListener(TriggerType.OnReceiveHealing, p => received += ((PipelinelessRawDataAction)p.action).GetNumber());
@@ -230,7 +230,7 @@ namespace GartaRel.Tests
             var check = hero.GetComponent<CombatCheck>();
             hero.TalentProxy.Give(Talents.Prefab("meteorcharge"));
             var meteor = hero.GetComponentsInChildren<ParticleSystem>().Single(p => p.name.StartsWith("MeteorCharge"));
-            var ghoul = Combat.Fighter("Ghoul", new Vector2(9f, 0f));
+            var ghoul = TestWorld.Fighter("Ghoul", new Vector2(9f, 0f));
 
             Combat.Weapon(ghoul, 5f, new Vector2(-9f, 0f)).HitHurtbox(hero.Hurtbox);
             PlayerLoop.Run(1f, 0.02f);
@@ -248,8 +248,8 @@ namespace GartaRel.Tests
         [Fact]
         public void EachDamageCalculatorAppliesItsOwnRule()
         {
-            var mage = Combat.Fighter("Mage", Vector2.zero, 500f, ("PhysicalPower", 100f), ("MagicPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 100f));
-            var golem = Combat.Fighter("Golem", new Vector2(9f, 0f), 1000f, ("Armor", 50f), ("MagicArmor", 20f)).GetComponent<Hurtbox>();
+            var mage = TestWorld.Fighter("Mage", Vector2.zero, 500f, ("PhysicalPower", 100f), ("MagicPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 100f));
+            var golem = TestWorld.Fighter("Golem", new Vector2(9f, 0f), 1000f, ("Armor", 50f), ("MagicArmor", 20f)).GetComponent<Hurtbox>();
             var bolt = Combat.Weapon(mage, 10f, new Vector2(-9f, 0f), HitboxElement.Magical);
             float dealt = 0f;
             bolt.OnDamageApplied += (h, hurt, amount) => dealt = amount;
@@ -271,8 +271,8 @@ namespace GartaRel.Tests
         [Fact]
         public void HitCacheAndIntangibilityStopRepeatedHits()
         {
-            var hero = Combat.Fighter("Hero", Vector2.zero);
-            var ghoul = Combat.Fighter("Ghoul", new Vector2(9f, 0f), 100f);
+            var hero = TestWorld.Fighter("Hero", Vector2.zero);
+            var ghoul = TestWorld.Fighter("Ghoul", new Vector2(9f, 0f), 100f);
             var hurtbox = ghoul.GetComponent<Hurtbox>();
             var sword = Combat.Weapon(hero, 10f, new Vector2(-9f, 0f));
             var dagger = Combat.Weapon(hero, 5f, new Vector2(-9f, 0f));
@@ -295,7 +295,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ACancelledDamageActionIsRejected()
         {
-            var hero = Combat.Fighter("Hero", Vector2.zero);
+            var hero = TestWorld.Fighter("Hero", Vector2.zero);
             var knight = TestWorld.TalentFighter("Knight", new Vector2(9f, 0f), 100f);
             var proxy = knight.GetComponent<TOSTalentProxy>();
             var block = Talents.Prefab("block", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnPreExecute, from: ActionPointOfView.Target);

@@ -121,8 +121,8 @@ namespace GartaRel.Tests
         public void AddedTextIsTranslatedByChatOrGoogleAndSaved()
         {
             var errors = TestWorld.Errors();
-            StreamingAssets(Folders());
-            Language("pt-BR", "Português");
+            TestWorld.StreamingAssets(Folders());
+            TestWorld.Language("pt-BR", "Português");
             ES3.Save("Token", new IntlData { token = "sk-test" }, Path.Combine(Path.GetDirectoryName(TestWorld.SettingsFile), "Token.json"), new ES3Settings(ES3.EncryptionType.None));
             using var chat = new OpenAIServer.ChatServer();
             using var google = new GoogleTranslate.TranslateServer();

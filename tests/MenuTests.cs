@@ -142,8 +142,8 @@ namespace GartaRel.Tests
         [Fact]
         public void PickedLanguageSwapsTextsAndFont()
         {
-            StreamingAssets(_root);
-            Language("ja", "Japonês", ("ocean", "海"));
+            TestWorld.StreamingAssets(_root);
+            TestWorld.Language("ja", "Japonês", ("ocean", "海"));
             var errors = TestWorld.Errors();
             var menu = false;
             Scenes.RegisterScene("Main Menu", () => menu = true);
@@ -175,12 +175,14 @@ namespace GartaRel.Tests
         {
             var settings = Base();
             PlayerLoop.Run(0.2f, 0.1f);
+            var texts = new HashSet<string>();
             for (var i = 0; i < Screens.Languages.Length; i++)
             {
                 settings.LanguageSetterOnValueChanged(i);
                 Assert.Equal(SettingsController.Data.language, JALMEFEN.Language.Intl.currentLanguage?.id);
-                Assert.Equal("GartaRel", JALMEFEN.Language.Intl.Get("gartarel1", ""));
+                texts.Add(JALMEFEN.Language.Intl.Get("plaguelands", ""));
             }
+            Assert.Equal(Screens.Languages.Length, texts.Count);   // each read from its own file
         }
 
         // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.

@@ -103,10 +103,8 @@ namespace GartaRel.Tests
         [Fact]
         public void TypedCommandsRunWithinTheirAccessLevel()
         {
-            GameScenes.Register();
-            GameScenes.BuildPersistent();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
-            Run(0.1f);
+            TestWorld.Heroes(quiet: false);
+            Run(0.08f);
             var game = GameManager.Instance;
             var spawner = ScarletSpawner.Instance;
             var fights = new List<BossBattleMessage>();
@@ -493,11 +491,7 @@ namespace GartaRel.Tests
         [Fact]
         public void VendorSellsItsOffersForHunterPoints()
         {
-            GameScenes.Register();
-            GameScenes.BuildPersistent();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
-            PlayerLoop.Step(0.02f);
-            ScarletSpawner.Instance.gameObject.SetActive(false);   // no mobs, no level-ups on the way
+            TestWorld.Heroes();   // no mobs, no level-ups on the way
             Object.FindObjectOfType<Chest>().gameObject.SetActive(false);   // nor the map's chest
             Run(0.5f);
             Vector2 way;

@@ -57,12 +57,40 @@ namespace GartaRel.Tests
             return skill;
         }
 
+        /// <summary>The start's gameplay scene "Heroes" as the menus load it; quiet, its spawner off (no mobs come but those a test brings).</summary>
+        public static void Heroes(bool quiet = true)
+        {
+            GameScenes.Register();
+            GameScenes.BuildPersistent();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
+            PlayerLoop.Step(0.02f);
+            if (quiet) GartaRel.ScarletSpawner.Instance.gameObject.SetActive(false);
+        }
+
         public static float Hp(this Component creature) => creature.GetComponent<AlmeTro.RPG.Health>().Attribute.Current;
 
-        /// <summary>A fighter (Combat.Fighter) that holds talents, as the hero's and the mobs' prefabs do.</summary>
+        // The stats the damage calculators and Health read; 0 unless given.
+        static readonly string[] StatNames = { "PhysicalPower", "MagicPower", "CriticalChance", "CriticalDamage", "Armor", "MagicArmor", "HPRegen", "Spirit" };
+
+        /// <summary>A fighter as the game's prefabs hold one: Stats, a body collider, Hurtbox, Health.</summary>
+        public static AlmeTro.RPG.Health Fighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false); // fields set as the inspector would, before Awake
+            go.transform.position = at;
+            var s = go.AddComponent<JALMEFEN.Stats.Stats>();
+            foreach (var n in StatNames) s.inspectorStats.Add(new JALMEFEN.Stats.FloatStat(n, stats.FirstOrDefault(x => x.stat == n).value));
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<Hurtbox>();
+            go.AddComponent<AlmeTro.RPG.Health>().baseValue = hp;
+            go.SetActive(true);
+            return go.GetComponent<AlmeTro.RPG.Health>();
+        }
+
+        /// <summary>A fighter (Fighter) that holds talents, as the hero's and the mobs' prefabs do.</summary>
         public static AlmeTro.RPG.Health TalentFighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats)
         {
-            var fighter = Combat.Fighter(name, at, hp, stats);
+            var fighter = Fighter(name, at, hp, stats);
             fighter.gameObject.AddComponent<TOSTalentProxy>();
             return fighter;
         }
@@ -73,6 +101,24 @@ namespace GartaRel.Tests
             Menus.Scene<JALMEFEN.Language.IntlInstance>("Intl");
             Menus.Settings();
             Menus.Fonts();
+        }
+
+        /// <summary>A language file next to the game's, as Intl reads them (StreamingAssets/Intl/&lt;id&gt;.json).</summary>
+        public static void Language(string id, string label, params (string key, string text)[] texts)
+        {
+            var language = new JALMEFEN.Language.PXLanguage(id, id, label);
+            foreach (var (key, text) in texts) language.data[key] = new JALMEFEN.Language.LanguagePair(text, false);
+            ES3.Save(id, language, System.IO.Path.Combine(Application.streamingAssetsPath, "Intl", id + ".json"), new ES3Settings(ES3.EncryptionType.None));
+        }
+
+        /// <summary>StreamingAssets copied to a fresh folder, so a test can add a language of its own.</summary>
+        public static void StreamingAssets(string root)
+        {
+            var shipped = System.IO.Path.Combine(Application.streamingAssetsPath, "Intl");
+            Application.streamingAssetsPath = System.IO.Path.Combine(root, "StreamingAssets");
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "Intl"));
+            foreach (var file in System.IO.Directory.GetFiles(shipped))
+                System.IO.File.Copy(file, System.IO.Path.Combine(Application.streamingAssetsPath, "Intl", System.IO.Path.GetFileName(file)));
         }
 
         /// <summary>Settings.json, where the game's SettingsController keeps it (the Documents path, HOME as Menus.Folders sets it).</summary>

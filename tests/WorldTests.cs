@@ -15,16 +15,6 @@ namespace GartaRel.Tests
     {
         static Enemy Spawn(Enemy prefab, float x, float y = 0f) => Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);
 
-        // The start's gameplay scene "Heroes" as the menus load it, its spawner off (no mobs come but those a test brings).
-        static void QuietHeroes()
-        {
-            GameScenes.Register();
-            GameScenes.BuildPersistent();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
-            PlayerLoop.Step(0.02f);
-            ScarletSpawner.Instance.gameObject.SetActive(false);
-        }
-
         // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap, the
         // HUD's dial shows the moon).
         [Fact]
@@ -269,7 +259,7 @@ namespace GartaRel.Tests
         public void WorldEaterArenaTentaclesAndMinionsHurtTheHero()
         {
             var errors = TestWorld.Errors();
-            QuietHeroes();
+            TestWorld.Heroes();
             PlayerLoop.Run(1f, 0.02f);
             var game = AlmeTro.GameManager.Instance;
             var hero = AlmeTro.RPG.Hero.Instance;
@@ -301,7 +291,8 @@ namespace GartaRel.Tests
         }
 
         // J28: a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
-        // goes for the closest enemy and fights it with its weapon (in the damage tally); at the cap the oldest ally dies for the new one.
+        // goes for the closest enemy and fights it with its weapon (the damage tally, the results', counts the hero's weapons
+        // only); at the cap the oldest ally dies for the new one.
         [Fact]
         public void SummonedAllyJoinsFollowsAndFightsUpToTheCap()
         {
@@ -332,7 +323,7 @@ namespace GartaRel.Tests
             Assert.Same(mob.transform, ally.follower.target);
             PlayerLoop.Run(2f, 0.02f);                                          // it comes within reach and its claw strikes
             Assert.True(mob.Health.Attribute.Current < 100f);
-            Assert.True(ScarletTracker.Instance.damageByWeapon["skeletonAlly-claw"] > 0f);
+            Assert.False(ScarletTracker.Instance.damageByWeapon.ContainsKey("skeletonAlly-claw"));
 
             hero.TalentProxy.AddTalent(Summon("raise-skeleton-2"));
             Assert.Single(summons.allies);
@@ -383,7 +374,7 @@ namespace GartaRel.Tests
         public void EveryLoyaltyCallsItsNpcAndTheVampireAndBlacksmithMissionsRun()
         {
             var errors = TestWorld.Errors();
-            QuietHeroes();
+            TestWorld.Heroes();
             PlayerLoop.Run(0.5f, 0.02f);
             var hero = AlmeTro.RPG.Hero.Instance;
             var loyalties = GartaRel.Talents.LoyaltySystem.Instance.Loyalties;

@@ -1,14 +1,11 @@
-// Fights as the game's prefabs hold them: a fighter (Stats, Hurtbox, Health, a body collider) and a weapon hitbox on a
-// child with a trigger collider and a kinematic body; the hit effects a weapon's hitbox carries (knockback, slash,
-// impact through the scene's FXQueue), the hurt feedbacks of a creature (flash, the hero's freeze) and the hero's
-// CombatCheck.
-using System.Linq;
+// Fights as the game's prefabs hold them: a fighter's weapon hitbox on a child with a trigger collider and a kinematic
+// body; the hit effects a weapon's hitbox carries (knockback, slash, impact through the scene's FXQueue), the hurt
+// feedbacks of a creature (flash, the hero's freeze) and the hero's CombatCheck.
 using AlmeTro.Feedbacks;
 using AlmeTro.FX;
 using AlmeTro.RPG;
 using Dravirel.Helpers;
 using JALMEFEN.HitboxSystem;
-using JALMEFEN.Stats;
 using AlmeTro;
 using MoreMountains.Feedbacks;
 using UnityEngine;
@@ -17,23 +14,6 @@ namespace GartaRel.Example
 {
     public static class Combat
     {
-        // The stats the damage calculators and Health read; 0 unless given.
-        static readonly string[] StatNames = { "PhysicalPower", "MagicPower", "CriticalChance", "CriticalDamage", "Armor", "MagicArmor", "HPRegen", "Spirit" };
-
-        public static Health Fighter(string name, Vector2 at, float hp = 500f, params (string stat, float value)[] stats)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false); // fields set as the inspector would, before Awake
-            go.transform.position = at;
-            var s = go.AddComponent<Stats>();
-            foreach (var n in StatNames) s.inspectorStats.Add(new FloatStat(n, stats.FirstOrDefault(x => x.stat == n).value));
-            go.AddComponent<BoxCollider2D>();
-            go.AddComponent<Hurtbox>();
-            go.AddComponent<Health>().baseValue = hp;
-            go.SetActive(true);
-            return go.GetComponent<Health>();
-        }
-
         public static Hitbox Weapon(Health owner, float damage, Vector2 offset, HitboxElement element = HitboxElement.Physical)
         {
             var go = new GameObject(owner.name + "Weapon");

@@ -257,7 +257,7 @@ namespace GartaRel.Example
             var corrupted = slots.Count(w => ((UnityEngine.UI.Image)World.Get(w, "bg")).sprite == (Sprite)World.Get(w, "corruptedBg"));
             var ultimate = (UnityEngine.UI.Image)World.Get(Object.FindObjectOfType<UltimateUIController>(), "progressBar");
             var combat = Hero.Instance.GetComponent<CombatCheck>();
-            var bleeding = Object.FindObjectOfType<GartaRel.Masteries.Bleeding>();   // the mastery of the dagger's blacksmith hits
+            var bleeding = Object.FindObjectOfType<GartaRel.Masteries.Bleeding>();   // the mastery of the Smith weapons' hits (the axe's)
             var panel = ((List<MasteryUISet>)World.Get(Object.FindObjectOfType<MasteryUIController>(), "loyaltyList"))
                 .Where(l => l.masteryViewer != null).Select(l => $"{l.type} ({LoyaltySystem.Instance.Loyalties.First(m => m.type == l.type).Mastery.defaultName})").DefaultIfEmpty("empty");
             var shell = Hero.Instance.Health.Shell;   // the HP bar's shell bar

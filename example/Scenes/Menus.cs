@@ -100,23 +100,6 @@ namespace GartaRel.Example
             }
         });
 
-        // A language file next to the game's, as Intl reads them (StreamingAssets/Intl/<id>.json).
-        public static void Language(string id, string label, params (string key, string text)[] texts)
-        {
-            var language = new PXLanguage(id, id, label);
-            foreach (var (key, text) in texts) language.data[key] = new LanguagePair(text, false);
-            ES3.Save(id, language, Path.Combine(Application.streamingAssetsPath, "Intl", id + ".json"), new ES3Settings(ES3.EncryptionType.None));
-        }
-
-        // StreamingAssets copied to a fresh folder, so a test can add a language of its own.
-        public static void StreamingAssets(string root)
-        {
-            var shipped = Path.Combine(Application.streamingAssetsPath, "Intl");
-            Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
-            Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "Intl"));
-            foreach (var file in Directory.GetFiles(shipped))
-                File.Copy(file, Path.Combine(Application.streamingAssetsPath, "Intl", Path.GetFileName(file)));
-        }
 
         public static TMP_FontAsset Font(string name)
         {

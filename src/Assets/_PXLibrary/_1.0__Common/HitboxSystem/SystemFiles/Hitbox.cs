@@ -273,7 +273,7 @@ namespace JALMEFEN.HitboxSystem
 
         public virtual void DamageWasApplied(Hurtbox hurtbox, float amount)
         {
-            if (Owner.GetComponent<Hero>() != null || Owner.GetComponent<Ally>() != null)
+            if (Owner.GetComponent<Hero>() != null)
             {
                 ScarletTracker.Instance.TrackDamage(alias, amount);
             }
