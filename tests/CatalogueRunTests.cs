@@ -67,6 +67,7 @@ namespace GartaRel.Tests
 
             Assert.Equal(new[] { 4, 0 }, proxy.talents.Where(t => t.id == "dagger").Select(t => t.talentLevel));
             Assert.Equal(1, ScarletLevel.Instance.points);
+            RunScene.BuildChestUi().Init(new List<Talent> { TalentCatalogue.Get("dagger") });   // a chest's card shows it too
             TestWorld.None(errors);
         }
 

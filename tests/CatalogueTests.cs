@@ -116,9 +116,31 @@ namespace GartaRel.Tests
             var pages = Held("bible").GetComponentInChildren<SkillNonRegular>().cooldownTimerHandler;
             Assert.Equal(2f, pages.RemainTime / pages.Countdown, 2);
             Assert.True(flawed);
+            Assert.Equal(13f, Stat("MagicPower"));   // insight's level-2 value, 3
             Type("AddTalent stormaxe", "AddTalent epiphany");
             Assert.False(HeroProxy.HasTalent("axe") || HeroProxy.HasTalent("firestaff"));
             Assert.Equal(3, ScarletLevel.Instance.current);
+        }
+
+        // Each talent of the catalogue, given and levelled (UpTalent) to the top the offers take it to (4, an ability 19),
+        // acts at its level without an error: it holds a value for each level. Not smite (its sensor errs at any level on
+        // an empty target list) nor bloodtoll (the hero's life, which would end the run).
+        [Fact]
+        public void EveryTalentOfTheCatalogueLevelsUpWithoutAnError()
+        {
+            var errors = TestWorld.Errors();
+            Play("AddKit arsenal");
+            foreach (var id in TalentCatalogue.All.Keys.Except(new[] { "smite", "bloodtoll" }))
+            {
+                Type("AddTalent " + id);
+                var held = HeroProxy.talents.Find(t => t != null && t.id == id);   // the copy UpTalent levels
+                while (held.talentLevel < (held.talentType == TalvoNo.TalentType.Ability ? 19 : 4)) Type("UpTalent " + id);
+            }
+
+            Run(10f, () => { if (JALMEFEN.UI.UIManager.Instance.current?.ID == "levelUp") GameScenes.TakeFirstOffer(System.IO.TextWriter.Null); });   // epiphany's, taken as the start does
+
+            Assert.False(Hero.Instance.Health.isDead);
+            TestWorld.None(errors);
         }
 
         // J18: three dark servants become the anomaly; the banner gives each ally its mending; the fraud book takes the

@@ -37,8 +37,10 @@ namespace GartaRel.Tests
             var smoulder = hero.Give(Prefab("smoulder"));
 
             hero.Give(Prefab("kindling"));
+            hero.Give(Prefab("smoulder"));   // a new stack refreshes the held one: its clock runs the longer time
 
-            Assert.Equal(7f, smoulder.time);
+            Assert.Equal(18f, smoulder.time);
+            Assert.Equal(18f, smoulder.buffClock.RemainTime, 2);
         }
 
         [Fact]
@@ -48,11 +50,13 @@ namespace GartaRel.Tests
             var fervor = hero.Give(Prefab("fervor"));
 
             hero.Give(Prefab("focus"));
-            Assert.Equal(6f, fervor.time);
+            Assert.Equal(17f, fervor.time);
+            hero.Give(Prefab("fervor"));   // refreshed while focus holds: its clock runs 17 s
 
             PlayerLoop.Run(1.5f, 0.1f);
             Assert.False(hero.HasTalent("focus"));
-            Assert.Equal(4f, fervor.time);
+            Assert.Equal(15f, fervor.time);
+            Assert.Equal(15.5f, fervor.buffClock.RemainTime, 1);
         }
 
         [Fact]
@@ -180,6 +184,7 @@ namespace GartaRel.Tests
         public void GodTouchCallsForItsBlessingWhileAFoeIsInSightButNotOnCooldown()
         {
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
+            var power = hero.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("PhysicalPower");
             hero.Give(Prefab("godtouch"));
             WorldTalents.GodTouch();
             var foe = WorldTalents.Foe(2f);
@@ -188,6 +193,7 @@ namespace GartaRel.Tests
 
             PlayerLoop.Run(0.3f, 0.1f);
             Assert.True(calls > 0);
+            Assert.Equal(10f, power.Current - power.Base);   // its blessing, one copy: +10 Physical Power
 
             MessageDispatcher.SendMessage("godtouchsave");
             PlayerLoop.Step(0.1f);

@@ -278,11 +278,13 @@ namespace GartaRel.Example
                 .Select(i => Menus.Scene<GartaRel.Talents.LevelTalentViewer>("Card" + i, v =>
                 {
                     v.gameObject.AddComponent<RectTransform>();
-                    // a weapon level sprite for each level the card reads: 0 (new) to 5 (the upgrade of a held level-4 copy)
-                    World.Set(v, "levels", Enumerable.Range(0, 6).Select(_ => Sprite.Create(null, default, default)).ToList());
+                    WeaponLevels(v);
                     Wire(v);
                 }, ui.transform)).ToList();
         });
+
+        // a weapon level sprite for each level an offer's card reads: 0 (new) to 5 (the upgrade of a held level-4 copy)
+        static void WeaponLevels(Component card) => World.Set(card, "levels", Enumerable.Range(0, 6).Select(_ => Sprite.Create(null, default, default)).ToList());
 
         /// <summary>The results screen (UIManager id "results", Menus.Results) and the mission list it counts.</summary>
         public static GartaRel.Results.ResultsUIController BuildResultsUi()
@@ -298,7 +300,7 @@ namespace GartaRel.Example
             {
                 Wire(ui);
                 ui.burningMaterial = new Material((Shader)null);
-                ui.drops = Enumerable.Range(0, 5).Select(i => Menus.Scene<GartaRel.Talents.ChestDropViewer>("Drop" + i, v => Wire(v), ui.transform)).ToList();
+                ui.drops = Enumerable.Range(0, 5).Select(i => Menus.Scene<GartaRel.Talents.ChestDropViewer>("Drop" + i, v => { WeaponLevels(v); Wire(v); }, ui.transform)).ToList();
             });
         }
 

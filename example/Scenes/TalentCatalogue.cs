@@ -100,11 +100,7 @@ namespace GartaRel.Example
                          ("venom", Grade.Grade1, TalentSubtype.Elementalist), ("bloodshield", Grade.Grade2, TalentSubtype.Elementalist),
                          ("aegis", Grade.Grade1, TalentSubtype.Priest), ("thickskin", Grade.Grade2, TalentSubtype.Priest),
                          ("raiseskeleton", Grade.Grade1, TalentSubtype.Necromancer), ("feast", Grade.Grade2, TalentSubtype.Necromancer) })
-            {
                 (Get(id).talentGrade, Get(id).talentSubType) = (grade, family);
-                var scaling = Get(id).scaling;   // the offers level a family up to 4: a value per level, from its first
-                if (scaling.Count < 5) Get(id).scaling = Enumerable.Range(1, 5).Select(level => scaling[0] * level).ToList();
-            }
             foreach (var loyalty in Loyalties.Select(Get))   // a loyalty levels up to 99: its value by a curve from its first
             {
                 var first = loyalty.scaling[0];
@@ -124,6 +120,9 @@ namespace GartaRel.Example
         {
             var talent = Talents.Prefab(id, trigger, type, hook, from);
             if (scaling.Length > 0) talent.scaling = scaling.ToList();
+            // a value for each level the offers and UpTalent take it to (4, an ability 19): a short scaling goes on by its last step (one value: by itself)
+            while (talent.scaling.Count < (type == TalentType.Ability ? 20 : 5))
+                talent.scaling.Add(talent.scaling[^1] * 2 - (talent.scaling.Count > 1 ? talent.scaling[^2] : 0));
             _talents.Add(id, talent);
             return talent;
         }
@@ -136,10 +135,10 @@ namespace GartaRel.Example
             return talent;
         }
 
-        static Talent Timed(string id, float time, bool limit = true)
+        static Talent Timed(string id, float time)
         {
             var talent = Add(id);
-            (talent.enableTimeLimit, talent.time) = (limit, time);
+            (talent.enableTimeLimit, talent.time) = (true, time);
             return talent;
         }
 
@@ -313,7 +312,7 @@ namespace GartaRel.Example
             Add("elfracial", type: TalentType.Racial, scaling: 5).AddAction<ElfRacialAction>(a => a.minutes = 1);
             Add("humanracial", TriggerType.OnTakeDamage, TalentType.Racial, from: ActionPointOfView.Target, scaling: 5).AddAction<HumanRacialAction>();
             Add("familiarblessing", scaling: 20).AddAction<FamiliarBlessingAction>(a => { a.time = 5f; a.secondsWithEffect = 7f; a.Stat = ExistingStats.MoveSpeed; a.type = AttributeType.FlatPercentage; });
-            Add("familyties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 10).AddAction<FamilyTiesAction>();
+            Add("familyties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: new[] { 10, 9, 8, 7, 6 }).AddAction<FamilyTiesAction>();
             Add("staticfury", TriggerType.OnHit, scaling: 5).AddAction<StaticFuryAction>();
             Add("fraudsinpage").AddAction<FraudSinPage>(a => a.value = 10f);
             var scent = Add("bloodscent", TriggerType.OnHit);   // the foe hit poisoned, max HP for each poisoned foe near
@@ -333,9 +332,9 @@ namespace GartaRel.Example
             var scholar = Add("scholar", scaling: new[] { 20, 50 });
             scholar.talentLevel = 1;
             scholar.AddAction<ExpModifierAction>(a => { a.canScale = true; a.xpModifierType = XpModifierType.Rate; a.type = AttributeType.Percentage; });
-            Timed("smoulder", 4f, limit: false);
+            Timed("smoulder", 15f);
             Add("kindling").AddAction<RefreshEffectAction>(a => { a.talentId = "smoulder"; a.refreshType = RefreshType.Add; a.value = 3f; });
-            var fervor = Timed("fervor", 4f, limit: false);
+            var fervor = Timed("fervor", 15f);
             Timed("focus", 1f).AddAction<TalentDurationModifierAction>(a => { a.getTalentFromProxy = true; a.talentID = "fervor"; a.talentObj = fervor.gameObject; a.newDuration = 2f; });
             var wand = Add("wand", TriggerType.OnHit, TalentType.Weapon);
             wand.AddAction<EchoAction>(a => a.eventName = "wandproc");
@@ -351,8 +350,8 @@ namespace GartaRel.Example
             tithe.AddAction<TriggerLimitCurseModifierAction>();
             Add("goldbag", type: TalentType.Artifact).AddAction<LootGoldAction>(a => { a.isGold = true; a.changeValue = 50f; });
 
-            var insight = Add("insight", type: TalentType.Ability, scaling: Enumerable.Range(1, 20).ToArray());
-            insight.talentGrade = Grade.Grade1;
+            var insight = Add("insight", TriggerType.OnInterval, TalentType.Ability, scaling: 1);
+            (insight.talentGrade, insight.interval) = (Grade.Grade1, 1f);   // it acts once held (its copies counted) and again at its new levels
             insight.AddAction<StackToStatModifierAction>(a => { a.canScale = true; a.targetStat = ExistingStats.MagicPower; a.type = AttributeType.Flat; });
             Add("training").AddAction<AbilityUpgradeAction>(a => { a.levelCount = 2; a.talentGrade = Grade.Grade1; });
             Add("greedbook").AddAction<GreedBookAction>();
@@ -399,7 +398,7 @@ namespace GartaRel.Example
             Add("rallybanner", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish).AddAction<GiftAllChildren>(a => World.Set(a, "gift", mend.gameObject));
             var frostward = Timed("frostward", 2f);
             frostward.showAsBuff = true;
-            var glacial = Add("glacialreckoning", TriggerType.OnInterval, scaling: 10);
+            var glacial = Add("glacialreckoning", TriggerType.OnInterval, scaling: new[] { 10, 9, 8, 7, 6 });
             glacial.interval = 3f;
             glacial.AddAction<GlacialReckoning>(a => { a.talentObj = frostward.gameObject; a.newDuration = 1f; });
             glacial.AddAction<GiftEffectAction>(a => a.talent = frostward.gameObject);
@@ -451,9 +450,9 @@ namespace GartaRel.Example
             soul.showAsBuff = true;
             soul.AddAction<StackToStatModifierAction>(a => { a.value = 5f; a.targetStat = ExistingStats.MagicPower; a.type = AttributeType.Flat; });
             var touched = Timed("godtouchgift", 2f);
-            touched.showAsBuff = true;
+            (touched.showAsBuff, touched.trigger, touched.interval) = (true, TriggerType.OnInterval, 0.5f);   // it acts once held: its copies counted
             touched.AddAction<StackToStatModifierAction>(a => { a.value = 10f; a.targetStat = ExistingStats.PhysicalPower; a.type = AttributeType.Flat; });
-            var touch = Add("godtouch", TriggerType.OnEcho, scaling: 3);   // its level's value: God Touch's cooldown
+            var touch = Add("godtouch", TriggerType.OnEcho, scaling: new[] { 3, 3, 2, 2, 1 });   // its level's value: God Touch's cooldown, shorter by level
             touch.echo = "godtouchtrigger";
             touch.AddAction<GiftEffectAction>(a => a.talent = touched.gameObject);
             touch.AddAction<EchoAction>(a => a.eventName = "godtouchsave");
@@ -492,7 +491,7 @@ namespace GartaRel.Example
         static Talent Caster(string id, Skill skill, System.Action<SkillNonRegular> cast, TriggerType trigger = TriggerType.None)
         {
             GameScenes.Keyed(skill);
-            var talent = Skills.Weapon(id, skill, cast, new NonRegularSkill { damage = skill.damage, skillData = skill.data });
+            var talent = Skills.Weapon(id, skill, cast, Enumerable.Range(0, 5).Select(_ => new NonRegularSkill { damage = skill.damage, skillData = skill.data }).ToArray());   // a level each, 0 to 4
             (talent.talentType, talent.trigger) = (TalentType.Effect, trigger);
             _talents.Add(id, talent);
             return talent;
