@@ -25,10 +25,8 @@ namespace GartaRel.Tests
 
         static void Play(params string[] typed)
         {
-            GameScenes.Register();
-            GameScenes.BuildPersistent();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Heroes");
-            PlayerLoop.Run(0.1f, 0.02f);
+            TestWorld.Heroes(quiet: false);
+            PlayerLoop.Run(0.08f, 0.02f);
             Hero.Instance.GetComponent<ScarletGathering>().enabled = false;
             Type(typed.Prepend("Immortal").ToArray());
         }

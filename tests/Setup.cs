@@ -67,6 +67,15 @@ namespace GartaRel.Tests
             if (quiet) GartaRel.ScarletSpawner.Instance.gameObject.SetActive(false);
         }
 
+        /// <summary>A foe's body: a collider on "Enemy" at a point.</summary>
+        public static GameObject Foe(Vector2 at)
+        {
+            var foe = new GameObject("Foe") { layer = LayerMask.NameToLayer("Enemy") };
+            foe.transform.position = at;
+            foe.AddComponent<CircleCollider2D>();
+            return foe;
+        }
+
         public static float Hp(this Component creature) => creature.GetComponent<AlmeTro.RPG.Health>().Attribute.Current;
 
         // The stats the damage calculators and Health read; 0 unless given.

@@ -13,7 +13,7 @@ namespace GartaRel.Tests
     // J17 progression talent actions, J18 summon, skill and effect talent actions, J19 talent helpers in the world.
     public class WorldTalentTests : WorldTest
     {
-        static readonly Vector2 Away = new Vector2(-20f, 0f); // the hero, out of the glyphs' sight lines
+        static readonly Vector2 Away = new Vector2(-20f, 0f); // where the hero stands, away from what a test builds at the origin
         static T Scene<T>() where T : Component => GartaRel.Example.World.Scene<T>(typeof(T).Name);
 
         static Talent Prefab(string id) => TalentCatalogue.Get(id);
@@ -186,8 +186,8 @@ namespace GartaRel.Tests
             var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
             var power = hero.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("PhysicalPower");
             hero.Give(Prefab("godtouch"));
-            WorldTalents.GodTouch();
-            var foe = WorldTalents.Foe(2f);
+            WorldTalents.GodTouch(hero.gameObject);
+            var foe = TestWorld.Foe(Away + new Vector2(2f, 0f));   // in its sight line
             int calls = 0;
             MessageDispatcher.AddListener("godtouchtrigger", m => calls++);
 
@@ -216,8 +216,8 @@ namespace GartaRel.Tests
         {
             var hero = GartaRel.Example.World.Hero(Away);
             hero.TalentProxy.Give(Prefab("holyencouragement"));
-            WorldTalents.ConsecrationGlyph();
-            var foe = WorldTalents.Foe(2f);
+            WorldTalents.ConsecrationGlyph(hero.gameObject);
+            var foe = TestWorld.Foe(Away + new Vector2(2f, 0f));
             var power = hero.Stats.GetFloatStat("PhysicalPower");
 
             PlayerLoop.Run(0.8f, 0.1f);

@@ -3,7 +3,7 @@
 // caster, the holder of the sensors the talents copy), in the gameplay scene (InScene: the proximity sensor they copy,
 // the exorcism glyph, the Jinn's scale, the outburst, the elemental rising's duration), and the prefabs the catalogue's
 // talents spawn or cast (the Jinn's bolt, the dual guns' hold effects, the pertinent star, the searing ring, the lunar
-// moon). Built alone (no holder), the sight lines look for colliders on the default layer.
+// moon).
 using AlmeTro.RPG;
 using Dravirel.Helpers;
 using JALMEFEN.HitboxSystem;
@@ -27,25 +27,20 @@ namespace GartaRel.Example
             return ray;
         }
 
-        // A part of the hero prefab (an asset: no lifecycle), else a scene object of its own.
-        static GameObject Part(GameObject hero, string name) => hero == null ? new GameObject(name) : RunScene.Child(hero, name);
-
-        static int Foes(GameObject hero) => hero == null ? 1 : LayerMask.GetMask("Enemy");
-
         /// <summary>God Touch: while the hero holds "godtouch" and a foe is in its ray it calls for its blessing
         /// ("godtouchtrigger"), unless on cooldown ("godtouchsave"); with no foe in sight the blessing goes.</summary>
-        public static GodTouch GodTouch(GameObject hero = null)
+        public static GodTouch GodTouch(GameObject hero)
         {
-            var touch = Part(hero, "GodTouch");
-            Ray(touch, 8f, Foes(hero));
+            var touch = RunScene.Child(hero, "GodTouch");   // a part of the hero prefab
+            Ray(touch, 8f, LayerMask.GetMask("Enemy"));
             return touch.AddComponent<GodTouch>();
         }
 
         /// <summary>The consecration glyph: while foes stand in its ray the holy encouragement empowers the hero.</summary>
-        public static ConsecrationGlyphHandler ConsecrationGlyph(GameObject hero = null)
+        public static ConsecrationGlyphHandler ConsecrationGlyph(GameObject hero)
         {
-            var glyph = Part(hero, "Consecration");
-            Ray(glyph, 8f, Foes(hero));
+            var glyph = RunScene.Child(hero, "Consecration");
+            Ray(glyph, 8f, LayerMask.GetMask("Enemy"));
             return glyph.AddComponent<ConsecrationGlyphHandler>();
         }
 
@@ -135,15 +130,6 @@ namespace GartaRel.Example
             moon.AddComponent<LunarShield>();
             moon.AddComponent<LunarEmbraceHealing>();
             return moon;
-        }
-
-        /// <summary>A foe's body (a collider) at x on the ground line.</summary>
-        public static GameObject Foe(float x)
-        {
-            var foe = new GameObject("Foe");
-            foe.transform.position = new Vector3(x, 0f, 0f);
-            foe.AddComponent<CircleCollider2D>();
-            return foe;
         }
     }
 }
