@@ -1,8 +1,8 @@
 // What a run of the start meets of the world, for its log: the spawner's mobs and the AI of each kind at work, the
 // events and their corruption gates, the chunks streamed and the vendor, day and night, the loyalty missions, the
-// allies (and what their hits take from the foes) and the familiar, the World Eater's minions that fall, the minimap's
-// spots, the off-screen pointers and the parallax. It only reads the scene; each change is printed once, in the log's
-// style.
+// allies (and what their hits take from the foes) and the familiar, the first laser beams, the World Eater's minions
+// that fall, the minimap's spots, the off-screen pointers and the parallax. It only reads the scene; each change is
+// printed once, in the log's style.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,7 +27,7 @@ namespace GartaRel.Example
         float _arena, _scan, _alliesAt;
         string _fights;
         readonly Dictionary<GartaRel.Ally, float> _hits = new Dictionary<GartaRel.Ally, float>();   // what each ally's hits took from the foes
-        int _allies, _missions, _curses, _minions;
+        int _allies, _missions, _curses, _minions, _beams;
         readonly List<string> _heroParts;
         List<string> _effects = new List<string>();
 
@@ -116,6 +116,12 @@ namespace GartaRel.Example
             const string leaves = "parallax: leaves drift around the hero";
             if (!_seen.Contains(leaves) && Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("Leaf"))) Once(leaves);
             if (AlmeTro.GameManager.Instance.worldEaterLoopMusic.isPlaying) Once("the World Eater's loop music plays");
+            foreach (var beam in Object.FindObjectsOfType<JALMEFEN.Skills.Laser>().Where(b => _beams < 3 && _seen.Add(b.GetInstanceID().ToString())))   // the first laser beams
+            {
+                var (line, ray) = (beam.GetComponent<LineRenderer>(), beam.GetComponent<SensorToolkit.RaySensor2D>());
+                Line($"{Plain(beam)} beam {++_beams}: {Vector3.Distance(line.GetPosition(0), line.GetPosition(1)):0.0} u from the hero to " +
+                     $"{(ray.ObstructedBy != null ? Plain(ray.ObstructedBy) : "nothing")}; beams alive {Object.FindObjectsOfType<JALMEFEN.Skills.Laser>().Length}");
+            }
             foreach (var minion in Object.FindObjectsOfType<WorldEaterMinion>().Where(m => _seen.Add(m.GetInstanceID().ToString())))
                 minion.GetComponent<AlmeTro.RPG.Health>().OnDeath += () => Line($"a World Eater's minion falls ({++_minions} so far)");
             if (VoraxHealthBar.Instance != null && ((GameObject)World.Get(VoraxHealthBar.Instance, "obj")).activeSelf)
