@@ -34,8 +34,8 @@ namespace GartaRel.Tests
     using TalvoNo;
     using Object = UnityEngine.Object;
 
-    /// <summary>What the tests do and read beside the scenes' builders: give, hit, equip; the living clones, the messages
-    /// heard and the errors logged.</summary>
+    /// <summary>What the tests do and read beside the scenes' builders: the start's gameplay scene, fighters, foes and
+    /// language files of their own; give, hit, equip; the living clones, the messages heard and the errors logged.</summary>
     public static class TestWorld
     {
         /// <summary>Gives the talent to the owner the way the game does (TalentProxy.AddTalent) and returns the held copy.</summary>

@@ -2,8 +2,9 @@
 // the map, look at its drops and take them (Interact); walk to the smuggler, open its screen (Interact), read its two
 // deals, try the first (Selection One) and leave (Back); walk to the vendor, open its shop (Interact), try an offer
 // dearer than his hunter points and buy one within them; walk to each mission NPC that comes and do what its mission
-// asks; a shop he did not come for, he leaves. He dashes now and then and casts the ultimate when its meter is full; in the World Eater's fight he stays in
-// its arena and fights what comes there. Report() reads the HUD, the hero's combat state and the masteries.
+// asks; a shop he did not come for, he leaves. He dashes now and then and casts the ultimate when its meter is full; in
+// the World Eater's fight he stays in its arena and fights what comes there. Report() reads the HUD, the hero's combat
+// state and the masteries.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

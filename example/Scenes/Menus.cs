@@ -100,7 +100,6 @@ namespace GartaRel.Example
             }
         });
 
-
         public static TMP_FontAsset Font(string name)
         {
             var font = ScriptableObject.CreateInstance<TMP_FontAsset>();
