@@ -110,11 +110,11 @@ namespace GartaRel.Example
                 }
             }
 
-            if (Time.time - start < seconds && !Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results")   // the frames ran out, not the game time
-                log.WriteLine($"[run] {Time.time:0.0} s: the frames ran out while the game stood still ({UIManager.Instance.current?.ID ?? "no"} screen open): " +
-                              $"{Time.time - start:0.0} of the run's {seconds:0} s of game time");
             if (!Hero.Instance.Health.isDead && UIManager.Instance.current?.ID != "results")
             {
+                if (Time.time - start < seconds)   // the frames ran out, not the game time
+                    log.WriteLine($"[run] {Time.time:0.0} s: the frames ran out while the game stood still ({UIManager.Instance.current?.ID ?? "no"} screen open): " +
+                                  $"{Time.time - start:0.0} of the run's {seconds:0} s of game time");
                 log.WriteLine($"[run] {Time.time:0.0} s: the player pauses and ends the run");
                 GameScenes.EndRun();
             }

@@ -116,11 +116,12 @@ namespace GartaRel.Example
             const string leaves = "parallax: leaves drift around the hero";
             if (!_seen.Contains(leaves) && Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("Leaf"))) Once(leaves);
             if (AlmeTro.GameManager.Instance.worldEaterLoopMusic.isPlaying) Once("the World Eater's loop music plays");
-            foreach (var beam in Object.FindObjectsOfType<JALMEFEN.Skills.Laser>().Where(b => _beams < 3 && _seen.Add(b.GetInstanceID().ToString())))   // the first laser beams
+            var beams = Object.FindObjectsOfType<JALMEFEN.Skills.Laser>();
+            foreach (var beam in beams.Where(b => _beams < 3 && _seen.Add(b.GetInstanceID().ToString())))   // the first laser beams
             {
                 var (line, ray) = (beam.GetComponent<LineRenderer>(), beam.GetComponent<SensorToolkit.RaySensor2D>());
                 Line($"{Plain(beam)} beam {++_beams}: {Vector3.Distance(line.GetPosition(0), line.GetPosition(1)):0.0} u from the hero to " +
-                     $"{(ray.ObstructedBy != null ? Plain(ray.ObstructedBy) : "nothing")}; beams alive {Object.FindObjectsOfType<JALMEFEN.Skills.Laser>().Length}");
+                     $"{(ray.ObstructedBy != null ? Plain(ray.ObstructedBy) : "nothing")}; beams alive {beams.Length}");
             }
             foreach (var minion in Object.FindObjectsOfType<WorldEaterMinion>().Where(m => _seen.Add(m.GetInstanceID().ToString())))
                 minion.GetComponent<AlmeTro.RPG.Health>().OnDeath += () => Line($"a World Eater's minion falls ({++_minions} so far)");

@@ -51,13 +51,14 @@ namespace GartaRel.Example
         static string Open => UIManager.Instance.current?.ID;
         static bool Busy => UIManager.Instance.UIIsActive;   // a screen is open (`current` may be the menus' gone loading screen)
         static bool Shopping => Open == "levelUp" && LevelUPUIController.Instance.VendorMode;
+        bool WantsShop => _step > 6 && !(_refused && _bought) && Time.time >= _vendorAt;   // after the smuggler, until he has tried and bought
 
         public void Step(float dt)
         {
             _since += dt;
             Moves(dt);
             var hero = Hero.Instance.transform.position;
-            if (Shopping && (_step <= 6 || _refused && _bought || Time.time < _vendorAt))   // an Interact meant for another thing opened the vendor's shop
+            if (Shopping && !WantsShop)   // an Interact meant for another thing opened the vendor's shop
             {
                 Menus.Tap(Keys.UI.Back);
                 _log.WriteLine($"[run] {Time.time:0.0} s: leaves the vendor's shop, which he did not come for");
@@ -151,7 +152,7 @@ namespace GartaRel.Example
         /// (refused) and buys one within them, coming back every 20 s until both happened.</summary>
         void Vendor()
         {
-            if (_refused && _bought || Time.time < _vendorAt) return;
+            if (!WantsShop) return;
             var shop = LevelUPUIController.Instance;
             if (!Shopping)
             {
