@@ -3,7 +3,8 @@
 //   language=<id>  on the first start, the language picked (English else; one the menu lacks is refused); then Play
 //                  on the font menu
 //   options        the main menu's Settings: the resolution's +, Apply, Back
-//   hero=<Name>    the hero clicked on the character menu (Ninn else); a hero locked in the demo build is refused
+//   hero=<Name>    the hero clicked on the character menu (Ninn else); a hero locked in the demo build or not on the
+//                  menu is refused
 //   powerup talents runes exchange familiars encyclopedia
 //                  UI Next / Previous along the tab bar to that screen, then a buy or a pick there (and its tooltips)
 //   maps           the map menu's locked map selected (its tooltip)
@@ -92,10 +93,12 @@ namespace GartaRel.Example
         public void Hero()
         {
             var name = Value("hero", "Ninn");
-            var viewer = Get<System.Collections.Generic.List<HeroViewer>>(GameScenes.Characters, "heroViewers").Single(v => v.hero.ToString() == name);
-            Menus.Click(viewer.button);
+            var viewers = Get<System.Collections.Generic.List<HeroViewer>>(GameScenes.Characters, "heroViewers");
+            var viewer = viewers.FirstOrDefault(v => v.hero.ToString() == name);
+            if (viewer != null) Menus.Click(viewer.button);
             var hero = GartaRel.UI.Controllers.CharSelectionUIController.CurrentHero;
-            _log.WriteLine($"[menu] {Ui.current?.ID}: clicks {name}: " + (hero == viewer.hero ? "picked" : $"refused ({(viewer.demoLock.activeSelf ? "locked in the demo build" : "locked")}), the hero stays {hero}"));
+            _log.WriteLine($"[menu] {Ui.current?.ID}: " + (viewer == null ? $"{name} refused (not on the menu: {string.Join(" ", viewers.Select(v => v.hero))}), the hero stays {hero}"
+                : $"clicks {name}: " + (hero == viewer.hero ? "picked" : $"refused ({(viewer.demoLock.activeSelf ? "locked in the demo build" : "locked")}), the hero stays {hero}")));
         }
 
         /// <summary>Each shop or screen named, reached along the tab bar.</summary>

@@ -12,8 +12,8 @@ namespace GartaRel.Tests
 
     // J01: the game from its start, as the example runs it: the menus load the run, the hero fights the spawned
     // enemies, takes XP and level-ups, a typed line runs as a console command, the run ends in the results and the save.
-    // J48, J49: the next start over the same folders finds the settings applied and the profile's gold, spends it in the
-    // shops, and its run has the perk bought.
+    // J48, J49, J39: the next start over the same folders finds the settings applied and the profile's gold, spends it in
+    // the shops, refuses a hero the menu doesn't hold, and its run has the perk bought.
     public class StartTests : WorldTest
     {
         [Fact]
@@ -38,12 +38,13 @@ namespace GartaRel.Tests
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();
-            Program.Play(5f, new ConcurrentQueue<string>(), log, folder, "tour");
+            Program.Play(5f, new ConcurrentQueue<string>(), log, folder, "tour", "hero=Nobody");
             text = log.ToString();
+            Assert.Contains("Nobody refused (not on the menu: Vylat Ninn", text);
             Assert.Contains("settings: screen 1600 x 900", text);
             foreach (var bought in new[] { "[powerup] HP perk for 10 gold: bought", "[talents] fury (tier 1) level 0 -> 1 for 10 gold", "[familiars] picks wisp" })
                 Assert.Contains(bought, text);
-            Assert.Contains("Ninn(Clone) spawned with 110 HP", text);
+            Assert.Contains("Vylat(Clone) spawned with 110 HP", text);
         }
 
         // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
@@ -84,6 +85,18 @@ namespace GartaRel.Tests
             var text = log.ToString();
             Assert.Contains("leaves the vendor's shop, which he did not come for", text);
             Assert.Matches(@"\[results\] Time 00:4\d", text);
+        }
+
+        // J45: a level-up that opens while the smuggler's deal is bought: the coin spent tells the deal bought, and the
+        // player leaves the level-up to the offers, not to Back.
+        [Fact]
+        public void TheSmugglersDealBoughtAsALevelUpOpensIsTold()
+        {
+            var typed = new ConcurrentQueue<string>(new[] { "Immortal" });
+            var log = new Cue("the smuggler offers", () => { ScarletSave.Instance.shiningCoin = 1; typed.Enqueue("AddXP 100"); });   // the coin a profile would hold
+            Program.Play(12f, typed, log, Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")));
+            var text = log.ToString();
+            Assert.Contains("buys the first deal; Armor 5", text);
         }
 
         /// <summary>The log, which types a line on the console once it has printed `cue`, as the player reads and types.</summary>

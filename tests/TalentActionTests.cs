@@ -314,14 +314,14 @@ namespace GartaRel.Tests
             weak.GetComponent<Health>().RemoveHealth(150f);
 
             var held = hero.TalentProxy.Give(Prefab("bloodtoll"));
-            Assert.Equal(400f, hero.Health.Attribute.Max);
+            Assert.Equal(480f, hero.Health.Attribute.Max);
             hero.Health.RemoveHealth(300f);
-            hero.TalentProxy.Give(Prefab("darkpurpose"));              // heals 40 % of 400, halved
+            hero.TalentProxy.Give(Prefab("darkpurpose"));              // heals 40 % of 480, halved
             Assert.True(weak.GetComponent<Health>().isDead);
-            Assert.Equal(280f, HP(hero));
+            Assert.Equal(296f, HP(hero));
             held.Dispose();
             Ambulance.Instance.DealHealing(100f, "potion", hero.gameObject, hero.gameObject);
-            Assert.Equal(380f, HP(hero));
+            Assert.Equal(396f, HP(hero));
 
             hero.TalentProxy.Give(Prefab("dismiss"));
             Assert.True(skeleton.GetComponent<Health>().isDead);

@@ -37,6 +37,7 @@ namespace GartaRel.Example
         Transform _foe;
         bool _npcStarted;
         int _dashes, _leaps, _ultimates;   // the moves made
+        int _coins;   // the shining coins he had when he tried the smuggler's first deal
 
         public Errands(TextWriter log)
         {
@@ -95,11 +96,12 @@ namespace GartaRel.Example
                     var deals = (DealViewer[])World.Get(SmugglerUIController.Instance, "viewers");
                     _log.WriteLine($"[run] {Time.time:0.0} s: the smuggler offers {string.Join(" / ", deals.Select(d => Text(d, "descriptionTmp")))}; " +
                                    $"shining coins {Text(SmugglerUIController.Instance, "shiningAmountTmp")}");
+                    _coins = ScarletSave.Instance.shiningCoin;
                     Menus.Tap(Keys.UI.SelectionOne);
                     break;
                 case 6 when _since > 0.5f:
-                    var bought = Open == null;
-                    if (!bought) Menus.Tap(Keys.UI.Back);
+                    var bought = ScarletSave.Instance.shiningCoin < _coins;   // a coin spent; a level-up may have opened meanwhile
+                    if (Open == "smuggler") Menus.Tap(Keys.UI.Back);
                     _log.WriteLine($"[run] {Time.time:0.0} s: {(bought ? "buys the first deal" : "has no shining coin for it and leaves")}; " +
                                    $"Armor {Hero.Instance.Stats.GetFloatStat("Armor").Current:0}");
                     break;
@@ -271,7 +273,7 @@ namespace GartaRel.Example
         }
 
         /// <summary>What the status screen tells of the hero: the talents held (level, stacks, time left), the stats off
-        /// their base; and the healing by source (as the results count it), the summon slots and the wallet.</summary>
+        /// their base; and the healing by source (as the results count it, before a cut), the summon slots and the wallet.</summary>
         static string HeroReport()
         {
             var hero = Hero.Instance;
@@ -282,7 +284,7 @@ namespace GartaRel.Example
             var healed = ((Dictionary<string, float>)World.Get(GartaRel.Ambulance.Instance, "_healSources")).Select(h => $"{h.Key} {h.Value:0}");
             var summons = GartaRel.ScarletSummonManager.Instance;
             return $"[hero] talents {string.Join(", ", talents)}; stats off base: {string.Join(", ", stats.DefaultIfEmpty("none"))}; " +
-                   $"healed by {string.Join(", ", healed.DefaultIfEmpty("none"))}; summon slots {summons.CurrentSize(GartaRel.AllyType.Summon).Current}/" +
+                   $"healed by {string.Join(", ", healed.DefaultIfEmpty("none"))}{(hero.Health.reduceHealing ? $" (heals cut by {hero.Health.healReductionAmount:0} %)" : "")}; summon slots {summons.CurrentSize(GartaRel.AllyType.Summon).Current}/" +
                    $"{summons.MaxSize(GartaRel.AllyType.Summon).Current:0}; wallet {AlmeTro.Currency.WalletSystem.Instance.Gold} gold";
         }
     }

@@ -303,7 +303,7 @@ namespace GartaRel.Example
             });
             Add("adrenaline").AddAction<AdrenalineShot>(a => a.decayTime = 4f);
             var toll = Add("bloodtoll");
-            toll.AddAction<RemoveHealth>(a => { a.value = 100f; a.modify = RemoveHealth.RemoveModifierType.Max; });
+            toll.AddAction<RemoveHealth>(a => { a.value = 20f; a.modify = RemoveHealth.RemoveModifierType.Max; });
             toll.AddAction<ReduceHealingAction>(a => a.amount = 50f);
             Add("darkpurpose", scaling: 40).AddAction<DarkPurposeAction>();
             Add("dismiss").AddAction<Game.Scripts.RemoveSkeletons>();
