@@ -29,7 +29,7 @@ namespace GartaRel.Tests
         // Mobs around the run's hero, hit by the weapons as the start's mobs are (their hurtbox key).
         static List<AlmeTro.Talents.TOSTalentProxy> Mobs(params (float x, float y)[] at) => at.Select(p =>
         {
-            var mob = Skills.Enemy(new Vector2(p.x, p.y));
+            var mob = TestWorld.Enemy(new Vector2(p.x, p.y));
             mob.GetComponent<Hurtbox>().keys.Add("enemy");
             return mob;
         }).ToList();
@@ -53,9 +53,9 @@ namespace GartaRel.Tests
         public void TheOfferOfAHeldWeaponsLevelFourCopyIsTaken()
         {
             var errors = TestWorld.Errors();
-            RunScene.Play(RunScene.BuildHero(starterKit: TalentCatalogue.Kit("ninn-kit")), start: false);
+            TestWorld.Play(RunScene.BuildHero(starterKit: TestWorld.Kit("ninn-kit")), start: false);
             var offers = RunScene.BuildLevelUpUi();
-            RunScene.Start();
+            TestWorld.Start();
             var proxy = Hero.Instance.TalentProxy;
             var first = proxy.talents.Single(t => t.id == "dagger");
             proxy.AddTalent(TalentCatalogue.Get("dagger").gameObject);   // AddTalent dagger while it is held: a second copy
@@ -74,7 +74,7 @@ namespace GartaRel.Tests
         [Fact]
         public void AnIntervalTalentKeepsItsIntervalWhenAStackIsAdded()
         {
-            var hero = World.Gameplay().TalentProxy;
+            var hero = TestWorld.Gameplay().TalentProxy;
             var first = hero.Give(TalentCatalogue.Get("seekers"));
             hero.Give(TalentCatalogue.Get("seekers"));
 
@@ -85,13 +85,13 @@ namespace GartaRel.Tests
         [Fact]
         public void TheCataloguesWeaponsAndTalentsCastEverySkillShape()
         {
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             var mobs = Mobs((2f, 0f), (-2f, 0f), (0f, 2.5f), (2f, -2f));
             foreach (var id in new[] { "bloodring", "froststaff", "judgement", "flask", "warbanner", "seekers", "smite", "repulse" })
                 hero.TalentProxy.Give(TalentCatalogue.Get(id));
             Run(4f);
             var at = mobs.Select(m => m.transform.position.magnitude).ToList();
-            Talents.Weapon(mobs[0], 1f).Hit(hero);   // repulse answers a hit taken
+            TestWorld.Weapon(mobs[0], 1f).Hit(hero);   // repulse answers a hit taken
             Run(2.5f);
 
             // circle, chain, rain, grenade (its blast), guided and sensor strike hit; the buff is held
@@ -103,7 +103,7 @@ namespace GartaRel.Tests
         [Fact]
         public void SunrayDrawsItsBeamToTheFoeItAimsAtAndTheBeamGoesAway()
         {
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             var mob = Mobs((3f, 4f))[0];   // 5 u away: within the beam's 8
             hero.TalentProxy.Give(TalentCatalogue.Get("sunray"));
             Run(5.2f);   // its first beam, a cooldown on
@@ -116,7 +116,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EachClassWeaponCallsItsMastery()
         {
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             var masteries = Masteries.Build();
             Masteries.Join(masteries);
             foreach (var mastery in masteries.Values) World.Set(mastery, "baseChanceToActivate", 100f);
@@ -137,7 +137,7 @@ namespace GartaRel.Tests
         [Fact]
         public void PactDrawsOneOfTheRunsCurses()
         {
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             hero.TalentProxy.Give(TalentCatalogue.Get("pact"));
 
             var curse = Assert.Single(AffixHandler.Instance.currentCurses);
@@ -148,7 +148,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ThornsDivineTiesAndBrothersInBloodActInTheRun()
         {
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             Companions.Loyalties();
             var bloodmancer = Object.Instantiate(((Component)LoyaltySystem.Instance.Loyalties.Single(l => l.type == TalentSubtype.Bloodmancer).NpcPrefab).gameObject).GetComponent<Ally>();
             ScarletSummonManager.Instance.AddSummon(bloodmancer);   // the Bloodmancer's mission done: it joins
@@ -157,12 +157,12 @@ namespace GartaRel.Tests
             foreach (var id in new[] { "thorns", "divineties", "brothersinblood" }) hero.TalentProxy.Give(TalentCatalogue.Get(id));
             Run(0.1f);
 
-            var claws = Talents.Weapon(mob, 20f);
+            var claws = TestWorld.Weapon(mob, 20f);
             claws.Hit(hero);
             Assert.Equal(35f, bloodmancer.health.Attribute.Current);   // divine ties heals it by a quarter of the hit
             Run(0.1f);
             claws.Hit(hero);   // thorns' loyalty brought the Faith its Templar core needs
-            Talents.Weapon(hero.TalentProxy, 10f, "axe").Hit(mob);
+            TestWorld.Weapon(hero.TalentProxy, 10f, "axe").Hit(mob);
 
             Assert.Contains("templarcore", Tally.Keys);
             Assert.Contains("brothersinblood", Tally.Keys);

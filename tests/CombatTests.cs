@@ -42,7 +42,7 @@ namespace GartaRel.Tests
             var hero = TestWorld.TalentFighter("Hero", Vector2.zero, 500f, ("PhysicalPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 50f));
             var proxy = hero.GetComponent<TOSTalentProxy>();
             var ghoul = TestWorld.Fighter("Ghoul", new Vector2(3f, 0f), 500f, ("Armor", 10f));
-            var sword = Combat.Weapon(hero, 20f, new Vector2(3f, 0f));
+            var sword = TestWorld.Weapon(hero, 20f, new Vector2(3f, 0f));
             proxy.RegisterHitbox(sword);
             var hits = new List<DamageAction>();
             proxy.AddListener(TriggerType.OnHit, p => { if (p.hook == LifeCycleHook.OnComplete) hits.Add((DamageAction)p.action); });
@@ -69,16 +69,16 @@ namespace GartaRel.Tests
         {
             SettingsController.Data = new SettingsData();
             RunScene.Services();
-            var hero = GartaRel.Example.World.Hero(Vector2.zero);
-            var game = Combat.Game();
+            var hero = TestWorld.Hero(Vector2.zero);
+            var game = TestWorld.Game();
             var ghoul = TestWorld.TalentFighter("Ghoul", new Vector2(3f, 0f), 100f);
-            var sword = Combat.Weapon(hero.Health, 70f, new Vector2(9f, 0f));
+            var sword = TestWorld.Weapon(hero.Health, 70f, new Vector2(9f, 0f));
             var kills = new List<IAction>();
             hero.TalentProxy.AddListener(TriggerType.OnDeath, p => kills.Add(p.action));
             var events = new List<string>();
             ghoul.OnPreDeath += () => events.Add("pre-death");
             ghoul.OnDeath += () => events.Add("death");
-            Talents.Wire();
+            TestWorld.Wire();
 
             ghoul.AddShell(30f, 10f, "ward");
             sword.transform.localPosition = new Vector3(3f, 0f);
@@ -103,7 +103,7 @@ namespace GartaRel.Tests
         [Fact]
         public void HeroHealsScaleReduceClampRegenAndBlock()
         {
-            var hero = GartaRel.Example.World.Hero(Vector2.zero, 500f);
+            var hero = TestWorld.Hero(Vector2.zero, 500f);
             hero.Stats.GetFloatStat("Spirit").SetBase(20f);
             hero.Stats.GetFloatStat("HPRegen").SetBase(5f);
             var health = hero.Health;
@@ -140,17 +140,17 @@ namespace GartaRel.Tests
         [Fact]
         public void AHitKnocksBackSlashesFlashesAndFreezes()
         {
-            RunScene.Play(start: false);
+            TestWorld.Play(start: false);
             Combat.HeroHurt(Hero.Instance.gameObject);
             Combat.Fx();
-            RunScene.Start();
+            TestWorld.Start();
             var hero = Hero.Instance;
             var prefab = World.MobPrefab("Ghoul", hp: 500f).gameObject;
             Combat.HurtEffects(prefab, prefab.GetComponentInChildren<SpriteRenderer>());   // as the start's scene gives its mobs
             var ghoul = UnityEngine.Object.Instantiate(prefab, new Vector3(6f, 0f), Quaternion.identity);
             var sprite = ghoul.GetComponent<ScarletFollower>().spriteRenderer;
             var flash = ghoul.GetComponent<Flash>().flashMaterial;
-            var sword = Combat.Weapon(hero.Health, 10f, new Vector2(20f, 0f));
+            var sword = TestWorld.Weapon(hero.Health, 10f, new Vector2(20f, 0f));
             Combat.HitEffects(sword.gameObject);
             PlayerLoop.Step(0.02f);
 
@@ -169,7 +169,7 @@ namespace GartaRel.Tests
             Assert.Null(GameObject.Find("Slash"));             // despawned after slashTimeAlive
             Assert.NotSame(flash, sprite.sharedMaterial);
 
-            Combat.Weapon(ghoul.GetComponent<Health>(), 5f, new Vector2(20f, 0f)).HitHurtbox(hero.Hurtbox);
+            TestWorld.Weapon(ghoul.GetComponent<Health>(), 5f, new Vector2(20f, 0f)).HitHurtbox(hero.Hurtbox);
             Assert.Equal(0.01f, Time.timeScale);
             PlayerLoop.Run(0.12f, 0.02f);
             Assert.Equal(1f, Time.timeScale);
@@ -189,13 +189,13 @@ namespace GartaRel.Tests
             var results = Menus.Results();
             var ambulance = GartaRel.Example.World.Scene<Ambulance>("Ambulance");
             var tracker = GartaRel.Example.World.Scene<ScarletTracker>("Tracker");
-            var hero = GartaRel.Example.World.Hero(Vector2.zero);
+            var hero = TestWorld.Hero(Vector2.zero);
             var priest = TestWorld.TalentFighter("Priest", new Vector2(9f, 0f));
             var priestProxy = priest.GetComponent<TOSTalentProxy>();
-            var aura = Combat.Weapon(priest, 40f, new Vector2(-9f, 0f));
+            var aura = TestWorld.Weapon(priest, 40f, new Vector2(-9f, 0f));
             (aura.isHealingHitbox, aura.alias) = (true, "aura");
             var ghoul = TestWorld.Fighter("Ghoul", new Vector2(0f, 3f));
-            var sword = Combat.Weapon(hero.Health, 10f, new Vector2(0f, 3f));
+            var sword = TestWorld.Weapon(hero.Health, 10f, new Vector2(0f, 3f));
             float received = 0f, dealt = 0f;
             hero.TalentProxy.AddListener(TriggerType.OnReceiveHealing, p => received += ((PipelinelessRawDataAction)p.action).GetNumber());
             priestProxy.AddListener(TriggerType.OnDealHealing, p => dealt += ((PipelinelessRawDataAction)p.action).GetNumber());
@@ -225,14 +225,14 @@ namespace GartaRel.Tests
         [Fact]
         public void TheHeroIsInCombatAfterAHitAndChargesMeteorsOutOfIt()
         {
-            RunScene.Play();
+            TestWorld.Play();
             var hero = Hero.Instance;
             var check = hero.GetComponent<CombatCheck>();
             hero.TalentProxy.Give(Talents.Prefab("meteorcharge"));
             var meteor = hero.GetComponentsInChildren<ParticleSystem>().Single(p => p.name.StartsWith("MeteorCharge"));
             var ghoul = TestWorld.Fighter("Ghoul", new Vector2(9f, 0f));
 
-            Combat.Weapon(ghoul, 5f, new Vector2(-9f, 0f)).HitHurtbox(hero.Hurtbox);
+            TestWorld.Weapon(ghoul, 5f, new Vector2(-9f, 0f)).HitHurtbox(hero.Hurtbox);
             PlayerLoop.Run(1f, 0.02f);
             Assert.True(check.isOnCombat);
             Assert.False(meteor.isPlaying);
@@ -250,7 +250,7 @@ namespace GartaRel.Tests
         {
             var mage = TestWorld.Fighter("Mage", Vector2.zero, 500f, ("PhysicalPower", 100f), ("MagicPower", 50f), ("CriticalChance", 100f), ("CriticalDamage", 100f));
             var golem = TestWorld.Fighter("Golem", new Vector2(9f, 0f), 1000f, ("Armor", 50f), ("MagicArmor", 20f)).GetComponent<Hurtbox>();
-            var bolt = Combat.Weapon(mage, 10f, new Vector2(-9f, 0f), HitboxElement.Magical);
+            var bolt = TestWorld.Weapon(mage, 10f, new Vector2(-9f, 0f), HitboxElement.Magical);
             float dealt = 0f;
             bolt.OnDamageApplied += (h, hurt, amount) => dealt = amount;
 
@@ -274,8 +274,8 @@ namespace GartaRel.Tests
             var hero = TestWorld.Fighter("Hero", Vector2.zero);
             var ghoul = TestWorld.Fighter("Ghoul", new Vector2(9f, 0f), 100f);
             var hurtbox = ghoul.GetComponent<Hurtbox>();
-            var sword = Combat.Weapon(hero, 10f, new Vector2(-9f, 0f));
-            var dagger = Combat.Weapon(hero, 5f, new Vector2(-9f, 0f));
+            var sword = TestWorld.Weapon(hero, 10f, new Vector2(-9f, 0f));
+            var dagger = TestWorld.Weapon(hero, 5f, new Vector2(-9f, 0f));
 
             sword.HitHurtbox(hurtbox);
             sword.HitHurtbox(hurtbox);                         // same frame: in the hit cache
@@ -301,8 +301,8 @@ namespace GartaRel.Tests
             var block = Talents.Prefab("block", TriggerType.OnTakeDamage, hook: LifeCycleHook.OnPreExecute, from: ActionPointOfView.Target);
             block.AddAction<CancelAction>();
             proxy.Give(block);
-            Talents.Wire();
-            var sword = Combat.Weapon(hero, 10f, new Vector2(-9f, 0f));
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 10f, new Vector2(-9f, 0f));
             float rejected = 0f;
             sword.OnDamageRejected += (h, hurt, amount) => rejected = amount;
 

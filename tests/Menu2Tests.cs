@@ -52,7 +52,7 @@ namespace GartaRel.Tests
             RunScene.BuildGameplayScene(RunScene.BuildHero(starterKit: kit), inspector: _ => ExportTalent.Instance.talents.Add(Talents.Prefab("fury")));
             Scene<GartaRel.ScarletSummonManager>("Summons");
             var status = Screens.Status(ExistingStats.HP, ExistingStats.PhysicalPower, ExistingStats.Gathering, ExistingStats.SummonLimit);
-            RunScene.Start();
+            TestWorld.Start();
             AlmeTro.RPG.Hero.Instance.Health.DirectDamage(30f);
 
             Tap(PXInputManager.Input.Player.Escape);

@@ -360,7 +360,7 @@ namespace GartaRel.Tests
             var panel = Get<List<GartaRel.UI.MasteryUISet>>(Masteries.Panel(masteries.Keys), "loyaltyList");
             var (hud, ultimate) = (UnityEngine.Object.FindObjectOfType<HPUIController>(), UnityEngine.Object.FindObjectOfType<UltimateUIController>());
             var slots = UnityEngine.Object.FindObjectOfType<WeaponUIController>().weapons;
-            RunScene.Start();
+            TestWorld.Start();
             var hero = Hero.Instance;
             Assert.Equal("Vylat", Shown(hud, "heroNameText"));
 
@@ -372,9 +372,9 @@ namespace GartaRel.Tests
             hero.TalentProxy.Give(rage);
             game.hunterPoints = 3;
             PlayerLoop.Run(1f, 0.05f);
-            Assert.Equal(0.6f, Fill(Get<PXJuicyBar>(hud, "hpJuicyBar")), 2);
+            Assert.Equal(0.6f, TestWorld.Fill(Get<PXJuicyBar>(hud, "hpJuicyBar")), 2);
             Assert.Equal("HP <color=#D93603>60/100", Shown(hud, "hpText"));
-            Assert.Equal(ScarletLevel.Instance.NormalizedXP / 100f, Fill(Get<PXJuicyBar>(xp, "juicyBar")), 2);
+            Assert.Equal(ScarletLevel.Instance.NormalizedXP / 100f, TestWorld.Fill(Get<PXJuicyBar>(xp, "juicyBar")), 2);
             Assert.True(ScarletLevel.Instance.NormalizedXP > 0);
             Assert.True(Get<GameObject>(ultimate, "button").activeSelf);
             Assert.Equal((1f, 0f), (slots[0].iconFade.alpha, slots[1].iconFade.alpha));
@@ -400,7 +400,7 @@ namespace GartaRel.Tests
                 foreach (var f in new[] { "missionText", "completedFlag", "failedFlag" }) World.Set(m, f, Text(f));
             });
             var results = Menus.Results();
-            RunScene.Start();
+            TestWorld.Start();
             PlayerLoop.Run(65f, 0.5f);
 
             (game.commonKillCount, game.gold) = (12, 1500f);
@@ -473,7 +473,7 @@ namespace GartaRel.Tests
             (hunter.amountToUnlock, hunter.incrementByEventAmount, hunter.givesGold, hunter.goldAmount) = (10, true, true, 50);
             hunter.steamStat = ScriptableObject.CreateInstance<HeathenEngineering.SteamworksIntegration.IntStatObject>();
             var game = RunScene.BuildGameplayScene(RunScene.BuildHero(starterKit: kit), inspector: g => g.unlockableDatabase.unlockables.Add(hunter));
-            RunScene.Start();
+            TestWorld.Start();
             var ids = Hero.Instance.TalentProxy.talents.Select(t => t.id).ToList();
             Assert.Contains("ninn-p2", ids);
             Assert.Contains("dagger", ids);
@@ -505,7 +505,7 @@ namespace GartaRel.Tests
             var npc = RunScreens.SmugglerAt(new Vector2(1.5f, 0f));
             var viewers = Get<DealViewer[]>(smuggler, "viewers");
             var heard = TestWorld.Listen("smuggler-exit");
-            RunScene.Start();
+            TestWorld.Start();
 
             PlayerLoop.Run(0.2f, 0.02f);
             Tap(Keys.Player.Interact);
@@ -594,7 +594,7 @@ namespace GartaRel.Tests
             RunScene.BuildGameplayScene(RunScene.BuildHero());
             var dev = RunScreens.DevPanel(new[] { Talents.Prefab("bloodlust"), Talents.Prefab("frostbite") }, World.MobPrefab("Ghoul").gameObject);
             var chambers = RunScreens.Chambers();
-            RunScene.Start();
+            TestWorld.Start();
             var hero = Hero.Instance;
 
             dev.objInstance.SetActive(true);   // as the developer shows it

@@ -40,7 +40,7 @@ namespace GartaRel.Tests
             var mastery = Menus.Unlockable("weapon-mastery", "Weapon Mastery");
             mastery.givesGold = true; mastery.goldAmount = 50;
             var ninn = BuildHero();
-            var game = Play(BuildHero("Vylat", Heroes.Vylat), scene: g => { g.ninn = ninn; g.unlockableDatabase.unlockables.Add(mastery); }, start: false);
+            var game = TestWorld.Play(BuildHero("Vylat", Heroes.Vylat), scene: g => { g.ninn = ninn; g.unlockableDatabase.unlockables.Add(mastery); }, start: false);
 
             Assert.Equal("Vylat(Clone)", Hero.Instance.name);
             Assert.Same(game.spawnPoint, Hero.Instance.transform.parent);
@@ -61,7 +61,7 @@ namespace GartaRel.Tests
         [Fact]
         public void FreezeSfxHunterPointsAndBossFight()
         {
-            var game = Play();
+            var game = TestWorld.Play();
             game.StartFreeze(0.5f);
             PlayerLoop.Step(0.1f);
             Assert.Equal(0f, Time.timeScale);
@@ -149,7 +149,7 @@ namespace GartaRel.Tests
         [Fact]
         public void HeroStartsWithItsKitProfileAndUltimate()
         {
-            Play(BuildHero(starterKit: Kit("ninn-kit", Weapon("sword"))), start: false,
+            TestWorld.Play(BuildHero(starterKit: Kit("ninn-kit", Weapon("sword"))), start: false,
                 scene: g => g.passiveDatabase.talents.Add(Talents.Prefab("sword-glyph", type: TalentType.Glyph).gameObject));
             ExportTalent.Instance.talents.Add(Talents.Prefab("vigor", type: TalentType.TalentTree));
             RuneDatabase.Instance.runes.Add(new RuneRecord { rune = Talents.Prefab("swiftness", type: TalentType.Rune) });
@@ -162,7 +162,7 @@ namespace GartaRel.Tests
             save.PerkStates[TOSRpg.ExistingStats.Armor] = new PerkState { Stats = TOSRpg.ExistingStats.Armor, amount = 2 };
             UI.PowerUp.PowerUpUIController.Armor = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(10f, 10f, 1f, 1f)); // left by the power-up menu
             save.deals[(int)TOSRpg.ExistingStats.MoveSpeed] = 2;
-            Start();
+            TestWorld.Start();
 
             Assert.Equal(new[] { "sword", "vigor", "Ninn-ultimate", "sword-glyph", "swiftness" }, HeroProxy.talents.Select(t => t.id));
             Assert.Equal(2f, Stat("Armor").Current, 3);
@@ -178,10 +178,10 @@ namespace GartaRel.Tests
         {
             var rune = Talents.Prefab("purificationrune", type: TalentType.Rune);
             rune.curve = new AnimationCurve(new Keyframe(0f, 2f), new Keyframe(25f, 2f));
-            Play(start: false);
+            TestWorld.Play(start: false);
             ScarletSave.Instance.runeSlots[0] = "purificationrune";
             RuneDatabase.Instance.runes.Add(new RuneRecord { rune = rune });
-            Start();
+            TestWorld.Start();
             PlayerLoop.Step(0.25f); // a hitch
             Run(1.2f);
             HeroProxy.AddTalent(Talents.Prefab("healblock").gameObject);
@@ -199,7 +199,7 @@ namespace GartaRel.Tests
             hero.GetComponent<ScarletSkillCaster>().basicAttackPrefab =
                 Skills.Prefab("claw", Skills.Data<JALMEFEN.Skills.Data.ProjectileData>(d => { d.speed = 10f; d.duration = 1f; }), bolt).gameObject;
             var attacks = TestWorld.Listen("PlayerBasicAttack");
-            var game = Play(hero);
+            var game = TestWorld.Play(hero);
             var dashes = 0;
             HeroProxy.AddListener(TriggerType.OnDash, p => dashes += p.hook == LifeCycleHook.OnPublish ? 1 : 0);
 
@@ -227,12 +227,12 @@ namespace GartaRel.Tests
         public void HitsFillTheUltimateMeterThatUltSpends()
         {
             var casts = TestWorld.Listen("ultimateCast");
-            Play(settings: new SettingsData { autoAttack = 0 }, start: false);
-            var enemy = Talents.Owner("Enemy");
-            Start();
+            TestWorld.Play(settings: new SettingsData { autoAttack = 0 }, start: false);
+            var enemy = TestWorld.Owner("Enemy");
+            TestWorld.Start();
             var hero = Hero.Instance;
-            Talents.Weapon(enemy, 1f, "claws").Hit(hero);
-            Talents.Weapon(HeroProxy, 1f).Hit(enemy);
+            TestWorld.Weapon(enemy, 1f, "claws").Hit(hero);
+            TestWorld.Weapon(HeroProxy, 1f).Hit(enemy);
             Assert.Equal(2f, hero.special);
             Input.Ult.Press();
             PlayerLoop.Step(0.02f);
@@ -257,13 +257,13 @@ namespace GartaRel.Tests
         [Fact]
         public void DeathSavesTheRunAndOpensTheResults()
         {
-            var game = Play(start: false);
+            var game = TestWorld.Play(start: false);
             var results = BuildResultsUi();
-            var enemy = Talents.Owner("Enemy");
-            Start();
+            var enemy = TestWorld.Owner("Enemy");
+            TestWorld.Start();
             game.gold = 7f;
 
-            Talents.Weapon(enemy, 1000f, "claws").Hit(Hero.Instance);
+            TestWorld.Weapon(enemy, 1000f, "claws").Hit(Hero.Instance);
             Run(0.7f);
             Assert.Null(Current);
             Run(0.3f);
@@ -277,11 +277,11 @@ namespace GartaRel.Tests
         [Fact]
         public void VampiricLeapDashDrainsAndCoolsDown()
         {
-            var vylat = BuildHero("Vylat", Heroes.Vylat, TalentCatalogue.Kit("vylat-kit"));   // his kit as the start gives it
-            Play(vylat, new SettingsData { autoAttack = 0 }, start: false);
-            var enemy = Skills.Enemy(new Vector2(1f, 0f));
+            var vylat = BuildHero("Vylat", Heroes.Vylat, TestWorld.Kit("vylat-kit"));   // his kit as the start gives it
+            TestWorld.Play(vylat, new SettingsData { autoAttack = 0 }, start: false);
+            var enemy = TestWorld.Enemy(new Vector2(1f, 0f));
             enemy.GetComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");   // a mob the hero's weapons hit
-            Start();
+            TestWorld.Start();
             var hero = Hero.Instance;
 
             Run(10f);
@@ -303,10 +303,10 @@ namespace GartaRel.Tests
         [Fact]
         public void XpLevelsTheHeroUpAndOpensTheOffers()
         {
-            Play(start: false);
+            TestWorld.Play(start: false);
             var bar = BuildXpBar();
             var offers = BuildLevelUpUi();
-            Start();
+            TestWorld.Start();
 
             LevelManager.Instance.SendXP(5);
             Run(1f);
@@ -329,11 +329,11 @@ namespace GartaRel.Tests
         [Fact]
         public void XpScalingExcessMaxLevelAndManualLevelUp()
         {
-            Play(settings: new SettingsData { autoLevel = 0 }, start: false);
+            TestWorld.Play(settings: new SettingsData { autoLevel = 0 }, start: false);
             World.Set(ScarletScale.Instance, "xpScale", new AnimationCurve(new Keyframe(0f, 10f), new Keyframe(11f, 10f)));
             var offers = BuildLevelUpUi();
             var points = Scene<ManualLevelUPUIManager>("ManualLevelUp", m => Wire(m));
-            Start();
+            TestWorld.Start();
             LevelManager.Instance.maxLevel = 2;
             LevelManager.Instance.xpRate.AddModifier(new AttributeModifier(50f, "ring", type: AttributeType.Percentage));
 
@@ -357,10 +357,10 @@ namespace GartaRel.Tests
         [Fact]
         public void GatheringPullsOrbsIntoXpAndGold()
         {
-            var game = Play(start: false);
+            var game = TestWorld.Play(start: false);
             World.Set(ScarletScale.Instance, "goldScale", new AnimationCurve(new Keyframe(0f, 50f), new Keyframe(11f, 50f)));
             var pickups = TestWorld.Listen("PickUpXP");
-            Start();
+            TestWorld.Start();
             LevelManager.Instance.xpCurve = new AnimationCurve(new Keyframe(1f, 100f), new Keyframe(50f, 100f));
             Stat("Greed").AddModifier(new AttributeModifier(20f, "ring"));
             var xp = LeanPool.Spawn(Orb(CurrencyType.XP), new Vector3(2f, 0f), Quaternion.identity);
@@ -378,7 +378,7 @@ namespace GartaRel.Tests
         [Fact]
         public void DicePowerUpsAndWallet()
         {
-            var game = Play();
+            var game = TestWorld.Play();
             void Touch<T>(System.Action<T> set) where T : Component =>
                 Scene<T>(typeof(T).Name, set, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().isTrigger = true;
             var wallet = AlmeTro.Currency.WalletSystem.Instance;
@@ -400,13 +400,13 @@ namespace GartaRel.Tests
         [Fact]
         public void SlainEnemyDropsItsLoot()
         {
-            Play(start: false);
+            TestWorld.Play(start: false);
             var xpOrb = Orb(CurrencyType.XP).gameObject;
             var goldOrb = Orb(CurrencyType.Gold).gameObject;
-            var enemy = Enemy(new Vector2(20f, 0f), 50f,
+            var enemy = TestWorld.Enemy(new Vector2(20f, 0f), 50f,
                 l => l._lootConfig = new MobLootConfig { xp = Drops(100f, xpOrb, 2), gold = Drops(0f, goldOrb, 1) });
-            Start();
-            Talents.Weapon(HeroProxy, 100f).Hit(enemy);
+            TestWorld.Start();
+            TestWorld.Weapon(HeroProxy, 100f).Hit(enemy);
             PlayerLoop.Step(0.02f);
 
             var drops = TestWorld.Spawned(xpOrb);
@@ -421,19 +421,19 @@ namespace GartaRel.Tests
         [Fact]
         public void LuckTierTablesAndNightShards()
         {
-            Play(start: false);
+            TestWorld.Play(start: false);
             var gold = Orb(CurrencyType.Gold).gameObject;
             var shard = Orb(CurrencyType.Nightshard).gameObject;
             Object.FindObjectOfType<ScarletLootConfig>().mobLootConfig.Add(new MobLootConfig { tier = LootTier.Elite, gold = Drops(50f, gold, 1) });
-            ScarletLoot Elite(float x) => Enemy(new Vector2(x, 5f), 10f, l =>
+            ScarletLoot Elite(float x) => TestWorld.Enemy(new Vector2(x, 5f), 10f, l =>
             {
                 l.tier = LootTier.Elite;
                 l._lootConfig = new MobLootConfig { nightShard = Drops(100f, shard, 1) };
             });
             var (first, second) = (Elite(10f), Elite(-10f));
-            Start();
+            TestWorld.Start();
             Stat("Luck").AddModifier(new AttributeModifier(60f, "clover"));
-            var sword = Talents.Weapon(HeroProxy, 100f);
+            var sword = TestWorld.Weapon(HeroProxy, 100f);
 
             sword.Hit(first);
             Assert.Single(TestWorld.Spawned(gold));
@@ -448,9 +448,9 @@ namespace GartaRel.Tests
         [Fact]
         public void LevelUpOfferPickAddsTheTalent()
         {
-            Play(BuildHero(starterKit: Kit("kit", Weapon("sword"))), start: false);
+            TestWorld.Play(BuildHero(starterKit: Kit("kit", Weapon("sword"))), start: false);
             var offers = BuildLevelUpUi();
-            Start();
+            TestWorld.Start();
             Shuffler.Instance.allRelics.Add(Weapon("axe"));
             LevelManager.Instance.SendXP(10);
             Run(2.5f); // 1.2 s, then the cards scale in one by one
@@ -470,9 +470,9 @@ namespace GartaRel.Tests
         [Fact]
         public void OffersHeroWeaponsSkipBanishedAndLevelOwned()
         {
-            Play(BuildHero(starterKit: Kit("kit", Weapon("sword"))), start: false);
+            TestWorld.Play(BuildHero(starterKit: Kit("kit", Weapon("sword"))), start: false);
             var offers = BuildLevelUpUi();
-            Start();
+            TestWorld.Start();
             var blade = Weapon("ninn-blade");
             blade.possibleHeroes = PossibleHeroes.Ninn;
             Shuffler.Instance.heroesRelics.Add(blade);
@@ -526,10 +526,10 @@ namespace GartaRel.Tests
         [Fact]
         public void ChestOpensDropsAndConfirmGivesThem()
         {
-            var game = Play(start: false);
+            var game = TestWorld.Play(start: false);
             World.Pointers();
             var chest = BuildChestUi();
-            Start();
+            TestWorld.Start();
             Shuffler.Instance.allRelics.Add(Weapon("axe"));
             Chest(new Vector2(0.5f, 0f));
             Run(1f);

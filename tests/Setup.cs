@@ -36,7 +36,7 @@ namespace GartaRel.Tests
 
     /// <summary>What the tests do and read beside the scenes' builders: the start's gameplay scene, fighters, foes and
     /// language files of their own; give, hit, equip; the living clones, the messages heard and the errors logged.</summary>
-    public static class TestWorld
+    public static partial class TestWorld
     {
         /// <summary>Gives the talent to the owner the way the game does (TalentProxy.AddTalent) and returns the held copy.</summary>
         public static Talent Give(this TalentProxy owner, Talent prefab, GameObject giftSender = null)

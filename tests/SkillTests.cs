@@ -30,8 +30,8 @@ namespace GartaRel.Tests
         [Fact]
         public void AProjectileSkillFliesFromItsCasterAndItsHitboxCarriesTheDamage()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Skills.Enemy(new Vector2(3f, 0f));
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Enemy(new Vector2(3f, 0f));
             var bolt = Skills.Bolt();
             var skill = Skills.Prefab("firebolt", Shot(10f, 2f, 1), bolt, damage: 25f)
                 .Equip(hero);
@@ -53,7 +53,7 @@ namespace GartaRel.Tests
         [Fact]
         public void CircleRainAndOrbitPlaceTheirProjectilesAroundTheCaster()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             hero.transform.position = new Vector3(1f, 1f);
             Vector2 at = hero.transform.position;
             GameObject ring = Skills.Bolt("Ring"), rain = Skills.Bolt("Rain"), orbit = Skills.Bolt("Orbit");
@@ -85,8 +85,8 @@ namespace GartaRel.Tests
         [Fact]
         public void AGrenadeLandsOnItsMarkWhereItsEndSubSkillBlasts()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Skills.Enemy(new Vector2(4f, 2f));
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Enemy(new Vector2(4f, 2f));
             GameObject grenade = Skills.Bolt("Grenade"), blast = Skills.Area(1f, "Blast");
             var explosion = Skills.Prefab("explosion", Skills.Data<AOEData>(d => d.duration = 0.1f), blast, damage: 40f);
             var skill = Skills.Prefab("bomb", Skills.Data<GrenadeData>(d => d.duration = 0.5f), grenade).Equip(hero);
@@ -105,8 +105,8 @@ namespace GartaRel.Tests
         [Fact]
         public void AreasHitWhatIsInsideEachTickAndARecastEndsThePreviousOnes()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Skills.Enemy(new Vector2(5f, 0f));
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Enemy(new Vector2(5f, 0f));
             GameObject area = Skills.Area(1f), holy = Skills.Area(1f, "Holy"), field = Skills.Field();
             var ticking = Skills.Prefab("consecration", Skills.Data<AOEData>(d => { d.amount = 2; d.range = 4f; d.duration = 0.8f; d.tickRate = 0.5f; }), area).Equip(hero);
             var lasting = Skills.Prefab("sanctuary", Skills.Data<AOEData>(d => { d.amount = 2; d.range = 4f; d.duration = 5f; d.tickRate = 1f; }), holy, cooldown: 0f).Equip(hero);
@@ -132,10 +132,10 @@ namespace GartaRel.Tests
         [Fact]
         public void AChainRetargetsTheNearestEnemyItHasNotHitYet()
         {
-            var hero = World.Gameplay().TalentProxy;
-            var first = Skills.Enemy(new Vector2(3f, 0f), "First");
-            var second = Skills.Enemy(new Vector2(3f, 3f), "Second");
-            var third = Skills.Enemy(new Vector2(-3f, 3f), "Third");
+            var hero = TestWorld.Gameplay().TalentProxy;
+            var first = TestWorld.Enemy(new Vector2(3f, 0f), "First");
+            var second = TestWorld.Enemy(new Vector2(3f, 3f), "Second");
+            var third = TestWorld.Enemy(new Vector2(-3f, 3f), "Third");
             var spark = Skills.Bolt("Spark");
             var chain = Skills.Prefab("lightning", Skills.Data<ChainData>(d => { d.speed = 10f; d.detectRange = 5f; d.maxChain = 2; d.duration = 3f; }), spark).Equip(hero);
 
@@ -149,9 +149,9 @@ namespace GartaRel.Tests
         [Fact]
         public void GuidedSeekersFromTheRunsHeroIdleThenHomeOnTheNearestEnemy()
         {
-            var hero = World.Gameplay().TalentProxy;
-            var near = Skills.Enemy(new Vector2(0f, 4f), "Near");
-            var far = Skills.Enemy(new Vector2(6f, 6f), "Far");
+            var hero = TestWorld.Gameplay().TalentProxy;
+            var near = TestWorld.Enemy(new Vector2(0f, 4f), "Near");
+            var far = TestWorld.Enemy(new Vector2(6f, 6f), "Far");
             var seeker = Skills.Bolt("Seeker");
             var guided = Skills.Prefab("seekers", Skills.Data<GuidedData>(d => { d.amount = 2; d.speed = 10f; d.detectRange = 10f; d.timeIdle = 0.2f; d.spawnRadius = 1f; d.duration = 3f; }), seeker).Equip(hero);
 
@@ -167,8 +167,8 @@ namespace GartaRel.Tests
         [Fact]
         public void ASensorStrikeHitsTheNearestTargetsWithTheSkillsOwnHitbox()
         {
-            var hero = Talents.Owner("Hero");
-            var enemies = new[] { 3f, 1f, 2f }.Select(x => Skills.Enemy(new Vector2(x, 0f), "Mob" + x)).ToList();
+            var hero = TestWorld.Owner("Hero");
+            var enemies = new[] { 3f, 1f, 2f }.Select(x => TestWorld.Enemy(new Vector2(x, 0f), "Mob" + x)).ToList();
             var smite = Skills.Prefab("smite", Skills.Data<SensorData>(d => { d.range = 5f; d.maxHits = 2; }), null, damage: 30f, extra: typeof(Hitbox)).Equip(hero);
             Run(0.02f);
 
@@ -180,12 +180,12 @@ namespace GartaRel.Tests
         [Fact]
         public void ALaserRunsToTheFirstEnemyInItsWayOrToItsRange()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var beam = Skills.Beam();
             var laser = Skills.Prefab("ray", Skills.Data<LaserData>(d => d.range = 10f), beam, cooldown: 0f).Equip(hero);
 
             laser.Launch(Vector2.up, 90f, hero.transform);
-            Skills.Enemy(new Vector2(4f, 0f));
+            TestWorld.Enemy(new Vector2(4f, 0f));
             laser.Launch(Vector2.right, 0f, hero.transform);
             Run(0.02f);
 
@@ -197,11 +197,11 @@ namespace GartaRel.Tests
         [Fact]
         public void ABuffSkillGiftsTheCasterAndAHitGiftsTheTargetAndLaunchesTheHitSubSkill()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             Skills.Prefab("warcry", Skills.Data<BuffSkillData>(), Talents.Prefab("warcry").gameObject).Equip(hero).Launch(Vector2.zero, 0f, hero.transform);
             Assert.True(hero.HasTalent("warcry"));
 
-            var enemy = Skills.Enemy(new Vector2(3f, 0f));
+            var enemy = TestWorld.Enemy(new Vector2(3f, 0f));
             var blast = Skills.Area(1f, "Blast");
             var skill = Skills.Prefab("firebolt", Shot(10f, 2f, 1), Skills.Bolt(), damage: 25f).Equip(hero);
             skill.giftOnHit = Talents.Prefab("burning").gameObject;
@@ -218,7 +218,7 @@ namespace GartaRel.Tests
         static Hero Armed()
         {
             RunScene.Assets();
-            return World.Hero();
+            return TestWorld.Hero();
         }
 
         [Fact]
@@ -262,8 +262,8 @@ namespace GartaRel.Tests
         [Fact]
         public void AnAutoCastWeaponCastsOnItsCooldownCutBySpellAcceleration()
         {
-            var hero = World.Gameplay();
-            Skills.Enemy(new Vector2(3f, 0f));
+            var hero = TestWorld.Gameplay();
+            TestWorld.Enemy(new Vector2(3f, 0f));
             hero.Stats.GetFloatStat("SpellAcceleration").AddModifier(new AttributeModifier(50f, "test", type: AttributeType.Flat));
             var page = TalentCatalogue.Shot("bible");
             hero.TalentProxy.Give(TalentCatalogue.Get("bible"));
@@ -280,13 +280,13 @@ namespace GartaRel.Tests
         {
             var hero = Armed();
             World.Scene<ScarletTracker>("Tracker");
-            var enemy = Skills.Enemy(new Vector2(3f, 2f));
+            var enemy = TestWorld.Enemy(new Vector2(3f, 2f));
             enemy.GetComponent<Health>().managedDeath = false;
             var burst = TalentCatalogue.Shot("soulburst");
             hero.TalentProxy.Give(TalentCatalogue.Get("soulburst"));
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(hero.TalentProxy, 600f).Hit(enemy);
+            TestWorld.Weapon(hero.TalentProxy, 600f).Hit(enemy);
 
             Assert.Equal(new Vector3(3f, 2f), TestWorld.Spawned(burst).Single().transform.position);
         }
@@ -295,11 +295,11 @@ namespace GartaRel.Tests
         static (Hero hero, AlmeTro.Talents.TOSTalentProxy enemy) MasteryRun(string stat, float value)
         {
             Intl.currentLanguage = Intl.MainLanguage = new PXLanguage("en", "English", "EN");
-            var hero = World.Hero();
+            var hero = TestWorld.Hero();
             hero.Stats.GetFloatStat(stat).AddModifier(new AttributeModifier(value, "test", type: AttributeType.Flat));
             Masteries.Join(Masteries.Build());
             World.Scene<ScarletTracker>("Tracker");
-            return (hero, Skills.Enemy(new Vector2(1f, 0f)));
+            return (hero, TestWorld.Enemy(new Vector2(1f, 0f)));
         }
 
         static Mastery Mastery(System.Type type, params (string field, object value)[] inspector)
@@ -311,8 +311,8 @@ namespace GartaRel.Tests
 
         static Hitbox Strike(Hero hero, HitboxFaction faction, AlmeTro.Talents.TOSTalentProxy enemy)
         {
-            Talents.Wire();
-            var weapon = Talents.Weapon(hero.TalentProxy, 10f, faction.ToString());
+            TestWorld.Wire();
+            var weapon = TestWorld.Weapon(hero.TalentProxy, 10f, faction.ToString());
             weapon.faction = faction;
             weapon.Hit(enemy);
             return weapon;

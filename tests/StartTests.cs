@@ -11,17 +11,20 @@ namespace GartaRel.Tests
     using GartaRel.Example;
 
     // J01: the game from its start, as the example runs it: the menus load the run, the hero fights the spawned
-    // enemies, takes XP and level-ups, a typed line runs as a console command, the run ends in the results and the save.
+    // enemies, takes XP and level-ups, a typed line runs as a console command, the run ends in the results and the save,
+    // and its scene is left without an error, the axes orbiting the hero (J21) with it.
     // J48, J49, J39: the next start over the same folders finds the settings applied and the profile's gold, spends it in
-    // the shops, refuses a hero the menu doesn't hold, and its run has the perk bought.
+    // the shops, refuses a hero the menu doesn't hold, and its run has the perk bought. J43, J44: in the status screen the
+    // hovers on the weapon, a stat and the familiar picked open their tooltips.
     public class StartTests : WorldTest
     {
         [Fact]
         public void TheStartPlaysARunToItsResultsAndTheNextStartFindsWhatItSaved()
         {
             var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+            var errors = TestWorld.Errors();
             var log = new StringWriter();
-            var run = Program.Play(30f, new ConcurrentQueue<string>(new[] { "AddXP 5" }), log, folder, "tour", "hero=Lance");
+            var run = Program.Play(30f, new ConcurrentQueue<string>(new[] { "AddXP 5", "AddTalent axe" }), log, folder, "tour", "hero=Lance");
             var text = log.ToString();
             Assert.Contains("[console] AddXP 5 -> done", text);
             Assert.True(run.Kills > 0 && run.Level > 1, text);
@@ -32,9 +35,11 @@ namespace GartaRel.Tests
                          "[runes] enchant stone for 10 gold: refused", "[exchange] a shining coin for 25 gold: refused" })
                 Assert.Contains(refused, text);
             Assert.Contains("[status] status: HP 100/100", text);
+            Assert.Matches(@"\[tooltip\] weapon: dagger / .*\n\[tooltip\] stat: HP / HP\n\[tooltip\] familiar: Wisp / ", text.Replace("\r", ""));
             Assert.Contains("dashes and leaps (vampiricleap", text);   // Vylat's kit
             float At(string line) => float.Parse(Regex.Match(text, $@"\[\w+\] ([\d.]+) s: {line}").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
             if (text.Contains("the player pauses")) Assert.True(At("the player pauses") - At("spawner on") >= 30f, text);   // 30 s of game time
+            TestWorld.None(errors);
 
             PlayerLoop.Reset();   // the next start
             log = new StringWriter();
@@ -49,11 +54,9 @@ namespace GartaRel.Tests
 
         // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
         // label, the card of what was unlocked) and the profile is saved; the player's Menu on the results loads the main
-        // menu on the character menu and its music.
-        // J50, J43, J44: a language the menu doesn't offer is refused, English picked; in the status screen the weapon's
-        // hover opens its tooltip, the familiar's (none picked) none.
+        // menu on the character menu and its music. J50: a language the menu doesn't offer is refused, English picked.
         [Fact]
-        public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenu()
+        public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenuAndALanguageTheMenuLacksIsRefused()
         {
             var folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
             var log = new StringWriter();
@@ -67,11 +70,6 @@ namespace GartaRel.Tests
             Assert.Contains("[menu] Menu on the results: scene Main Menu, char-selection shown", text);
             var music = UnityEngine.Object.FindObjectOfType<JALMEFEN.Audio.AudioManager>().GetComponents<AudioSource>().Single(a => a.isPlaying && a.clip.name == "menu-music");
             Assert.Equal("music", music.outputAudioMixerGroup.name);   // the persistent sound manager plays the menu's music
-
-            PlayerLoop.Reset();   // the next start
-            Program.Play(0.5f, new ConcurrentQueue<string>(), log = new StringWriter(), folder, "status");
-            text = log.ToString();
-            Assert.Matches(@"\[tooltip\] weapon: dagger / .*\n\[tooltip\] stat: HP / HP\n\[status\] Back", text.Replace("\r", ""));
         }
 
         // J26: a chest taken by the vendor: the Interact that takes it opens the vendor's shop too; the start's player,

@@ -22,7 +22,7 @@ namespace GartaRel.Tests
         // summons, curses.
         static Hero Hero(float hp = 500f)
         {
-            var hero = World.Hero(hp: hp);
+            var hero = TestWorld.Hero(hp: hp);
             RunScene.Services();
             return hero;
         }
@@ -42,12 +42,12 @@ namespace GartaRel.Tests
         [Fact]
         public void AnOnHitDamageModifierRaisesTheDamageTheEnemyTakes()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Talents.Owner("Enemy");
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Owner("Enemy");
             hero.Give(Prefab("fury"));
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(hero, 20f).Hit(enemy);
+            TestWorld.Weapon(hero, 20f).Hit(enemy);
 
             Assert.Equal(470f, HP(enemy));
             TestWorld.None(errors);
@@ -59,17 +59,17 @@ namespace GartaRel.Tests
         public void ExtraDamageFollowsTheHit()
         {
             var hero = Hero().TalentProxy;
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             var bloodmancer = Summon("bloodmancer");
             hero.Give(Prefab("sharpedge"));
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(hero, 20f).Hit(enemy);
+            TestWorld.Weapon(hero, 20f).Hit(enemy);
             Assert.Equal(500f - 20f - 15f, HP(enemy));
 
             hero.Give(Prefab("brothersinblood"));
-            Talents.Wire();
-            Talents.Weapon(hero, 20f, "axe").Hit(enemy);
+            TestWorld.Wire();
+            TestWorld.Weapon(hero, 20f, "axe").Hit(enemy);
             // 20 + 15 extra, and (20 + level value 1) x 20 HP drained / 100 = 4.2 from the ally's blood
             Assert.Equal(465f - 35f - 4f, HP(enemy));
             Assert.Equal(200f - 3 * 20f, HP(bloodmancer));   // each hit drains the ally, the two extra hits too
@@ -85,16 +85,16 @@ namespace GartaRel.Tests
             AffixHandler.Instance.currentCurseLevel = 3;
             Summon("skeleton");
             Summon("skeleton");
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             enemy.Give(Prefab("bleed"));
             enemy.Give(Prefab("bleed"));
             enemy.Give(Prefab("ward"));
             hero.Health.RemoveHealth(250f);
             hero.Stats.GetFloatStat("Faith").SetBase(25f);
             foreach (var id in new[] { "bonuses", "darkaccord", "powerbargain" }) hero.TalentProxy.Give(Prefab(id));
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(hero.TalentProxy, 20f).Hit(enemy);
+            TestWorld.Weapon(hero.TalentProxy, 20f).Hit(enemy);
 
             // (20 + 5 lost 10% stacks x 2 + curse 3 x 1 + 2 summons x 4 + 2 bleeds x 5 + 25 faith / 10 x 2) x (1 + 50% x 2)
             Assert.Equal(500f - 110f, HP(enemy));
@@ -112,12 +112,12 @@ namespace GartaRel.Tests
             var squire = Summon("squire");
             squire.GetComponent<Health>().RemoveHealth(50f);
             hero.Stats.GetFloatStat("Faith").SetBase(20f);
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             hero.TalentProxy.Give(Prefab("thorns"));
             hero.TalentProxy.Give(Prefab("divineties"));
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(enemy, 40f).Hit(hero);
+            TestWorld.Weapon(enemy, 40f).Hit(hero);
 
             Assert.Equal(460f, HP(hero));
             // retaliation 40 x 50 %; templar 40 x 50 % + 20 faith x (1 + 2 x 10 %)
@@ -131,7 +131,7 @@ namespace GartaRel.Tests
         [Fact]
         public void AStatTalentModifiesTheOwnersStatsUntilDisposed()
         {
-            var owner = Talents.Owner("Hero");
+            var owner = TestWorld.Owner("Hero");
             var stats = owner.GetComponent<Stats>();
             stats.GetFloatStat("MagicPower").SetBase(50f);
 
@@ -150,11 +150,11 @@ namespace GartaRel.Tests
         public void HealthBoundStatModifiersFollowTheOwnersHealth()
         {
             var hero = Hero();
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             var armor = hero.Stats.GetFloatStat("Armor");
             var held = hero.TalentProxy.Give(Prefab("bulwark"));
-            Talents.Wire();
-            var claw = Talents.Weapon(enemy, 100f);
+            TestWorld.Wire();
+            var claw = TestWorld.Weapon(enemy, 100f);
             claw.afterHitHurtboxToleranceTime = 0f;
 
             claw.Hit(hero);
@@ -206,13 +206,13 @@ namespace GartaRel.Tests
         public void ADrainTalentHealsTheHeroByAShareOfItsHits()
         {
             var hero = Hero();
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             hero.Health.RemoveHealth(200f);
             hero.TalentProxy.Give(Prefab("vampirism"));
-            Talents.Wire();
+            TestWorld.Wire();
             var echoes = TestWorld.Listen("drainecho");
 
-            Talents.Weapon(hero.TalentProxy, 40f).Hit(enemy);
+            TestWorld.Weapon(hero.TalentProxy, 40f).Hit(enemy);
 
             Assert.Equal(310f, HP(hero));
             Assert.Single(echoes);
@@ -224,20 +224,20 @@ namespace GartaRel.Tests
         public void HealsFollowDamageTakenKillsAndMaxHealth()
         {
             var hero = Hero();
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             hero.TalentProxy.Give(Prefab("secondskin"));
             hero.TalentProxy.Give(Prefab("feast"));
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(enemy, 50f).Hit(hero);
+            TestWorld.Weapon(enemy, 50f).Hit(hero);
             Assert.Equal(450f, HP(hero));
             PlayerLoop.Run(0.6f, 0.1f);
             Assert.Equal(460f, HP(hero));
 
-            var sword = Talents.Weapon(hero.TalentProxy, 40f);
+            var sword = TestWorld.Weapon(hero.TalentProxy, 40f);
             for (int i = 0; i < 2; i++)
             {
-                var mob = Talents.Owner("Mob", 30f);
+                var mob = TestWorld.Owner("Mob", 30f);
                 mob.GetComponent<Health>().managedDeath = false;
                 sword.Hit(mob);
                 Assert.True(mob.GetComponent<Health>().isDead);
@@ -258,16 +258,16 @@ namespace GartaRel.Tests
         {
             var hero = Hero();
             var squire = Summon("squire");
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             enemy.GetComponent<Health>().AddShell(100f, 10f, "ward");
             foreach (var id in new[] { "sharedward", "thickskin", "bloodshield" }) hero.TalentProxy.Give(Prefab(id));
-            Talents.Wire();
+            TestWorld.Wire();
 
             hero.TalentProxy.Give(Prefab("aegis"));
             Assert.Equal(150f, hero.Health.Shell);
             Assert.Equal(75f, squire.GetComponent<Health>().Shell);
 
-            Talents.Weapon(hero.TalentProxy, 40f).Hit(enemy);
+            TestWorld.Weapon(hero.TalentProxy, 40f).Hit(enemy);
             Assert.Equal(460f, HP(enemy));
             Assert.Equal(165f, hero.Health.Shell);     // + 40 x 25 % x 1.5
             Assert.Equal(82.5f, squire.GetComponent<Health>().Shell, 3);
@@ -284,8 +284,8 @@ namespace GartaRel.Tests
         {
             var hero = Hero();
             Companions.Loyalties().enabled = false;
-            var enemy = Talents.Owner("Enemy");
-            Talents.Wire();
+            var enemy = TestWorld.Owner("Enemy");
+            TestWorld.Wire();
             hero.Health.RemoveHealth(400f);
 
             var burning = enemy.Give(Prefab("burn"), hero.gameObject);

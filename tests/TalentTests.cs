@@ -24,7 +24,7 @@ namespace GartaRel.Tests
         static TOSTalentProxy Healable(float hp = 500f)
         {
             RunScene.Services();
-            return World.Hero(hp: hp).GetComponent<TOSTalentProxy>();
+            return TestWorld.Hero(hp: hp).GetComponent<TOSTalentProxy>();
         }
 
         // how many times the talent's echo (a message named after it) was heard
@@ -40,14 +40,14 @@ namespace GartaRel.Tests
         [Fact]
         public void AnOnHitTalentActsOnTheOwnersHitsUntilItsTimeEnds()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Talents.Owner("Enemy");
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Owner("Enemy");
             var prefab = Prefab("bladeecho");
             var echoes = Echoes(prefab);
 
             var talent = hero.Give(prefab);
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 10f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 10f);
             sword.Hit(enemy);
             Assert.Equal(1, echoes());
             Assert.Same(hero, talent.proxy);
@@ -55,7 +55,7 @@ namespace GartaRel.Tests
             PlayerLoop.Run(2f, 0.1f);
             Assert.DoesNotContain(talent, hero.talents);
             Assert.False(talent);
-            Talents.Weapon(hero, 10f, "axe").Hit(enemy);
+            TestWorld.Weapon(hero, 10f, "axe").Hit(enemy);
             Assert.Equal(1, echoes());
             TestWorld.None(errors);
         }
@@ -63,7 +63,7 @@ namespace GartaRel.Tests
         [Fact]
         public void StacksStopAtMaxStacksAndARefreshableTalentIsRefreshedInstead()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var rage = Prefab("rage");
             var ward = Prefab("ward");
 
@@ -84,16 +84,16 @@ namespace GartaRel.Tests
         [Fact]
         public void CooldownAndTriggerLimitGateTheActions()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Talents.Owner("Enemy");
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Owner("Enemy");
             var slow = Prefab("slow");
             var slows = Echoes(slow);
             var once = Prefab("once");
             var onces = Echoes(once);
             hero.Give(slow);
             var limited = hero.Give(once);
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 1f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 1f);
             sword.afterHitHurtboxToleranceTime = 0f;
 
             for (int i = 0; i < 4; i++) { sword.Hit(enemy); PlayerLoop.Run(0.4f, 0.1f); }
@@ -108,7 +108,7 @@ namespace GartaRel.Tests
         [Fact]
         public void AnIntervalTalentActsEveryIntervalAlsoWhenStacked()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var pulse = Prefab("pulse");
             var pulses = Echoes(pulse);
 
@@ -123,8 +123,8 @@ namespace GartaRel.Tests
         [Fact]
         public void EchoAndDynamicTriggersChainTalents()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Talents.Owner("Enemy");
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Owner("Enemy");
             var spark = Prefab("spark");
             var thunder = Prefab("thunder");
             var thunders = Echoes(thunder);
@@ -133,9 +133,9 @@ namespace GartaRel.Tests
             hero.Give(spark);
             hero.Give(thunder);
             hero.Give(storm);
-            Talents.Wire();
+            TestWorld.Wire();
 
-            Talents.Weapon(hero, 1f).Hit(enemy);
+            TestWorld.Weapon(hero, 1f).Hit(enemy);
 
             Assert.Equal(1, thunders());
             Assert.Equal(2, storms());
@@ -145,11 +145,11 @@ namespace GartaRel.Tests
         [Fact]
         public void ATalentWhoseTimeEndedNoLongerAnswersItsMessages()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var greed = Prefab("greed");
             var greeds = Echoes(greed);
             var talent = hero.Give(greed);
-            Talents.Wire();
+            TestWorld.Wire();
             MessageDispatcher.SendMessage("PickUpXP");
             MessageDispatcher.SendMessage(hero.gameObject, "goldrush", new DynamicTriggerEvent(null, hero));
             Assert.Equal(2, greeds());
@@ -167,7 +167,7 @@ namespace GartaRel.Tests
         public void GiftsAndKillsRaiseTheGiftAndDeathTriggersOfBothSides()
         {
             var hero = Healable();
-            var enemy = Talents.Owner("Enemy", hp: 15f);
+            var enemy = TestWorld.Owner("Enemy", hp: 15f);
             var venom = Prefab("venom");
             var gifted = Prefab("gifted");
             var gifts = Echoes(gifted);
@@ -176,8 +176,8 @@ namespace GartaRel.Tests
             hero.Give(venom);
             hero.Give(reaper);
             enemy.Give(gifted);
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 10f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 10f);
 
             sword.Hit(enemy);
             Assert.True(enemy.HasTalent("poison"));
@@ -197,7 +197,7 @@ namespace GartaRel.Tests
             GartaRel.Example.Menus.Scene<IntlInstance>("Intl");
             Intl.Set("en");
             RunScene.Assets();
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var staff = Prefab("thunder-staff");
             var unlocks = Counter("unlock-lance");
             var held = hero.Give(staff);
@@ -215,15 +215,15 @@ namespace GartaRel.Tests
         [Fact]
         public void AHitboxFilterLetsTheSwordsHitsActAndDeniesTheOthers()
         {
-            var hero = Talents.Owner("Hero");
-            var enemy = Talents.Owner("Enemy");
+            var hero = TestWorld.Owner("Hero");
+            var enemy = TestWorld.Owner("Enemy");
             hero.Give(Prefab("bladeguard"));
-            Talents.Wire();
+            TestWorld.Wire();
             var armor = hero.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("Armor");
 
-            Talents.Weapon(hero, 1f, "sword").Hit(enemy);
+            TestWorld.Weapon(hero, 1f, "sword").Hit(enemy);
             Assert.Equal(10f, armor.Current);
-            Talents.Weapon(hero, 1f, "bow").Hit(enemy);
+            TestWorld.Weapon(hero, 1f, "bow").Hit(enemy);
             Assert.Equal(0f, armor.Current);
             TestWorld.None(errors);
         }
@@ -232,7 +232,7 @@ namespace GartaRel.Tests
         public void DamageFiltersReadTheHit()
         {
             var hero = Healable(100f);
-            var enemy = Talents.Owner("Enemy", hp: 1000f);
+            var enemy = TestWorld.Owner("Enemy", hp: 1000f);
             var stacker = Prefab("stacker");
             var stacked = Echoes(stacker);
             var every3rd = Prefab("every3rd");
@@ -240,12 +240,12 @@ namespace GartaRel.Tests
             var heavy = Prefab("heavy");
             var heavies = Echoes(heavy);
             foreach (var t in new[] { stacker, every3rd, heavy }) hero.Give(t);
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 10f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 10f);
             sword.afterHitHurtboxToleranceTime = 0f;
 
             for (int i = 0; i < 6; i++) sword.Hit(enemy);
-            Talents.Weapon(hero, 150f, "maul").Hit(enemy);
+            TestWorld.Weapon(hero, 150f, "maul").Hit(enemy);
 
             Assert.Equal(3, stacked());   // 30, 30 (+150)
             Assert.Equal(2, thirds());
@@ -257,12 +257,12 @@ namespace GartaRel.Tests
         public void OwnerStateFiltersReadHealthShellAndStats()
         {
             var hero = Healable(100f);
-            var enemy = Talents.Owner("Enemy");
+            var enemy = TestWorld.Owner("Enemy");
             var talents = System.Array.ConvertAll(new[] { "laststand", "bare", "shielded", "mighty", "never" }, Prefab);
             var acts = System.Array.ConvertAll(talents, Echoes);
             foreach (var t in talents) hero.Give(t);
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 1f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 1f);
             sword.afterHitHurtboxToleranceTime = 0f;
             hero.GetComponent<Health>().AddShell(10f, 0.1f, "ward");   // bare: the hero's first shell has ended
             PlayerLoop.Run(0.2f, 0.02f);
@@ -286,10 +286,10 @@ namespace GartaRel.Tests
             var talents = System.Array.ConvertAll(new[] { "bloodrush", "frenzy", "hunter" }, Prefab);
             var acts = System.Array.ConvertAll(talents, Echoes);
             foreach (var t in talents) hero.Give(t);
-            var foes = new[] { Talents.Owner("Marked", hp: 1f), Talents.Owner("Foe", hp: 1f), Talents.Owner("Late", hp: 1f) };
+            var foes = new[] { TestWorld.Owner("Marked", hp: 1f), TestWorld.Owner("Foe", hp: 1f), TestWorld.Owner("Late", hp: 1f) };
             foes[0].Give(Prefab("marked"));
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 10f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 10f);
 
             sword.Hit(foes[0]);
             Assert.Equal(new[] { 0, 0, 1 }, System.Array.ConvertAll(acts, a => a()));
@@ -322,8 +322,8 @@ namespace GartaRel.Tests
             var stalked = Echoes(stalker);
             hero.Give(slayer);
             hero.Give(stalker);
-            Talents.Wire();
-            var sword = Talents.Weapon(hero, 1f);
+            TestWorld.Wire();
+            var sword = TestWorld.Weapon(hero, 1f);
             sword.afterHitHurtboxToleranceTime = 0f;
 
             clock.timeInFloat = 12f;

@@ -25,7 +25,7 @@ namespace GartaRel.Tests
         {
             var levels = Scene<LevelManager>();
 
-            Talents.Owner("Hero").Give(Prefab("scholar"));
+            TestWorld.Owner("Hero").Give(Prefab("scholar"));
 
             Assert.Equal(1.5f, levels.xpRate.Current, 3);
         }
@@ -33,7 +33,7 @@ namespace GartaRel.Tests
         [Fact]
         public void RefreshEffectLengthensTheTalentItNames()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var smoulder = hero.Give(Prefab("smoulder"));
 
             hero.Give(Prefab("kindling"));
@@ -46,7 +46,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ATalentLengtheningAnotherGivesTheTimeBackWhenItRunsOut()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
             var fervor = hero.Give(Prefab("fervor"));
 
             hero.Give(Prefab("focus"));
@@ -62,20 +62,20 @@ namespace GartaRel.Tests
         [Fact]
         public void DestroyWeaponsTakesTheLeastDamagingWeaponAwayWithItsEffects()
         {
-            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
-            var enemy = Talents.Owner("Enemy");
+            var hero = TestWorld.Hero(Away).TalentProxy;
+            var enemy = TestWorld.Owner("Enemy");
             RunScene.Assets();
             var tracker = Scene<ScarletTracker>();
             hero.Give(Prefab("axe"));
             hero.Give(Prefab("wand"));
             tracker.damageByWeapon["axe"] = 900f;
             tracker.damageByWeapon["wand"] = 40f;
-            Talents.Wire();
+            TestWorld.Wire();
             int procs = 0;
             MessageDispatcher.AddListener("wandproc", m => procs++);
 
             hero.Give(Prefab("sacrifice"));
-            Talents.Weapon(hero, 10f).Hit(enemy);
+            TestWorld.Weapon(hero, 10f).Hit(enemy);
 
             Assert.True(hero.HasTalent("axe"));
             Assert.False(hero.HasTalent("wand"));
@@ -87,7 +87,7 @@ namespace GartaRel.Tests
         {
             var affixes = Scene<AffixHandler>();
             affixes.curses.Add(new AffixConfig { curseID = "frailty", curseLevel = 2 });
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
 
             var heldPact = hero.Give(Prefab("pact"));
             var heldTithe = hero.Give(Prefab("tithe"));
@@ -103,7 +103,7 @@ namespace GartaRel.Tests
         [Fact]
         public void ASummonTalentCallsItsAllyToTheHerosSide()
         {
-            var hero = GartaRel.Example.World.Hero(Away);
+            var hero = TestWorld.Hero(Away);
             var summons = Scene<ScarletSummonManager>();
 
             hero.TalentProxy.Give(Prefab("raiseskeleton"));
@@ -119,10 +119,10 @@ namespace GartaRel.Tests
         [Fact]
         public void EachSummonIsReplicatedAndAFullRosterGivesUpItsOldestMinion()
         {
-            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
+            var hero = TestWorld.Hero(Away).TalentProxy;
             var summons = Scene<ScarletSummonManager>();
             hero.Give(Prefab("echoofbones"));
-            Talents.Wire();
+            TestWorld.Wire();
 
             hero.Give(Prefab("raiseskeleton"));
             Assert.Equal(new[] { 2, 0 }, summons.allies.ConvertAll(a => a.slots));
@@ -137,8 +137,8 @@ namespace GartaRel.Tests
         [Fact]
         public void AReplicatedGiftFromTheHerosOwnTalentReachesHisAllies()
         {
-            var hero = Talents.Owner("Hero");
-            var ally = Talents.Owner("Ally");
+            var hero = TestWorld.Owner("Hero");
+            var ally = TestWorld.Owner("Ally");
             hero.AddChild(ally);
 
             hero.Give(Prefab("blessing"));
@@ -150,7 +150,7 @@ namespace GartaRel.Tests
         [Fact]
         public void AnFxTalentShowsItsEffectOnTheOwnerUntilItsTimingEnds()
         {
-            var hero = Talents.Owner("Hero");
+            var hero = TestWorld.Owner("Hero");
 
             hero.Give(Prefab("halo"));
             PlayerLoop.Step(0.1f);
@@ -165,7 +165,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EnoughExorcismsGrantTheHeroSoulEnhancement()
         {
-            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
+            var hero = TestWorld.Hero(Away).TalentProxy;
             var glyph = Scene<ExorcismGlyphHandler>();
             glyph.maxStacks = 2;
             glyph.SoulEnhancementPrefab = Prefab("soulenhancement").gameObject;
@@ -183,7 +183,7 @@ namespace GartaRel.Tests
         [Fact]
         public void GodTouchCallsForItsBlessingWhileAFoeIsInSightButNotOnCooldown()
         {
-            var hero = GartaRel.Example.World.Hero(Away).TalentProxy;
+            var hero = TestWorld.Hero(Away).TalentProxy;
             var power = hero.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("PhysicalPower");
             hero.Give(Prefab("godtouch"));
             WorldTalents.GodTouch(hero.gameObject);
@@ -214,7 +214,7 @@ namespace GartaRel.Tests
         [Fact]
         public void TheConsecrationGlyphEmpowersTheHeroWhileFoesStandInIt()
         {
-            var hero = GartaRel.Example.World.Hero(Away);
+            var hero = TestWorld.Hero(Away);
             hero.TalentProxy.Give(Prefab("holyencouragement"));
             WorldTalents.ConsecrationGlyph(hero.gameObject);
             var foe = TestWorld.Foe(Away + new Vector2(2f, 0f));
@@ -232,7 +232,7 @@ namespace GartaRel.Tests
         [Fact]
         public void EndingTheDualGunHoldStopsItsEffects()
         {
-            var hero = GartaRel.Example.World.Hero(Away);
+            var hero = TestWorld.Hero(Away);
             var hold = LeanPool.Spawn(WorldTalents.DualGunHold());
             var polaris = LeanPool.Spawn(WorldTalents.Polaris());
 

@@ -42,7 +42,7 @@ namespace GartaRel.Tests
         public void ChargerChargesAtTheHeroInRange()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay();
+            TestWorld.Gameplay();
             var mob = Spawn(Mobs.Charger(d => { d.startDelay = 0.2f; d.preChargeDuration = 0.2f; d.chargeDuration = 0.5f; }), 5f);
             var animator = mob.GetComponentInChildren<Animator>();
 
@@ -63,7 +63,7 @@ namespace GartaRel.Tests
         [Fact]
         public void SummonerThiefAndTentacleFollowTheirRules()
         {
-            World.Gameplay();
+            TestWorld.Gameplay();
             AlmeTro.GameManager.Instance.gold = 200f;
             var summoner = Spawn(Mobs.Summoner(d => { d.summonLimit = 2; d.summoningCooldown = 1f; }), 30f);
             var thief = Spawn(Mobs.Thief(d => { d.stealingPercentage = 10f; d.maxDuration = 1f; }), -3f);
@@ -93,7 +93,7 @@ namespace GartaRel.Tests
         public void VorgronRisesFromBelowTheHero()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay(map: "scarletbridge");
+            TestWorld.Gameplay(map: "scarletbridge");
             World.Missions();
             var spawner = World.Spawner(0);
             Mobs.Build(spawner);
@@ -121,7 +121,7 @@ namespace GartaRel.Tests
         public void VoraxWakesFromStoneIntoTheBossFight()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay(map: "gartarel1");
+            TestWorld.Gameplay(map: "gartarel1");
             var missions = World.Missions();
             var spawner = World.Spawner(0);
             Mobs.Build(spawner);
@@ -150,7 +150,7 @@ namespace GartaRel.Tests
         public void WorldEventsKeepTheirCorruptionGates(int corruption)
         {
             var errors = TestWorld.Errors();
-            var hero = World.Gameplay(corruption: corruption);
+            var hero = TestWorld.Gameplay(corruption: corruption);
             World.Spawner(0);
             WorldEvents.Build();
             PlayerLoop.Step(0.02f);
@@ -173,7 +173,7 @@ namespace GartaRel.Tests
         public void MobScalesWithCorruptionChasesAndDiesAway()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay();
+            TestWorld.Gameplay();
             ScarletScale.Instance.Common.hpScale = new AnimationCurve(new Keyframe(1, 0), new Keyframe(5, 100));
             ScarletScale.Instance.Common.damageScale = new AnimationCurve(new Keyframe(0, 10), new Keyframe(11, 10));
             ScarletScale.Instance.SetCorruptionLevel(3);
@@ -195,7 +195,7 @@ namespace GartaRel.Tests
         public void SpawnerKeepsTheFlowsMobsAroundTheHero()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay();
+            TestWorld.Gameplay();
             var spawner = World.Spawner(desired: 3);
             Enemy[] Mobs() => Object.FindObjectsOfType<Enemy>();
 
@@ -218,7 +218,7 @@ namespace GartaRel.Tests
         public void KillingTheLastBossWinsTheRun()
         {
             var errors = TestWorld.Errors();
-            var hero = World.Gameplay(corruption: 3);
+            var hero = TestWorld.Gameplay(corruption: 3);
             var prefab = World.MobPrefab("Lord", LootTier.Boss);
             ConsoleTargets.Win(prefab, "unlock-boss");
             var heard = TestWorld.Listen("game-win", "unlock-boss", "unlock-samba-dancer", "unlock-dance-teacher", "unlock-allure");
@@ -238,7 +238,7 @@ namespace GartaRel.Tests
         public void WorldEaterEatsMobsAndGrows()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay(heroAt: new Vector2(50f, 0f));
+            TestWorld.Gameplay(heroAt: new Vector2(50f, 0f));
             var eater = Spawn(World.WorldEater("WorldEater", "Tentacle"), 0f).GetComponent<DevourerManager>();
             var food = new[] { Spawn(World.MobPrefab("Ghoul"), 1f), Spawn(World.MobPrefab("Ghoul"), -1f, 1f) };
             var tentacle = Spawn(World.MobPrefab("Tentacle"), 0f, -1f);
@@ -282,7 +282,7 @@ namespace GartaRel.Tests
             var minion = Object.FindObjectOfType<WorldEaterMinion>();
             Assert.True(Hurt(minion.transform.position, 0.5f) > 0f);
             Assert.True(minion.Hp() < 30f);
-            Talents.Weapon(hero.TalentProxy, 100f).Hit(minion);
+            TestWorld.Weapon(hero.TalentProxy, 100f).Hit(minion);
             PlayerLoop.Step(0.02f);
             Assert.True(minion == null);                                        // fallen and gone
             var tentacle = Object.FindObjectsOfType<Enemy>().First(e => e.name == "Tentacle(Clone)");
@@ -297,7 +297,7 @@ namespace GartaRel.Tests
         public void SummonedAllyJoinsFollowsAndFightsUpToTheCap()
         {
             var errors = TestWorld.Errors();
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             var summons = ScarletSummonManager.Instance;
             summons.MaxSize(AllyType.Summon).SetBase(1f);
             var list = Companions.AllyList();
@@ -337,7 +337,7 @@ namespace GartaRel.Tests
         public void TemplarWeaponBringsTheTemplarMission()
         {
             var errors = TestWorld.Errors();
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             var missions = World.Missions();
             WorldMap.Minimap();
             var loyalties = Companions.Loyalties();
@@ -414,7 +414,7 @@ namespace GartaRel.Tests
         public void ChosenFamiliarFollowsAtItsStageAndGainsXp()
         {
             var errors = TestWorld.Errors();
-            var hero = World.Gameplay(menus: () =>
+            var hero = TestWorld.Gameplay(menus: () =>
             {
                 Shops.Familiars().Select("wisp");
                 ScarletSave.Instance.SaveFamiliarState(new GartaRel.Familiars.FamiliarState { id = "wisp", currentXp = 150 }, "wisp");
@@ -445,7 +445,7 @@ namespace GartaRel.Tests
         public void MapStreamsChunksAroundTheHero()
         {
             var errors = TestWorld.Errors();
-            var hero = World.Gameplay();
+            var hero = TestWorld.Gameplay();
             WorldMap.Map();
             List<Chunk> Chunks() => Object.FindObjectsOfType<Chunk>().ToList();
             int Shrines() => Object.FindObjectsOfType<Transform>().Count(t => t.name == "Shrine");
@@ -472,7 +472,7 @@ namespace GartaRel.Tests
         public void MinimapSpotsAndPointersFollowTheWorld()
         {
             var errors = TestWorld.Errors();
-            World.Gameplay();
+            TestWorld.Gameplay();
             var map = WorldMap.Minimap();
             var heard = TestWorld.Listen("MiniMapInit", "MiniMapToggle");
             WorldMap.Map();

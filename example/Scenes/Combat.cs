@@ -1,12 +1,10 @@
-// Fights as the game's prefabs hold them: a fighter's weapon hitbox on a child with a trigger collider and a kinematic
-// body; the hit effects a weapon's hitbox carries (knockback, slash, impact through the scene's FXQueue), the hurt
-// feedbacks of a creature (flash, the hero's freeze) and the hero's CombatCheck.
+// Fights as the game's prefabs hold them: the hit effects a weapon's hitbox carries (knockback, slash, impact through
+// the scene's FXQueue), the hurt feedbacks of a creature (flash, the hero's freeze) and the hero's CombatCheck.
 using AlmeTro.Feedbacks;
 using AlmeTro.FX;
 using AlmeTro.RPG;
 using Dravirel.Helpers;
 using JALMEFEN.HitboxSystem;
-using AlmeTro;
 using MoreMountains.Feedbacks;
 using UnityEngine;
 
@@ -14,32 +12,6 @@ namespace GartaRel.Example
 {
     public static class Combat
     {
-        public static Hitbox Weapon(Health owner, float damage, Vector2 offset, HitboxElement element = HitboxElement.Physical)
-        {
-            var go = new GameObject(owner.name + "Weapon");
-            go.SetActive(false);
-            go.transform.SetParent(owner.transform);
-            go.transform.localPosition = offset;
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-            var hitbox = go.AddComponent<Hitbox>();
-            hitbox.Owner = owner.gameObject;
-            hitbox.alias = "sword";
-            hitbox.baseDamage = damage;
-            hitbox.element = element;
-            go.SetActive(true);
-            return hitbox;
-        }
-
-        // The gameplay scene's GameManager (J02). Its Awake spawns the chosen hero's prefab under the spawn point and
-        // hands the camera rig to Hero.Instance, so the hero (World.Hero) comes first; the prefab is an empty stand-in.
-        public static GameManager Game() => World.Scene<GameManager>("Game", gm =>
-        {
-            gm.spawnPoint = new GameObject("SpawnPoint").transform;
-            gm.vylat = gm.ninn = gm.lance = gm.rhys = gm.allure = gm.veromus = gm.lyah = gm.maeve = PlayerLoop.CreatePrefab("HeroPrefab");
-            gm.unlockableDatabase = new GameObject("Unlockables").AddComponent<UnlockableDatabase>();
-        });
-
         /// <summary>The gameplay scene's FXQueue: it plays the impacts hitboxes queue, one a frame.</summary>
         public static FXQueue Fx() => World.Scene<FXQueue>("FXQueue");
 

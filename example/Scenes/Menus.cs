@@ -328,8 +328,6 @@ namespace GartaRel.Example
             World.Set(b, "bgProgressBar", Image(name + "-bg"));
         });
 
-        public static float Fill(PXJuicyBar bar) => ((Image)World.Get(bar, "mainProgressBar")).fillAmount;
-
         // ---- results ----
 
         // The results screen ("results") of the gameplay scene, with its stat row and unlockable card prefabs.

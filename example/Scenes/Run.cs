@@ -352,34 +352,12 @@ namespace GartaRel.Example
             return pickup;
         }
 
-        /// <summary>An enemy as the spawner's mob prefabs hold it: body, collider on "Enemy", stats, hurtbox, health,
-        /// talents and its loot table (ScarletLoot).</summary>
-        public static ScarletLoot Enemy(Vector2 at, float hp, Action<ScarletLoot> loot) => Scene<ScarletLoot>("Enemy", l =>
-        {
-            l.transform.position = at;
-            l.gameObject.layer = LayerMask.NameToLayer("Enemy");
-            l.tag = "Enemy";
-            l.GetComponent<Rigidbody2D>().gravityScale = 0f;
-            foreach (var stat in Talents.CombatStats) l.GetComponent<Stats>().inspectorStats.Add(new FloatStat(stat, 0f));
-            l.GetComponent<Health>().baseValue = hp;
-            loot(l);
-        }, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(Stats), typeof(Hurtbox), typeof(Health), typeof(TOSTalentProxy));
-
         /// <summary>One entry of a loot table: the pickup and how many drop.</summary>
         public static LootClassConfig Drops(float chance, GameObject pickUp, int amount) => new LootClassConfig
         {
             generalChance = chance,
             xp = new List<LootData> { new LootData { pickUp = pickUp, chance = 1, range = new Dravirel.Helpers.MinMax { min = amount, max = amount } } },
         };
-
-        /// <summary>The persistent objects and the gameplay scene with `hero` (Ninn by default), then its first frames.</summary>
-        public static GameManager Play(GameObject hero = null, SettingsData settings = null, Action<GameManager> scene = null, bool start = true)
-        {
-            BuildPersistent(settings);
-            var game = BuildGameplayScene(hero ?? BuildHero(), hero == null ? Heroes.Ninn : hero.GetComponent<Hero>().heroType, scene);
-            if (start) Start();
-            return game;
-        }
 
         /// <summary>A weapon talent prefab of common rarity (the shuffler weighs offers by rarity).</summary>
         public static Talent Weapon(string id)
@@ -405,12 +383,6 @@ namespace GartaRel.Example
             kit.id = id;
             kit.talents = talents.Select(t => t.gameObject).ToList();
             return kit;
-        }
-
-        /// <summary>Runs the frames that start the spawned hero (Start, then TOSTalentProxy's hooks a frame later).</summary>
-        public static void Start(int frames = 3)
-        {
-            for (var i = 0; i < frames; i++) PlayerLoop.Step(0.02f);
         }
 
         // ---------------- small parts ----------------

@@ -1,10 +1,9 @@
 // Skills as the game holds them: a skill prefab (Skill + its SkillData asset + the prefab it spawns), instantiated
-// under its caster (as SkillNonRegular.LoadSkill does) and launched; enemies with a body and a collider on "Enemy".
+// under its caster (as SkillNonRegular.LoadSkill does) and launched.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro.RPG;
-using AlmeTro.Talents;
 using JALMEFEN.HitboxSystem;
 using JALMEFEN.Skills;
 using TalvoNo;
@@ -62,20 +61,6 @@ namespace GartaRel.Example
             skill.knockbackForce = 0f;
             skill.subSkills = new List<SubSkill>();
             return skill;
-        }
-
-        /// <summary>An enemy (Talents.Owner) at a point: body, collider, layer and tag "Enemy", its RPG sheet (TOSRpg).</summary>
-        public static TOSTalentProxy Enemy(Vector2 at, string name = "Enemy", float hp = 500f)
-        {
-            var enemy = Talents.Owner(name, hp);
-            var go = enemy.gameObject;
-            go.transform.position = at;
-            go.layer = LayerMask.NameToLayer("Enemy");
-            go.tag = "Enemy";
-            go.AddComponent<Rigidbody2D>().gravityScale = 0f;
-            go.AddComponent<CircleCollider2D>().radius = 0.5f;
-            go.AddComponent<TOSRpg>();
-            return enemy;
         }
 
         /// <summary>A weapon talent prefab: its SkillNonRegular holds the skill prefab and one entry per level; currentMamata

@@ -51,8 +51,6 @@ namespace GartaRel.Example
             }
         }
 
-        public static ScarletKit Kit(string id) => Kits.First(k => k.id == id);
-
         /// <summary>The run's curses (AffixHandler's): a curse talent on the hero, or an affix on each mob spawned while it holds.</summary>
         public static AffixConfig[] Curses() => new[]
         {

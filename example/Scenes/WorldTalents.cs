@@ -17,8 +17,8 @@ namespace GartaRel.Example
 {
     public static class WorldTalents
     {
-        /// <summary>A ray sensor on a child of holder, looking right along x for colliders on `layers` (the default layer).</summary>
-        public static RaySensor2D Ray(GameObject holder, float length = 5f, int layers = 1)
+        /// <summary>A ray sensor on a child of holder, looking right along x for colliders on `layers`.</summary>
+        public static RaySensor2D Ray(GameObject holder, float length, int layers)
         {
             var ray = RunScene.Child(holder, "Ray").AddComponent<RaySensor2D>();
             ray.Length = length;
