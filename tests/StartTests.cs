@@ -85,12 +85,12 @@ namespace GartaRel.Tests
             Assert.Matches(@"\[results\] Time 00:4\d", text);
         }
 
-        // J45: a level-up that opens while the smuggler's deal is bought: the coin spent tells the deal bought, and the
-        // player leaves the level-up to the offers, not to Back.
+        // J45: a level-up that opens while the smuggler's deal is bought, feast held: the coin spent tells the deal bought,
+        // the player leaves the level-up to the offers, not to Back, and the deal's Armor comes.
         [Fact]
         public void TheSmugglersDealBoughtAsALevelUpOpensIsTold()
         {
-            var typed = new ConcurrentQueue<string>(new[] { "Immortal" });
+            var typed = new ConcurrentQueue<string>(new[] { "Immortal", "AddTalent feast" });   // feast's max HP shares the hero's Health with the deal's
             var log = new Cue("the smuggler offers", () => { ScarletSave.Instance.shiningCoin = 1; typed.Enqueue("AddXP 100"); });   // the coin a profile would hold
             Program.Play(12f, typed, log, Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N")));
             var text = log.ToString();

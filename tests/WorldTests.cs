@@ -368,8 +368,9 @@ namespace GartaRel.Tests
 
         // J27: in the start's gameplay scene every loyalty calls its mission NPC. The Vampire's: reached, it marks the
         // enemies near it; those slain by it drop blood potions it drinks, twelve end the mission and it joins. The
-        // Blacksmith's: reached, it puts its path sensors away and walks to the first of its three ores. The Paladin's,
-        // Priest's, Engineer's and Alchemist's start as theirs.
+        // Blacksmith's: reached, it puts its path sensors away and walks to the first of its three ores. The Elementalist's
+        // ice, struck by the hero's poisoning weapon, breaks and goes with its sprite. The Paladin's, Priest's, Engineer's
+        // and Alchemist's start as theirs.
         [Fact]
         public void EveryLoyaltyCallsItsNpcAndTheVampireAndBlacksmithMissionsRun()
         {
@@ -402,6 +403,12 @@ namespace GartaRel.Tests
             var smith = Come<GartaRel.Allies.Mission.BlacksmithMission>();
             Assert.False(smith.GetComponent<GartaRel.Allies.AllyFollower>().sensorContainer.activeSelf);
             Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Ore(Clone)"));
+            var ice = (AlmeTro.RPG.Health)World.Get(Come<GartaRel.Allies.Mission.ElementalistMission>(), "freezeMob");
+            hero.TalentProxy.Give(TalentCatalogue.Get("venom"));   // its hits gift their poison to the creature struck
+            TestWorld.Weapon(hero.TalentProxy, 250f).Hit(ice);
+            PlayerLoop.Run(2.5f, 0.02f);
+            Assert.True(ice == null);
+            Assert.Equal(2, GartaRel.Allies.Mission.MissionManager.Instance.count);
             foreach (var npc in new GartaRel.Allies.Mission.AllyMission[] { Come<GartaRel.Allies.Mission.PaladinMission>(), Come<GartaRel.Allies.Mission.PriestMission>(),
                          Come<GartaRel.Allies.Mission.EngineerMission>(), Come<GartaRel.Allies.Mission.AlchemistMission>() })
                 Assert.True((bool)World.Get(npc, "Started"), npc.name);   // the NPCs the world lacked: each mission starts

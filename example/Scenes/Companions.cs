@@ -102,17 +102,19 @@ namespace GartaRel.Example
         public static ElementalistMission ElementalistMission()
         {
             var npc = Npc<ElementalistMission>("elementalist", "elementalist-mission", "Elementalist's Ice", 50f, ("barPrefab", Bar("IceBar")));
-            var ice = RunScene.Child(npc.gameObject, "Ice");
+            var sprite = RunScene.Child(npc.gameObject, "IceSprite").AddComponent<SpriteRenderer>();
+            var ice = RunScene.Child(sprite.gameObject, "Ice");   // under the sprite the mission destroys once done
             ice.SetActive(false);   // the mission shows it on Start
             (ice.layer, ice.tag) = (LayerMask.NameToLayer("Enemy"), "Enemy");
             var stats = ice.AddComponent<JALMEFEN.Stats.Stats>();
             foreach (var stat in Talents.CombatStats) stats.inspectorStats.Add(new JALMEFEN.Stats.FloatStat(stat, 0f));
             ice.AddComponent<CircleCollider2D>();
             ice.AddComponent<JALMEFEN.HitboxSystem.Hurtbox>().keys.Add("enemy");
+            ice.AddComponent<AlmeTro.Talents.TOSTalentProxy>();   // read on every creature a weapon hits, as on the mobs
             var health = ice.AddComponent<AlmeTro.RPG.Health>();
             (health.baseValue, health.managedDeath) = (200f, false);
             World.Set(npc, "freezeMob", health);
-            World.Set(npc, "freezeSprite", RunScene.Child(npc.gameObject, "IceSprite").AddComponent<SpriteRenderer>());
+            World.Set(npc, "freezeSprite", sprite);
             World.Set(npc, "barPoint", RunScene.Child(npc.gameObject, "barPoint").transform);
             World.Set(npc, "breakFX", RunScene.Child(npc.gameObject, "BreakFx").AddComponent<ParticleSystem>());
             return npc;

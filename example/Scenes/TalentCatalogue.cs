@@ -284,7 +284,7 @@ namespace GartaRel.Example
 
             Add("vampirism", TriggerType.OnHit).AddAction<DrainAction>(a => { a.percentageValue = true; a.drainValue = 25f; });
             Add("secondskin", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 20).AddAction<HealOnDamageAction>(a => { a.canScale = true; a.delayedTime = 0.5f; });
-            Add("feast", TriggerType.OnDeath).AddAction<KillCountHealthAction>(a => { a.killCount = 2; a.value = 50f; a.modify = HealthModifierAction.ModifierType.Max; });
+            Add("feast", TriggerType.OnDeath).AddAction<KillCountHealthAction>(a => { a.id = "feast"; a.killCount = 2; a.value = 50f; a.modify = HealthModifierAction.ModifierType.Max; });   // the id its prefab holds names its modifier
             Add("vigor").AddAction<HealthModifierAction>(a => { a.value = 20f; a.type = AttributeType.Percentage; a.fillHp = true; });
             Add("sharedward", TriggerType.OnShell, hook: LifeCycleHook.OnPublish, scaling: 50).AddAction<ReplicateHealShellOnAllies>();
             Add("thickskin").AddAction<ShellBonusAction>(a => a.value = 50f);
@@ -312,12 +312,12 @@ namespace GartaRel.Example
             Add("familiarblessing", scaling: 20).AddAction<FamiliarBlessingAction>(a => { a.time = 5f; a.secondsWithEffect = 7f; a.Stat = ExistingStats.MoveSpeed; a.type = AttributeType.FlatPercentage; });
             Add("familyties", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: new[] { 10, 9, 8, 7, 6 }).AddAction<FamilyTiesAction>();
             Add("staticfury", TriggerType.OnHit, scaling: 5).AddAction<StaticFuryAction>();
-            Add("fraudsinpage").AddAction<FraudSinPage>(a => a.value = 10f);
+            Add("fraudsinpage").AddAction<FraudSinPage>(a => (a.id, a.value) = ("fraudsinpage", 10f));
             var scent = Add("bloodscent", TriggerType.OnHit);   // the foe hit poisoned, max HP for each poisoned foe near
             (scent.hasCooldown, scent.cdAmount) = (true, 1f);
             scent.AddAction<GiftEffectAction>(a => { a.talent = Get("poison").gameObject; a.receiver = ActionPointOfView.Target; a.isMaleficent = true; });
             var near = scent.AddAction<ProximityCheckAction>(a => { a.talentID = "poison"; a.enemies = new List<GameObject>(); });
-            scent.AddAction<HealerAction>(a => { a.canScale = a.talentScale = a.useProximity = true; a.modify = HealerAction.ModifierType.Max; a.type = AttributeType.Flat; a.proximityAction = near; });
+            scent.AddAction<HealerAction>(a => { a.id = "bloodscent"; a.canScale = a.talentScale = a.useProximity = true; a.modify = HealerAction.ModifierType.Max; a.type = AttributeType.Flat; a.proximityAction = near; });
             var intangible = Add("intangible", TriggerType.OnTakeDamage, from: ActionPointOfView.Target);
             (intangible.hasCooldown, intangible.cdAmount) = (true, 5f);
             intangible.AddAction<IntangibleTime>(a => a.time = 2f);
@@ -408,7 +408,7 @@ namespace GartaRel.Example
             (chime.hasCooldown, chime.cdAmount) = (true, 2f);
             chime.AddAction<PlaySfxAction>(a => (a.audioFX = a.gameObject.AddComponent<AudioSource>()).clip = AudioClip.Create("Chime", 2 * 44100, 1, 44100, false));
             Add("anomaly", TriggerType.OnAddFollower, hook: LifeCycleHook.OnPublish).AddAction<TheAnomaly>(a =>
-                { a.anomalyPrefab = World.AllyPrefab("anomaly", hp: 300f, slots: 2).gameObject; a.amountToTrigger = 3; a.slotCost = 2; a.curseBonus = 5; });
+                { a.id = "anomaly"; a.anomalyPrefab = World.AllyPrefab("anomaly", hp: 300f, slots: 2).gameObject; a.amountToTrigger = 3; a.slotCost = 2; a.curseBonus = 5; });
             var transplanted = Add("transplantgift");
             transplanted.showAsBuff = true;
             var transplant = Add("transplant", TriggerType.OnInterval);
