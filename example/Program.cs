@@ -175,7 +175,7 @@ namespace GartaRel.Example
                 foreach (var r in d.Results) log.WriteLine($"  {(r.success ? "ok  " : "FAIL")} {r.TestDescription}: {r.msg}");
             }
             log.WriteLine($"[megatron] total: {megatron.TotalSuccessCount} passed, {megatron.TotalFailCount} failed, {megatron.Failures.Count} tests with failures");
-            return 0;
+            return megatron.TotalFailCount > 0 ? 1 : 0;
         }
 
         /// <summary>A key held for a short moment, as a player presses it.</summary>
