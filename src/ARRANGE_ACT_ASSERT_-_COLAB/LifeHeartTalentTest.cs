@@ -37,7 +37,7 @@ namespace Tests
             //ASSERT
             string description = $"Verificando se o LifeHeart Aumenta o HP";
             yield return Timing.WaitForSeconds(2f);
-            if (expectedHp + 1.25f >= currentHp)
+            if (Mathf.Abs(expectedHp - currentHp) <= 1.25f)
             {
                 Results.Add(new MegatronTestResult(description, true,
                     $"Aumentou o HP! - O Esperado era {expectedHp} o atual é {currentHp}")); 
