@@ -44,8 +44,8 @@ namespace BeyondTheMists.Relics
 
             _full = false;
             foreach (var relic in heroesRelics.Where(relic => relic != null && !Hero.Instance.TalentProxy.HasTalent(relic.id) &&
-                                                              relic.possibleHeroes ==PossibleHeroes.All ||
-                        relic.possibleHeroes.ToString().Equals(Hero.Instance.gameObject.name))) {
+                                                              (relic.possibleHeroes ==PossibleHeroes.All ||
+                        relic.possibleHeroes.ToString().Equals(Hero.Instance.gameObject.name)))) {
                 possibleRelics.Add(relic);
             }
             _maxEquips = GameAssets.Instance.maxWeaponsCount + GameAssets.Instance.maxRelicsCount;
@@ -192,7 +192,7 @@ namespace BeyondTheMists.Relics
 
             if (!isChest)
             {
-                poolRelics.RemoveAll(r => r!= null && r.talentType == TalentType.Fusion && !AlmeTro.RPG.Hero.Instance.TalentProxy.HasTalent(r.id));
+                possibleRelics.RemoveAll(r => r!= null && r.talentType == TalentType.Fusion && !AlmeTro.RPG.Hero.Instance.TalentProxy.HasTalent(r.id));
             }
 
             Shuffle();
