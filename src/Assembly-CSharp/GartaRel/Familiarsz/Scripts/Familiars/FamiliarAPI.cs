@@ -102,7 +102,7 @@ namespace GartaRel.Familiars
 
         public GameObject GetCurrentFamiliarPrefab()
         {
-            var buffer = familiarsDatabase.FirstOrDefault(f => f.id == currentFamiliarSelected);
+            var buffer = familiarsDatabase.FirstOrDefault(f => f != null && f.id == currentFamiliarSelected);
             if (buffer == null) return null;
             return buffer.GetStageByLevel(forceDebugData ? forceLevel : GetFamiliarCurrentLevel(buffer.id)).prefab;
         }
