@@ -142,7 +142,7 @@ namespace GartaRel.UI.Controllers
             PassiveViewer pView = null;
             if (PassiveDictionary.TryGetValue(CurrentHero, out var state))
             {
-                pView = passives.FirstOrDefault(passiveViewer => passiveViewer.talent.id.Equals(state.selectedTalentId));
+                pView = passives.FirstOrDefault(passiveViewer => passiveViewer.talent != null && passiveViewer.talent.id.Equals(state.selectedTalentId));
             }
 
             if (pView == null)
@@ -175,7 +175,7 @@ namespace GartaRel.UI.Controllers
             GlyphViewer gView = null;
             if (GlyphDictionary.TryGetValue(talent.id, out var state))
             {
-                gView = glyphs.FirstOrDefault(gv => gv.talent.id.Equals(state));
+                gView = glyphs.FirstOrDefault(gv => gv.talent != null && gv.talent.id.Equals(state));
             }
 
             if (gView == null)
