@@ -61,6 +61,7 @@ namespace TMPro
             set => m_sharedMaterial = value;
         }
 
+        public float alpha { get => color.a; set => color = new Color(color.r, color.g, color.b, value); }
         public VertexGradient colorGradient { get => m_fontColorGradient; set => m_fontColorGradient = value; }
         public bool isTextObjectScaleStatic { get => m_IsTextObjectScaleStatic; set => m_IsTextObjectScaleStatic = value; }
     }

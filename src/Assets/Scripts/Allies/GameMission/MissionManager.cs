@@ -59,6 +59,7 @@ namespace GartaRel.Allies.Mission
 
         private static void HideFlag(TextMeshProUGUI flag)
         {
+            flag.alpha = 1f;
             flag.DOFade(0f, 2f).onComplete += () => flag.gameObject.SetActive(false);
         }
     }
