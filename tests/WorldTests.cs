@@ -158,6 +158,10 @@ namespace GartaRel.Tests
             Assert.Equal(corruption > 6, Object.FindObjectOfType<WallEvent>().IsInvoking("StartTimerOnTimerEnd"));
 
             World.Set(ArenaEvent.Instance, "_chance", 1);
+            AlmeTro.GameManager.Instance.bossFightIsHappening = true;                   // the trap holds off while a boss fights...
+            PlayerLoop.Run(3f, 0.05f);
+            Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "ArenaWall");
+            AlmeTro.GameManager.Instance.bossFightIsHappening = false;                  // ...and comes after
             PlayerLoop.Run(1f, 0.05f);
             var walls = Object.FindObjectsOfType<Transform>().Where(t => t.name == "ArenaWall").ToList();
             Assert.Equal(12, walls.Count);

@@ -46,6 +46,7 @@ public class ArenaEvent : MonoBehaviour
         if (Mathf.Abs(_timer - _chance) < 1)
         {
             ArenaTrap();
+            _timer = 0f;
         }
     }
     public void ArenaTrap()
