@@ -49,6 +49,11 @@ public class DynamicLight : MonoBehaviour
         Init();
     }
 
+    private void OnDestroy()
+    {
+        com.ootii.Messages.MessageDispatcher.RemoveListener("EventChange", ChangeEvent);
+    }
+
     private void ChangeEvent(com.ootii.Messages.IMessage rmessage)
     {
         if (EventManager.Instance == null)
