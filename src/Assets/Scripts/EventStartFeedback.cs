@@ -20,6 +20,11 @@ public class EventStartFeedback : MonoBehaviour
         com.ootii.Messages.MessageDispatcher.AddListener("EventChange", OnEventStart);
     }
 
+    private void OnDestroy()
+    {
+        com.ootii.Messages.MessageDispatcher.RemoveListener("EventChange", OnEventStart);
+    }
+
     private void OnEventStart(com.ootii.Messages.IMessage rmessage)
     {
         var feedback = feedbacks.FirstOrDefault(f => f.id == EventManager.Instance.currentEvent);
