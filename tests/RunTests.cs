@@ -57,7 +57,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J02: timed and open freezes; sfx anti-spam; hunter-point buys; the World Eater fight starts once.
+        // J02: timed, zero-length and open freezes; sfx anti-spam; hunter-point buys; the World Eater fight starts once.
         [Fact]
         public void FreezeSfxHunterPointsAndBossFight()
         {
@@ -71,6 +71,9 @@ namespace GartaRel.Tests
             Run(2f);
             Assert.Equal(0.25f, Time.timeScale);
             game.StopFreeze();
+            Assert.Equal(1f, Time.timeScale);
+            game.StartFreeze(0f);   // the ultimate's cast freeze at its default length
+            PlayerLoop.Step(0.1f);
             Assert.Equal(1f, Time.timeScale);
 
             game.SetHistory("hit", 0.2f);

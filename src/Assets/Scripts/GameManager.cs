@@ -185,7 +185,8 @@ namespace AlmeTro
                 yield return 0;
             }
 
-            StopFreeze();
+            Time.timeScale = 1f;
+            _freeze = null;
         }
 
         /// <summary>
