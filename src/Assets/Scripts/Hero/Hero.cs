@@ -601,6 +601,13 @@ namespace AlmeTro.RPG
                 criticalFeedback.PlayFeedbacks();
         }
 
+        void OnDestroy()
+        {
+            MessageDispatcher.RemoveListener("LevelUpTalent", OnAddTalent);
+            MessageDispatcher.RemoveListener("HeroCriticalDamage", HeroCriticalDamageEvent);
+            MessageDispatcher.RemoveListener("ironcladfx", ProcIronCladFx);
+        }
+
         #endregion
 
         /// <summary>
