@@ -444,8 +444,8 @@ namespace GartaRel
         public List<TalvoNo.Talent> GetPossibleRelicUpgrades(List<TalvoNo.Talent> selectedList)
         {
             var filter = Proxy.talents.Where(t =>
-                    t != null && (t.talentGrade is TalvoNo.Grade.Grade1 or TalvoNo.Grade.Grade2
-                        or TalvoNo.Grade.Grade3) || t.talentSubType == TalvoNo.TalentSubtype.Loyalty)
+                    t != null && ((t.talentGrade is TalvoNo.Grade.Grade1 or TalvoNo.Grade.Grade2
+                        or TalvoNo.Grade.Grade3) || t.talentSubType == TalvoNo.TalentSubtype.Loyalty))
                 .Where(t => !IsTalentOnAList(t, selectedList))
                 .Where(t =>
                     t.talentSubType == TalvoNo.TalentSubtype.Loyalty && t.talentLevel < 99 || (t.talentGrade is
@@ -523,8 +523,8 @@ namespace GartaRel
         public bool IsRelicUpgradePossible(List<TalvoNo.Talent> selectedList = null)
         {
             var filter = Proxy.talents.Where(t =>
-                    t != null && (t.talentGrade is TalvoNo.Grade.Grade1 or TalvoNo.Grade.Grade2
-                        or TalvoNo.Grade.Grade3) || t.talentSubType == TalvoNo.TalentSubtype.Loyalty)
+                    t != null && ((t.talentGrade is TalvoNo.Grade.Grade1 or TalvoNo.Grade.Grade2
+                        or TalvoNo.Grade.Grade3) || t.talentSubType == TalvoNo.TalentSubtype.Loyalty))
                 .Where(t => !IsTalentOnAList(t, selectedList))
                 .Where(t =>
                     t.talentSubType == TalvoNo.TalentSubtype.Loyalty && t.talentLevel < 99 || (t.talentGrade is
