@@ -38,8 +38,12 @@ namespace Game.Scripts.Talents.Actions
             if (getTalentFromProxy)
             {
                 talentObj = OwnerProxy.talents.Find(t => t != null && t.id == talentID).gameObject;
-                talentData = talentObj.GetComponent<Talent>();
-                baseDuration = talentData.time;
+                Talent found = talentObj.GetComponent<Talent>();
+                if (found != talentData)
+                {
+                    talentData = found;
+                    baseDuration = talentData.time;
+                }
             }
 
             if (talentData == null)
