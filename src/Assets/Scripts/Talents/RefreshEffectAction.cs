@@ -31,12 +31,14 @@ namespace AlmeTro.RPG
                 
                 case RefreshType.Add: 
                     
-                    talent.time += value;
+                    if (talent != null)
+                        talent.time += value;
                     break;
                 
                 case RefreshType.Set: 
                     
-                    talent.time = value;
+                    if (talent != null)
+                        talent.time = value;
                     break;
             }
         }
