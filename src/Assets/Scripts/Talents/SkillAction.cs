@@ -82,7 +82,8 @@ namespace AlmeTro.RPG
 
                         if (!scaleDmg)
                         {
-                            _baseDmg = ally.health.Attribute.Max + (ally.health.Attribute.Max * (OwnerTalent.LevelValue<float>() / 100f));
+                            _skill.damage = ally.health.Attribute.Max + (ally.health.Attribute.Max * (OwnerTalent.LevelValue<float>() / 100f));
+                            _skill.prefab.GetComponent<Hitbox>().baseDamage = _skill.damage;
                         }
                         
                         if (startOnHero)
@@ -169,7 +170,8 @@ namespace AlmeTro.RPG
                     }
                 }
             }
-            else
+            else if (!(action is GiftAction || action is DeathAction ||
+                       (action is PipelinelessRawDataAction summonData && summonData.GetActionType() == "Summon" && (startOnHero || startOnAlly))))
             {
                 if (startOnTarget == true && !startOnHero)
                 {
