@@ -60,7 +60,13 @@ namespace Game.Scripts.Talents.Actions
         public override void Dispose()
         {
             base.Dispose();
+            GartaRel.ScarletLevel.Instance.OnLevelUp -= ScarletLevel_Execute;
             talentData.maxStacks = baseStacks;
+        }
+
+        private void OnDestroy()
+        {
+            GartaRel.ScarletLevel.Instance.OnLevelUp -= ScarletLevel_Execute;
         }
     }
 }
