@@ -40,8 +40,8 @@ namespace Game.Scripts.Talents.Actions
             {
                 return;
             }
-            _health.reduceHealing = false;
             _health.healReductionAmount -= amount;
+            _health.reduceHealing = _health.healReductionAmount > 0f;
         }
     }
 }
