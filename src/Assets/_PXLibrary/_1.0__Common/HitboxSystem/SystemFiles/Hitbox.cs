@@ -118,8 +118,8 @@ namespace JALMEFEN.HitboxSystem
 
         protected virtual void CreateDefaultDependencies()
         {
-            _damageActionHandler = GetComponent<IActionPipelineHandler>();
-            _damageCalculator = GetComponent<IDamageCalculator>();
+            if (_damageActionHandler == null) _damageActionHandler = GetComponent<IActionPipelineHandler>();
+            if (_damageCalculator == null) _damageCalculator = GetComponent<IDamageCalculator>();
 
             if (_damageActionHandler == null)
             {
