@@ -79,6 +79,7 @@ namespace Dravirel.UI.Structures
             }
 
             options = opts;
+            if (index >= options.Count) index = 0;
             OnValueChanged?.Invoke(options[index].value);
             started = true;
         }
