@@ -14,6 +14,7 @@ namespace Dravirel.Helpers
         public event AnimationWatcherHandler OnEndAnimation;
 
         public bool isOnAnimation = false;
+        bool _endRaised = false;
 
         public AnimationWatcher(Animator animator, string animationName, AnimationWatcherHandler enterAction, AnimationWatcherHandler exitAction)
         {
@@ -31,11 +32,13 @@ namespace Dravirel.Helpers
                 {
                     OnEnterAnimation?.Invoke();
                     isOnAnimation = true;
+                    _endRaised = false;
                 }
                 else
                 {
-                    if (_animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.9)
+                    if (!_endRaised && _animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.9)
                     {
+                        _endRaised = true;
                         OnEndAnimation?.Invoke();
                     }
                 }
