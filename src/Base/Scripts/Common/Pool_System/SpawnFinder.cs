@@ -68,6 +68,7 @@ namespace PXSpawnSystem
                     {
                         found = true;
                         callback(mob, spawnPoint);
+                        yield break;
                     }
                     else //theres something there, wait the next frame and try again.
                     {
