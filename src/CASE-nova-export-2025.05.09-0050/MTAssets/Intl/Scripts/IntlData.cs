@@ -259,7 +259,7 @@ namespace JALMEFEN.Language
                 {
                     if (language.id.Equals(Intl.MainLanguageID))
                     {
-                        language.data.Add(key, new LanguagePair(def, false));
+                        language.data[key] = new LanguagePair(def, false);
                         continue;
                     }
                     
@@ -279,7 +279,10 @@ namespace JALMEFEN.Language
 
                             answer = GetUntilOrEmpty(answer, "\"");
                             
-                            language.data.Add(key, new LanguagePair(answer.Replace('^', '.'), true));
+                            if (!language.data.ContainsKey(key) || language.data[key].auto)
+                            {
+                                language.data[key] = new LanguagePair(answer.Replace('^', '.'), true);
+                            }
                         }
                     }
                 }
