@@ -102,8 +102,8 @@ namespace JALMEFEN.UI.Layout
             float vITracker = (cornerXDirection == 1 ? paddingDown : paddingUp) * cornerXDirection;
             float hITracker = (cornerYDirection == 1 ? paddingLeft : paddingRight) * cornerYDirection;
             
-            float verticalPadding = cornerXDirection * (paddingUp + paddingDown);
-            float horizontalPadding = cornerYDirection * (paddingLeft + paddingRight);
+            float verticalPadding = (cornerXDirection == 1 ? paddingDown : paddingUp) * cornerXDirection;
+            float horizontalPadding = (cornerYDirection == 1 ? paddingLeft : paddingRight) * cornerYDirection;
             
             List<PXLayoutElement> layouts = elements;
             if (inverse)
@@ -128,17 +128,17 @@ namespace JALMEFEN.UI.Layout
                         }
                          
                         float width = layoutElement.RT.rect.width * (useScale ? layoutElement.RT.localScale.x : 1f);
-                        if (width > hITracker)
+                        if (width > Mathf.Abs(hITracker - horizontalPadding))
                         {
-                            hITracker = width;
+                            hITracker = horizontalPadding + width * cornerYDirection;
                         }
                         break;
                     case LayoutType.Horizontal:
 
                         float size = layoutElement.RT.rect.height * (useScale ? layoutElement.RT.localScale.y : 1f);
-                        if (size > vITracker)
+                        if (size > Mathf.Abs(vITracker - verticalPadding))
                         {
-                            vITracker = size;
+                            vITracker = verticalPadding + size * cornerXDirection;
                         }
                         
                         layoutElement.RT.anchoredPosition = new Vector2(hITracker, verticalPadding);
