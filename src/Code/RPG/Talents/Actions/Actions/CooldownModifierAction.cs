@@ -53,7 +53,8 @@ namespace AlmeTro.RPG
         public override void Dispose()
         {
             base.Dispose();
-            _skillNonRegular.localCooldownModifier = 0;
+            if (_skillNonRegular != null)
+                _skillNonRegular.localCooldownModifier = 0;
         }
     }
 }
