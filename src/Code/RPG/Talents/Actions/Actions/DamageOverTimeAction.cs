@@ -113,7 +113,10 @@ namespace AlmeTro.RPG
                 else if (hitbox != null)
                 {
                     if (_burstRemainingDmg)
+                    {
                         Burst();
+                        break;
+                    }
                     else
                         hitbox.HitHurtbox(_hurtbox);
                 }
@@ -145,14 +148,17 @@ namespace AlmeTro.RPG
 
         void Burst()
         {
+            float remainingDmg = tickDmg * _remainingTicks;
+
             if(directDamage)
             {
-                _hurtbox.GetComponent<Health>().DirectDamage(totalDamage);
+                _hurtbox.GetComponent<Health>().DirectDamage(remainingDmg);
             }
             else
             {
-                hitbox.baseDamage = totalDamage;
+                hitbox.baseDamage = remainingDmg;
                 hitbox.HitHurtbox(_hurtbox);
+                hitbox.baseDamage = tickDmg;
             }
 
             _burstRemainingDmg = false;
