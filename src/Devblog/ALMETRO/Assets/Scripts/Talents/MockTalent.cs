@@ -78,6 +78,10 @@ namespace TalvoNo
                 }
                 else
                 {
+                    if (talent.talentType == TalentType.Weapon && weaponlimit.Count >= GameAssets.Instance.maxWeaponsCount)
+                    {
+                        return;
+                    }
                     var go = (talent.poolable
                         ? LeanPool.Spawn(mock, this.transform.position, Quaternion.identity)
                         : Instantiate(mock, this.transform.position, Quaternion.identity));
@@ -91,7 +95,7 @@ namespace TalvoNo
                 var found = talents.FindAll((t) => t.id == talent.id);
 
                 //we have too much of this buff already, we should not add more
-                if (found.Count >= talent.maxStacks)
+                if (found.Count >= talent.maxStacks || (talent.talentType == TalentType.Weapon && weaponlimit.Count >= GameAssets.Instance.maxWeaponsCount))
                 {
                     return;
                 }
