@@ -116,7 +116,7 @@ namespace GartaRel.UI
                 _lastType = _modifierType;
                 _modifierValue += Time.unscaledDeltaTime;
             }
-            else _modifierValue = 0;
+            else if (!_modifierDown) _modifierValue = 0;
         }
         private void EvaluateModifier()
         {
