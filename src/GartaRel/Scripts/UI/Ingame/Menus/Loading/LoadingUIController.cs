@@ -50,7 +50,7 @@ namespace GartaRel.UI
                          x is ButtonControl && x.IsPressed() && !x.synthetic)) ||
                     (Joystick.current != null && Joystick.current.allControls.Any(x =>
                         x is ButtonControl && x.IsPressed() && !x.synthetic));
-                yield return new WaitForSecondsRealtime(0.1f);
+                yield return null;
             }
 
             Out();
