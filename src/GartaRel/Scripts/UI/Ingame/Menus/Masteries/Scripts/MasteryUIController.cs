@@ -32,6 +32,11 @@ namespace GartaRel.UI
             MessageDispatcher.AddListener("UpdateMastery", UpdateLayout);
         }
 
+        private void OnDestroy()
+        {
+            MessageDispatcher.RemoveListener("UpdateMastery", UpdateLayout);
+        }
+
         private void Start()
         {
             _loyalty = LoyaltySystem.Instance;
