@@ -105,6 +105,7 @@ namespace GartaRel.Tests
         {
             Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GartaRel-world", Guid.NewGuid().ToString("N"));
             new GameObject("ScarletSave").AddComponent<ScarletSave>();
+            JALMEFEN.Input.PXInputManager.Input = null; // a new game process
             new GameObject("Input").AddComponent<JALMEFEN.Input.PXInputManager>();
             var en = new JALMEFEN.Language.PXLanguage("en", "English", "EN");
             JALMEFEN.Language.Intl.languages = new List<JALMEFEN.Language.PXLanguage> { en };

@@ -15,8 +15,6 @@ namespace JALMEFEN.Input
             if (Input != null)
             {
                 Destroy(gameObject);
-                Input = new PXSpacialOrientation();
-                Input.Enable();
                 return;
             }
 
