@@ -43,6 +43,12 @@ public class ChestUIController : UIController
         Instance = this;
     }
 
+    private void OnDestroy()
+    {
+        PXInputManager.Input.Player.Interact.performed -= ConfirmOnPerformed;
+        UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+    }
+
     protected override IEnumerator Start()
     {
         yield return base.Start();
