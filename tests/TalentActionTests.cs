@@ -72,7 +72,7 @@ namespace GartaRel.Tests
             TestWorld.Weapon(hero, 20f, "axe").Hit(enemy);
             // 20 + 15 extra, and (20 + level value 1) x 20 HP drained / 100 = 4.2 from the ally's blood
             Assert.Equal(465f - 35f - 4f, HP(enemy));
-            Assert.Equal(200f - 3 * 20f, HP(bloodmancer));   // each hit drains the ally, the two extra hits too
+            Assert.Equal(200f - 20f, HP(bloodmancer));   // the axe's hit drains the ally, the extra hits don't
             TestWorld.None(errors);
         }
 

@@ -34,7 +34,8 @@ namespace Game.Scripts.Talents.Actions {
 			
 			if(bloodmancerHealth == null) return;
 			
-			bloodmancerHealth.RemoveHealth(bloodmancerHealth.Attribute.Max*drainedPercentage/100);
+			if(!(action is ExtraDamageAction))
+				bloodmancerHealth.RemoveHealth(bloodmancerHealth.Attribute.Max*drainedPercentage/100);
 				
 			float hpDrained = bloodmancerHealth.Attribute.Max*drainedPercentage/100;
 			buffValue = (damageAction.damage.Current + OwnerTalent.LevelValue<float>())*hpDrained/100;
