@@ -12,6 +12,8 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo, Incremental }
 
+    public enum LinkBehaviour { KillOnDisable }
+
     public abstract class Tween
     {
         public float timeScale = 1f;
@@ -26,6 +28,7 @@ namespace DG.Tweening
         internal bool independentUpdate, speedBased, autoKill = true;
         internal bool active = true, playing = true, started, complete;
         internal Sequence parent;
+        internal GameObject link;     // SetLink: killed once this object is disabled or destroyed
         internal float position;      // time played, delay excluded
         float elapsedDelay;
 
@@ -187,6 +190,7 @@ namespace DG.Tweening
                 var t = tweens[i];
                 if (!t.active || !t.playing || t.parent != null) continue;
                 if (t.target is UnityEngine.Object o && o == null) { t.Kill(); continue; }
+                if (!ReferenceEquals(t.link, null) && (t.link == null || !t.link.activeInHierarchy)) { t.Kill(); continue; }
                 float dt = (t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * t.timeScale;
                 try { t.Advance(dt); }
                 catch (Exception e)
@@ -232,6 +236,7 @@ namespace DG.Tweening
         public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { if (!t.started && !(t is Sequence)) t.speedBased = isSpeedBased; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+        public static T SetLink<T>(this T t, GameObject gameObject, LinkBehaviour behaviour) where T : Tween { t.link = gameObject; return t; }
         public static Sequence Append(this Sequence s, Tween t) => s.Add(t);
     }
 

@@ -108,6 +108,7 @@ namespace JALMEFEN.Skills
                 DOTween.Sequence().Append(DOTween.To(() => velocity.x, x => velocity.x = x, 0, direction.x * 0.5f))
                         .Append(DOTween.To(() => velocity.y, y => velocity.y = y, 0, direction.y * 0.5f))
                     .SetEase(Ease.InCirc)
+                    .SetLink(gameObject, LinkBehaviour.KillOnDisable)
                     .OnUpdate(() => { rb2d.velocity = new Vector2(velocity.x, velocity.y); })
                     .OnComplete(() =>
                     {
