@@ -131,6 +131,9 @@ namespace GartaRel.Tests
             PlayerLoop.Run(0.8f, 0.02f);                         // heal block is checked at most every 0.85 s
             health.Add(50f);
             Assert.Equal(400f, health.Attribute.Current);
+            health.Remove(1000f);
+            health.Revive();
+            Assert.Equal(500f, health.Attribute.Current);       // a revive is no heal: the block leaves it
             TestWorld.None(_errors);
         }
 

@@ -177,7 +177,8 @@ namespace AlmeTro.RPG
         public void Revive()
         {
             isDead = false;
-            Add(9999999f, false, false, true);
+            Attribute.Add(9999999f);
+            CallEvents();
         }
 
         public void Kill()
