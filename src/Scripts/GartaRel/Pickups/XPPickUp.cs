@@ -145,6 +145,7 @@ namespace GartaRel
 
                activated = false;
                LeanPool.Despawn(gameObject, 0f);
+               return;
             }
          }
 
