@@ -114,6 +114,8 @@ namespace GartaRel.Enchant
                     inventory[x].gameObject.SetActive(true);
                     inventory[x].Init(Database[x].rune);
                 }
+                else
+                    inventory[x].gameObject.SetActive(false);
             }
 
             for (; x < inventory.Count; x++)
@@ -311,6 +313,7 @@ namespace GartaRel.Enchant
             }
             AudioManager.Play("enchant-start", "ui");
             var chances = CalcChance();
+            var talent = _currentTalent;
             for (int i = 0; i < 3; i++)
             {
                 if (_enchantAmount[i] > -1)
@@ -353,12 +356,12 @@ namespace GartaRel.Enchant
             if (PXDice.GiveMe(chances[0], 3))
             {
                 enchantLevel++;
-                if (_currentTalent.talentLevel < 24 && PXDice.GiveMe(chances[1], 3)) enchantLevel++;
+                if (talent.talentLevel < 24 && PXDice.GiveMe(chances[1], 3)) enchantLevel++;
             }
 
-            _currentTalent.talentLevel += enchantLevel;
+            talent.talentLevel += enchantLevel;
             
-            ScarletSave.Instance.RegisterTalent(_currentTalent.GetState(), false, true, true);
+            ScarletSave.Instance.RegisterTalent(talent.GetState(), false, true, true);
             ScarletSave.Instance.Write(true);
 
             switch (enchantLevel)
@@ -370,9 +373,9 @@ namespace GartaRel.Enchant
 
             success.SetActive(enchantLevel > 0);
             failed.SetActive(enchantLevel <= 0);
-            if (enchantLevel > 0) OnPointerEnterRune(_currentTalent);
+            if (enchantLevel > 0) OnPointerEnterRune(talent);
 
-            if (_currentTalent.talentLevel >= 25) _currentTalent = null;
+            if (talent.talentLevel >= 25) _currentTalent = null;
 
             foreach (var t in stackButton) 
                 t.interactable = true;
