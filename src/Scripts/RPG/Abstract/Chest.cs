@@ -46,7 +46,7 @@ namespace AlmeTro.RPG
         private System.Collections.IEnumerator OpenChest()
         {
             DestroyArrow();
-            StartCoroutine(UiQueuedOpening());
+            if (UIManager.Instance.UIIsActive) yield return StartCoroutine(UiQueuedOpening());
             animator.SetTrigger(Open);
             yield return new WaitForSeconds(time);
             
