@@ -264,18 +264,20 @@ namespace GartaRel.Tests
             TestWorld.Wire();
             var sword = TestWorld.Weapon(hero, 1f);
             sword.afterHitHurtboxToleranceTime = 0f;
+            sword.Hit(enemy);   // bare: the hero has had no shell yet
+            Assert.Equal(1, acts[1]());
             hero.GetComponent<Health>().AddShell(10f, 0.1f, "ward");   // bare: the hero's first shell has ended
             PlayerLoop.Run(0.2f, 0.02f);
 
             sword.Hit(enemy);
-            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, System.Array.ConvertAll(acts, a => a()));
+            Assert.Equal(new[] { 0, 2, 0, 0, 0 }, System.Array.ConvertAll(acts, a => a()));
             var health = hero.GetComponent<Health>();
             health.Attribute.Remove(60f);
             health.AddShell(50f, 10f, "ward");
             hero.GetComponent<JALMEFEN.Stats.Stats>().GetFloatStat("PhysicalPower").AddModifier(new JALMEFEN.Stats.AttributeModifier(10f, "relic", 0, JALMEFEN.Stats.AttributeType.Flat));
             sword.Hit(enemy);
 
-            Assert.Equal(new[] { 1, 1, 1, 1, 0 }, System.Array.ConvertAll(acts, a => a()));
+            Assert.Equal(new[] { 1, 2, 1, 1, 0 }, System.Array.ConvertAll(acts, a => a()));
             TestWorld.None(errors);
         }
 

@@ -17,7 +17,7 @@ namespace AlmeTro.Talents
                 return health._shells.Exists(s => s.Completed == false);
             }
 
-            return health._shells.FirstOrDefault().Completed;
+            return health._shells.FirstOrDefault()?.Completed ?? true;
         }
     }
 }
