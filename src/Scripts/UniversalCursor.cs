@@ -223,7 +223,7 @@ namespace JALMEFEN.UI
             if (Joystick.current != null)
             {
                 var isPressed = PXInputManager.Input.Player.Dash.WasPressedThisFrame();
-                if (isPressed)
+                if (_previous != isPressed)
                 {
                     var state = new MouseState();
                     _cursor.CopyState(out state);
