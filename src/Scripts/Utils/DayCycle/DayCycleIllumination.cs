@@ -30,6 +30,15 @@ namespace JALMEFEN.DayCycle.Time
             MessageDispatcher.AddListener("RainEnd", HandleRainEvent);
         }
 
+        void OnDestroy()
+        {
+            MessageDispatcher.RemoveListener("PlayerTraveling", OnEnterRoom);
+            MessageDispatcher.RemoveListener("OnNightStart", OnNightStart);
+            MessageDispatcher.RemoveListener("OnDayStart", OnDayStart);
+            MessageDispatcher.RemoveListener("RainStart", HandleRainEvent);
+            MessageDispatcher.RemoveListener("RainEnd", HandleRainEvent);
+        }
+
         void HandleRainEvent(IMessage msg)
         {
 
