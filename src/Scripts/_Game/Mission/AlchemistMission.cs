@@ -87,8 +87,12 @@ namespace GartaRel.Allies.Mission
         {
             Destroy(_moonPickupInstance);
             Destroy(_sunPickupInstance);
+            Destroy(_tipInstance);
             
-            Destroy(_barInstance);
+            if (_barInstance != null)
+            {
+                Destroy(_barInstance.gameObject);
+            }
             base.OnFailed();
         }
 
@@ -102,7 +106,7 @@ namespace GartaRel.Allies.Mission
 
             if (_barInstance != null)
             {
-                Destroy(_barInstance);
+                Destroy(_barInstance.gameObject);
             }
 
             stayArea.SetActive(false);
