@@ -84,6 +84,14 @@ namespace TALSAREL.Instances
                 com.ootii.Messages.MessageDispatcher.SendMessage("a-vorax");   
             }
         }
+
+        private void OnDestroy()
+        {
+            if (Hero.Instance != null)
+            {
+                Hero.Instance.Health.OnDeath -= OnDeath;
+            }
+        }
         
         public override void SetValues()
         {
