@@ -41,6 +41,7 @@ namespace JALMEFEN.Skills.Instances
             if (_data.random)
             {
                 int id;
+                if (_register.Count >= _data.amount) _register.Clear();
                 do id = Random.Range(0, _data.amount);
                 while (_register.Contains(id));
 
