@@ -76,6 +76,9 @@ namespace JALMEFEN.Skills.Instances
 
             for (var i = 0; i < _data.maxHits; i++)
             {
+                if (_targetCache.Count == 0)
+                    break;
+
                 if (i >= _targetCache.Count)
                 {
                     var hurtbox = _targetCache[PXDice.Range(0, _targetCache.Count)].GetComponent<Hurtbox>();
