@@ -38,11 +38,12 @@ namespace AlmeTro.RPG
                 shellGain = OwnerTalent.LevelValue<float>();
             }
 
+            float amount = shellGain;
             if(basedOnHealth)
             {
-                shellGain = (_health.Attribute.Max * shellGain) / 100;
+                amount = (_health.Attribute.Max * shellGain) / 100;
             }
-            proxy.GetComponent<Health>().AddShell(shellGain, duration, talentId);
+            proxy.GetComponent<Health>().AddShell(amount, duration, talentId);
         }
     }
 }
