@@ -75,13 +75,11 @@ namespace AlmeTro.RPG
             else
             {
                 StartCoroutine(HealOverTime(_healTarget, healValue, overTime));
-                _isHealing = false;
 
                 if (!hasCooldown)
                     return;
 
                 StartCoroutine(Cooldown());
-                _isOnCooldown = false;
             }
         }
 
