@@ -20,6 +20,7 @@ namespace AlmeTro.RPG
         public float overTime;
         public bool useHeroHealth;
         private bool _isHealing;
+        private float _baseHealValue;
         private float _overTimeCount;
         private Health _healTarget;
         //red vm
@@ -30,11 +31,13 @@ namespace AlmeTro.RPG
         void Start()
         {
             _healTarget = OwnerProxy.GetComponent<Health>();
+            _baseHealValue = healValue;
         }
 
         public override void Act(string talentId, JALMEFEN.ActionPipelineSystem.IAction action, TalentProxy proxy, bool isEmitter, JALMEFEN.ActionPipelineSystem.IActionPipelineHandler handler, LifeCycleHook hook)
         {
             base.Act(talentId, action, proxy, isEmitter, handler, hook);
+            healValue = _baseHealValue;
             if (canScale)
             {
                 if (talentScale)
@@ -63,6 +66,7 @@ namespace AlmeTro.RPG
 
             if (_isHealing || onCD)
                 return;
+            _isHealing = true;
 
            
             if (vampiricMend)
@@ -71,8 +75,6 @@ namespace AlmeTro.RPG
             }
             else
                 StartCoroutine(HealOverTime(_healTarget, healValue, overTime));
-
-            _isHealing = false;
         }
        
         private IEnumerator VampiricMendCd(float cd)
