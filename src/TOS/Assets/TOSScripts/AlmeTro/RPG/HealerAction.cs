@@ -47,13 +47,14 @@ namespace AlmeTro.RPG
             switch (modify)
             {
                 case ModifierType.Max:
+                    float maxAmount = value;
                     if (useProximity && proximityAction.quantity >= 0)
                     {
-                        value *= proximityAction.quantity;
+                        maxAmount *= proximityAction.quantity;
                     }
-                    if (value <= 0)
+                    if (maxAmount <= 0)
                         return;
-                    _health.Attribute.AddModifier(new JALMEFEN.Stats.AttributeModifier(value, id, 0, type));
+                    _health.Attribute.AddModifier(new JALMEFEN.Stats.AttributeModifier(maxAmount, id, 0, type));
                     
                     try 
                     {
@@ -66,17 +67,17 @@ namespace AlmeTro.RPG
                     }
                     break;
                 case ModifierType.Current:
+                    float currentAmount = value;
                     if (useProximity)
                     {
-                        value *= proximityAction.quantity;
+                        currentAmount *= proximityAction.quantity;
                     }
-                    if (value <= 0)
+                    if (currentAmount <= 0)
                         return;
-                    _health.Add(value, true, false, true);
+                    _health.Add(currentAmount, true, false, true);
                     break;
                 case ModifierType.Rebirth:
-                    value = (_health.Attribute.Max * value) / 100;
-                    _health.Add(value, true, false, true);
+                    _health.Add((_health.Attribute.Max * value) / 100, true, false, true);
                     break;
             }
         }
