@@ -62,6 +62,7 @@ namespace AlmeTro.RPG
 
         public void Execute()
         {
+            float value = this.value;
             if (canScale)
             {
                 OwnerTalent.TalentLevelCheck();
