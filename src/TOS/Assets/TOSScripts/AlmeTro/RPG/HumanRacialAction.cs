@@ -16,6 +16,7 @@ namespace AlmeTro.RPG
         public int duration = 20;
         private PXTimer _timer = new();
         private float _value, _baseValue;
+        private float _secondWindBonus;
         public int secondWindCd = 3;
         public bool buffed;
         void Start()
@@ -30,14 +31,14 @@ namespace AlmeTro.RPG
             {
                 Talent secondWind = Hero.Instance.TalentProxy.talents.FirstOrDefault(t => t != null && t.id == "secondwind");
                 if (secondWind == null) return;
-                _value += _baseValue * (secondWind.LevelValue<float>() / 100);
+                _secondWindBonus = secondWind.LevelValue<float>() / 100;
                 cooldown = secondWindCd;
                 buffed = true;
             }
             if (!_timer.IsRunning)
             {
                 _timer.StartTimer(cooldown * 60, true);
-                _value = OwnerTalent.LevelValue<float>();
+                _value = OwnerTalent.LevelValue<float>() * (1 + _secondWindBonus);
                 StopCoroutine("Routine");
                 StartCoroutine("Routine");
                 com.ootii.Messages.MessageDispatcher.SendMessage("lasthope", 0f);
