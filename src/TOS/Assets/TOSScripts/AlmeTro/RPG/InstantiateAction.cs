@@ -22,23 +22,23 @@ namespace AlmeTro.RPG
             {
                 case SpawnPoint.Any:
                     //spawn at the root
-                    prefab = Instantiate(prefab, GameObject.FindWithTag("SkillHolder").transform, true);
+                    Instantiate(prefab, GameObject.FindWithTag("SkillHolder").transform, true);
                     break;
                 case SpawnPoint.Caster:
                     //spawns at sender
-                    prefab = Instantiate(prefab, OwnerProxy.transform, true);
+                    Instantiate(prefab, OwnerProxy.transform, true);
                     break;
                 case SpawnPoint.Target:
                     if (action is DamageAction d)
                     {
                         var enemy = d.target.Owner.GetComponent<Enemy>();
-                        prefab = Instantiate(prefab, enemy.transform, false);
+                        Instantiate(prefab, enemy.transform, false);
                     }
                     //spawn at target
                     if (action is DeathAction e)
                     {
                         var parent = e._health.gameObject.transform;
-                        prefab = Instantiate(prefab, parent.transform.position, Quaternion.identity);
+                        Instantiate(prefab, parent.transform.position, Quaternion.identity);
                     }
                     break;
             }
