@@ -19,6 +19,8 @@ namespace AlmeTro.Talents
             if(action is JALMEFEN.HitboxSystem.DamageAction damageAction)
             {
                 var target = checkEnemy ? damageAction.target.Owner.GetComponent<TalvoNo.TalentProxy>() : damageAction.caster.Owner.GetComponent<TalvoNo.TalentProxy>();
+                if(target == null)
+                    return false;
                 switch(checkType)
                 {
                     case TalentCheckType.TalentExists:
