@@ -572,6 +572,7 @@ namespace TalvoNo {
 			}
 
 			if (trigger == TriggerType.OnAddFollower && SummonManager.Instance != null) {
+				SummonManager.Instance.OnAddFollower -= CallProcess;
 				SummonManager.Instance.OnAddFollower += CallProcess;
 			}
 
@@ -759,7 +760,7 @@ namespace TalvoNo {
 		{
 			if (!this.isOnCooldown)
 			{
-				ProcessSimple(action, proxy, true, null, hook);
+				ProcessSimple(action, proxy, isEmitter, handler, hook);
 			}
 		}
 
@@ -767,10 +768,10 @@ namespace TalvoNo {
 		{
 			if(this.hasCooldown)
 			{
-				ProcessCooldown(action, proxy, true, null, hook);
+				ProcessCooldown(action, proxy, isEmitter, handler, hook);
 			}
 			else{
-				ProcessSimple(action, proxy, true, null, hook);
+				ProcessSimple(action, proxy, isEmitter, handler, hook);
 			}
 		}
 
@@ -805,6 +806,9 @@ namespace TalvoNo {
 				if (this.trigger == TriggerType.OnPickUpXp) {
 					com.ootii.Messages.MessageDispatcher.RemoveListener("PickUpXP", OnPickUpXP);
 				}
+				if (this.trigger == TriggerType.OnAddFollower && SummonManager.Instance != null) {
+					SummonManager.Instance.OnAddFollower -= CallProcess;
+				}
 				ClearDynamicTriggers();
 			}
 			catch (Exception e) {
@@ -813,7 +817,6 @@ namespace TalvoNo {
 		}
 
 		public void Refresh(TalentProxy proxy, GameObject giftSender = null) {
-			CancelInvoke("TimedAutoDestruction");
 
 			if (incrementTriggerLimitWheneverRefreshed) {
 				Debug.Log("Refreshou!");
@@ -821,6 +824,7 @@ namespace TalvoNo {
 			}
 
 			if (refreshStackEveryTimeANewStackIsAdded) {
+				CancelInvoke("TimedAutoDestruction");
 				CancelInvoke("OnInterval");
 				Init(proxy, giftSender);
 			}
