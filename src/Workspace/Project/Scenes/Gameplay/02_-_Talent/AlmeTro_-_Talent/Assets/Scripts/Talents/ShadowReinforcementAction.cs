@@ -18,5 +18,11 @@ namespace AlmeTro.RPG
             magicPower.RemoveModifier("shadowsreinforcement");
             magicPower.AddModifier(new AttributeModifier(summonQuantity * OwnerTalent.LevelValue<float>(), "shadowsreinforcement", 0, AttributeType.Simple));
         }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Hero.Instance.GetComponent<Stats>().GetFloatStat("MagicPower").RemoveModifier("shadowsreinforcement");
+        }
     }
 }
