@@ -36,17 +36,19 @@ namespace AlmeTro.RPG
                 return;
             }
             
+            float gain = shieldGain;
+
             if (canScale)
             {
-                shieldGain = damage.damage.Current * OwnerTalent.LevelValue<float>();
+                gain = damage.damage.Current * OwnerTalent.LevelValue<float>();
             }
 
             if (!isFlat)
             {
-                shieldGain = shieldGain / 100;
+                gain = gain / 100;
             }
 
-            _health.AddShell(shieldGain, duration, talentId);
+            _health.AddShell(gain, duration, talentId);
         }
     }
 }
