@@ -71,7 +71,7 @@ namespace JALMEFEN.Skills.Instances
         {
             foreach (var aoe in _instances.ToArray())
             {
-                StartCoroutine(aoe.Despawn());
+                aoe.StartCoroutine(aoe.Despawn());
             }
 
             _instances.Clear();
