@@ -129,7 +129,7 @@ namespace JALMEFEN.Skills.Instances
                 sensor.SensorUpdateMode = RangeSensor2D.UpdateMode.Manual;
                 sensor.SensorRange = _data.detectRange;
                 sensor.EnableTagFilter = true;
-                sensor.AllowedTags = new string[] { "Enemy" };
+                sensor.AllowedTags = new string[] { Skill.type == HitType.Enemy ? "Enemy" : "Player" };
                 var el = new ChainProjectile(proj, sensor, _data);
                 instances.Add(el);
                 el.OnDespawn += OnDespawn;
@@ -141,7 +141,7 @@ namespace JALMEFEN.Skills.Instances
         {
             foreach (var i in instances)
             {
-                if (i.Timer.IsRunning) return;
+                if (i.Timer.IsRunning) continue;
                 i.SearchTarget();
                 i.Follow();
             }
