@@ -45,6 +45,7 @@ namespace JALMEFEN.Skills.Instances
             int index;
             if (_data.random)
             {
+                if (_register.Count >= _data.amount) _register.Clear();
                 while (_register.Contains(index = Random.Range(0, _data.amount))) { }
                 _register.Add(index);
                 i = index;
