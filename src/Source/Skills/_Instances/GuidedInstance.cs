@@ -42,7 +42,7 @@ namespace JALMEFEN.Skills.Instances
                 sensor.DetectsOnLayers = LayerMask.GetMask(Skill.type == HitType.Enemy ? "Enemy" : "Ally");
                 sensor.SensorUpdateMode = RangeSensor2D.UpdateMode.Manual;
                 sensor.EnableTagFilter = true;
-                sensor.AllowedTags = new string[] { "Enemy" };
+                sensor.AllowedTags = new string[] { Skill.type == HitType.Enemy ? "Enemy" : "Player" };
 
                 var info = new GuideInfo(projectile, sensor);
                 projectile.OnDespawn += _ =>
