@@ -55,7 +55,7 @@ namespace JALMEFEN.Skills.Instances
         {
             foreach (var ff in _instances.ToArray())
             {
-                StartCoroutine(ff.Despawn());
+                ff.StartCoroutine(ff.Despawn());
             }
 
             _instances.Clear();
