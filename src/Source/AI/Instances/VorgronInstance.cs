@@ -50,6 +50,14 @@ namespace TALSAREL.Instances
                 }
             }
         }
+
+        private void OnDestroy()
+        {
+            if (Hero.Instance != null)
+            {
+                Hero.Instance.Health.OnDeath -= OnDeath;
+            }
+        }
         
         public override void SetValues()
         {
