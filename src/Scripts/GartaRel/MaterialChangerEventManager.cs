@@ -16,6 +16,11 @@ namespace GartaRel
          MessageDispatcher.AddListener("EventChange", ChangeEvent);
       }
 
+      void OnDestroy()
+      {
+         MessageDispatcher.RemoveListener("EventChange", ChangeEvent);
+      }
+
       public List<MaterialChanger> _MaterialChangers = new List<MaterialChanger>();
 
       public void Add(MaterialChanger materialChanger)
