@@ -146,7 +146,7 @@ namespace GartaRel.Tests
             return hero;
         }
 
-        // The gameplay scene's GameManager (J02). Its Awake spawns the chosen hero's prefab under the spawn point and
+        // The gameplay scene's GameManager. Its Awake spawns the chosen hero's prefab under the spawn point and
         // hands the camera rig to Hero.Instance, so the hero (Hero) comes first; the prefab is an empty stand-in.
         public static GameManager Game() => World.Scene<GameManager>("Game", gm =>
         {

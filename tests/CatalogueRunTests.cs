@@ -1,4 +1,4 @@
-// J12, J14, J17, J20-J22 from the start: the catalogue's weapons keep hitting over a run; the offer of a weapon held twice
+// from the start: the catalogue's weapons keep hitting over a run; the offer of a weapon held twice
 // is taken; an interval talent keeps its interval when a stack is added; every skill shape is cast by a talent or weapon
 // of the catalogue; each class weapon calls its mastery; pact draws one of the run's curses; thorns, divineties and
 // brothersinblood act in the run's scene.

@@ -1,4 +1,4 @@
-// J13, J15-J19: the catalogue's talents that hold the filters, the stat, health, progression, summon and effect actions
+// the catalogue's talents that hold the filters, the stat, health, progression, summon and effect actions
 // and the world's helpers, given with `AddTalent` on the start's own gameplay scene ("Heroes", as the menus load it),
 // the hero kept up with `Immortal` and his gathering off (no level-up stops the play).
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ namespace GartaRel.Tests
             }
         }
 
-        // J13: each filter lets its talent heal the hero (the healing it counts) when its condition holds: out of combat
+        // each filter lets its talent heal the hero (the healing it counts) when its condition holds: out of combat
         // for 2 s, walking, no damage taken in the chamber, a hit the hero takes, 5 kills, its chance (Physical Power),
         // a Smith weapon held, the alchemical mirror's three charges; 20 HP healed bring a shell.
         [Fact]
@@ -70,7 +70,7 @@ namespace GartaRel.Tests
             Assert.True(Healed.ContainsKey("reverberation"));
         }
 
-        // J15, J16: the flux adds power, the blessing speed after 5 s, static fury critical damage on hits, family ties a
+        // the flux adds power, the blessing speed after 5 s, static fury critical damage on hits, family ties a
         // summon slot for each tenth of HP lost, the human racial heals once hurt, the blood scent adds max HP for each
         // poisoned foe near, intangible time makes the hurtbox immune.
         [Fact]
@@ -95,7 +95,7 @@ namespace GartaRel.Tests
             Assert.True(health.Max > max);
         }
 
-        // J17: the ability's levels, the bible's cooldown, the wallet, a weapon slot less, the rage's stacks by Physical
+        // the ability's levels, the bible's cooldown, the wallet, a weapon slot less, the rage's stacks by Physical
         // Power, the temporal flaw armed by a hit taken, a fusion taking its recipe's weapons, two level-ups.
         [Fact]
         public void ProgressionTalentsChangeLevelsCooldownsSlotsAndTheWallet()
@@ -141,7 +141,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J18: three dark servants become the anomaly; the banner gives each ally its mending; the fraud book takes the
+        // three dark servants become the anomaly; the banner gives each ally its mending; the fraud book takes the
         // champions; the transplant takes a hurt ally for a gift; the glacial reckoning lengthens the frost ward by the HP
         // lost; slain foes set off the outburst and the omen's log; hits ring the chime; the mirror's buff tells its damage.
         [Fact]
@@ -180,7 +180,7 @@ namespace GartaRel.Tests
 
         static TalvoNo.Talent Held(string id) => HeroProxy.talents.Last(t => t != null && t.id == id);
 
-        // J19: each helper of the hero prefab and the gameplay scene acts for the talent it reads: God Touch blesses,
+        // each helper of the hero prefab and the gameplay scene acts for the talent it reads: God Touch blesses,
         // the consecration glyph encourages, the Jinn's bolts add a tenth of the hero's HP, every third exorcism brings
         // soul enhancement, the dual guns' hold ends on a hit taken, the pertinent star falls where a foe died, the
         // elemental rising lasts Frostfire's time, the holy light and the moon heal and shield, the ring marks foes.

@@ -23,7 +23,7 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J07-J11: hits, damage, health, healing, combat state.
+    // hits, damage, health, healing, combat state.
     public class CombatTests : WorldTest, IDisposable
     {
         readonly List<string> _errors;
@@ -34,7 +34,7 @@ namespace GartaRel.Tests
         }
         void IDisposable.Dispose() { SettingsController.Data = null; Dispose(); }
 
-        // J08: the sword's trigger touches the ghoul; a pooled DamageAction goes through the pipeline with the damage the
+        // the sword's trigger touches the ghoul; a pooled DamageAction goes through the pipeline with the damage the
         // calculator the talent proxy gave the sword made (power, element, crit, armour); the ghoul's health drops, OnHit fires.
         [Fact]
         public void ASwordTouchingAnEnemyDamagesItThroughThePipeline()
@@ -62,7 +62,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J07: a shell soaks the first hit and the rest comes off the health, with a damage number; the killing hit goes
+        // a shell soaks the first hit and the rest comes off the health, with a damage number; the killing hit goes
         // through a DeathAction on the pipeline: the killer's OnDeath talents fire, the kill is counted, OnPreDeath/OnDeath.
         [Fact]
         public void ShellsSoakHitsAndTheKillingHitGoesThroughADeathAction()
@@ -98,7 +98,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J07: the hero's heals: Spirit scales them, a heal reduction cuts them, regen ticks each
+        // the hero's heals: Spirit scales them, a heal reduction cuts them, regen ticks each
         // second, a heal-block area stops them; DirectDamage never kills; Revive fills the pool.
         [Fact]
         public void HeroHealsScaleReduceClampRegenAndBlock()
@@ -137,7 +137,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J09: the hero's sword hit (with the effects the start's weapons carry) pushes a ghoul (as the start's) away from the
+        // the hero's sword hit (with the effects the start's weapons carry) pushes a ghoul (as the start's) away from the
         // hitbox, leaves a slash and an impact FX at the ghoul and flashes its sprite; a claw on the hero flashes the hero
         // and plays its freeze feedback: time slows, then resumes.
         [Fact]
@@ -181,7 +181,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J10: a priest's healing aura touching the hero heals it through the Ambulance (the hero's OnReceiveHealing and
+        // a priest's healing aura touching the hero heals it through the Ambulance (the hero's OnReceiveHealing and
         // the priest's OnDealHealing fire); heals and the hero's sword damage are tallied per source and, at the end of the
         // run (ScarletController calls Populate), become the rows of the results screen.
         [Fact]
@@ -223,7 +223,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J11: a hit taken puts the hero (its CombatCheck, as the start's hero holds it) in combat for combatCooldownMin
+        // a hit taken puts the hero (its CombatCheck, as the start's hero holds it) in combat for combatCooldownMin
         // seconds; out of combat for 3 s with the "meteorcharge" talent, the meteor charge FX shows on the hero.
         [Fact]
         public void TheHeroIsInCombatAfterAHitAndChargesMeteorsOutOfIt()
@@ -247,7 +247,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J08: each calculator's rule (default Simple: magic power/armour; Pure: crit only; TOS: no element, magic armour).
+        // each calculator's rule (default Simple: magic power/armour; Pure: crit only; TOS: no element, magic armour).
         [Fact]
         public void EachDamageCalculatorAppliesItsOwnRule()
         {
@@ -270,7 +270,7 @@ namespace GartaRel.Tests
             TestWorld.None(_errors);
         }
 
-        // J08: a hitbox hits the same hurtbox once per tolerance window; a hurtbox made intangible by a hit takes none.
+        // a hitbox hits the same hurtbox once per tolerance window; a hurtbox made intangible by a hit takes none.
         [Fact]
         public void HitCacheAndIntangibilityStopRepeatedHits()
         {
@@ -294,7 +294,7 @@ namespace GartaRel.Tests
             Assert.Equal(75f, ghoul.Attribute.Current);
         }
 
-        // J08: a talent of the target that cancels the DamageAction (a block) makes the hit rejected: no damage.
+        // a talent of the target that cancels the DamageAction (a block) makes the hit rejected: no damage.
         [Fact]
         public void ACancelledDamageActionIsRejected()
         {

@@ -7,7 +7,7 @@ namespace GartaRel.Tests
 
     public class MegatronTests : WorldTest
     {
-        // J54: Megatron.Start runs each MegatronTest in a freshly loaded gameplay scene against its talent and a dummy.
+        // Megatron.Start runs each MegatronTest in a freshly loaded gameplay scene against its talent and a dummy.
         [Fact]
         public void SuiteRunsItsEightTestsAndFillsDiagnosticsAndTotals()
         {

@@ -36,7 +36,7 @@ namespace GartaRel.Tests
         static T Get<T>(object o, string field) => (T)World.Get(o, field);
         static string Shown(object o, string field) => Get<TMP>(o, field).text;
 
-        // J43: Escape in a run opens the status screen: the hero's stats, buffs and debuffs, weapons, passive and tier talents.
+        // Escape in a run opens the status screen: the hero's stats, buffs and debuffs, weapons, passive and tier talents.
         [Fact]
         public void EscapeOpensTheStatusScreenWithTheHerosStatsBuffsAndTalents()
         {
@@ -70,7 +70,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J47: the encyclopedia shows the first weapon; a fusion shows its parts and both classes' talents; the bestiary
+        // the encyclopedia shows the first weapon; a fusion shows its parts and both classes' talents; the bestiary
         // tab shows an enemy's stats and hides the biomes not unlocked.
         [Fact]
         public void EncyclopediaShowsWeaponsTheirFusionPartsAndUnlockedEnemies()
@@ -115,7 +115,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J50: IntlInstance.Add queues a new text; OpenAI's chat (the default) or Google's translate fill in the other
+        // IntlInstance.Add queues a new text; OpenAI's chat (the default) or Google's translate fill in the other
         // languages, and their files hold it on the next start.
         [Fact]
         public void AddedTextIsTranslatedByChatOrGoogleAndSaved()

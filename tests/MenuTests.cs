@@ -38,7 +38,7 @@ namespace GartaRel.Tests
 
         static void Reload() => PlayerLoop.Reset();
 
-        // J48: what the menus put in the profile is written and comes back on the next start.
+        // what the menus put in the profile is written and comes back on the next start.
         [Fact]
         public void ProfileIsWrittenAndLoadedOnTheNextStart()
         {
@@ -61,7 +61,7 @@ namespace GartaRel.Tests
             Assert.Equal(4, save.GetMapById("ocean").unlockedCorruptionLevel);
         }
 
-        // J48: a broken save file is read from its backup and written anew, a lost map table from the map string; all copies broken: a new slot.
+        // a broken save file is read from its backup and written anew, a lost map table from the map string; all copies broken: a new slot.
         [Fact]
         public void BrokenSaveIsRecoveredFromItsBackups()
         {
@@ -89,7 +89,7 @@ namespace GartaRel.Tests
             Assert.True(save.GetMapById("nightpine").unlocked);
         }
 
-        // J49: the options menu applies each change, saves Settings.json, and the next start loads it.
+        // the options menu applies each change, saves Settings.json, and the next start loads it.
         [Fact]
         public void SettingsAreAppliedSavedAndLoadedOnTheNextStart()
         {
@@ -119,7 +119,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J49: in the demo build a hero unlocked by play stays locked even when earned: its click is refused.
+        // in the demo build a hero unlocked by play stays locked even when earned: its click is refused.
         [Fact]
         public void DemoBuildKeepsItsLocks()
         {
@@ -138,7 +138,7 @@ namespace GartaRel.Tests
             Assert.True(heroes[0].button.interactable && !heroes[0].demoLock.activeSelf);
         }
 
-        // J50: the shipped English file is read at start; the first-boot pick of a language swaps texts and font.
+        // the shipped English file is read at start; the first-boot pick of a language swaps texts and font.
         [Fact]
         public void PickedLanguageSwapsTextsAndFont()
         {
@@ -169,7 +169,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J50, J49: each language the options' setter offers ships its file, so the game's texts read in it.
+        // each language the options' setter offers ships its file, so the game's texts read in it.
         [Fact]
         public void EveryOfferedLanguageLoads()
         {
@@ -185,7 +185,7 @@ namespace GartaRel.Tests
             Assert.Equal(Screens.Languages.Length, texts.Count);   // each read from its own file
         }
 
-        // J37: Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
+        // Escape opens the status UI, Next switches to the next UI, Back closes; a permanent UI stays.
         [Fact]
         public void UIManagerOpensSwitchesAndClosesUIsFromInput()
         {
@@ -215,7 +215,7 @@ namespace GartaRel.Tests
             Assert.Equal(2, closed);
         }
 
-        // J39: the character menu shows the picked hero's kit, keeps the passive and glyph picked, and levels talents for currency.
+        // the character menu shows the picked hero's kit, keeps the passive and glyph picked, and levels talents for currency.
         [Fact]
         public void CharacterMenuShowsTheHeroAndSpendsOnItsTalents()
         {
@@ -255,7 +255,7 @@ namespace GartaRel.Tests
 
         static string Shown(Component ui, string field) => Get<TMP>(ui, field).text;
 
-        // J40: in the demo build the map menu keeps its lock: the corruption stays at 1 even when more is earned; Start
+        // in the demo build the map menu keeps its lock: the corruption stays at 1 even when more is earned; Start
         // loads the run on the first map with the rewards shown.
         [Fact]
         public void MapMenuStartsTheRunOnTheFirstMapAtCorruptionOneInTheDemo()
@@ -287,7 +287,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J41: the power-up shop sells a stat perk for gold, kept in the profile, and refuses it when the gold is short;
+        // the power-up shop sells a stat perk for gold, kept in the profile, and refuses it when the gold is short;
         // in the demo build a racial level is refused.
         [Fact]
         public void PowerUpShopSellsPerksForGoldAndKeepsRacialsLockedInTheDemo()
@@ -316,7 +316,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J41: the talent shop levels a tier talent for gold (the first one picked), refuses it when the gold is short,
+        // the talent shop levels a tier talent for gold (the first one picked), refuses it when the gold is short,
         // and in the demo build keeps the tiers past the first locked.
         [Fact]
         public void TalentShopLevelsATierTalentAndKeepsLaterTiersLockedInTheDemo()
@@ -343,7 +343,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J42: the HUD of the start's scene follows the hero: name, HP bar and text in the run's HP colour, XP bar,
+        // the HUD of the start's scene follows the hero: name, HP bar and text in the run's HP colour, XP bar,
         // ultimate meter, the weapon in its slot, buffs and hunter points; the mastery panel shows the weapon's class mastery.
         [Fact]
         public void HudFollowsTheHerosHealthXpAndUltimate()
@@ -384,7 +384,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J46: at the run's end the results screen shows the map, corruption, counters, time, damage rows and unlocks.
+        // at the run's end the results screen shows the map, corruption, counters, time, damage rows and unlocks.
         [Fact]
         public void ResultsScreenSumsUpTheRun()
         {
@@ -425,7 +425,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J38: the main menu plays its intro until a key is pressed, then Start leads to the character menu.
+        // the main menu plays its intro until a key is pressed, then Start leads to the character menu.
         [Fact]
         public void MainMenuIntroWaitsForAKeyThenStartOpensCharacterSelect()
         {
@@ -458,7 +458,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J52: the starter kit gives only the passive picked for the hero; an unlockable counts its trigger, rewards once
+        // the starter kit gives only the passive picked for the hero; an unlockable counts its trigger, rewards once
         // unlocked and is saved; with Steam not running no stat is sent.
         [Fact]
         public void KitsGiveThePickedPassiveAndUnlockablesCountTheirTrigger()
@@ -490,7 +490,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J45: the smuggler of the start's scene, met on the map, offers the map's two stat deals; a shining coin buys one
+        // the smuggler of the start's scene, met on the map, offers the map's two stat deals; a shining coin buys one
         // for good, the hero gets it and the smuggler leaves; without a coin nothing is bought.
         [Fact]
         public void SmugglerSellsAStatDealForAShiningCoin()
@@ -528,7 +528,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J51: with a gamepad the prompts turn to its buttons and an open UI gets a virtual mouse moved by the stick.
+        // with a gamepad the prompts turn to its buttons and an open UI gets a virtual mouse moved by the stick.
         [Fact]
         public void GamepadDrivesAVirtualCursorAndButtonPrompts()
         {
@@ -559,7 +559,7 @@ namespace GartaRel.Tests
 
         static JALMEFEN.Utility.SpriteToggle Toggle() => new() { enable = true, sprite = Sprite.Create(null, default, default) };
 
-        // J44: hovering a stat perk opens the stat tooltip with the stat's name; with no pointer left it closes.
+        // hovering a stat perk opens the stat tooltip with the stat's name; with no pointer left it closes.
         [Fact]
         public void HoveringAStatOpensItsTooltip()
         {
@@ -583,7 +583,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J53: the dev panel of the start's scene, by its buttons, finds talents the hero lacks, adds and levels them, raises
+        // the dev panel of the start's scene, by its buttons, finds talents the hero lacks, adds and levels them, raises
         // a picked stat, levels the hero up and spawns a standing dummy of a mob; a chamber cleared is counted and its
         // damage flag reset.
         [Fact]

@@ -1,5 +1,5 @@
-// J02 run session, J03 console, J04 hero, J05 hero controller, J23 XP and levels, J24 pickups and currency, J25 enemy
-// loot, J26 offers, level-up and chests: the run's scene from RunScene, started the way the game starts it.
+// run session, console, hero, hero controller, XP and levels, pickups and currency, enemy
+// loot, offers, level-up and chests: the run's scene from RunScene, started the way the game starts it.
 using System.Collections.Generic;
 using System.Linq;
 using AlmeTro;
@@ -33,7 +33,7 @@ namespace GartaRel.Tests
         static TOSTalentProxy HeroProxy => (TOSTalentProxy)Hero.Instance.TalentProxy;
         static FloatStat Stat(string name) => Hero.Instance.Stats.GetFloatStat(name);
 
-        // J02: Awake spawns the picked hero; pools pre-warm; SaveStuff keeps the run once.
+        // Awake spawns the picked hero; pools pre-warm; SaveStuff keeps the run once.
         [Fact]
         public void GameManagerSpawnsTheChosenHeroAndSaveStuffKeepsTheRun()
         {
@@ -57,7 +57,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J02: timed, zero-length and open freezes; sfx anti-spam; hunter-point buys; the World Eater fight starts once.
+        // timed, zero-length and open freezes; sfx anti-spam; hunter-point buys; the World Eater fight starts once.
         [Fact]
         public void FreezeSfxHunterPointsAndBossFight()
         {
@@ -100,7 +100,7 @@ namespace GartaRel.Tests
             Assert.True(game.bossFightIsHappening && game.worldEaterIntroMusic.isPlaying);
         }
 
-        // J03: typed lines run the commands on the start's own gameplay scene ("Heroes", as the menus load it): talents and
+        // typed lines run the commands on the start's own gameplay scene ("Heroes", as the menus load it): talents and
         // kits by id, XP, hunter points, the next wave, totems, the Dummy summon, the World Eater's fight, a chest; a wrong
         // id or argument is refused; below Admin only the Development ones run.
         [Fact]
@@ -148,7 +148,7 @@ namespace GartaRel.Tests
             Assert.Equal(8, ScarletLevel.Instance.currentXp);
         }
 
-        // J04: Start applies kit, tier talents, ultimate, glyphs, runes, perks and deals; full HP; health bar.
+        // Start applies kit, tier talents, ultimate, glyphs, runes, perks and deals; full HP; health bar.
         [Fact]
         public void HeroStartsWithItsKitProfileAndUltimate()
         {
@@ -175,7 +175,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J04: the purification rune cleanses heal-block (checked every 0.2 s), also after a long frame.
+        // the purification rune cleanses heal-block (checked every 0.2 s), also after a long frame.
         [Fact]
         public void PurificationRuneCleansDebuffsAfterALongFrame()
         {
@@ -193,7 +193,7 @@ namespace GartaRel.Tests
             Assert.False(HeroProxy.HasTalent("healblock"));
         }
 
-        // J05: walk at MoveSpeed, camera behind; auto attack per cooldown; Dash (DashAction, OnDash) once per cooldown.
+        // walk at MoveSpeed, camera behind; auto attack per cooldown; Dash (DashAction, OnDash) once per cooldown.
         [Fact]
         public void HeroWalksAttacksAndDashes()
         {
@@ -225,7 +225,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J04/J05: hits fill the ultimate meter (max 100); full, Ult spends it, immune until "ultimateCast" is out.
+        // hits fill the ultimate meter (max 100); full, Ult spends it, immune until "ultimateCast" is out.
         [Fact]
         public void HitsFillTheUltimateMeterThatUltSpends()
         {
@@ -256,7 +256,7 @@ namespace GartaRel.Tests
             Assert.False(hero.ScarletController.CastingUlt || hero.Hurtbox.intangible);
         }
 
-        // J05: 0.8 s after death the run is saved and the results open.
+        // 0.8 s after death the run is saved and the results open.
         [Fact]
         public void DeathSavesTheRunAndOpensTheResults()
         {
@@ -276,7 +276,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J05: Vylat's kit holds vampiricleap: once ready (10 s) a dash leaps intangible, casting it; its hits drain 50 %; then it cools down.
+        // Vylat's kit holds vampiricleap: once ready (10 s) a dash leaps intangible, casting it; its hits drain 50 %; then it cools down.
         [Fact]
         public void VampiricLeapDashDrainsAndCoolsDown()
         {
@@ -302,7 +302,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J23: XP fills the bar; a level up grows the stats (TOSRpg), keeps the excess and opens the offers, frozen.
+        // XP fills the bar; a level up grows the stats (TOSRpg), keeps the excess and opens the offers, frozen.
         [Fact]
         public void XpLevelsTheHeroUpAndOpensTheOffers()
         {
@@ -328,7 +328,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J23: xpRate and corruption XP scale; excess of 1 kept; max level; manual mode waits for ManualLevelUP.
+        // xpRate and corruption XP scale; excess of 1 kept; max level; manual mode waits for ManualLevelUP.
         [Fact]
         public void XpScalingExcessMaxLevelAndManualLevelUp()
         {
@@ -356,7 +356,7 @@ namespace GartaRel.Tests
             Assert.Same(offers, Current);
         }
 
-        // J24: orbs in Gathering range fly in: XP; gold by gold scale, Greed and corruption; "PickUpXP" twice each (its own feedback and the closing one).
+        // orbs in Gathering range fly in: XP; gold by gold scale, Greed and corruption; "PickUpXP" twice each (its own feedback and the closing one).
         [Fact]
         public void GatheringPullsOrbsIntoXpAndGold()
         {
@@ -377,7 +377,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J24: touched die, power-up and coins (by collect rate); a wallet spend takes the amount spent.
+        // touched die, power-up and coins (by collect rate); a wallet spend takes the amount spent.
         [Fact]
         public void DicePowerUpsAndWallet()
         {
@@ -399,7 +399,7 @@ namespace GartaRel.Tests
             Assert.Equal(6, wallet.Gold);
         }
 
-        // J25: a slain enemy drops its table's pickups by chance around it, activated.
+        // a slain enemy drops its table's pickups by chance around it, activated.
         [Fact]
         public void SlainEnemyDropsItsLoot()
         {
@@ -420,7 +420,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J25: Luck 60 doubles chances; the tier's shared table adds drops; shards only at night.
+        // Luck 60 doubles chances; the tier's shared table adds drops; shards only at night.
         [Fact]
         public void LuckTierTablesAndNightShards()
         {
@@ -447,7 +447,7 @@ namespace GartaRel.Tests
             Assert.Single(TestWorld.Spawned(shard));
         }
 
-        // J26: a pick adds the offered talent, spends the last point, closes the offers and unfreezes.
+        // a pick adds the offered talent, spends the last point, closes the offers and unfreezes.
         [Fact]
         public void LevelUpOfferPickAddsTheTalent()
         {
@@ -469,7 +469,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J26: the hero's own weapons are offered, banished ones not; picking an owned one levels it.
+        // the hero's own weapons are offered, banished ones not; picking an owned one levels it.
         [Fact]
         public void OffersHeroWeaponsSkipBanishedAndLevelOwned()
         {
@@ -489,7 +489,7 @@ namespace GartaRel.Tests
             Assert.Equal(1, HeroProxy.talents.Single(t => t.id == "sword").talentLevel);
         }
 
-        // J26: the vendor on the start's map: by it, Interact opens its shop (the level-up screen in vendor mode) with the
+        // the vendor on the start's map: by it, Interact opens its shop (the level-up screen in vendor mode) with the
         // vendor offers priced in hunter points; an offer dearer than the points held is refused, one within them is sold.
         [Fact]
         public void VendorSellsItsOffersForHunterPoints()
@@ -525,7 +525,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J26: the loot sensor opens a chest: drops shown, gold added; Interact closes and gives the drops.
+        // the loot sensor opens a chest: drops shown, gold added; Interact closes and gives the drops.
         [Fact]
         public void ChestOpensDropsAndConfirmGivesThem()
         {

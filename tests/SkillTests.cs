@@ -17,9 +17,9 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J21 skills: Skill.Launch -> cooldown-gated cast of the SkillData's shape; spawned hitboxes carry the skill's damage.
-    // J20 weapons: SkillNonRegular casts the weapon's skill per level in its aim mode.
-    // J22 masteries: hero hit events -> mastery effects scaled by Faith/Perseverance/Occultism.
+    // skills: Skill.Launch -> cooldown-gated cast of the SkillData's shape; spawned hitboxes carry the skill's damage.
+    // weapons: SkillNonRegular casts the weapon's skill per level in its aim mode.
+    // masteries: hero hit events -> mastery effects scaled by Faith/Perseverance/Occultism.
     public class SkillTests : WorldTest
     {
         static void Run(float seconds) => PlayerLoop.Run(seconds, 0.02f);

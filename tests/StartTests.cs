@@ -10,11 +10,11 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J01: the game from its start, as the example runs it: the menus load the run, the hero fights the spawned
+    // the game from its start, as the example runs it: the menus load the run, the hero fights the spawned
     // enemies, takes XP and level-ups, a typed line runs as a console command, the run ends in the results and the save,
-    // and its scene is left without an error, the axes orbiting the hero (J21) with it.
-    // J48, J49, J39: the next start over the same folders finds the settings applied and the profile's gold, spends it in
-    // the shops, refuses a hero the menu doesn't hold, and its run has the perk bought. J43, J44: in the status screen the
+    // and its scene is left without an error, the axes orbiting the hero with it.
+    // the next start over the same folders finds the settings applied and the profile's gold, spends it in
+    // the shops, refuses a hero the menu doesn't hold, and its run has the perk bought. In the status screen the
     // hovers on the weapon, a stat and the familiar picked open their tooltips.
     public class StartTests : WorldTest
     {
@@ -52,9 +52,9 @@ namespace GartaRel.Tests
             Assert.Contains("Vylat(Clone) spawned with 110 HP", text);
         }
 
-        // J46, J38, J48: the level-ups that open after the pause are taken before End run, so the results show (the time
+        // the level-ups that open after the pause are taken before End run, so the results show (the time
         // label, the card of what was unlocked) and the profile is saved; the player's Menu on the results loads the main
-        // menu on the character menu and its music. J50: a language the menu doesn't offer is refused, English picked.
+        // menu on the character menu and its music. A language the menu doesn't offer is refused, English picked.
         [Fact]
         public void TheRunEndsInItsResultsWhoseMenuOpensTheCharacterMenuAndALanguageTheMenuLacksIsRefused()
         {
@@ -72,7 +72,7 @@ namespace GartaRel.Tests
             Assert.Equal("music", music.outputAudioMixerGroup.name);   // the persistent sound manager plays the menu's music
         }
 
-        // J26: a chest taken by the vendor: the Interact that takes it opens the vendor's shop too; the start's player,
+        // a chest taken by the vendor: the Interact that takes it opens the vendor's shop too; the start's player,
         // done with the vendor, leaves the shop and the run goes on to its end.
         [Fact]
         public void AShopOpenedByAnotherErrandIsLeftAndTheRunGoesOn()
@@ -85,7 +85,7 @@ namespace GartaRel.Tests
             Assert.Matches(@"\[results\] Time 00:4\d", text);
         }
 
-        // J45: a level-up that opens while the smuggler's deal is bought, feast held: the coin spent tells the deal bought,
+        // a level-up that opens while the smuggler's deal is bought, feast held: the coin spent tells the deal bought,
         // the player leaves the level-up to the offers, not to Back, and the deal's Armor comes.
         [Fact]
         public void TheSmugglersDealBoughtAsALevelUpOpensIsTold()

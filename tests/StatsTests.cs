@@ -6,7 +6,7 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J06: a stat's Current = base, base %, flat, flat %, %, clamped; modifiers come and go by source.
+    // a stat's Current = base, base %, flat, flat %, %, clamped; modifiers come and go by source.
     public class StatsTests : WorldTest
     {
         [Fact]

@@ -10,7 +10,7 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J14-J16: talent actions, given through TalentProxy.AddTalent and raised by the talent's trigger.
+    // talent actions, given through TalentProxy.AddTalent and raised by the talent's trigger.
     public class TalentActionTests : WorldTest
     {
         readonly List<string> errors;
@@ -38,7 +38,7 @@ namespace GartaRel.Tests
 
         static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
-        // J14: an OnHit talent raises the damage of the hero's hit before the enemy takes it.
+        // an OnHit talent raises the damage of the hero's hit before the enemy takes it.
         [Fact]
         public void AnOnHitDamageModifierRaisesTheDamageTheEnemyTakes()
         {
@@ -53,7 +53,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J14: DamageExtra and BrothersInBlood declare an extra hit on the enemy; BrothersInBlood pays for it with the
+        // DamageExtra and BrothersInBlood declare an extra hit on the enemy; BrothersInBlood pays for it with the
         // Bloodmancer ally's HP.
         [Fact]
         public void ExtraDamageFollowsTheHit()
@@ -76,7 +76,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J14: flat bonuses grow with the hero's lost health, the curse level, the summons, the stacks on the target and
+        // flat bonuses grow with the hero's lost health, the curse level, the summons, the stacks on the target and
         // a loyalty stat; Dark Accord doubles the lot when Power Bargain is held (for 10 HP); the hit strips a ward.
         [Fact]
         public void DamageBonusesScaleWithTheirSource()
@@ -103,7 +103,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J14: hits taken are answered: Retaliation and the Templar Core strike back at the attacker, Divine Ties heals
+        // hits taken are answered: Retaliation and the Templar Core strike back at the attacker, Divine Ties heals
         // the hero's allies with a share of the damage.
         [Fact]
         public void HitsTakenAreAnsweredByRetaliationAndHealing()
@@ -126,7 +126,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J15: a stat talent converts a share of one of its owner's stats into another, follows the talent's level and is
+        // a stat talent converts a share of one of its owner's stats into another, follows the talent's level and is
         // undone when the talent is disposed.
         [Fact]
         public void AStatTalentModifiesTheOwnersStatsUntilDisposed()
@@ -144,7 +144,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J15: modifiers tied to the owner's health are worked out again on each act (replaced, not stacked) and
+        // modifiers tied to the owner's health are worked out again on each act (replaced, not stacked) and
         // removed on Dispose; Glass Cannon cuts the max HP.
         [Fact]
         public void HealthBoundStatModifiersFollowTheOwnersHealth()
@@ -176,7 +176,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J15: one-shot talents on the hero's controller, ultimate meter, armour and summon-scaled power.
+        // one-shot talents on the hero's controller, ultimate meter, armour and summon-scaled power.
         [Fact]
         public void HeroTalentsChangeDashBatModeUltimateAndSummonScaledStats()
         {
@@ -201,7 +201,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J16: a drain talent heals the hero by a share of each hit's damage and echoes "drainecho".
+        // a drain talent heals the hero by a share of each hit's damage and echoes "drainecho".
         [Fact]
         public void ADrainTalentHealsTheHeroByAShareOfItsHits()
         {
@@ -219,7 +219,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J16: heals that answer events: a delayed share of the damage taken, max HP every second kill, max HP filled.
+        // heals that answer events: a delayed share of the damage taken, max HP every second kill, max HP filled.
         [Fact]
         public void HealsFollowDamageTakenKillsAndMaxHealth()
         {
@@ -251,7 +251,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J16: shells: a bonus on every shell, a shell of 20 % max HP, a shell from the damage dealt, half of each shell
+        // shells: a bonus on every shell, a shell of 20 % max HP, a shell from the damage dealt, half of each shell
         // copied on the allies; hits strip the enemy's shells; shells end with their time.
         [Fact]
         public void ShellsAreGainedBoostedSharedAndStripped()
@@ -277,7 +277,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J16: a burn gifted by the hero ticks its damage through its hitbox, an adrenaline shot fills the HP and lets
+        // a burn gifted by the hero ticks its damage through its hitbox, an adrenaline shot fills the HP and lets
         // it decay; both stop when their talent is disposed (cleansed) before their time is up.
         [Fact]
         public void DamageAndDecayOverTimeStopWithTheirTalent()
@@ -304,7 +304,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J16: losses: max HP cut, heals reduced by half, a dying ally traded for the owner's health, skeletons dismissed.
+        // losses: max HP cut, heals reduced by half, a dying ally traded for the owner's health, skeletons dismissed.
         [Fact]
         public void SacrificesAndLossesTakeHealth()
         {

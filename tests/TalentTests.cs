@@ -12,7 +12,7 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J12 talent runtime, J13 talent filters: talents given through TalentProxy.AddTalent, raised by their triggers.
+    // talent runtime, talent filters: talents given through TalentProxy.AddTalent, raised by their triggers.
     public class TalentTests : WorldTest
     {
         readonly List<string> errors;
@@ -211,7 +211,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J13: Filter.Validate from the talent decides between the actions' Act and Deny.
+        // Filter.Validate from the talent decides between the actions' Act and Deny.
         [Fact]
         public void AHitboxFilterLetsTheSwordsHitsActAndDeniesTheOthers()
         {

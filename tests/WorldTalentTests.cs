@@ -10,7 +10,7 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J17 progression talent actions, J18 summon, skill and effect talent actions, J19 talent helpers in the world.
+    // progression talent actions, summon, skill and effect talent actions, talent helpers in the world.
     public class WorldTalentTests : WorldTest
     {
         static readonly Vector2 Away = new Vector2(-20f, 0f); // where the hero stands, away from what a test builds at the origin
@@ -18,7 +18,7 @@ namespace GartaRel.Tests
 
         static Talent Prefab(string id) => TalentCatalogue.Get(id);
 
-        // ---- J17 ----
+        // ---- progression talent actions ----
 
         [Fact]
         public void AScholarTalentRaisesTheRunsXpRateByItsLevel()
@@ -98,7 +98,7 @@ namespace GartaRel.Tests
             Assert.Equal(1 + 4 * 3, heldTithe.triggerLimit);
         }
 
-        // ---- J18 ----
+        // ---- summon, skill and effect talent actions ----
 
         [Fact]
         public void ASummonTalentCallsItsAllyToTheHerosSide()
@@ -160,7 +160,7 @@ namespace GartaRel.Tests
             Assert.Null(hero.GetComponentInChildren<MMFeedbacks>());
         }
 
-        // ---- J19 ----
+        // ---- talent helpers in the world ----
 
         [Fact]
         public void EnoughExorcismsGrantTheHeroSoulEnhancement()

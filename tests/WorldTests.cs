@@ -10,12 +10,12 @@ namespace GartaRel.Tests
 {
     using GartaRel.Example;
 
-    // J27-J36: loyalty missions, allies, familiars, enemies, spawning, AI, World Eater, map, day and night, minimap.
+    // loyalty missions, allies, familiars, enemies, spawning, AI, World Eater, map, day and night, minimap.
     public class WorldTests : WorldTest
     {
         static Enemy Spawn(Enemy prefab, float x, float y = 0f) => Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);
 
-        // J35: from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap, the
+        // from 17:58 the clock reaches 18:00: night starts (message, "night" event, day/night objects swap, the
         // HUD's dial shows the moon).
         [Fact]
         public void ClockTurnsToNightAtItsNightHour()
@@ -37,7 +37,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J32: AI.Start -> AIData.Init puts a ChargerInstance on the mob: near the hero it stops chasing, winds up and charges.
+        // AI.Start -> AIData.Init puts a ChargerInstance on the mob: near the hero it stops chasing, winds up and charges.
         [Fact]
         public void ChargerChargesAtTheHeroInRange()
         {
@@ -58,7 +58,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J32 rules: the summoner keeps to its limit; the thief takes its share of the gold and runs off; the tentacle
+        // the summoner keeps to its limit; the thief takes its share of the gold and runs off; the tentacle
         // (no knockback) strikes only near the hero.
         [Fact]
         public void SummonerThiefAndTentacleFollowTheirRules()
@@ -87,7 +87,7 @@ namespace GartaRel.Tests
             Assert.Equal(2, Object.FindObjectsOfType<Enemy>().Count(g => g.name.StartsWith("Imp")));
         }
 
-        // J32 rules: on the bridge the spawner calls Vorgron after its delay, far below the hero: it screams, shows its
+        // on the bridge the spawner calls Vorgron after its delay, far below the hero: it screams, shows its
         // bar and rises from below the hero.
         [Fact]
         public void VorgronRisesFromBelowTheHero()
@@ -115,7 +115,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J32 rules: on the tower the spawner brings Vorax above the hero, petrified, with its mission; brought below 60 %
+        // on the tower the spawner brings Vorax above the hero, petrified, with its mission; brought below 60 %
         // of its health it wakes: the mission is done, the spawner stops, the boss fight starts, its bar shows, and it leaps.
         [Fact]
         public void VoraxWakesFromStoneIntoTheBossFight()
@@ -142,7 +142,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J31: the world events keep their corruption gates: the arena trap rings the hero with walls at its second; the
+        // the world events keep their corruption gates: the arena trap rings the hero with walls at its second; the
         // stampede (5-10) and the wall of mobs (7-10) arm and the blood rain (over 8) falls only at their corruption levels.
         [Theory]
         [InlineData(1)]
@@ -172,7 +172,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J30: a mob scales with the corruption level, chases the hero and, killed with no spawner, is removed.
+        // a mob scales with the corruption level, chases the hero and, killed with no spawner, is removed.
         [Fact]
         public void MobScalesWithCorruptionChasesAndDiesAway()
         {
@@ -194,7 +194,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J31: the spawner keeps its flow's mobs around the hero up to the desired amount, reusing its pool.
+        // the spawner keeps its flow's mobs around the hero up to the desired amount, reusing its pool.
         [Fact]
         public void SpawnerKeepsTheFlowsMobsAroundTheHero()
         {
@@ -216,7 +216,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J33: the last boss dies: "game-win", its achievements, flawless-win unlocks, next corruption level and map
+        // the last boss dies: "game-win", its achievements, flawless-win unlocks, next corruption level and map
         // saved, the results screen on its way.
         [Fact]
         public void KillingTheLastBossWinsTheRun()
@@ -237,7 +237,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J33 rules: the World Eater eats the mobs its sensor finds (not those it ignores), heals and grows.
+        // the World Eater eats the mobs its sensor finds (not those it ignores), heals and grows.
         [Fact]
         public void WorldEaterEatsMobsAndGrows()
         {
@@ -257,7 +257,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J33: StartWE in the start's gameplay scene: the fight's music starts with it; out of the arena the hero takes
+        // StartWE in the start's gameplay scene: the fight's music starts with it; out of the arena the hero takes
         // its tick, in it the minions' claws (thorns strikes back at them; his hits bring them down) and the tentacles' strikes.
         [Fact]
         public void WorldEaterArenaTentaclesAndMinionsHurtTheHero()
@@ -294,7 +294,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J28: a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
+        // a summon talent brings an ally: it joins the summons, the hero's proxy and the ally list, follows the hero,
         // goes for the closest enemy and fights it with its weapon (the damage tally, the results', counts the hero's weapons
         // only); at the cap the oldest ally dies for the new one.
         [Fact]
@@ -335,7 +335,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J27: a Templar weapon activates the Templar loyalty; its mission NPC comes; reached, it calls its demons; when
+        // a Templar weapon activates the Templar loyalty; its mission NPC comes; reached, it calls its demons; when
         // they are dead the mission is done and the Templar joins.
         [Fact]
         public void TemplarWeaponBringsTheTemplarMission()
@@ -370,7 +370,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J27: in the start's gameplay scene every loyalty calls its mission NPC. The Vampire's: reached, it marks the
+        // in the start's gameplay scene every loyalty calls its mission NPC. The Vampire's: reached, it marks the
         // enemies near it; those slain by it drop blood potions it drinks, twelve end the mission and it joins. The
         // Blacksmith's: reached, it puts its path sensors away and walks to the first of its three ores. The Elementalist's
         // ice, struck by the hero's poisoning weapon, breaks and goes with its sprite. The Paladin's, Priest's, Engineer's
@@ -419,7 +419,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J29: the familiar picked on the menu comes at the stage of its saved XP, gives the hero its stage's skill and
+        // the familiar picked on the menu comes at the stage of its saved XP, gives the hero its stage's skill and
         // kit, follows the hero and casts at its target; the run's XP is added and saved at the end.
         [Fact]
         public void ChosenFamiliarFollowsAtItsStageAndGainsXp()
@@ -449,7 +449,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J34: the map streams 3x3 chunks around the hero, each dressing itself (a shrine on its spot, a tree shown only
+        // the map streams 3x3 chunks around the hero, each dressing itself (a shrine on its spot, a tree shown only
         // near the hero, the map's one vendor on a vendor spot); as the hero walks on, far chunks go back to the pool with
         // their shrines and new ones come.
         [Fact]
@@ -477,7 +477,7 @@ namespace GartaRel.Tests
             TestWorld.None(errors);
         }
 
-        // J36: the minimap keeps the world's spots (the vendor the map placed; switched off, it drops out), opens after
+        // the minimap keeps the world's spots (the vendor the map placed; switched off, it drops out), opens after
         // its delay and toggles on ToggleMap; an off-screen pointer points the way to its target and goes with it.
         [Fact]
         public void MinimapSpotsAndPointersFollowTheWorld()
