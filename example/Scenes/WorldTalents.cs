@@ -126,7 +126,7 @@ namespace GartaRel.Example
             var moon = Skills.Area(1.5f, "Moon");
             var ray = moon.AddComponent<RaySensor2D>();   // it reports bodies: the moon's own area has none
             (ray.Length, ray.Direction, ray.DetectsOnLayers) = (4f, Vector2.right, LayerMask.GetMask("Enemy"));
-            World.Set(ray, "DetectionMode", System.Enum.Parse(ray.DetectionMode.GetType(), "RigidBodies"));   // (src/Exchange holds a SensorMode of its own)
+            World.Set(ray, "DetectionMode", System.Enum.Parse(ray.DetectionMode.GetType(), "RigidBodies"));   // (src/SensorToolkit holds a SensorMode of its own)
             moon.AddComponent<LunarShield>();
             moon.AddComponent<LunarEmbraceHealing>();
             return moon;

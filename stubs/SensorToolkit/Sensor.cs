@@ -6,7 +6,7 @@ using UnityEngine.Events;
 
 namespace SensorToolkit
 {
-    // The same enum as the game's src/Exchange/SensorMode.cs (a copy of the package's): what a sensor reports for a collider.
+    // The same enum as the game's src/SensorToolkit/SensorMode.cs (a copy of the package's): what a sensor reports for a collider.
     public enum SensorMode { Colliders, RigidBodies }
 
     [Serializable]
