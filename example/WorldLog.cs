@@ -55,7 +55,11 @@ namespace GartaRel.Example
         public void Watch()
         {
             if (EventManager.Instance.currentEvent != _event) Line($"event {_event = EventManager.Instance.currentEvent}");
-            if (ArenaEvent.Instance._timer < _arena) Line($"arena trap: {Object.FindObjectsOfType<Transform>().Count(t => t.name == "ArenaWall")} walls ring the hero");
+            if (ArenaEvent.Instance._timer < _arena)
+            {
+                var walls = Object.FindObjectsOfType<Transform>().Count(t => t.name == "ArenaWall");   // none: a boss fight or a special monster held it off
+                Line(walls > 0 ? $"arena trap: {walls} walls ring the hero" : "arena trap: held off");
+            }
             _arena = ArenaEvent.Instance._timer;
             var rain = BloodRainEvent.Instance;
             if (_rainArmed && !rain.IsInvoking("StartBloodRain") && !rain.IsBloodRainHappening) Line("the blood rain held off and is over for this run");
