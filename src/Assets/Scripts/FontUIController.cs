@@ -35,6 +35,13 @@ public class FontUIController : UIController
         PXInputManager.Input.UI.Previous.performed += PreviousTab;
     }
 
+    private void OnDestroy()
+    {
+        PXInputManager.Input.UI.Next.performed -= NextTab;
+        PXInputManager.Input.UI.Previous.performed -= PreviousTab;
+        UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+    }
+
     public override void Open()
     {
         if (SettingsController.Data.fontStyleSetted == 1)

@@ -30,6 +30,11 @@ public class MiniMap : MonoBehaviour
         MessageDispatcher.SendMessage("MiniMapInit");
     }
 
+    private void OnDestroy()
+    {
+        PXInputManager.Input.Player.ToggleMap.performed -= ToggleMap_performed;
+    }
+
     private IEnumerator Cleaning()
     {
         while (this != null)

@@ -139,6 +139,13 @@ namespace GartaRel.UI
             }
         }
 
+        private void OnDestroy()
+        {
+            PXInputManager.Input.UI.Previous2.performed -= Decrease;
+            PXInputManager.Input.UI.Next2.performed -= Increase;
+            UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+        }
+
         private void ResetTabs()
         {
             SetIndex(0);

@@ -78,6 +78,13 @@ namespace GartaRel.UI
             dealsTmp[9].text = $"+{(ScarletSave.Instance.deals[8])}%";
         }
 
+        private void OnDestroy()
+        {
+            PXInputManager.Input.UI.Previous2.performed -= PreviousCoin;
+            PXInputManager.Input.UI.Next2.performed -= NextCoin;
+            UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+        }
+
         private void Update()
         {
             EvaluateModifier();

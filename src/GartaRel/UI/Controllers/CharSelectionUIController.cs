@@ -81,6 +81,13 @@ namespace GartaRel.UI.Controllers
             PXInputManager.Input.UI.Next2.performed += Increase;
         }
 
+        private void OnDestroy()
+        {
+            PXInputManager.Input.UI.Previous2.performed -= Decrease;
+            PXInputManager.Input.UI.Next2.performed -= Increase;
+            UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+        }
+
         public override void Open()
         {
             base.Open();

@@ -33,6 +33,11 @@ namespace GartaRel.UI.Tabs
             }
         }
 
+        private void OnDestroy()
+        {
+            PXInputManager.Input.UI.Start.performed -= StartOnPerformed;
+        }
+
         private void Update()
         {
             if (!inGame)return;
