@@ -43,10 +43,10 @@ public class ChestUIController : UIController
         Instance = this;
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
         PXInputManager.Input.Player.Interact.performed -= ConfirmOnPerformed;
-        UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+        base.OnDestroy();
     }
 
     protected override IEnumerator Start()

@@ -35,11 +35,11 @@ public class FontUIController : UIController
         PXInputManager.Input.UI.Previous.performed += PreviousTab;
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
         PXInputManager.Input.UI.Next.performed -= NextTab;
         PXInputManager.Input.UI.Previous.performed -= PreviousTab;
-        UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+        base.OnDestroy();
     }
 
     public override void Open()

@@ -139,11 +139,11 @@ namespace GartaRel.UI
             }
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
             PXInputManager.Input.UI.Previous2.performed -= Decrease;
             PXInputManager.Input.UI.Next2.performed -= Increase;
-            UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+            base.OnDestroy();
         }
 
         private void ResetTabs()

@@ -78,11 +78,11 @@ namespace GartaRel.UI
             dealsTmp[9].text = $"+{(ScarletSave.Instance.deals[8])}%";
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
             PXInputManager.Input.UI.Previous2.performed -= PreviousCoin;
             PXInputManager.Input.UI.Next2.performed -= NextCoin;
-            UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+            base.OnDestroy();
         }
 
         private void Update()

@@ -82,7 +82,7 @@ namespace JALMEFEN.UI
             obj.SetActive(false);
         }
         
-        private void OnDestroy()
+        protected virtual void OnDestroy()
         {
             UIManager.Instance.uis.Remove(this);
         }

@@ -81,11 +81,11 @@ namespace GartaRel.UI.Controllers
             PXInputManager.Input.UI.Next2.performed += Increase;
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
             PXInputManager.Input.UI.Previous2.performed -= Decrease;
             PXInputManager.Input.UI.Next2.performed -= Increase;
-            UIManager.Instance.uis.Remove(this);   // this OnDestroy hides UIController's
+            base.OnDestroy();
         }
 
         public override void Open()
