@@ -65,6 +65,8 @@ namespace TalvoNo
                 }
             }
 
+            bool weaponSlotsFull = talent.talentType == TalentType.Weapon && weaponlimit.Count >= GameAssets.Instance.maxWeaponsCount;   // a weapon past the limit is not spawned
+
             if (talent.isRefreshable)
             {
                 //lets try to find if we already have this talent
@@ -78,7 +80,7 @@ namespace TalvoNo
                 }
                 else
                 {
-                    if (talent.talentType == TalentType.Weapon && weaponlimit.Count >= GameAssets.Instance.maxWeaponsCount)
+                    if (weaponSlotsFull)
                     {
                         return;
                     }
@@ -95,7 +97,7 @@ namespace TalvoNo
                 var found = talents.FindAll((t) => t.id == talent.id);
 
                 //we have too much of this buff already, we should not add more
-                if (found.Count >= talent.maxStacks || (talent.talentType == TalentType.Weapon && weaponlimit.Count >= GameAssets.Instance.maxWeaponsCount))
+                if (found.Count >= talent.maxStacks || weaponSlotsFull)
                 {
                     return;
                 }
