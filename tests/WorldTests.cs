@@ -416,6 +416,9 @@ namespace GartaRel.Tests
             foreach (var npc in new GartaRel.Allies.Mission.AllyMission[] { Come<GartaRel.Allies.Mission.PaladinMission>(), Come<GartaRel.Allies.Mission.PriestMission>(),
                          Come<GartaRel.Allies.Mission.EngineerMission>(), Come<GartaRel.Allies.Mission.AlchemistMission>() })
                 Assert.True((bool)World.Get(npc, "Started"), npc.name);   // the NPCs the world lacked: each mission starts
+            Object.FindObjectOfType<GartaRel.Allies.Mission.EngineerMission>().GetComponent<Ally>().health.Kill();   // failed: its bar goes
+            PlayerLoop.Run(0.1f, 0.02f);
+            Assert.DoesNotContain(Object.FindObjectsOfType<JALMEFEN.UI.PXJuicyBar>(), b => b.name == "FixBar(Clone)");
             TestWorld.None(errors);
         }
 

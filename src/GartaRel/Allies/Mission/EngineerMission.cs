@@ -75,6 +75,24 @@ namespace GartaRel.Allies.Mission
             base.OnComplete();
         }
 
+        // the timer's failure kills the ally too, so both failures come here
+        protected override void OnDeathFailed()
+        {
+            Started = false;
+            
+            if (_progressBarInstance != null)
+            {
+                Destroy(_progressBarInstance.gameObject);
+            }
+
+            if (stayArea != null)
+            {
+                Destroy(stayArea);
+            }
+            
+            base.OnDeathFailed();
+        }
+
         public override string ToString() =>
             base.ToString() + $"\n - {100f*_progression/fixingCompletionTime:0.0}%";
     }
