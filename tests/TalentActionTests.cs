@@ -77,7 +77,8 @@ namespace GartaRel.Tests
         }
 
         // flat bonuses grow with the hero's lost health, the curse level, the summons, the stacks on the target and
-        // a loyalty stat; Dark Accord doubles the lot when Power Bargain is held (for 10 HP); the hit strips a ward.
+        // a loyalty stat; Dark Accord doubles the lot when Power Bargain is held (for 10 HP), and Finishing Blow raises it by
+        // the target's lost health; the hit strips a ward.
         [Fact]
         public void DamageBonusesScaleWithTheirSource()
         {
@@ -100,6 +101,15 @@ namespace GartaRel.Tests
             Assert.Equal(500f - 110f, HP(enemy));
             Assert.Equal(240f, HP(hero));
             Assert.False(enemy.HasTalent("ward"));
+
+            // Finishing Blow adds 10 % to Dark Accord for each tenth of HP the target has lost
+            hero.TalentProxy.Give(Prefab("finishingblow"));
+            var foe = TestWorld.Owner("Enemy");
+            foe.GetComponent<Health>().RemoveHealth(200f);
+            TestWorld.Wire();
+            TestWorld.Weapon(hero.TalentProxy, 20f).Hit(foe);
+            // (20 + 6 lost stacks x 2 + curse 3 + summons 8 + faith 4) x (1 + 50% x 2 x (1 + 4 x 10%)) = 112.8
+            Assert.Equal(300f - 113f, HP(foe));
             TestWorld.None(errors);
         }
 

@@ -229,6 +229,7 @@ namespace GartaRel.Example
             bonuses.AddAction<RemoveTalentAction>(a => { a.talentToRemove = "ward"; a.checkTarget = true; });
             Add("darkaccord", TriggerType.OnHit, scaling: 50).AddAction<DarkAccord>();
             Add("powerbargain", scaling: 100);
+            Add("finishingblow", scaling: 10);
 
             var thorns = Add("thorns", TriggerType.OnTakeDamage, from: ActionPointOfView.Target, scaling: 50);
             thorns.AddAction<RetaliationAction>(a => a.canScale = true);

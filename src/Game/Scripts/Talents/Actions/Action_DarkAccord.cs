@@ -37,8 +37,10 @@ namespace Game.Scripts.Talents.Actions
                 var targetHealth = damageAction.target.Owner.GetComponent<Health>();
                 _healthAmount = Hero.Instance.TalentProxy.talents.FirstOrDefault(t => t != null && t.id == "finishingblow").LevelValue<float>();
                 _healthFraction = targetHealth.Attribute.Max * (_healthAmount/100);
+                _curHealthStacks = Mathf.FloorToInt(targetHealth.Attribute.Current / _healthFraction);
                 _maxHealthStacks = Mathf.FloorToInt(targetHealth.Attribute.Max / _healthFraction);
-                value += value * ((_healthAmount * _maxHealthStacks) / 100);
+                _lostHealthStacks = _maxHealthStacks - _curHealthStacks;
+                value += value * ((_healthAmount * _lostHealthStacks) / 100);
             }
 
             damageAction.damage.AddModifier(new AttributeModifier(value, talentId, 0, JALMEFEN.Stats.AttributeType.FlatPercentage));
