@@ -208,6 +208,18 @@ namespace GartaRel.Tests
             Assert.Equal(0f, hero.Stats.GetFloatStat("Armor").Current);
             Assert.Equal(6f + 6f, hero.Stats.GetFloatStat("MagicPower").Current);  // 2 summons x 3 twice
             Assert.Equal((10f + 6f) * 1.3f, hero.Stats.GetFloatStat("PhysicalPower").Current, 3);  // + the 30 armour as %
+
+            // the elf racial's bonus of each minute replaces the last: power by day, speed by night
+            var clock = World.Scene<JALMEFEN.DayCycle.Time.TimeCounter>("Clock", c => c.enabled = false);
+            clock.timeInFloat = 12f;
+            hero.TalentProxy.Give(Prefab("elfracial"));
+            PlayerLoop.Run(130f, 0.5f);
+            Assert.Equal((10f + 6f + 10f) * 1.3f, hero.Stats.GetFloatStat("PhysicalPower").Current, 3);  // 5 x 2, once
+            clock.timeInFloat = 22f;
+            var speed = hero.Stats.GetFloatStat("MoveSpeed").Current;
+            PlayerLoop.Run(60f, 0.5f);
+            Assert.Equal((10f + 6f) * 1.3f, hero.Stats.GetFloatStat("PhysicalPower").Current, 3);
+            Assert.Equal(speed * 1.05f, hero.Stats.GetFloatStat("MoveSpeed").Current, 3);
             TestWorld.None(errors);
         }
 

@@ -38,6 +38,9 @@ namespace AlmeTro.RPG
 
                         if (Hero.Instance != null && Hero.Instance.Stats != null && TimeCounter.Instance != null)
                         {
+                            Hero.Instance.Stats.GetFloatStat("PhysicalPower").RemoveModifier("tw");
+                            Hero.Instance.Stats.GetFloatStat("MoveSpeed").RemoveModifier("tw");
+
                             if (TimeCounter.Instance.IsDay)
                                 Hero.Instance.Stats.GetFloatStat("PhysicalPower").AddModifier(new AttributeModifier(scale * 2, "tw", 0, AttributeType.Simple));
                             else
