@@ -72,7 +72,7 @@ namespace GartaRel.Tests
 
         // the flux adds power, the blessing speed after 5 s, static fury critical damage on hits, family ties a
         // summon slot for each tenth of HP lost, the human racial heals once hurt, the blood scent adds max HP for each
-        // poisoned foe near, intangible time makes the hurtbox immune.
+        // poisoned foe near until it goes, intangible time makes the hurtbox immune.
         [Fact]
         public void StatAndHealthTalentsShowOnTheHerosStatsAndHealth()
         {
@@ -93,6 +93,8 @@ namespace GartaRel.Tests
             Assert.True(intangible);
             Run(4f);   // the foes the dagger poisoned come near
             Assert.True(health.Max > max);
+            Held("bloodscent").Dispose();
+            Assert.Equal(max, health.Max);
         }
 
         // the ability's levels, the bible's cooldown, the wallet, a weapon slot less, the rage's stacks by Physical

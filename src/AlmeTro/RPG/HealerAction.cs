@@ -90,6 +90,10 @@ namespace AlmeTro.RPG
         public override void Dispose()
         {
             base.Dispose();
+            if (modify == ModifierType.Max)
+            {
+                _health.Attribute.RemoveModifier(id);
+            }
         }
     }
 }
