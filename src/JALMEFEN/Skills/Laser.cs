@@ -28,11 +28,12 @@ namespace JALMEFEN.Skills
                 _sensor = gameObject.GetComponent<RaySensor2D>();
                 _sensor.SensorUpdateMode = RaySensor2D.UpdateMode.Manual;
                 _sensor.DetectsOnLayers = new LayerMask();
-                _sensor.DetectsOnLayers = layer;
-                _sensor.ObstructedByLayers = layer;
-                _sensor.Length = range;
-                _sensor.Direction = direction;
             }
+
+            _sensor.DetectsOnLayers = layer;
+            _sensor.ObstructedByLayers = layer;
+            _sensor.Length = range;
+            _sensor.Direction = direction;
 
             if (_line == null)
             {
