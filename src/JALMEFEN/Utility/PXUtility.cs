@@ -115,21 +115,21 @@ namespace JALMEFEN.Utility {
             { RectCorner.BottomRight, new Vector2[] { new Vector2(1f, 0f), new Vector2(1f, 0f) } }
         };
         
-		public static void EventClear<T>(System.Action<T> e) {
+		public static void EventClear<T>(ref System.Action<T> e) {
 			if (e == null) return;
 			foreach (System.Delegate del in e.GetInvocationList()) {
 				e -= (System.Action<T>)del;		
 			}
 		}
 		
-		public static void EventClear<T, T1>(System.Action<T, T1> e) {
+		public static void EventClear<T, T1>(ref System.Action<T, T1> e) {
 			if (e == null) return;
 			foreach (System.Delegate del in e.GetInvocationList()) {
 				e -= (System.Action<T, T1>)del;		
 			}
 		}
 		
-		public static void EventClear<T, T1, T2>(System.Action<T, T1, T2> e) {
+		public static void EventClear<T, T1, T2>(ref System.Action<T, T1, T2> e) {
 			if (e == null) return;
 			foreach (System.Delegate del in e.GetInvocationList()) {
 				e -= (System.Action<T, T1, T2>)del;		
